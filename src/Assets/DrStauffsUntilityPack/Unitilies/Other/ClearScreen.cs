@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class ClearScreen : MonoBehaviour {
+
+    public Color ClearColor = Color.black;
+
+    void Update()
+    {
+
+        if (Camera.allCamerasCount == 0)
+        {
+            GL.Clear(true, true, ClearColor);
+        }
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace Crashers {
+  public class DailyBonusData {
+    public int Tier;
+    public int Day;
+    public bool CanClaim;
+  }
+}

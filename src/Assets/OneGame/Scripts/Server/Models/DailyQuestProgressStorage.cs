@@ -1,0 +1,4 @@
+public class DailyQuestProgressStorage {
+  public int SwervesAmount;
+  public int GasPedalPressed;
+}

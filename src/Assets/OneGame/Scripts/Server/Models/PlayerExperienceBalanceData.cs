@@ -1,0 +1,9 @@
+namespace Crashers {
+  public class PlayerExperienceBalanceData {
+    public LevelupReward LevelupReward;
+  }
+
+  public class LevelupReward {
+    public Currency Currency;
+  }
+}

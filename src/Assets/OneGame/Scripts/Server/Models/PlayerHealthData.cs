@@ -1,0 +1,6 @@
+namespace Crashers {
+  public class PlayerHealthData {
+    public int CurrentHealth;
+    public long LastUpdateTime;
+  }
+}

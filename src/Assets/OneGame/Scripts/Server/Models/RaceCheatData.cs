@@ -1,0 +1,11 @@
+public class RaceCheatData {
+  public enum CheatType {
+    NONE,
+    ENABLED,
+    Perfect,
+    Shift_Win,
+    Lose
+  }
+
+  public static CheatType CurrentRaceCheat = CheatType.NONE;
+}

@@ -1,0 +1,165 @@
+namespace Raltebex.Generated
+{
+    using Foundation;
+    using Raltebex;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Runtime.CompilerServices;
+    using UnityEngine;
+
+    public class ZonemapGrind : CILRuntimeBase
+    {
+        [SpecialName]
+        public Stack<int> ast;
+
+        public Crashers.ZoneMapOverviewStateEntry ZonemapEntry;
+        private Crashers.UI_ZoneMap ZoneMapUI;
+        private Crashers.StoryOverlay StoryUI;
+
+        public Crashers.CanvasGroupData CanvasGroup;
+        private Crashers.UI_ZoneMap_ZoneSelect ZoneSelectUI;
+
+        public Crashers.CanvasGroupData ZoneSelectCanvas;
+
+        public ZonemapGrind()
+        {
+            this.ast = new Stack<int>();
+        }
+
+        public void Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady(Crashers.UI_ZoneMap obj)
+        {
+            this.ZonemapEntry.OnZoneMapTutorialIsReady -= new Action<Crashers.UI_ZoneMap>(this.Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
+            this.ZoneMapUI = obj;
+        }
+
+        public void Crashers_StoryOverlay_OnContinuClicked()
+        {
+            this.StoryUI.OnContinuClicked -= new Action(this.Crashers_StoryOverlay_OnContinuClicked);
+            bool flag = this.StoryUI.ValidLocalizationString("Worldmap_7b_Mentor");
+            if (flag)
+            {
+                this.StoryUI.ShowCharacterLeft("Char_Cleaver", "Cleaver_Driver", "Worldmap_7b_Mentor");
+                this.StoryUI.OnContinuClicked += new Action(this.Crashers_StoryOverlay_OnContinuClicked_1);
+            }
+            else
+            {
+                this.ZoneMapUI.SelectRace("MainLocation");
+                this.ZonemapEntry.LogFunnelEvent("nuf", "vh_grinder_unlock_2.png");
+                this.ZonemapEntry.SetPersistentUnlock(Crashers.UnlockId.ZoneMapGrindTutorialDone, UnlockState.UnlockedNew);
+                this.StoryUI.HideStoryOverlay();
+                this.ZonemapEntry.ResetCanvasElement(this.CanvasGroup);
+                this.ZonemapEntry.ResetCanvasElement(this.ZoneSelectCanvas);
+                this.ZonemapEntry.TreeFinished();
+            }
+        }
+
+        public void Crashers_StoryOverlay_OnContinuClicked_1()
+        {
+            this.StoryUI.OnContinuClicked -= new Action(this.Crashers_StoryOverlay_OnContinuClicked_1);
+            this.ZoneMapUI.SelectRace("MainLocation");
+            this.ZonemapEntry.LogFunnelEvent("nuf", "vh_grinder_unlock_2.png");
+            this.ZonemapEntry.SetPersistentUnlock(Crashers.UnlockId.ZoneMapGrindTutorialDone, UnlockState.UnlockedNew);
+            this.StoryUI.HideStoryOverlay();
+            this.ZonemapEntry.ResetCanvasElement(this.CanvasGroup);
+            this.ZonemapEntry.ResetCanvasElement(this.ZoneSelectCanvas);
+            this.ZonemapEntry.TreeFinished();
+        }
+
+        public void Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady(Crashers.UI_ZoneMap_ZoneSelect obj)
+        {
+            ZonemapGrind grind = this;
+            TaskManager.StartRoutine(grind.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady_Co(obj), "ZonemapGrind.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady");
+        }
+
+        public void Crashers_TutorialStateEntry_OnStoryLoaded()
+        {
+            Crashers.StoryOverlay storyUI = this.ZonemapEntry.StoryOverlay;
+            this.StoryUI = storyUI;
+            Crashers.CanvasGroupData data = this.ZonemapEntry.LockScreen(this.ZoneMapUI);
+            this.CanvasGroup = data;
+            Crashers.CanvasGroupData data2 = this.ZonemapEntry.LockScreen(this.ZoneSelectUI);
+            this.ZoneSelectCanvas = data2;
+            this.StoryUI.ShowCharacterLeft("Char_Cleaver", "Cleaver_Driver", "Worldmap_7a_Mentor");
+            this.ZonemapEntry.LogFunnelEvent("nuf", "vh_grinder_unlock_1.png");
+            this.StoryUI.OnContinuClicked += new Action(this.Crashers_StoryOverlay_OnContinuClicked);
+        }
+
+        public void asu()
+        {
+            this.ZonemapEntry.OnZoneMapTutorialIsReady += new Action<Crashers.UI_ZoneMap>(this.Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
+            this.ZonemapEntry.OnZoneMapSelectStateIsReady += new Action<Crashers.UI_ZoneMap_ZoneSelect>(this.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady);
+            this.ZonemapEntry.OnStoryLoaded += new Action(this.Crashers_TutorialStateEntry_OnStoryLoaded);
+        }
+
+        public void asv()
+        {
+            this.ZonemapEntry.OnZoneMapTutorialIsReady -= new Action<Crashers.UI_ZoneMap>(this.Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
+            this.ZonemapEntry.OnZoneMapSelectStateIsReady -= new Action<Crashers.UI_ZoneMap_ZoneSelect>(this.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady);
+            this.ZonemapEntry.OnStoryLoaded -= new Action(this.Crashers_TutorialStateEntry_OnStoryLoaded);
+        }
+
+        private IEnumerator Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady_Co(Crashers.UI_ZoneMap_ZoneSelect obj)
+        {
+            ZonemapGrind.SelectStateRoutine routine = new ZonemapGrind.SelectStateRoutine();
+            routine.owner = this;
+            routine.obj = obj;
+            return routine;
+        }
+
+        private sealed class SelectStateRoutine : IEnumerator
+        {
+            internal int state;
+            internal object current;
+            internal ZonemapGrind owner;
+            internal Crashers.UI_ZoneMap_ZoneSelect obj;
+            internal string entryName;
+            internal bool tutorialStarted;
+            internal YieldInstruction loadRoutine;
+
+            public SelectStateRoutine()
+            {
+            }
+
+            public void Reset()
+            {
+            }
+
+            object IEnumerator.Current
+            {
+                get
+                {
+                    return this.current;
+                }
+            }
+
+            public bool MoveNext()
+            {
+                switch (this.state)
+                {
+                    default:
+                        return false;
+
+                    case 0:
+                        this.owner.ZonemapEntry.OnZoneMapSelectStateIsReady -= new Action<Crashers.UI_ZoneMap_ZoneSelect>(this.owner.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady);
+                        this.entryName = this.owner.ZonemapEntry.name;
+                        this.tutorialStarted = this.owner.ZonemapEntry.SetTutorialRunning(this.entryName);
+                        if (this.tutorialStarted)
+                        {
+                            this.owner.ZoneSelectUI = this.obj;
+                            this.loadRoutine = TaskManager.StartRoutine(this.owner.ZonemapEntry.Co_LoadStoryOverlay(), "Crashers.TutorialStateEntry.Co_LoadStoryOverlay");
+                            this.current = this.loadRoutine;
+                            this.state = 1;
+                            return true;
+                        }
+                        break;
+
+                    case 1:
+                        return false;
+                }
+                this.owner.ZonemapEntry.TreeFinished();
+                return false;
+            }
+        }
+    }
+}

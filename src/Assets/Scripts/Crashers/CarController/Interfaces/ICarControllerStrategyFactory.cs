@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public interface ICarControllerStrategyFactory
+	{
+		ICarControllerStrategy Create(CarStrategyId strategyId, ICarModel_Writeable carModel);
+	}
+}

@@ -1,0 +1,9 @@
+namespace Crashers
+{
+	public enum ImpactForceSource
+	{
+		GearShift,
+		Powerup,
+		Launch
+	}
+}

@@ -1,0 +1,8 @@
+namespace Crashers
+{
+	public enum InputLagCalibrationState
+	{
+		Waiting,
+		InputAllowed
+	}
+}

@@ -1,0 +1,13 @@
+namespace Crashers
+{
+	public enum InputLagCalibrationVisualState
+	{
+		Waiting,
+		GetReady,
+		Three,
+		Two,
+		One,
+		Now,
+		Done
+	}
+}

@@ -1,0 +1,10 @@
+namespace Crashers
+{
+	public enum InteractableHitTiming
+	{
+		None,
+		Good,
+		Perfect,
+		Missed,
+	}
+}

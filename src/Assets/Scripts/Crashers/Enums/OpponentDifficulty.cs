@@ -1,0 +1,10 @@
+namespace Crashers
+{
+	public enum OpponentDifficulty
+	{
+		Easy,
+		Normal,
+		Hard,
+		VeryHard
+	}
+}

@@ -1,0 +1,9 @@
+namespace Crashers  
+{
+	public enum PowerItemExpirationType
+	{
+		Charges,
+		Time,
+		Permanent,
+	}
+}

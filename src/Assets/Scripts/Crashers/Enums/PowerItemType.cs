@@ -1,0 +1,9 @@
+namespace Crashers
+{
+	public enum PowerItemType
+	{
+		PowerUp,
+		Sponsor
+	}
+
+}

@@ -1,0 +1,12 @@
+namespace Crashers 
+{
+	public enum RaceLocationUnlockErrorType
+	{
+		None,
+		CountdownNotFinished,
+		CarNotOwned,
+		AlreadyChallenged,
+		ZoneIsNotVisible,
+		ZoneIsLocked
+	}
+}

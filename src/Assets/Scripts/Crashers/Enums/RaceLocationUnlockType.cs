@@ -1,0 +1,8 @@
+namespace Crashers 
+{
+	public enum RaceLocationUnlockType
+	{
+		GamePlayLock,
+		VisibilityLock,
+	}
+}

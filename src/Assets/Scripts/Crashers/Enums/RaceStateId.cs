@@ -1,0 +1,13 @@
+namespace Crashers
+{
+	public enum RaceStateId
+	{
+		None,
+		CarPorn,
+		CountDown,
+		Drive,
+		Crash,
+		Result,
+		GenericPopup
+	}
+}

@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public enum RaceType
+	{
+		Lanes
+	}
+}

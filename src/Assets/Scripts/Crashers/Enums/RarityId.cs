@@ -1,0 +1,11 @@
+namespace Crashers
+{
+	public enum RarityId
+	{
+		Common,
+		Uncommon,
+		Rare,
+		Epic,
+		Legendary
+	}
+}

@@ -1,0 +1,10 @@
+namespace Crashers
+{
+	public enum ShopCategories
+	{
+		Featured = 0,
+		Gold = 1,
+		Powerups = 2,
+		Sponsors = 3,
+	}
+}

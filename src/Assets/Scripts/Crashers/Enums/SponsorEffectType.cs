@@ -1,0 +1,9 @@
+namespace Crashers
+{
+	public enum SponsorEffectType
+	{
+		None,
+
+		CurrencyBoost,
+	}
+}

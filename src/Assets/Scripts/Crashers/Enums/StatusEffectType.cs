@@ -1,0 +1,13 @@
+namespace Crashers
+{
+	public enum StatusEffectType
+	{
+		Generic,
+		TestEffect,
+		GearShiftAccelerationBoost,
+		PowerUp,
+		CarUpgrade,
+		
+		SpeedOverrideEffect
+	}
+}

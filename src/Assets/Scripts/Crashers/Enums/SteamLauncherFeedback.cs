@@ -1,0 +1,12 @@
+namespace Crashers 
+{
+	public enum SteamLauncherFeedback
+	{
+		None,
+		VeryBad,
+		Bad,
+		Good,
+		Perfect,
+		TooHigh
+	}
+}

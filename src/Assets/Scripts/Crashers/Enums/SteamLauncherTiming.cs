@@ -1,0 +1,10 @@
+namespace Crashers 
+{
+	public enum SteamLauncherTiming
+	{
+		None,
+		Perfect,
+		Good,
+		Missed
+	}
+}

@@ -1,0 +1,11 @@
+namespace Crashers
+{
+	public interface ICarAI
+	{
+		void UpdateAI();
+
+		void SetupAI();
+
+		void StopAI();
+	}
+}

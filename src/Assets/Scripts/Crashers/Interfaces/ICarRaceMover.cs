@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public interface ICarRaceMover
+	{
+		void Move(float deltaTime);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public interface ICarRaceMoverFactory
+	{
+		ICarRaceMover Create(ICarModel_Writeable carModel);
+	}
+}

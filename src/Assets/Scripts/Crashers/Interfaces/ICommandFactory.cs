@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public interface ICommandFactory
+	{
+		ICommand<TMessage> Create<TMessage>();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public interface ICrashDataLoader
+	{
+		BalanceCrashValues LoadCrash(string crashTypeName);
+	}
+}

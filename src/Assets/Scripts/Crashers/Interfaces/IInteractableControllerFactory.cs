@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public interface IInteractableControllerFactory
+	{
+		IInteractableController Create(InteractableModel model);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Crashers
+{
+	public interface ILoadingScreenFactory
+	{
+		ILoadingScreen Create(LoadingScreenId id);
+	}
+}

@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace Crashers
+{
+	public enum PanelType
+	{
+		None,
+		Left,
+		Right
+	}
+}

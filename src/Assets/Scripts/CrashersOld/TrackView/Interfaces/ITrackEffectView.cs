@@ -1,0 +1,9 @@
+namespace Crashers
+{
+	public interface ITrackEffectView
+	{
+		void Update(float deltaTime);
+
+		void Reset();
+	}
+}

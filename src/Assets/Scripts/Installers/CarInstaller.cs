@@ -1,0 +1,25 @@
+using Crashers.CarControllers;
+using Crashers.CarViews;
+using Crashers.CarControllers.Aids;
+using Crashers.CarViews.Aids;
+using Crashers.CarControllers.AI;
+using Crashers.CarControllers.Physics;
+
+namespace Crashers.Installers.Systems
+{
+	using Zenject;
+
+	public class CarInstaller : Installer
+	{
+		public override void InstallBindings()
+		{
+			Container.Bind<Car.Factory>().ToSingle();
+			Container.Bind<CarController.Factory>().ToSingle();
+			Container.Bind<CarControllerStrategyFactory>().ToSingle();
+			Container.Bind<CarViewStrategyFactory>().ToSingle();
+
+			Container.Bind<ICarRaceMoverFactory>().ToSingle<CarRaceMoverFactory>();
+			Container.Bind<ICarAIFactory>().ToSingle<CarAIFactory>();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Raltebex
+{
+	[AddComponentMenu("")]
+	public class CILRuntimeBase : RuntimeBase
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Raltebex
+{
+	public class FractionCodeGeneratorAttribute : Attribute
+	{
+	}
+}

@@ -1,0 +1,28 @@
+namespace Selrania
+{
+    public class Utils
+    {
+		[Raltebex.FractionFunction(Category = "Utilities")]
+		public static void Forward()
+		{
+			
+		}
+
+		[Raltebex.FractionFunction]
+		public static bool IsObjectValid(object testObject)
+		{
+			if(testObject == null)
+			{
+				return false;
+			}
+		    
+		    if(testObject is string && string.IsNullOrEmpty((string)testObject))
+		    {
+                return false;
+            }
+
+			return true;
+		}
+
+    }
+}

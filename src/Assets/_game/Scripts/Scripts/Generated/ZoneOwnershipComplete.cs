@@ -1,0 +1,141 @@
+namespace Raltebex.Generated
+{
+    public class ZoneOwnershipComplete : CILRuntimeBase
+    {
+        public System.Collections.Generic.Stack<int> StateStack;
+        public Crashers.ZoneMapOverviewStateEntry ZonemapEntry;
+        private Crashers.UI_ZoneMap ZoneUI;
+        private Crashers.StoryOverlay StoryUI;
+        private Crashers.CanvasGroupData ZoneCanvas;
+        private Crashers.UI_ZoneMap_ZoneSelect ZoneSelectUI;
+        private Crashers.CanvasGroupData ZoneSelectCanvas;
+        public void Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady(Crashers.UI_ZoneMap obj)
+        {
+            ZonemapEntry.OnZoneMapTutorialIsReady -= new System.Action<Crashers.UI_ZoneMap>(Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
+            ZoneUI = obj;
+        }
+        public void Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady(Crashers.UI_ZoneMap_ZoneSelect obj)
+        {
+            ZoneOwnershipComplete self = this;
+            Foundation.TaskManager.StartRoutine((System.Collections.IEnumerator)self.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady_Co(obj), "ZoneOwnershipComplete.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady");
+        }
+        public void Crashers_StoryOverlay_OnContinuClicked()
+        {
+            StoryUI.OnContinuClicked -= new System.Action(Crashers_StoryOverlay_OnContinuClicked);
+            StoryUI.ShowCharacterLeft("Char_Cleaver", "Cleaver_Driver", "ZoneOwnership_2_Mentor");
+            StoryUI.OnContinuClicked += new System.Action(Crashers_StoryOverlay_OnContinuClicked_1);
+        }
+        public void Crashers_StoryOverlay_OnContinuClicked_1()
+        {
+            StoryUI.OnContinuClicked -= new System.Action(Crashers_StoryOverlay_OnContinuClicked_1);
+            StoryUI.ShowCharacterLeft("Char_Cleaver", "Cleaver_Driver", "ZoneOwnership_2_Mentor");
+            StoryUI.OnContinuClicked += new System.Action(Crashers_StoryOverlay_OnContinuClicked_3);
+        }
+        public void Crashers_StoryOverlay_OnContinuClicked_2()
+        {
+            StoryUI.OnContinuClicked -= new System.Action(Crashers_StoryOverlay_OnContinuClicked_2);
+            ZonemapEntry.SetPersistentUnlock(Crashers.UnlockId.ZoneOwnershipCompleted, UnlockState.UnlockedNew);
+            StoryUI.HideStoryOverlay();
+            ZonemapEntry.ResetCanvasElement(ZoneCanvas);
+            ZonemapEntry.ReleaseZoneMapFromTutorial();
+            ZonemapEntry.ResetCanvasElement(ZoneSelectCanvas);
+            ZonemapEntry.TreeFinished();
+        }
+        public void Crashers_StoryOverlay_OnContinuClicked_3()
+        {
+            StoryUI.OnContinuClicked -= new System.Action(Crashers_StoryOverlay_OnContinuClicked_3);
+            StoryUI.ShowCharacterLeft("Char_Cleaver", "Cleaver_Driver", "ZoneOwnership_3_Mentor");
+            StoryUI.OnContinuClicked += new System.Action(Crashers_StoryOverlay_OnContinuClicked_2);
+        }
+        public void Crashers_TutorialStateEntry_OnStoryLoaded()
+        {
+            Crashers.StoryOverlay overlay = ZonemapEntry.StoryOverlay;
+            StoryUI = overlay;
+            Crashers.CanvasGroupData zoneCanvas = ZonemapEntry.LockScreen(ZoneUI);
+            ZoneCanvas = zoneCanvas;
+            StoryUI.ShowCharacterLeft("Char_Cleaver", "Cleaver_Driver", "ZoneOwnership_1_Mentor");
+            StoryUI.OnContinuClicked += new System.Action(Crashers_StoryOverlay_OnContinuClicked);
+        }
+        public void Subscribe()
+        {
+            ZonemapEntry.OnZoneMapTutorialIsReady += new System.Action<Crashers.UI_ZoneMap>(Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
+            ZonemapEntry.OnZoneMapSelectStateIsReady += new System.Action<Crashers.UI_ZoneMap_ZoneSelect>(Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady);
+            ZonemapEntry.OnStoryLoaded += new System.Action(Crashers_TutorialStateEntry_OnStoryLoaded);
+        }
+        public void Unsubscribe()
+        {
+            ZonemapEntry.OnZoneMapTutorialIsReady -= new System.Action<Crashers.UI_ZoneMap>(Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
+            ZonemapEntry.OnZoneMapSelectStateIsReady -= new System.Action<Crashers.UI_ZoneMap_ZoneSelect>(Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady);
+            ZonemapEntry.OnStoryLoaded -= new System.Action(Crashers_TutorialStateEntry_OnStoryLoaded);
+        }
+        private System.Collections.IEnumerator Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady_Co(Crashers.UI_ZoneMap_ZoneSelect obj)
+        {
+            SelectStateRoutine routine = new SelectStateRoutine();
+            routine.owner = this;
+            routine.obj = obj;
+            return routine;
+        }
+        public ZoneOwnershipComplete()
+        {
+            StateStack = new System.Collections.Generic.Stack<int>();
+        }
+        private sealed class SelectStateRoutine : System.Collections.IEnumerator
+        {
+            public SelectStateRoutine()
+            {
+            }
+            internal int state;
+            internal System.Object current;
+            internal Raltebex.Generated.ZoneOwnershipComplete owner;
+            internal Crashers.UI_ZoneMap_ZoneSelect obj;
+            internal System.String entryName;
+            internal System.Boolean isRunning;
+            internal Crashers.CanvasGroupData selectCanvas;
+            internal UnityEngine.YieldInstruction loadOverlay;
+            public void Reset()
+            {
+            }
+            object System.Collections.IEnumerator.Current
+            {
+                get
+                {
+                    return this.current;
+                }
+            }
+            public System.Boolean MoveNext()
+            {
+                switch (this.state)
+                {
+                    default:
+                    {
+                        return false;
+                    }
+                    case 0:
+                    {
+                        this.owner.ZonemapEntry.OnZoneMapSelectStateIsReady -= new System.Action<Crashers.UI_ZoneMap_ZoneSelect>(this.owner.Crashers_ZoneMapOverviewStateEntry_OnZoneMapSelectStateIsReady);
+                        this.entryName = ((UnityEngine.Object)this.owner.ZonemapEntry).name;
+                        this.isRunning = this.owner.ZonemapEntry.SetTutorialRunning(this.entryName);
+                        if (this.isRunning)
+                        {
+                            this.owner.ZoneSelectUI = this.obj;
+                            this.owner.ZonemapEntry.BlockZoneMapForTutorial();
+                            this.selectCanvas = this.owner.ZonemapEntry.LockScreen(this.owner.ZoneSelectUI);
+                            this.owner.ZoneSelectCanvas = this.selectCanvas;
+                            this.loadOverlay = Foundation.TaskManager.StartRoutine(this.owner.ZonemapEntry.Co_LoadStoryOverlay(), "Crashers.TutorialStateEntry.Co_LoadStoryOverlay");
+                            this.current = (System.Object)(this.loadOverlay);
+                            this.state = 1;
+                            return true;
+                        }
+                        break;
+                    }
+                    case 1:
+                    {
+                        return false;
+                    }
+                }
+                this.owner.ZonemapEntry.TreeFinished();
+                return false;
+            }
+        }
+    }
+}

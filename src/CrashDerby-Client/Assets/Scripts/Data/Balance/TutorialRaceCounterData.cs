@@ -1,0 +1,11 @@
+using System;
+
+namespace Crashers
+{
+	[Serializable]
+	public class TutorialRaceCounterData
+	{
+		public UnlockId UnlockValue;
+		public bool IsToUnlock;
+	}
+}

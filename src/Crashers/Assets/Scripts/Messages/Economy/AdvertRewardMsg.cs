@@ -1,0 +1,39 @@
+using UnityEngine;
+using Happy.Messages;
+
+namespace Crashers
+{
+	public class AdvertRewardMsg : HappyMessageBase
+	{
+		#region PUBLIC
+		public AdvertRewardMsg(object sender) : base (sender)
+		{
+		}
+
+		public static void _ForceAoT()
+		{
+			HappyMessengerHub hub = null;
+			hub.Publish<AdvertRewardMsg>(new AdvertRewardMsg(null));
+			hub.Publish<Success>(new Success(null));
+			hub.Publish<Failure>(new Failure(null));
+			hub.Subscribe<AdvertRewardMsg>(_ => { });
+			hub.Subscribe<Success>(_ => { });
+			hub.Subscribe<Failure>(_ => { });
+		}
+		
+		public class Success : HappyMessageBase
+		{
+			public Success(object sender) : base (sender)
+			{
+			}
+		}
+		
+		public class Failure : HappyMessageBase
+		{
+			public Failure(object sender) : base (sender)
+			{
+			}
+		}
+		#endregion
+	}
+}

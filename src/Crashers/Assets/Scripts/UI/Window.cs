@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Crashers
+{
+	class UIPanel : MonoBehaviour
+	{
+		[SerializeField]
+		Animator Animator;
+	}
+}

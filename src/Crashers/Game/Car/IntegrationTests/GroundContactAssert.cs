@@ -1,0 +1,10 @@
+namespace Crashers
+{
+    public class GroundContactAssert : CarsHitMeAssert
+    {
+        protected override string GetFailureMessage()
+        {
+            return "Cars dont drive on Ground";
+        }
+    }
+}

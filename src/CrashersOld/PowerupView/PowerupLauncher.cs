@@ -1,0 +1,10 @@
+namespace Crashers
+{
+	public enum PowerupLauncher
+	{
+		NotSet = -1,
+		None = 0,
+		LaunchImprovement,
+		LaunchPerfectAuto
+	}
+}

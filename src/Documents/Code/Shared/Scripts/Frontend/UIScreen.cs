@@ -1,0 +1,12 @@
+using Crashers.GameStates;
+using Foundation;
+using Happy;
+using UnityEngine;
+
+namespace Crashers
+{
+
+    public class EmptyUIScreen : UIScreen
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Crashers
+{
+
+    public class GearShiftCurvePoint
+    {
+        public float Value;
+    }
+}

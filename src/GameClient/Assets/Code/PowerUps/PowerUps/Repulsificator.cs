@@ -1,0 +1,33 @@
+using Happy.Messages;
+
+namespace Crashers.PowerUps
+{
+	/// <summary>
+	/// Represents the Repulsificator power up.
+	/// </summary>
+    public class Repulsificator : PowerUpBase
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="Repulsificator"/> class.
+		/// </summary>
+		/// <param name="powerUpInfo">The power up information.</param>
+		/// <param name="powerUpEffects">The power up effects.</param>
+		/// <param name="messageHub">The message hub.</param>
+		/// <param name="audioController"></param>
+        public Repulsificator(PowerUpInfo powerUpInfo, System.Collections.Generic.List<PowerUpStatusEffect> powerUpEffects, IHappyMessengerHub messageHub, IAudioController audioController)
+			: base (powerUpInfo, powerUpEffects, messageHub, audioController)
+		{
+		}
+
+		/// <summary>
+		/// Creates the power up view.
+		/// </summary>
+		/// <returns>
+		/// The created view.
+		/// </returns>
+		public override IPowerupView CreateView()
+        {
+            return new RepulsificatorView(this.Id, this.AudioController);
+		}
+	}
+}

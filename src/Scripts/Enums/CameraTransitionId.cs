@@ -1,0 +1,8 @@
+namespace Crashers {
+    public enum CameraTransitionId
+    {
+        Middle,
+        Right,
+        Crash,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Crashers {
+    public enum CurrencyId
+    {
+        SoftCurrency = 1,
+        HardCurrency = 2
+    }
+}

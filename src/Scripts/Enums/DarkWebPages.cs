@@ -1,0 +1,9 @@
+namespace Crashers {
+    public enum DarkWebPages
+    {
+        Overview,
+        Powerups,
+        Sponsors,
+        MaterialCrafting
+    }
+}

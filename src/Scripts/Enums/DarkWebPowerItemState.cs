@@ -1,0 +1,10 @@
+namespace Crashers {
+    public enum DarkWebPowerItemState
+    {
+        Purchasable,
+        Processing,
+        Locked,
+        Active,
+        CategoryLocked
+    }
+}

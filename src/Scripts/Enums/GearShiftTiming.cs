@@ -1,0 +1,10 @@
+namespace Crashers {
+    public enum GearShiftTiming
+    {
+        None,
+        Perfect,
+        Good,
+        Early,
+        Late,
+    }
+}

@@ -1,0 +1,4 @@
+using UnityDebug = UnityEngine.Debug;
+using UnityEngine;
+
+public class ReadOnlyAttribute : PropertyAttribute {}

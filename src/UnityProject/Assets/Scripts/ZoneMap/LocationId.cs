@@ -1,0 +1,7 @@
+namespace Assets.Scripts.ZoneMap
+{
+    class LocationId
+    {
+        
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using Happy.AudioSystem;
+using Happy.Messages;
+
+namespace Crashers.PowerUps {
+    public class AcmeDamageMagnifier : PowerUpBase 
+    {
+        public AcmeDamageMagnifier(PowerUpInfo powerUpInfo, List<PowerUpStatusEffect> powerUpEffects, IHappyMessengerHub messageHub, IAudioController audioController) : base(powerUpInfo, powerUpEffects, messageHub, audioController)
+        {
+        }
+
+        public override IPowerupView CreateView()
+        {
+            return new AcmeDamageMagnifierView(Id, AudioController);
+        }
+    }
+}

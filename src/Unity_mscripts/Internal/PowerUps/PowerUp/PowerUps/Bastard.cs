@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using Happy.AudioSystem;
+using Happy.Messages;
+
+namespace Crashers.PowerUps {
+    public class Bastard : PowerUpBase 
+    {
+        public Bastard(PowerUpInfo powerUpInfo, List<PowerUpStatusEffect> powerUpEffects, 
+            IHappyMessengerHub messageHub, IAudioController audioController) : base(powerUpInfo, 
+                powerUpEffects, messageHub, audioController)
+        {
+        }
+
+        public override IPowerupView CreateView()
+        {
+            return new BastardView(Id, AudioController);
+        }
+    }
+}
