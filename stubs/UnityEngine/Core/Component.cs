@@ -1,0 +1,82 @@
+// Stand-in for Unity (UnityEngine): Component, Behaviour (enabled) and MonoBehaviour (coroutines, Invoke).
+// The messages (Awake, Start, Update...) are found by reflection and sent by StandIn/Lifecycle.cs and Player.cs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject owner;
+		// The stand-in's lifecycle state: Awake sent, OnEnable sent (and no OnDisable since), Start sent.
+		internal bool awoken, onEnabled, started;
+
+		public GameObject gameObject { get { return owner; } }
+		public Transform transform { get { return owner?.transform; } }
+		public string tag { get { return owner.tag; } set { owner.tag = value; } }
+		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
+
+		public Component GetComponent(Type type) { return owner.GetComponent(type); }
+		public T GetComponent<T>() { return owner.GetComponent<T>(); }
+		public Component GetComponent(string type) { return owner.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
+		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+		public void GetComponents<T>(List<T> results) { owner.GetComponents(results); }
+		public Component GetComponentInChildren(Type t) { return owner.GetComponentInChildren(t); }
+		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type t) { return owner.GetComponentsInChildren(t); }
+		public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return owner.GetComponentsInChildren(t, includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { owner.GetComponentsInChildren(includeInactive, result); }
+		public void GetComponentsInChildren<T>(List<T> result) { owner.GetComponentsInChildren(result); }
+		public Component GetComponentInParent(Type t) { return owner.GetComponentInParent(t); }
+		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+		public T[] GetComponentsInParent<T>() { return owner.GetComponentsInParent<T>(); }
+		public T[] GetComponentsInParent<T>(bool includeInactive) { return owner.GetComponentsInParent<T>(includeInactive); }
+
+		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool enabledFlag = true;
+		public bool enabled
+		{
+			get { return enabledFlag; }
+			set { Lifecycle.SetEnabled(this, value); }
+		}
+		public bool isActiveAndEnabled { get { return enabledFlag && owner != null && owner.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public bool useGUILayout { get; set; }
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			object result = Messages.Call(this, methodName, value);
+			return result is IEnumerator e ? Coroutines.Start(this, e, methodName) : null;
+		}
+		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.IsRunning(routine)); }
+		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
+		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
+		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+
+		public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { Invokes.Cancel(this, null); }
+		public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
+		public bool IsInvoking() { return Invokes.IsInvoking(this, null); }
+		public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+}
