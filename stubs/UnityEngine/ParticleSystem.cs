@@ -1,5 +1,6 @@
-// Stand-in for Unity (UnityEngine): ParticleSystem, nothing simulated. It is playing from Play (or on wake with
-// playOnAwake) until Stop; it has no particles; its settings keep the values set on them.
+// Stand-in for Unity (UnityEngine): ParticleSystem, nothing drawn and no particles. From Play (or its wake with
+// playOnAwake) it plays for startDelay + duration (a looping one until Stop) and is alive startLifetime longer,
+// on the simulated clock; its settings keep the values set on them.
 using System;
 
 namespace UnityEngine
@@ -7,6 +8,7 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		[NonSerialized] bool playing;
+		[NonSerialized] float playedAt;
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
@@ -19,21 +21,31 @@ namespace UnityEngine
 		public float playbackSpeed { get; set; } = 1f;
 		public float time { get; set; }
 		public int particleCount { get { return 0; } }
-		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
+		public bool isPlaying { get { return playing && (loop || Time.time < playedAt + startDelay + duration); } }
+		public bool isStopped { get { return !IsAlive(false); } }
 		public bool isPaused { get { return false; } }
+		public ShapeModule shape { get { return new ShapeModule(this); } }
+		float shapeLength = 5f;
 
-		void Awake() { if (playOnAwake) playing = true; }
+		public struct ShapeModule
+		{
+			readonly ParticleSystem system;
+			internal ShapeModule(ParticleSystem system) { this.system = system; }
+			public float length { get { return system.shapeLength; } set { system.shapeLength = value; } }
+		}
+
+		void Awake() { if (playOnAwake) Begin(); }
+		void Begin() { playing = true; playedAt = Time.time; }
 
 		public void Play() { Play(true); }
-		public void Play(bool withChildren) { playing = true; if (withChildren) ForChildren(p => p.playing = true); }
+		public void Play(bool withChildren) { Begin(); if (withChildren) ForChildren(p => p.Begin()); }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { playing = false; if (withChildren) ForChildren(p => p.playing = false); }
 		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
 		public bool IsAlive() { return IsAlive(true); }
-		public bool IsAlive(bool withChildren) { return playing && loop; }
+		public bool IsAlive(bool withChildren) { return playing && (loop || Time.time < playedAt + startDelay + duration + startLifetime); }
 		public void Emit(int count) { }
 		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color) { }
 		public void Simulate(float t) { }

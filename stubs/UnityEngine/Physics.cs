@@ -22,6 +22,7 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 		public bool detectCollisions { get; set; } = true;
 		public Vector3 centerOfMass { get; set; }
+		public Vector3 inertiaTensor { get; set; } = Vector3.one;
 		public RigidbodyConstraints constraints { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
 		public CollisionDetectionMode collisionDetectionMode { get; set; }

@@ -172,8 +172,13 @@ namespace UnityEngine
 		Texture2D() { }
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-		public void SetPixel(int x, int y, Color color) { }
-		public Color GetPixel(int x, int y) { return Color.white; }
+		Color32[] pixels;
+		Color32[] Pixels() { return pixels != null && pixels.Length == width * height ? pixels : pixels = new Color32[width * height]; }
+		public void SetPixel(int x, int y, Color color) { Pixels()[y * width + x] = color; }
+		public Color GetPixel(int x, int y) { return Pixels()[y * width + x]; }
+		public Color32[] GetPixels32() { return (Color32[])Pixels().Clone(); }
+		public void SetPixels32(Color32[] colors) { Pixels(); pixels = (Color32[])colors.Clone(); }
+		public bool Resize(int width, int height) { this.width = width; this.height = height; pixels = null; return true; }
 		public void Apply() { }
 		public bool LoadImage(byte[] data) { return true; }
 		public byte[] EncodeToPNG() { return new byte[0]; }
@@ -192,12 +197,42 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; set; }
 		public Rect rect { get; set; }
+		public Rect textureRect { get { return rect; } }
 		public Vector2 pivot { get; set; }
 		public Bounds bounds { get; set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot }; }
 	}
 
-	public class Font : Object { }
+	public class Font : Object
+	{
+		public int fontSize { get; set; } = 14;
+	}
+
+	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+	public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
+	public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
+
+	// The immediate-mode GUI: OnGUI is never sent (nothing is drawn), so buttons are never pressed.
+	public class GUIStyleState
+	{
+		public Color textColor { get; set; }
+	}
+
+	public class GUIStyle
+	{
+		public TextAnchor alignment { get; set; }
+		public int fontSize { get; set; }
+		public FontStyle fontStyle { get; set; }
+		public GUIStyleState normal { get; set; } = new GUIStyleState();
+	}
+
+	public static class GUI
+	{
+		public static void Label(Rect position, string text) { }
+		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static bool Button(Rect position, string text) { return false; }
+	}
 
 	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
 
