@@ -101,6 +101,7 @@ namespace UnityEngine
 	{
 		public static int vSyncCount { get; set; }
 		public static int antiAliasing { get; set; }
+		internal static void Reset() { vSyncCount = antiAliasing = 0; }
 		public static int GetQualityLevel() { return 0; }
 		public static void SetQualityLevel(int index) { }
 	}

@@ -47,6 +47,7 @@ namespace UnityEngine
 	{
 		public static float volume { get; set; } = 1f;
 		public static bool pause { get; set; }
+		internal static void Reset() { volume = 1f; pause = false; }
 	}
 }
 

@@ -154,6 +154,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		internal static void Reset() { gravity = new Vector3(0f, -9.81f, 0f); }
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }

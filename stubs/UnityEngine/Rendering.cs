@@ -257,6 +257,12 @@ namespace UnityEngine
 		public static Color ambientLight { get; set; }
 		public static Rendering.AmbientMode ambientMode { get; set; }
 		public static Material skybox { get; set; }
+
+		internal static void Reset()
+		{
+			fog = false; fogColor = default(Color); fogDensity = fogStartDistance = fogEndDistance = 0f;
+			fogMode = FogMode.ExponentialSquared; ambientLight = default(Color); ambientMode = default(Rendering.AmbientMode); skybox = null;
+		}
 	}
 
 	public static class Gizmos

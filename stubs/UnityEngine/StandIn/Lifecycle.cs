@@ -68,10 +68,15 @@ namespace UnityEngine.StandIn
 			scriptableObjects.Clear();
 		}
 
+		static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
 		internal static int ExecutionOrder(Type t)
 		{
-			var attr = (DefaultExecutionOrder)Attribute.GetCustomAttribute(t, typeof(DefaultExecutionOrder), true);
-			return attr != null ? attr.order : 0;
+			if (!orders.TryGetValue(t, out int order))
+			{
+				var attr = (DefaultExecutionOrder)Attribute.GetCustomAttribute(t, typeof(DefaultExecutionOrder), true);
+				orders[t] = order = attr != null ? attr.order : 0;
+			}
+			return order;
 		}
 
 		static void Register(Behaviour b)

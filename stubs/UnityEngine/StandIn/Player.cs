@@ -56,6 +56,11 @@ namespace UnityEngine.StandIn
 			Camera.Reset();
 			Animator.Reset();
 			Time.Reset();
+			RenderSettings.Reset();
+			Physics.Reset();
+			AudioListener.Reset();
+			QualitySettings.Reset();
+			Random.InitState(0);
 			BuildScenes.Clear();
 			OpenedURLs.Clear();
 			QuitRequested = false;
