@@ -131,7 +131,7 @@ namespace Crashers
 			// create all gear shifts within the gear shift streak
 			CreateAndAddActionMomentListToTrackModel (gearShiftCount);
 
-			if(RaceCheatData.CurrentRaceCheat != RaceCheats.None)
+			if(RaceCheatData.CurrentRaceCheat != RaceCheatData.CheatType.None)
 			{
 				SpawnDebugNodes();
 			}

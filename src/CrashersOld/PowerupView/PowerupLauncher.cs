@@ -4,6 +4,7 @@ namespace Crashers
 	{
 		NotSet = -1,
 		None = 0,
+		NoneInUse = None,
 		LaunchImprovement,
 		LaunchPerfectAuto
 	}

@@ -2,6 +2,7 @@ namespace Crashers {
     public enum BackButtonRegistrationType
     {
         InitAndDestroy, //should be used in most cases
-        Manual //be careful with usage
+        Manual, //be careful with usage
+        AUTOMATIC = InitAndDestroy
     }
 }

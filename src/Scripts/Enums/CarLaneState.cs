@@ -17,5 +17,7 @@ namespace Crashers {
         /// The vehicle is currently out on the other race track and moves back.
         /// </summary>
         MovingIn,
+
+        In = Center,
     }
 }

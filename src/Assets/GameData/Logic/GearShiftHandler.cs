@@ -4,6 +4,7 @@ using Zenject;
 using Happy.Messages;
 using Happy.Types;
 using Happy.Feedback_;
+using Crashers;
 
 public class GearShiftHandler
 {

@@ -3,6 +3,7 @@ using Zenject;
 using Happy.Feedback_;
 using Foundation;
 using Crashers.IntegrationTests;
+using Happy.Messages;
 
 
 namespace Crashers.IntegrationTests

@@ -4,5 +4,6 @@ namespace Crashers
 	{
 		GamePlayLock,
 		VisibilityLock,
+		LocationNotVisible = VisibilityLock,
 	}
 }

@@ -6,5 +6,6 @@ namespace Crashers
 		Gold = 1,
 		Powerups = 2,
 		Sponsors = 3,
+		WeekendDeal = 4,
 	}
 }

@@ -8,6 +8,8 @@ namespace Crashers
 	public interface IGameStateMachine<StateId> where StateId : IConvertible
 	{
 		StateId CurrentStateId { get; }
+
+		bool IsInTransition { get; }
 		
 		Task GoToState(StateId stateId);
 

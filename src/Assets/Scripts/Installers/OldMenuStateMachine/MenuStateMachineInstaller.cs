@@ -1,7 +1,7 @@
 namespace Crashers.Installers.GSM.Menu
 {
 	using GameStates.Menu;
-	using GSM.Transitions;
+	using Crashers.GSM.Transitions;
 	using Zenject;
 
 	internal class MenuStateMachineInstaller : Installer

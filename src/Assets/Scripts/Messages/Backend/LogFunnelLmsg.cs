@@ -4,6 +4,11 @@ namespace Crashers
 {
     public class LogFunnelMsg : HappyMessageBase
     {
+        public static class Steps
+        {
+            public const int FIRST_PUP_BOUGHT = 56; // the "nuf" step before opening the crate (57)
+        }
+
         public class Success : HappyMessageBase
         {
             public Success(object sender)

@@ -11,10 +11,8 @@ using System;
 using Crashers.Race.PowerUps;
 using Crashers.Ladder;
 using Zenject;
-using Happy.Messages.Popups;
 using Happy.Utils;
 using Foundation;
-using Message = Happy.Messages.Message;
 using Newtonsoft.Json;
 
 namespace Crashers

@@ -34,7 +34,7 @@ namespace Crashers
 		{
 			View.CarPornAnimator.Play(START_LOOP_ANIM);
 
-			if( CarModel.Role == CarRole.LocalPlayer )
+			if( CarModel.Role == CarProvider.CarRole.Player )
 			{
 				SetupBurnoutParticles();
 				View.PlayCountDownEngine();
@@ -43,7 +43,7 @@ namespace Crashers
 
 		public void Deactivate()
 		{
-			if( CarModel.Role == CarRole.LocalPlayer )
+			if( CarModel.Role == CarProvider.CarRole.Player )
 			{
 				DeactivateBurnoutEffects();	
 				View.StopCountDownEngine();
@@ -70,7 +70,7 @@ namespace Crashers
 
 		public void Update(float deltaTime)
 		{
-			if( CarModel.Role == CarRole.LocalPlayer )
+			if( CarModel.Role == CarProvider.CarRole.Player )
 			{
 				UpdateBurnoutEffect();
 				View.AdjustCountDownEngineSounds( CarModel.EngineRPM );

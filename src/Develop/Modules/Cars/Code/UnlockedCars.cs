@@ -7,7 +7,7 @@ namespace Crashers
 {
     public class UnlockedCars
     {
-        public enum CarUnlockState { OWNED, UNLOCKED_SEEN, UNLOCKED_NOTSEEN, LOCKED };
+        public enum CarUnlockState { OWNED, UNLOCKED_SEEN, UNLOCKED_NOTSEEN, LOCKED, NOT_UNLOCKED = LOCKED };
         private IUnlockSystem<UnlockId> UnlockSystem;
         private IBalanceDataProvider BalanceDataProvider;
         private IHappyMessengerHub MessengerHub;

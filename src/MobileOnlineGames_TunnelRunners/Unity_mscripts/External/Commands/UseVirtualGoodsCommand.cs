@@ -13,6 +13,7 @@ using UnityEngine.Events;
 using Zenject;
 using GameSparks.Api.Responses;
 using Happy.Messages;
+using Crashers.GameStates;
 
 namespace Crashers.Commands
 {

@@ -1,6 +1,7 @@
 public class RaceCheatData {
   public enum CheatType {
     NONE,
+    None = NONE,
     ENABLED,
     Perfect,
     Shift_Win,

@@ -204,13 +204,13 @@ namespace Crashers
 			}
 		}
 
-		void ConnectSuccess(Happy.Messages.GameCentreConnectMsg.Success msg)
+		void ConnectSuccess(GameCentreConnectMsg.Success msg)
 		{
 			MessengerHub.Publish<Happy.Messages.RequestAccountDetailsMsg>(new Happy.Messages.RequestAccountDetailsMsg(this));
 			DisconnectGCEvents();
 		}
 
-		void ConnectFailure(Happy.Messages.GameCentreConnectMsg.Failure msg)
+		void ConnectFailure(GameCentreConnectMsg.Failure msg)
 		{
 			MessengerHub.Publish<Happy.Messages.RequestAccountDetailsMsg>(new Happy.Messages.RequestAccountDetailsMsg(this));
 			DisconnectGCEvents();

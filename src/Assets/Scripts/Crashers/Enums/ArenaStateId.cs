@@ -1,0 +1,10 @@
+namespace Crashers.GameStates.Menu
+{
+	public enum ArenaStateId
+	{
+		None,
+		Loading,
+		Overview,
+		GenericPopup
+	}
+}

@@ -1,0 +1,14 @@
+namespace Crashers.GameStates.Menu
+{
+	public enum HideoutStateId
+	{
+		None,
+		BeforeHideout,
+		Overview,
+		Garage,
+		WeightclassSelection,
+		CarDealer,
+		Upgrade,
+		GenericPopup
+	}
+}

@@ -1,0 +1,13 @@
+namespace Crashers.GameStates.Menu
+{
+	public enum MenuStateId
+	{
+		None,
+		Hideout,
+		ZoneMap,
+		DarkWeb,
+		Arena,
+		Shop,
+		GenericPopup
+	}
+}

@@ -1,0 +1,9 @@
+namespace Crashers.GameStates
+{
+	public enum RootStateId
+	{
+		None,
+		Root,
+		GenericPopup
+	}
+}

@@ -1,0 +1,12 @@
+namespace Crashers.GameStates.Menu
+{
+	public enum ZonemapStateId
+	{
+		None,
+		Loading,
+		Story,
+		ZoneSelect,
+		CarSelect,
+		GenericPopup
+	}
+}

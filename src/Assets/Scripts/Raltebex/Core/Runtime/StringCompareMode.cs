@@ -1,0 +1,14 @@
+namespace Raltebex
+{
+	/// <summary>
+	/// How StringFunctions.CompareStrings compares its two strings.
+	/// </summary>
+	public enum StringCompareMode
+	{
+		Equal,
+		NotEqual,
+		Substring,
+		AContainsB,
+		BContainsA
+	}
+}
