@@ -5,7 +5,6 @@ using Zenject;
 using Happy.Feedback_;
 using Foundation;
 using Crashers.IntegrationTests;
-using ModestTree;
 using UnityEngine;
 
 namespace Crashers.IntegrationTests

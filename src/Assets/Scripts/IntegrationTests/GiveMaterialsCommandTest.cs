@@ -9,7 +9,6 @@ using Happy.Utils;
 using Happy.Core;
 using Happy.Database;
 using Happy.Account;
-using ModestTree;
 using System.Collections.Generic;
 
 namespace Crashers.IntegrationTests

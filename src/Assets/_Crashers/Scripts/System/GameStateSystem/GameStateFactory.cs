@@ -1,3 +1,4 @@
+#define FEEDBACK_LOG_ENABLED
 using System;
 using System.Linq;
 using Zenject;
