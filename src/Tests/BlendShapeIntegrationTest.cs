@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zenject;
 using UnityEngine;
 using Foundation;
-using SwiftJsonPacker;
 using Happy.Utils;
 using Happy.CrashData;
 using Happy.Feedback_;

@@ -2,7 +2,6 @@ using System;
 using Zenject;
 using UnityEngine;
 using Foundation;
-using SwiftJsonPacker;
 using Happy.Utils;
 using Happy.CrashData;
 using Happy.Feedback_;

@@ -1,33 +1,17 @@
-using Raltebex.ExpressionTree;
 using GameSparks.Core;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
-using UnibillPro;
-using Unibill.Impl;
-using UnitySampleCommon;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Facebook.Unity;
-using HtmlAgilityPack;
-using ICSharpCode.SharpZipLib.Core;
-using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Tar;
-using ICSharpCode.SharpZipLib.Checksum;
-using ICSharpCode.SharpZipLib.BZip2;
-using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Silverlight;
-using MiniJSON;
-using ICSharpCode.SharpZipLib;
 using GameSparks.RT;
 using System.Security.Cryptography;
-using Fyber;
 using Crashers;
 using Crashers.Invasion;
 using Selrania;
-using Foundation.Tasks;
 namespace Raltebex.Generated
 {
     public class SecondRace : Raltebex.CILRuntimeBase

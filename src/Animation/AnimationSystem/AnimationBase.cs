@@ -3,13 +3,13 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Happy.Types;
+using Range = Happy.Types.Range;
 using System.Linq;
 using Zenject;
 using Happy.Coroutines;
 using Happy.Extensions;
 using Happy.WorldObjects.Components;
 using Happy.AppSettings;
-using Happy.Time;
 
 namespace Crashers
 {

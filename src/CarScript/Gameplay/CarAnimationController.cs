@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Happy.Feedback_;
 using UnityEngine;
 using Foundation;

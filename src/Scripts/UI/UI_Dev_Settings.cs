@@ -15,7 +15,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 using Zenject;
-using UniLinq;
+using System.Linq;
 
 namespace Crashers.UI
 {

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using FullInspector;
 using Happy;
 using Happy.EffectSystem;
 using Zenject;
 using Happy.Feedback_;
 using Foundation;
-using UniLinq;
+using System.Linq;
 
 
 namespace Crashers

@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-using UniLinq;
+using System.Linq;
 
 namespace Crashers
 {

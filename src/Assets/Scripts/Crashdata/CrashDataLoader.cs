@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using DarkTonic.MasterAudio;
 
 using Happy;
 using Happy.Extensions;

@@ -1,4 +1,3 @@
-using TinyMessenger;
 using UnityEngine;
 using Zenject;
 using Happy.Feedback_;

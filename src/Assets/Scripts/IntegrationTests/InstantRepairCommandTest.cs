@@ -1,4 +1,3 @@
-using TinyMessenger;
 using UnityEngine;
 using Zenject;
 using Happy.Feedback_;
@@ -10,7 +9,7 @@ using Happy.Core;
 using Happy.Database;
 using Happy.Account;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 
 namespace Crashers.IntegrationTests
 {

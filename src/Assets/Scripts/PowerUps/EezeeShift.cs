@@ -8,8 +8,6 @@ using Foundation;
 using Happy.Messages;
 using Crashers;
 using Crashers.Messages;
-using HutongGames.PlayMaker;
-using Foundation.Entity;
 
 namespace Crashers.PowerUps
 {

@@ -5,8 +5,6 @@ using Foundation;
 using Happy.Messages;
 using Crashers;
 using Crashers.Messages;
-using HutongGames.PlayMaker;
-using Foundation.Entity;
 using System.Collections.Generic;
 using System.Collections;
 

@@ -5,7 +5,6 @@ using Foundation;
 using Happy.Messages;
 using Crashers;
 using Crashers.Messages;
-using HutongGames.PlayMaker;
 using System.Collections.Generic;
 
 namespace Crashers.PowerUps

@@ -6,7 +6,6 @@ using Foundation;
 using Happy.Messages;
 using Crashers;
 using Crashers.Messages;
-using HutongGames.PlayMaker;
 using System.Collections.Generic;
 
 namespace Crashers.PowerUps

@@ -5,9 +5,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using Crashers;
-using Fractions;
 using Selrania;
-using Selrania.MathParsing;
 using Foundation;
 using Happy.UI;
 

@@ -2,7 +2,7 @@ using System;
 using Happy.SimpleStateMachine;
 using System.Collections.Generic;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 
 namespace Crashers
 {

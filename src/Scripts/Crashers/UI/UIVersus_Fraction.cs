@@ -7,7 +7,6 @@ using Happy.UI;
 using Happy.Messages;
 using Crashers.GameStates;
 using Happy.Tutorials;
-using CodeStage.AntiCheat.ObscuredTypes;
 using Zenject;
 using Happy.Feedback_;
 

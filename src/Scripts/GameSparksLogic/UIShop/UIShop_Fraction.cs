@@ -14,7 +14,6 @@ using System;
 
 using Happy.Audio;
 
-using UniRx;
 using Happy.Localization;
 using Happy.Messages;
 using Zenject;

@@ -3,7 +3,6 @@ using Foundation;
 using Happy.Coroutines;
 using Happy.Feedback_;
 using Happy.Messages;
-using ProtoBuf;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -9,7 +9,7 @@ using Happy.Messages;
 
 using Foundation;
 
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 

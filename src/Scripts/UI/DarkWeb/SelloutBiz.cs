@@ -5,7 +5,7 @@ using Foundation;
 using Happy.Localization;
 using Happy.Messages;
 using Happy.UI;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 using Zenject;
 using Feedback = Happy.Feedback_.Feedback;

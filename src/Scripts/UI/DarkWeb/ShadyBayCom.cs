@@ -4,11 +4,9 @@ using Happy.Extensions;
 using Happy.Feedback_;
 using Happy.Messages;
 using Happy.Storage;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 using Zenject;
-using ICSharpCode.SharpZipLib.Zip;
-using GzipUtil = ICSharpCode.SharpZipLib.GZip.GZip;
 using Crashers.GameStates.Menu;
 using Feedback = Happy.Feedback_.Feedback;
 

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Crashers;
-using Foundation.Tasks;
 using Random=UnityEngine.Random;
 using Object=UnityEngine.Object;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using Crashers;
 using Foundation;
-using Foundation.Tasks;
-using Raltebex.FractionTasks;
 using Selrania;
 using Happy.UI;
 using UnityEngine;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using Foundation;
 using Happy;
-using UniLinq;
+using System.Linq;
 using UnityEngine.UI;
 using Zenject;
 

@@ -8,7 +8,7 @@ namespace Crashers {
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using UniLinq;
+    using System.Linq;
     using System.Runtime.InteropServices;
     using Crashers.GameStates.Menu;
     using UnityEngine;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using UniRx;
-using UniRx.Operators;
-using UnityStandardAssets.CrossPlatformInput;
 using Happy.Messages;
 using Happy.PlayAnalytics;
 

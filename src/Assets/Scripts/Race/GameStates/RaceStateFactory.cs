@@ -1,5 +1,5 @@
 using System;
-using UniLinq;
+using System.Linq;
 using Zenject;
 
 namespace Crashers.GameStates.Race

@@ -1391,7 +1391,7 @@ namespace Crashers
 			}
 			
 			PlayerHealthData = healthData;
-			PlayerHealthData.LastUpdateTime = Happy.Utils.TimeProvider.UnixTimeUTC;
+			PlayerHealthData.LastUpdateTime = TimeProvider.UnixTimeUTC;
 			PlayerHealth.UpdateValues(healthData);
 		}
 

@@ -6,7 +6,7 @@ namespace Crashers
     using UnityEngine.UI;
     using Zenject;
     using Happy.UI;
-    using UniLinq;
+    using System.Linq;
     using Happy.Localization;
     using Happy.Messages;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TinyMessenger;
 using Zenject;
 using Happy.Feedback_;
 using Foundation;

@@ -1,4 +1,3 @@
-using TinyMessenger;
 using Zenject;
 using Happy.Feedback_;
 using Foundation;

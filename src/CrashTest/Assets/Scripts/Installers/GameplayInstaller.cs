@@ -2,7 +2,6 @@ using Tests;
 using UnityEngine;
 using Zenject;
 using PowerUps;
-using DG.Tweening;
 using Happy.Utils;
 using Crashers;
 using Crashers.Installers.Systems;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
 using Happy.Messages;
-using UniLinq;
+using System.Linq;
 using Feedback = Happy.Feedback_.Feedback;
 
 namespace Crashers

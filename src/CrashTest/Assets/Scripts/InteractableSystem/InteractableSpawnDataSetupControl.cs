@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using PowerUps;
 using Crashers.PowerUps;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 using Zenject;
 using Happy.Utils;

@@ -2,11 +2,10 @@ using UnityEngine;
 
 using System;
 using Zenject;
-using UniLinq;
+using System.Linq;
 using Happy.Messages;
 using Happy.Utils;
 using Happy.EffectSystem;
-using Jacovone.AssetBundleMagic;
 using PowerUps;
 using Random = Happy.Random;
 using Localization = Happy.Localization;

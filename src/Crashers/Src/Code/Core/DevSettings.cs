@@ -2,7 +2,6 @@ using Happy.Events;
 using Happy.Extensions;
 using Happy.Messages;
 using Happy.Feedback_;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 
 namespace Crashers

@@ -7,8 +7,6 @@ using Crashers.GameStates;
 using Crashers.ZoneMap;
 using Happy.Localization;
 using Happy.Messages;
-using Gamelogic.Extensions;
-using Wooom.Behaviors;
 using Happy.Feedback_;
 using Happy.UI;
 using Garage;

@@ -22,12 +22,12 @@ namespace Happy.Utils
 			};
 		}
 
-		public static string ToJson<T>(T obj)
+		public static string ToJson<T>(this T obj)
 		{
 			return JsonConvert.SerializeObject(obj, Formatting.Indented, SerializerSettings);
 		}
 
-		public static T ToObject<T>(string json)
+		public static T ToObject<T>(this string json)
 		{
 			return JsonConvert.DeserializeObject<T>(json, SerializerSettings);
 		}

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 
 namespace Crashers {
   public class ShopRewardData {

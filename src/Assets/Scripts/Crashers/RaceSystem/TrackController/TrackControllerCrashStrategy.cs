@@ -7,8 +7,7 @@ using Happy.Factories;
 using Happy.Feedback_;
 using Happy.Logic;
 using Happy.Messages;
-using UniRx;
-using UniLinq;
+using System.Linq;
 
 namespace Crashers
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 using Happy.Types;
 
 namespace Crashers

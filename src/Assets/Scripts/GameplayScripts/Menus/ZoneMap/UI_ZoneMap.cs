@@ -11,7 +11,6 @@ using Foundation;
 using System;
 using Happy.UI;
 using System.Threading;
-using QualityLevel = Happy.Feedback_.QualityLevel;
 using Feedback = Happy.Feedback_.Feedback;
 using Happy.Components;
 using Happy.Localization;

@@ -2,13 +2,13 @@ namespace Selrania
 {
     public class Utils
     {
-		[Raltebex.FractionFunction(Category = "Utilities")]
+		[FractionFunction(Category = "Utilities")]
 		public static void Forward()
 		{
 			
 		}
 
-		[Raltebex.FractionFunction]
+		[FractionFunction]
 		public static bool IsObjectValid(object testObject)
 		{
 			if(testObject == null)

@@ -4,7 +4,6 @@ namespace Crashers
     using System.Collections.Generic;
     using Crashers.GameStates.Menu;
     using Happy.Localization;
-    using Happy.Time;
     using Happy.UI;
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,7 +1,6 @@
 namespace Crashers
 {
     using System;
-    using DarkTonic.MasterAudio;
     using Happy.Localization;
     using Happy.Messages;
     using UnityEngine;

@@ -1,12 +1,11 @@
 using UnityEngine;
-using DG.Tweening;
 using Happy.Utils;
 using GameSparks.RT;
 using GameSparks.Api.Messages;
 using UnityEngine.UI;
 using Happy.Audio;
 using Zenject;
-using UniLinq;
+using System.Linq;
 
 using Happy.Localization;
 using Happy.EffectSystem;

@@ -8,7 +8,7 @@ using Happy.Popups;
 using Happy.Core;
 using Happy.Sound;
 using Happy.Popups.PopupImplementations;
-using UniLinq;
+using System.Linq;
 using Happy.Messages;
 using Happy.Localization;
 using Happy.Analytics;

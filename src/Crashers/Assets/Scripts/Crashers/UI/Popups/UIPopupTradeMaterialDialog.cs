@@ -7,8 +7,6 @@ using Happy.Messages;
 using Happy.UI;
 using GameSparks.Api.Messages;
 using GameSparks.Core;
-using Spine;
-using Spine.Unity.Examples;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

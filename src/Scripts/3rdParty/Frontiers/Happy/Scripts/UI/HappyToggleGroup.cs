@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UniLinq;
+using System.Linq;
 
 namespace Happy.UI {
 	public class HappyToggleGroup : UIBehaviour {

@@ -4,7 +4,6 @@ using Zenject;
 using Happy.Localization;
 using Happy.UI;
 using Foundation;
-using Foundation.Tasks;
 using Fraction;
 using Happy.Messages;
 

@@ -7,7 +7,6 @@ using Happy.Feedback_;
 using Happy.Timing;
 using Happy.Extensions;
 using Happy.Balancing;
-using Happy.Animation;
 
 
 namespace Crashers

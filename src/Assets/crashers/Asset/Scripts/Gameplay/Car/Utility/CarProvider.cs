@@ -1,11 +1,10 @@
 using Foundation;
-using Happy.Animation;
 using Happy.Balancing;
 using Happy.EffectSystem;
 using System;
 using System.Collections.Generic;
 using Happy.Feedback_;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 
 namespace Crashers

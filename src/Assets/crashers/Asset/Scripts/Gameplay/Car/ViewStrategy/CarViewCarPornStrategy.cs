@@ -1,11 +1,10 @@
 using Crashers.PowerUps;
-using Happy.Animation;
 using Happy.Balancing;
 using Happy.EffectSystem;
 using Happy.Extensions;
 using Happy.Feedback_;
 using Happy.Timing;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 using Zenject;
 

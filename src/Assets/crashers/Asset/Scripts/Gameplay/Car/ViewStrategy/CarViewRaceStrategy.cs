@@ -1,7 +1,6 @@
 using Crashers.PowerUps;
 using UnityEngine;
 using Happy.Timing;
-using Happy.Animation;
 using Zenject;
 using Happy.EffectSystem;
 

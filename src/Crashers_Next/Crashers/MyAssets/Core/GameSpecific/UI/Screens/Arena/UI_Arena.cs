@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Happy.Messages;
 using Happy.Localization;
 using Foundation;
-using UniLinq;
+using System.Linq;
 using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 

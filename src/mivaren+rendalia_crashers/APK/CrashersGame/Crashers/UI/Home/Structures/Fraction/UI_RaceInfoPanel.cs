@@ -1,18 +1,14 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Foundation;
-using Foundation.Audio;
 using UnityEngine.UI;
 using System.Collections;
-using FoundationTableData;
 using Zenject;
-using Starterkit;
 using Happy.Localization;
 using Happy.Messages;
 using System.Collections.Generic;
 using Happy.UI;
 using UnityEngine.Profiling;
-using Smooth.Pools;
 
 namespace Crashers
 {

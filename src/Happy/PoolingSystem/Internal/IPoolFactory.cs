@@ -1,0 +1,7 @@
+namespace Happy.PoolingSystem.Internal {
+
+	public interface IPoolFactory {
+		Pool Create(IPoolableObject prefab);
+	}
+
+}

@@ -1,0 +1,7 @@
+namespace Happy.PoolingSystem.Internal {
+
+	public interface IPoolObjectInstantiatorFactory {
+		IPoolObjectInstantiator Create(IPoolableObject prefab);
+	}
+
+}

@@ -1,0 +1,12 @@
+namespace Happy.SimpleStateMachine {
+
+    public interface ISimpleState<TStateId> {
+        TStateId Id { get; }
+
+        void Enter();
+
+        void Update();
+
+        void Leave();
+    }
+}

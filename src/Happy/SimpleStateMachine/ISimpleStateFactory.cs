@@ -1,0 +1,6 @@
+namespace Happy.SimpleStateMachine {
+
+    public interface ISimpleStateFactory<TStateId> {
+        ISimpleState<TStateId> Create(TStateId stateId);
+    }
+}
