@@ -1,4 +1,3 @@
-using TinyMessenger;
 using UnityEngine;
 using Zenject;
 using Happy.Feedback_;
@@ -9,9 +8,8 @@ using Happy.Utils;
 using Happy.Core;
 using Happy.Database;
 using Happy.Account;
-using ModestTree;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 
 namespace Crashers.IntegrationTests
 {
