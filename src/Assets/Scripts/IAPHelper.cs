@@ -3,7 +3,6 @@ using System.Collections;
 using Prime31;
 using GameSparks.Api.Responses;
 using GameSparks.Api.Requests;
-using sts.NoSC;
 using Foundation;
 using System.Collections.Generic;
 using System;
