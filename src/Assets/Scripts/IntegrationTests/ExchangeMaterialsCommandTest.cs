@@ -1,4 +1,3 @@
-using TinyMessenger;
 using UnityEngine;
 using Zenject;
 using Happy.Feedback_;
@@ -9,7 +8,6 @@ using Happy.Utils;
 using Happy.Core;
 using Happy.Database;
 using Happy.Account;
-using ModestTree;
 using System.Collections.Generic;
 
 namespace Crashers

@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using TinyMessenger;
 using Zenject;
 using Happy.Feedback_;
 using Foundation;
 using Crashers.IntegrationTests;
-using ModestTree;
 using UnityEngine;
 
 namespace Crashers.IntegrationTests

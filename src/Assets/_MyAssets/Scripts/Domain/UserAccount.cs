@@ -11,10 +11,8 @@ using System;
 using Crashers.Race.PowerUps;
 using Crashers.Ladder;
 using Zenject;
-using Happy.Messages.Popups;
 using Happy.Utils;
 using Foundation;
-using Message = Happy.Messages.Message;
 using Newtonsoft.Json;
 
 namespace Crashers
@@ -1391,7 +1389,7 @@ namespace Crashers
 			}
 			
 			PlayerHealthData = healthData;
-			PlayerHealthData.LastUpdateTime = Happy.Utils.TimeProvider.UnixTimeUTC;
+			PlayerHealthData.LastUpdateTime = TimeProvider.UnixTimeUTC;
 			PlayerHealth.UpdateValues(healthData);
 		}
 
