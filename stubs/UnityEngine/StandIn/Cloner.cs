@@ -28,7 +28,7 @@ namespace UnityEngine.StandIn
 			for (Type t = type; t != null && !bases.Contains(t) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsLiteral) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral) continue;
 					if (IsEngineType(t)) { list.Add(f); continue; }
 					if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 					if (IsSerializableType(f.FieldType)) list.Add(f);
