@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Zenject
 {
@@ -36,6 +37,11 @@ namespace Zenject
 		readonly Dictionary<Type, object> _singletons = new Dictionary<Type, object>();
 		readonly HashSet<Type> _installed = new HashSet<Type>();
 		readonly List<Type> _building = new List<Type>();
+		readonly ConditionalWeakTable<object, object> _injected = new ConditionalWeakTable<object, object>();
+
+		// For the scene roots: the root that ticks and disposes, and the initializables already initialized.
+		internal CompositionRoot Kernel;
+		internal readonly HashSet<object> Initialized = new HashSet<object>(ReferenceEqualityComparer.Instance);
 
 		public BinderGeneric<TContract> Bind<TContract>()
 		{
@@ -102,9 +108,11 @@ namespace Zenject
 			return Providers(typeof(T)).Select(b => (T)Get(b, null)).ToList();
 		}
 
-		/// <summary>Fills the [Inject] members of an existing object (a scene component), then calls its [PostInject] methods.</summary>
+		/// <summary>Fills the [Inject] members of an existing object (a scene component), then calls its [PostInject] methods; once per object.</summary>
 		internal void Inject(object target)
 		{
+			if (_injected.TryGetValue(target, out _)) return;
+			_injected.Add(target, null);
 			_building.Add(target.GetType());
 			try {
 				InjectMembers(target, TypeAnalyzer.GetInfo(target.GetType()), null);
