@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Happy;
+using Feedback_ = Happy.Feedback_;
 using UnityEngine;
 
 namespace Raltebex
