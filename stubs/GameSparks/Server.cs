@@ -1,0 +1,111 @@
+// Stand-in for the GameSparks server and SDK: the server's side, in process. Not part of the SDK (namespace
+// GameSparks.StandIn). It keeps the requests sent and answers each one on a later frame (GameSparksUnity.Update) from a
+// JSON data file: GameSparks/Events/<eventKey>.json for a LogEventRequest, GameSparks/Requests/<RequestType>.json for
+// the others (beside the program, copied from stubs/GameSparks/). A file holds the response: its "scriptData" and
+// fields, or an "error". A string value "$Name" repeats the request's attribute Name; an object {"$Name": {value: answer}}
+// answers by the attribute's value (e.g. PersistentUnlock's Type). No game rule is computed here.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using GameSparks.Core;
+using UnityEngine;
+
+namespace GameSparks.StandIn
+{
+	public static class Server
+	{
+		class Pending
+		{
+			public GSRequestData Request;
+			public string Name;
+			public int Frame;
+			public Action<GSData> Answer;
+		}
+
+		static readonly List<Pending> pending = new List<Pending>();
+		static readonly Dictionary<string, string> answers = new Dictionary<string, string>();
+
+		/// <summary>Test hook: the requests sent, oldest first ("@class", "eventKey" and the attributes or fields).</summary>
+		public static readonly List<GSRequestData> Requests = new List<GSRequestData>();
+
+		/// <summary>Test hook: the requests sent with this event key (or of this request type, e.g. "AccountDetailsRequest").</summary>
+		public static List<GSRequestData> Sent(string name) { return Requests.FindAll(request => NameOf(request) == name); }
+
+		/// <summary>Test hook: answers the event key (or request type) with this response JSON instead of its file, until Reset.</summary>
+		public static void SetAnswer(string name, string json) { answers[name] = json; }
+
+		/// <summary>Test hook: forgets the requests, the pending answers and the answers set; GS is unavailable and not authenticated.</summary>
+		public static void Reset()
+		{
+			pending.Clear();
+			answers.Clear();
+			Requests.Clear();
+			GameSparksUnity.Instance = null;
+			GS.ResetStandIn();
+		}
+
+		internal static void Send(GSRequestData request, Action<GSData> answer)
+		{
+			GSRequestData sent = new GSRequestData(GSJson.Parse(request.JSON) as IDictionary<string, object>);
+			Requests.Add(sent);
+			pending.Add(new Pending { Request = sent, Name = NameOf(sent), Frame = Time.frameCount, Answer = answer });
+		}
+
+		/// <summary>Answers the requests sent before this frame (called by GameSparksUnity.Update).</summary>
+		internal static void Deliver()
+		{
+			int frame = Time.frameCount;
+			Pending next;
+			while ((next = pending.Find(item => item.Frame < frame)) != null)
+			{
+				pending.Remove(next);
+				next.Answer(Answer(next.Name, next.Request));
+			}
+		}
+
+		static string NameOf(GSData request)
+		{
+			string type = request.GetString("@class").TrimStart('.');
+			return type == "LogEventRequest" ? request.GetString("eventKey") : type;
+		}
+
+		static GSData Answer(string name, GSData request)
+		{
+			string json;
+			if (!answers.TryGetValue(name, out json))
+			{
+				string folder = request.GetString("@class") == ".LogEventRequest" ? "Events" : "Requests";
+				string path = Path.Combine(AppContext.BaseDirectory, "GameSparks", folder, name + ".json");
+				json = File.Exists(path) ? File.ReadAllText(path) : "{\"error\": {\"eventKey\": \"INVALID\", \"locaId\": \"SERVER_ERROR_MESSAGE\"}}";
+			}
+			return new GSData((IDictionary<string, object>)Repeat(GSJson.Parse(json), request));
+		}
+
+		/// <summary>Replaces each string "$Name" by the request's attribute Name, each {"$Name": {value: answer}} by the answer for its value.</summary>
+		static object Repeat(object value, GSData request)
+		{
+			string text = value as string;
+			if (text != null && text.StartsWith("$")) return Attribute(request, text);
+			IDictionary<string, object> dictionary = value as IDictionary<string, object>;
+			if (dictionary != null && dictionary.Count == 1)
+				foreach (KeyValuePair<string, object> pair in dictionary)
+				{
+					IDictionary<string, object> table = pair.Value as IDictionary<string, object>;
+					object answer;
+					if (pair.Key.StartsWith("$") && table != null)
+						return table.TryGetValue(Convert.ToString(Attribute(request, pair.Key), CultureInfo.InvariantCulture) ?? "", out answer) ? Repeat(answer, request) : null;
+				}
+			if (dictionary != null) foreach (string key in new List<string>(dictionary.Keys)) dictionary[key] = Repeat(dictionary[key], request);
+			List<object> list = value as List<object>;
+			if (list != null) for (int i = 0; i < list.Count; i++) list[i] = Repeat(list[i], request);
+			return value;
+		}
+
+		static object Attribute(GSData request, string reference)
+		{
+			object value;
+			return request.BaseData.TryGetValue(reference.Substring(1), out value) ? value : null;
+		}
+	}
+}
