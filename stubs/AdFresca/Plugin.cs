@@ -116,11 +116,18 @@ namespace AdFresca
 		}
 	}
 
-	// A reward the marketing service grants; the stand-in never grants one.
+	// A reward the marketing service grants (read from the Android plugin's item); the stand-in never grants one.
 	public class RewardItem
 	{
 		public string name;
 		public int quantity;
 		public string securityToken;
+
+		public RewardItem(UnityEngine.AndroidJavaObject javaItem)
+		{
+			name = javaItem.Get<string>("name");
+			quantity = javaItem.Get<int>("quantity");
+			securityToken = javaItem.Get<string>("securityToken");
+		}
 	}
 }
