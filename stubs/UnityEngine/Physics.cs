@@ -22,6 +22,7 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 		public bool detectCollisions { get; set; } = true;
 		public Vector3 centerOfMass { get; set; }
+		public Vector3 inertiaTensor { get; set; } = Vector3.one;
 		public RigidbodyConstraints constraints { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
@@ -153,6 +154,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		internal static void Reset() { gravity = new Vector3(0f, -9.81f, 0f); }
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
