@@ -80,11 +80,11 @@ namespace Zenject
 		{
 			if (_container.Kernel == null) {
 				_container.Kernel = this;
-				_tickables = _container.ResolveAll<ITickable>();
-				_fixedTickables = _container.ResolveAll<IFixedTickable>();
-				_disposables = _container.ResolveAll<IDisposable>();
+				_tickables = _container.Resolve<List<ITickable>>();
+				_fixedTickables = _container.Resolve<List<IFixedTickable>>();
+				_disposables = _container.Resolve<List<IDisposable>>();
 			}
-			foreach (var initializable in _container.ResolveAll<IInitializable>())
+			foreach (var initializable in _container.Resolve<List<IInitializable>>())
 				if (_container.Initialized.Add(initializable)) initializable.Initialize();
 		}
 

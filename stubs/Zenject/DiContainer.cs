@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 
 namespace Zenject
 {
@@ -103,11 +105,6 @@ namespace Zenject
 			list.Add(binding);
 		}
 
-		internal List<T> ResolveAll<T>()
-		{
-			return Providers(typeof(T)).Select(b => (T)Get(b, null)).ToList();
-		}
-
 		/// <summary>Fills the [Inject] members of an existing object (a scene component), then calls its [PostInject] methods; once per object.</summary>
 		internal void Inject(object target)
 		{
@@ -177,7 +174,7 @@ namespace Zenject
 			_building.Add(type);
 			try {
 				var args = info.ConstructorParameters.Select(p => Resolve(p.ParameterType, extras)).ToArray();
-				var obj = info.Constructor.Invoke(args);
+				var obj = Unwrapped(() => info.Constructor.Invoke(args));
 				if (single) _singletons[type] = obj; // known before its members are filled, so a member may point back at it
 				InjectMembers(obj, info, extras);
 				return obj;
@@ -192,7 +189,19 @@ namespace Zenject
 			foreach (var member in info.InjectMembers)
 				ZenjectTypeInfo.SetMember(member, obj, Resolve(ZenjectTypeInfo.MemberType(member), extras));
 			foreach (var method in info.PostInjectMethods)
-				method.Invoke(obj, null);
+				Unwrapped(() => method.Invoke(obj, null));
+		}
+
+		// The game's own exception, not reflection's wrapper around it.
+		static object Unwrapped(Func<object> call)
+		{
+			try {
+				return call();
+			}
+			catch (TargetInvocationException e) {
+				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				throw;
+			}
 		}
 
 		void Validate(Type type, Type[] extras, List<Type> path, List<ZenjectResolveException> errors)

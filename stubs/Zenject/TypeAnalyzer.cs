@@ -9,13 +9,13 @@ namespace Zenject
 	/// <summary>What the container needs to know of a type: its constructor, its [Inject] members, its [PostInject] methods.</summary>
 	public class ZenjectTypeInfo
 	{
-		public readonly Type Type;
+		internal readonly Type Type;
 		/// <summary>The [Inject] constructor, else the only public one, else the only one; null if none or ambiguous.</summary>
-		public readonly ConstructorInfo Constructor;
+		internal readonly ConstructorInfo Constructor;
 		/// <summary>[Inject] fields and properties, of the type and its base classes (base first), any visibility.</summary>
-		public readonly List<MemberInfo> InjectMembers = new List<MemberInfo>();
+		internal readonly List<MemberInfo> InjectMembers = new List<MemberInfo>();
 		/// <summary>[PostInject] methods, base classes first, each overridden method once.</summary>
-		public readonly List<MethodInfo> PostInjectMethods = new List<MethodInfo>();
+		internal readonly List<MethodInfo> PostInjectMethods = new List<MethodInfo>();
 
 		internal ZenjectTypeInfo(Type type)
 		{
@@ -39,7 +39,7 @@ namespace Zenject
 			}
 		}
 
-		public ParameterInfo[] ConstructorParameters {
+		internal ParameterInfo[] ConstructorParameters {
 			get { return Constructor == null ? new ParameterInfo[0] : Constructor.GetParameters(); }
 		}
 
