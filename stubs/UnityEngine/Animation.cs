@@ -13,14 +13,8 @@ namespace UnityEngine
 	{
 		internal string stateName;
 		public int shortNameHash { get { return Animator.StringToHash(stateName ?? ""); } }
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + stateName); } }
-		public int nameHash { get { return fullPathHash; } }
 		public float normalizedTime { get; internal set; }
-		public float length { get { return 1f; } }
-		public float speed { get { return 1f; } }
-		public bool loop { get { return false; } }
 		public bool IsName(string name) { return name == stateName || name == "Base Layer." + stateName; }
-		public bool IsTag(string tag) { return false; }
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
@@ -34,42 +28,19 @@ namespace UnityEngine
 		public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
 	}
 
-	public class RuntimeAnimatorController : Object
-	{
-		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
-	}
-
-	public class AnimationClip : Object
-	{
-		public float length { get; set; } = 1f;
-		public bool legacy { get; set; }
-	}
-
-	public class Avatar : Object { }
-
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-
 	public class Animator : Behaviour
 	{
 		static readonly List<Animator> all = new List<Animator>();
 
-		[SerializeField] RuntimeAnimatorController controller;
 		[SerializeField] List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		[NonSerialized] List<StateMachineBehaviour> instances;
-		[NonSerialized] readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-		[NonSerialized] readonly HashSet<int> triggers = new HashSet<int>();
+		[NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		[NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
 		[NonSerialized] AnimatorStateInfo state;
 		[NonSerialized] string nextState;
 		[NonSerialized] bool changed, entered;
 
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public Avatar avatar { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
-		public AnimatorUpdateMode updateMode { get; set; }
-		public bool isInitialized { get { return isActiveAndEnabled; } }
-		public RuntimeAnimatorController runtimeAnimatorController { get { return controller; } set { controller = value; } }
 
 		internal static void Reset() { all.Clear(); }
 
@@ -86,39 +57,22 @@ namespace UnityEngine
 			}
 		}
 
-		void Changed() { changed = true; }
+		void Set(string name, object value) { parameters[name] = value; changed = true; }
 
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-		public void SetBool(int id, bool value) { parameters[id] = value; Changed(); }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { return parameters.TryGetValue(id, out object v) && v is bool b && b; }
-		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-		public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-		public void SetFloat(int id, float value) { parameters[id] = value; Changed(); }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-		public float GetFloat(int id) { return parameters.TryGetValue(id, out object v) && v is float f ? f : 0f; }
-		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-		public void SetInteger(int id, int value) { parameters[id] = value; Changed(); }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-		public int GetInteger(int id) { return parameters.TryGetValue(id, out object v) && v is int i ? i : 0; }
-		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { triggers.Add(id); Changed(); }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { triggers.Remove(id); }
+		public void SetBool(string name, bool value) { Set(name, value); }
+		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
+		public void SetFloat(string name, float value) { Set(name, value); }
+		public void SetInteger(string name, int value) { Set(name, value); }
+		// A trigger holds until the state it leads to is entered (or ResetTrigger).
+		public void SetTrigger(string name) { triggers.Add(name); Set(name, true); }
+		public void ResetTrigger(string name) { triggers.Remove(name); parameters.Remove(name); }
 
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
-		public void Play(string stateName, int layer, float normalizedTime) { nextState = stateName; Changed(); }
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { nextState = "#" + stateNameHash; Changed(); }
-		public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
+		public void Play(string stateName, int layer, float normalizedTime) { nextState = stateName; changed = true; }
 		public void StopPlayback() { }
-		public void StartPlayback() { }
-		public void Rebind() { }
-		public void Update(float deltaTime) { }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return state; }
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default; }
-		public bool IsInTransition(int layerIndex) { return false; }
 
 		List<StateMachineBehaviour> Behaviours()
 		{
@@ -144,6 +98,7 @@ namespace UnityEngine
 			}
 			if (!changed) return;
 			changed = false;
+			foreach (string trigger in triggers) parameters.Remove(trigger);
 			triggers.Clear();
 			state = new AnimatorStateInfo { stateName = nextState ?? state.stateName, normalizedTime = 1f };
 			nextState = null;
@@ -158,20 +113,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-
-	// The legacy Animation component: keeps what is played; clips end at once.
-	public class Animation : Behaviour, System.Collections.IEnumerable
-	{
-		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
-		public bool isPlaying { get { return false; } }
-		public bool Play() { return true; }
-		public bool Play(string animation) { return true; }
-		public bool Play(PlayMode mode) { return true; }
-		public void Stop() { }
-		public void Stop(string name) { }
-		public bool IsPlaying(string name) { return false; }
-		public System.Collections.IEnumerator GetEnumerator() { return new object[0].GetEnumerator(); }
-	}
+	// The legacy Animation component (only held in lists by the game).
+	public class Animation : Behaviour { }
 }

@@ -7,7 +7,6 @@ using System.IO;
 namespace UnityEngine
 {
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 	public enum SystemLanguage { Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18 }
 
 	public static class Application
@@ -20,13 +19,9 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static string version { get; internal set; } = "1.0";
-		public static string productName { get { return "Crashers"; } }
 		public static string identifier { get { return "com.crashers.game"; } }
 		public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
-		public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static bool runInBackground { get; set; }
 		public static string persistentDataPath { get { Directory.CreateDirectory(dataFolder); return dataFolder; } }
-		public static string temporaryCachePath { get { return persistentDataPath; } }
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
@@ -48,18 +43,7 @@ namespace UnityEngine
 			platform = RuntimePlatform.Android;
 			version = "1.0";
 			systemLanguage = SystemLanguage.English;
-			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			runInBackground = false;
 		}
-	}
-
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
-	public struct Resolution
-	{
-		public int width { get; set; }
-		public int height { get; set; }
-		public int refreshRate { get; set; }
 	}
 
 	public static class Screen
@@ -67,42 +51,22 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
 		public static float dpi { get { return 320f; } }
-		public static bool fullScreen { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static int sleepTimeout { get; set; }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
-
-		internal static void Reset() { width = 1920; height = 1080; fullScreen = true; orientation = ScreenOrientation.LandscapeLeft; sleepTimeout = 0; }
+		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
+		internal static void Reset() { width = 1920; height = 1080; }
 	}
 
 	public class Display
 	{
 		public static Display[] displays { get; } = { new Display() };
-		public static Display main { get { return displays[0]; } }
 		public int systemWidth { get { return Screen.width; } }
 		public int systemHeight { get { return Screen.height; } }
-		public int renderingWidth { get { return Screen.width; } }
-		public int renderingHeight { get { return Screen.height; } }
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "Stand-in phone"; } }
-		public static string deviceName { get { return "stand-in"; } }
 		public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
 		public static string operatingSystem { get { return "Android OS 7.0 / API-24"; } }
 		public static int processorCount { get { return 2; } }
-		public static int systemMemorySize { get { return 2048; } }
-		public static int graphicsMemorySize { get { return 512; } }
-	}
-
-	public static class QualitySettings
-	{
-		public static int vSyncCount { get; set; }
-		public static int antiAliasing { get; set; }
-		internal static void Reset() { vSyncCount = antiAliasing = 0; }
-		public static int GetQualityLevel() { return 0; }
-		public static void SetQualityLevel(int index) { }
 	}
 }

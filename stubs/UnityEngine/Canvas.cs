@@ -8,9 +8,6 @@ namespace UnityEngine
 {
 	public class RectTransform : Transform
 	{
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
@@ -20,27 +17,7 @@ namespace UnityEngine
 			get { return new Vector2(localPosition.x, localPosition.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
-		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-		}
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			float x0 = -pivot.x * sizeDelta.x, y0 = -pivot.y * sizeDelta.y, x1 = x0 + sizeDelta.x, y1 = y0 + sizeDelta.y;
-			fourCornersArray[0] = new Vector3(x0, y0, 0f);
-			fourCornersArray[1] = new Vector3(x0, y1, 0f);
-			fourCornersArray[2] = new Vector3(x1, y1, 0f);
-			fourCornersArray[3] = new Vector3(x1, y0, 0f);
-		}
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			GetLocalCorners(fourCornersArray);
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-		}
-		public void ForceUpdateRectTransforms() { }
 	}
 
 	public static class RectTransformUtility
@@ -62,19 +39,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public float planeDistance { get; set; } = 100f;
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool overrideSorting { get; set; }
-		public float scaleFactor { get; set; } = 1f;
-		public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-		public Canvas rootCanvas { get { Canvas c = this; for (Transform t = transform.parent; t != null; t = t.parent) { Canvas p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; } }
 		public static void ForceUpdateCanvases() { }
 	}
 

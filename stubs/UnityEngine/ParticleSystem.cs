@@ -14,16 +14,9 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public float startDelay { get; set; }
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
 		public float emissionRate { get; set; } = 10f;
-		public float playbackSpeed { get; set; } = 1f;
-		public float time { get; set; }
 		public int particleCount { get { return 0; } }
 		public bool isPlaying { get { return playing && (loop || Time.time < playedAt + startDelay + duration); } }
-		public bool isStopped { get { return !IsAlive(false); } }
-		public bool isPaused { get { return false; } }
 		public ShapeModule shape { get { return new ShapeModule(this); } }
 		float shapeLength = 5f;
 
@@ -41,14 +34,10 @@ namespace UnityEngine
 		public void Play(bool withChildren) { Begin(); if (withChildren) ForChildren(p => p.Begin()); }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { playing = false; if (withChildren) ForChildren(p => p.playing = false); }
-		public void Pause() { playing = false; }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
 		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren) { return playing && (loop || Time.time < playedAt + startDelay + duration + startLifetime); }
-		public void Emit(int count) { }
 		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color) { }
-		public void Simulate(float t) { }
 
 		void ForChildren(Action<ParticleSystem> action)
 		{

@@ -1,6 +1,6 @@
 // Stand-in for Unity (UnityEngine, UnityEngine.SocialPlatforms, UnityEngine.Profiling): the phone's platform
 // services, none there. WWW reads local files only (no network: other URLs answer an error); asset bundles are
-// empty; Java calls do nothing; the social platform's local user is not signed in; the profiler measures nothing.
+// empty; Java calls do nothing; the social platform's local user is not signed in; the profiler namespace is empty.
 using System;
 using System.IO;
 using UnityEngine.SocialPlatforms;
@@ -52,7 +52,6 @@ namespace UnityEngine
 			return request;
 		}
 		public Object[] LoadAllAssets(Type type) { return new Object[0]; }
-		public T LoadAsset<T>(string name) where T : Object { return null; }
 		public string[] GetAllScenePaths() { return new string[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
@@ -71,7 +70,6 @@ namespace UnityEngine
 	public static class Caching
 	{
 		public static bool ready { get { return true; } }
-		public static bool ClearCache() { return true; }
 	}
 
 	public class AndroidJavaObject : IDisposable
@@ -100,33 +98,21 @@ namespace UnityEngine
 			public bool authenticated { get { return false; } }
 			public string id { get { return "0"; } }
 			public string userName { get { return ""; } }
-			public bool underage { get { return false; } }
-			public void Authenticate(Action<bool> callback) { callback?.Invoke(false); }
 		}
 	}
 }
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		bool authenticated { get; }
-		bool underage { get; }
-		void Authenticate(Action<bool> callback);
+		string id { get; }
+		string userName { get; }
 	}
 }
 
 namespace UnityEngine.Profiling
 {
-	public static class Profiler
-	{
-		public static void BeginSample(string name) { }
-		public static void EndSample() { }
-	}
+	public static class Profiler { }
 }

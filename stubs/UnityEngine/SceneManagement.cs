@@ -17,51 +17,46 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return data?.name; } }
 		public string path { get { return data != null ? "Views/" + data.name + ".json" : null; } }
-		public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
 		public bool isLoaded { get { return data != null && data.isLoaded; } }
-		public int handle { get { return data != null ? data.handle : 0; } }
-		public int rootCount { get { return data != null ? data.roots.Count : 0; } }
 		public bool IsValid() { return data != null; }
 		public GameObject[] GetRootGameObjects() { return data != null ? data.roots.ToArray() : new GameObject[0]; }
-		public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
 
 		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
 		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
 		public override bool Equals(object other) { return other is Scene s && s.data == data; }
-		public override int GetHashCode() { return handle; }
+		public override int GetHashCode() { return data != null ? data.handle : 0; }
 	}
 
 	public static class SceneManager
 	{
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-		internal static void Reset() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
-		internal static void RaiseLoaded(Scene s, LoadSceneMode mode) { sceneLoaded?.Invoke(s, mode); }
-		internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
+		internal static void Reset() { sceneLoaded = null; sceneUnloaded = null; }
+		internal static void RaiseLoaded(Scene s, LoadSceneMode mode) { Raise(sceneLoaded, h => ((UnityAction<Scene, LoadSceneMode>)h)(s, mode)); }
+		internal static void RaiseUnloaded(Scene s) { Raise(sceneUnloaded, h => ((UnityAction<Scene>)h)(s)); }
+
+		// Each handler on its own; an exception is logged, as Unity does.
+		static void Raise(Delegate handlers, Action<Delegate> call)
+		{
+			if (handlers == null) return;
+			foreach (Delegate h in handlers.GetInvocationList())
+			{
+				try { call(h); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
 
 		public static int sceneCount { get { return SceneRegistry.scenes.Count(s => s.isLoaded); } }
 		public static Scene GetSceneAt(int index) { return new Scene(SceneRegistry.scenes.Where(s => s.isLoaded).ElementAt(index)); }
 		public static Scene GetActiveScene() { return new Scene(SceneRegistry.Active); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded) return false;
-			Scene old = GetActiveScene();
-			SceneRegistry.Active = scene.data;
-			activeSceneChanged?.Invoke(old, scene);
-			return true;
-		}
 		public static Scene GetSceneByName(string name) { return new Scene(SceneRegistry.scenes.FirstOrDefault(s => s.isLoaded && s.name == name)); }
-		public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(SceneRegistry.scenes.FirstOrDefault(s => s.isLoaded && s.buildIndex == buildIndex)); }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneRegistry.Load(sceneName, mode); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(BuildSceneName(sceneBuildIndex), mode); }
+		public static void LoadScene(int sceneBuildIndex) { LoadScene(BuildSceneName(sceneBuildIndex), LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return SceneRegistry.Load(sceneName, mode); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(BuildSceneName(sceneBuildIndex), mode); }
 
 		static string BuildSceneName(int index)
 		{
@@ -69,7 +64,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static bool UnloadScene(string sceneName) { return SceneRegistry.Unload(GetSceneByName(sceneName).data); }
-		public static bool UnloadScene(int sceneBuildIndex) { return SceneRegistry.Unload(GetSceneByBuildIndex(sceneBuildIndex).data); }
 		public static bool UnloadScene(Scene scene) { return SceneRegistry.Unload(scene.data); }
 		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
@@ -78,13 +72,6 @@ namespace UnityEngine.SceneManagement
 			var op = new AsyncOperation();
 			op.Finish();
 			return op;
-		}
-
-		public static void MoveGameObjectToScene(GameObject go, Scene scene)
-		{
-			if (go.transform.parent != null || !scene.isLoaded) return;
-			SceneRegistry.RemoveRoot(go);
-			SceneRegistry.AddRoot(go, scene.data);
 		}
 	}
 }

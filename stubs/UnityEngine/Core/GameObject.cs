@@ -8,7 +8,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 
 	public sealed class GameObject : Object
@@ -39,10 +38,8 @@ namespace UnityEngine
 		public Scene scene { get { return new Scene(transform.root.gameObject.sceneData); } }
 		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy { get { return activeSelfFlag && (transform.parent == null ? sceneData != null && sceneData.isLoaded : transform.parent.gameObject.activeInHierarchy); } }
-		public bool isStatic { get; set; }
 		public int layer { get; set; }
 		public string tag { get { return tagValue; } set { tagValue = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
-		public bool CompareTag(string tag) { return tagValue == tag; }
 
 		public void SetActive(bool value) { Lifecycle.SetActive(this, value); }
 
@@ -66,7 +63,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.isDestroyed && type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.isDestroyed && c.GetType().Name == type); }
 		public Component[] GetComponents(Type type) { return components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
@@ -84,8 +80,6 @@ namespace UnityEngine
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 
 		static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> result)
 		{
@@ -94,34 +88,18 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.children) CollectInChildren(child.gameObject, type, includeInactive, result);
 		}
 
-		public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, false).FirstOrDefault(); }
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component[] GetComponentsInParent(Type type, bool includeInactive)
+		public Component GetComponentInParent(Type type)
 		{
-			var result = new List<Component>();
 			for (Transform t = transform; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) result.AddRange(t.gameObject.GetComponents(type));
-			return result.ToArray();
-		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour) received |= Messages.Send(c, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(type) != null) return t.gameObject.GetComponent(type);
+			return null;
 		}
 
 		public static GameObject Find(string name) { return SceneRegistry.Find(name); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
-			return Lifecycle.FindObjects(typeof(GameObject), false).Cast<GameObject>().Where(g => g.CompareTag(tag)).ToArray();
+			return Lifecycle.FindObjects(typeof(GameObject), false).Cast<GameObject>().Where(g => g.tag == tag).ToArray();
 		}
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{

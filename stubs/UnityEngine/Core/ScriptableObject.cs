@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(string className) { return CreateInstance(ViewLoader.ResolveType(className)); }
 
-		public void SetDirty() { }
 
 		// The loader and cloner create the instance, fill its fields, then wake it.
 		internal static ScriptableObject Created(ScriptableObject so)

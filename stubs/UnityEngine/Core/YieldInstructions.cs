@@ -81,8 +81,6 @@ namespace UnityEngine
 		internal Action onFinish;
 		public bool isDone { get { return finished; } }
 		public float progress { get { return finished ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed;
 
 		internal void Finish()

@@ -94,7 +94,7 @@ namespace UnityEngine.StandIn
 		{
 			var copy = new GameObject(source.name, false, source.transform.GetType())
 			{
-				activeSelfFlag = source.activeSelfFlag, tag = source.tag, layer = source.layer, isStatic = source.isStatic,
+				activeSelfFlag = source.activeSelfFlag, tag = source.tag, layer = source.layer,
 			};
 			map[source] = copy;
 			map[source.transform] = copy.transform;

@@ -57,9 +57,6 @@ namespace UnityEngine.StandIn
 			Animator.Reset();
 			Time.Reset();
 			RenderSettings.Reset();
-			Physics.Reset();
-			AudioListener.Reset();
-			QualitySettings.Reset();
 			Random.InitState(0);
 			BuildScenes.Clear();
 			OpenedURLs.Clear();
