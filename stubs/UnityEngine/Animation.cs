@@ -1,7 +1,7 @@
 // Stand-in for Unity (UnityEngine): animation is not played. An Animator keeps its parameters; after a parameter
-// change or Play it enters its state on the next frame (OnStateEnter of its StateMachineBehaviours, the state
-// reported as played through: normalizedTime 1), and leaves it on the frame after (OnStateExit). Its behaviours
-// are declared in the view (Animator "behaviours": ["StateEnteredFinishableAction"]), one copy per Animator.
+// changes value, a trigger or Play, it enters its state on the next frame (OnStateEnter of its StateMachineBehaviours,
+// the state reported as played through: normalizedTime 1) and leaves it on the frame after (OnStateExit). Its
+// behaviours are declared in the view (Animator "behaviours": ["StateEnteredFinishableAction"]), one copy per Animator.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,14 +57,20 @@ namespace UnityEngine
 			}
 		}
 
-		void Set(string name, object value) { parameters[name] = value; changed = true; }
+		// A new value leads to a state; setting the value it already has does not.
+		void Set(string name, object value)
+		{
+			if (parameters.TryGetValue(name, out object old) && old.Equals(value)) return;
+			parameters[name] = value;
+			changed = true;
+		}
 
 		public void SetBool(string name, bool value) { Set(name, value); }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public void SetFloat(string name, float value) { Set(name, value); }
 		public void SetInteger(string name, int value) { Set(name, value); }
 		// A trigger holds until the state it leads to is entered (or ResetTrigger).
-		public void SetTrigger(string name) { triggers.Add(name); Set(name, true); }
+		public void SetTrigger(string name) { triggers.Add(name); parameters[name] = true; changed = true; }
 		public void ResetTrigger(string name) { triggers.Remove(name); parameters.Remove(name); }
 
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }

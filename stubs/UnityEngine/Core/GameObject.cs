@@ -21,10 +21,11 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
-		public GameObject(string name, params Type[] components) : this(name, false, typeof(Transform))
+		public GameObject(string name, params Type[] components)
+			: this(name, false, Array.IndexOf(components, typeof(RectTransform)) >= 0 ? typeof(RectTransform) : typeof(Transform))
 		{
 			SceneRegistry.AddRoot(this);
-			foreach (Type t in components) AddComponent(t);
+			foreach (Type t in components) if (t != typeof(RectTransform)) AddComponent(t);
 		}
 		// For the stand-in's loader and cloner: a bare object, not in any scene, its Transform of the given type.
 		internal GameObject(string name, bool unused, Type transformType)
