@@ -16,17 +16,23 @@
 //           Transform a RectTransform; "Transform"/"RectTransform" entries set its properties (localPosition...).
 //   fields: the serialized fields (public or [SerializeField], base classes too; engine types: fields or public
 //           properties). Values: number, string, true/false, null; enums by name or number; [ ... ] for arrays and
-//           lists; { "x": 1, "y": 2 } for structs (Vector3, Color...) and [Serializable] classes.
+//           lists; { "x": 1, "y": 2 } for structs (Vector3, Color...) and [Serializable] classes (what is left out
+//           keeps its default: 0 for a struct's fields, e.g. a Color's "a").
 //           A field of an Object type (GameObject, a component, an asset) takes:
 //             "Root/Panel/OK"         the object at that path in this view (from a root object's name); the field's
 //                                     type picks the GameObject or its component of that type;
 //             "Root/Panel/OK:Button"  its component of that type (for a field of a base type);
 //             "res:Path/To/Asset"     Resources.Load(path, field type);
 //             "view:Name"             the view Views/Name.json as a prefab;
-//             "icon_car"              for art (Sprite, Texture, Material, Mesh, AudioClip, Font, Shader, animation
-//                                     controllers and clips...): a blank placeholder of that name; for a
-//                                     ScriptableObject type (e.g. Animator's "behaviours"): a new one of that type;
+//             "icon_car"              for art (Sprite, Texture, Material, Mesh, Font, Shader...): a blank
+//                                     placeholder of that name; for a ScriptableObject type (e.g. the Animator's
+//                                     "behaviours"): a new one of that type;
 //             { ... }                 an asset built in place: {"asset": "Type", "fields": {...}}, or the fields alone.
+//   example, Views/UI_Example.json (an additive screen whose root carries a RootObject):
+//     [{"name": "UI_Example", "components": {"RootObject": {"RootTarget": "UI_Example/Screen"}},
+//       "children": [{"name": "Screen", "components": {"RectTransform": {}, "CanvasGroup": {},
+//         "Animator": {"behaviours": ["StateEnteredFinishableAction"]},
+//         "UI_Example": {"MainAnimator": "UI_Example/Screen", "CanvasGroup": "UI_Example/Screen"}}}]}]
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -214,7 +220,12 @@ namespace UnityEngine.StandIn
 
 		static Object ObjectReference(JsonElement v, Type type, Context ctx)
 		{
-			if (v.ValueKind == JsonValueKind.Object) return BuildAsset(v, type, ctx);
+			if (v.ValueKind == JsonValueKind.Object)
+			{
+				if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
+					throw new FormatException("View " + ctx.file + ": a " + type.Name + " is given by its path (\"Root/Child\"), not built in place");
+				return BuildAsset(v, type, ctx);
+			}
 			string s = v.GetString();
 			if (string.IsNullOrEmpty(s)) return null;
 			Object found;
@@ -233,7 +244,6 @@ namespace UnityEngine.StandIn
 				ctx.paths.TryGetValue(parts[0], out GameObject go);
 				Type wanted = parts.Length > 1 ? ResolveType(parts[1], typeof(Component), ctx.file) : type;
 				found = go == null ? null : wanted.IsAssignableFrom(typeof(GameObject)) ? go : (Object)go.GetComponent(wanted);
-				if (found == null && type == typeof(Object)) return Placeholder(typeof(TextAsset), s);
 			}
 			if (found == null) Debug.LogError("View " + ctx.file + ": no " + type.Name + " at '" + s + "'");
 			return found;
