@@ -1,5 +1,5 @@
 // Stand-in for Unity (UnityEngine): the player's environment with plain values: Application (an Android phone,
-// not the editor; persistentDataPath a temp folder; OpenURL logged and kept), Screen, Display, SystemInfo.
+// not the editor; persistentDataPath a temp folder of the process; OpenURL logged and kept), Screen, Display, SystemInfo.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,8 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		static readonly string dataFolder = Path.Combine(Path.GetTempPath(), "crashers-standin");
+		// A folder of this process, emptied by Player.Reset.
+		static readonly string dataFolder = Path.Combine(Path.GetTempPath(), "crashers-standin-" + Environment.ProcessId);
 
 		public static int targetFrameRate { get; set; } = -1;
 		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.Android;
@@ -39,6 +40,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
 			targetFrameRate = -1;
 			platform = RuntimePlatform.Android;
 			version = "1.0";

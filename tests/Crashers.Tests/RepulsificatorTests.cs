@@ -17,8 +17,7 @@ namespace Crashers.Tests
 		public void KeepsItsPedSlotWhileTheEffectLivesThenFreesItAndHides()
 		{
 			Player.Reset();
-			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
-			Directory.CreateDirectory(Player.ViewsFolder);
+			Player.ViewsFolder = Directory.CreateTempSubdirectory("crashers-views-").FullName;
 			File.WriteAllText(Path.Combine(Player.ViewsFolder, "Repulsificator.json"), View);
 			SceneManager.LoadScene("Repulsificator");
 			Player.Frame();
@@ -33,6 +32,7 @@ namespace Crashers.Tests
 			Player.Run(0.5f);
 			Assert.Equal(-1, pedIds[1]);
 			Assert.False(repulsificator.gameObject.activeSelf);
+			Directory.Delete(Player.ViewsFolder, true);
 		}
 	}
 }
