@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine): Rect, a 2D rectangle by position and size (sprite areas, IMGUI layout).
+// Stand-in for Unity (UnityEngine): Rect, a 2D rectangle by position and size (sprite areas, IMGUI layout, UI rects).
 using System.Globalization;
 
 namespace UnityEngine
@@ -17,6 +17,10 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 		}
+
+		public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
+		public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
+		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 
 		public override string ToString()
 		{

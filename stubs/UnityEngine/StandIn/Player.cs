@@ -49,6 +49,7 @@ namespace UnityEngine.StandIn
 			Coroutines.Reset();
 			Invokes.Reset();
 			ViewLoader.Reset();
+			Phone.Reset();
 			Resources.Reset();
 			PlayerPrefs.DeleteAll();
 			Application.Reset();

@@ -107,6 +107,12 @@ namespace UnityEngine.UI
 		public TextAnchor alignment { get { return m_FontData.alignment; } set { m_FontData.alignment = value; } }
 	}
 
+	// Unity rebuilds the texts of a font when its atlas changes; nothing is rebuilt here.
+	public static class FontUpdateTracker
+	{
+		public static void UntrackText(Text t) { }
+	}
+
 	public struct UIVertex
 	{
 		public Vector3 position;

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.IO;
+using Happy.Messages;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	public class TouchScreenTests
+	{
+		// The race's dev buttons: a shift button of the ButtonTest component, in a panel of a canvas.
+		const string DevButtons = @"[
+			{""name"": ""SceneContext"", ""components"": {
+				""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}},
+			{""name"": ""EventSystem"", ""components"": {""UnityEngine.EventSystems.EventSystem"": {}}},
+			{""name"": ""DevCanvas"", ""components"": {""Canvas"": {}}, ""children"": [
+				{""name"": ""Panel"", ""components"": {""CanvasGroup"": {}}, ""children"": [
+					{""name"": ""Shift"", ""components"": {""UnityEngine.UI.Image"": {}, ""UnityEngine.UI.Button"": {}, ""Crashers.ButtonTest"": {}},
+					 ""children"": [{""name"": ""Label"", ""components"": {""UnityEngine.UI.Text"": {""text"": ""SHIFT""}}}]}]}]}]";
+
+		[Fact]
+		public void ATapOnTheShiftButtonPublishesTheGearShiftUnlessItsPanelIsNotInteractable()
+		{
+			Player.Reset();
+			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
+			Directory.CreateDirectory(Player.ViewsFolder);
+			File.WriteAllText(Path.Combine(Player.ViewsFolder, "DevButtons.json"), DevButtons);
+			SceneManager.LoadScene("DevButtons");
+			var hub = new HappyMessengerHub();
+			GlobalCompositionRoot.Instance.Container.Bind<IHappyMessengerHub>().ToInstance(hub);
+			Player.Frame();
+			var shifts = new List<GearShiftMessageUIButtonPressed>();
+			hub.Subscribe<GearShiftMessageUIButtonPressed>(msg => shifts.Add(msg));
+			GameObject shift = GameObject.Find("Shift");
+			// the scene's wiring of the button to its component
+			shift.GetComponent<Button>().onClick.AddListener(shift.GetComponent<ButtonTest>().SendTriggerMessage);
+
+			Assert.True(Phone.Tap("Shift"));
+			Assert.Single(shifts);
+			Assert.Same(shift.GetComponent<ButtonTest>(), shifts[0].Sender);
+
+			GameObject.Find("Panel").GetComponent<CanvasGroup>().interactable = false;
+			Assert.True(Phone.Tap("Shift/Label"));
+			Assert.Single(shifts);
+			Assert.Equal("== DevCanvas ==\n  [Shift] \"SHIFT\" (not interactable)\n", Phone.Screen());
+		}
+	}
+}
