@@ -1,5 +1,4 @@
 using Crashers;
-using Crashers.GameData;
 using Crashers.GameStates;
 using Foundation;
 using System.Collections;

@@ -1,4 +1,3 @@
-using Crashers.GameData;
 using Foundation;
 using Happy.Coroutines;
 using Happy.Feedback_;

@@ -1,7 +1,3 @@
-using Crashers.GameData;
-using Crashers.GameSparks.Messages;
-using Crashers.Racing;
-using Crashers.Unlockables;
 using Foundation;
 using Happy.Coroutines;
 using Happy.Feedback_;

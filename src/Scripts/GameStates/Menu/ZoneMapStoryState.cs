@@ -1,5 +1,3 @@
-using Crashers.GameData;
-using Crashers.Unlockables;
 using Foundation;
 using Happy.Coroutines;
 using Happy.Messages;

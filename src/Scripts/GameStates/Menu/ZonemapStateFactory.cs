@@ -1,5 +1,4 @@
 using Zenject;
-using Crashers.Racing;
 
 namespace Crashers.GameStates.Menu
 {

@@ -1,5 +1,4 @@
 using Crashers.GameStates.Menu;
-using Crashers.Racing;
 using Foundation;
 using Happy.Messages;
 using System.Collections;

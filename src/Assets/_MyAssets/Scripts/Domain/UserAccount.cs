@@ -1,15 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Crashers.Race;
 using Happy.Feedback_;
 using Happy.Messages;
 using FyberPlugin;
-using Crashers.Sponsors;
 using Crashers.PowerUps;
 using System;
-using Crashers.Race.PowerUps;
-using Crashers.Ladder;
 using Zenject;
 using Happy.Utils;
 using Foundation;

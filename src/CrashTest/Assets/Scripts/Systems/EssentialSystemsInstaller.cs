@@ -6,7 +6,6 @@ using System.Linq;
 using Happy.Messages;
 using Happy.Utils;
 using Happy.EffectSystem;
-using PowerUps;
 using Random = Happy.Random;
 using Localization = Happy.Localization;
 using Happy.Feedback_;

@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using Zenject;
-using Crashers.DeliveryTruck;
 using Crashers.GameStates.Race;
 
 namespace Crashers.GameStates
