@@ -1,5 +1,4 @@
 using Foundation;
-using Happy.Facebook;
 using Happy.Messages;
 
 namespace Crashers
