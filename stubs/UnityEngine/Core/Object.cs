@@ -1,5 +1,6 @@
 // Stand-in for Unity (UnityEngine): Object, the base of every engine object: name, "== null" once destroyed,
-// Instantiate (a deep copy, see StandIn/Cloner.cs), Destroy (deferred to the end of the frame), Find*.
+// Instantiate (a deep copy, see StandIn/Cloner.cs), Destroy (deferred to the end of the frame), Find*;
+// MissingReferenceException, thrown for a reference to an object that is not there.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,5 +76,10 @@ namespace UnityEngine
 
 		// Marks this object (only) as destroyed.
 		internal void MarkDestroyed() { isDestroyed = true; }
+	}
+
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message) { }
 	}
 }

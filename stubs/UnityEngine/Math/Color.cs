@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine): Color, an RGBA colour of floats 0..1.
+// Stand-in for Unity (UnityEngine): Color, an RGBA colour of floats 0..1 (component-wise + and * by a float).
 using System;
 using System.Globalization;
 
@@ -35,6 +35,9 @@ namespace UnityEngine
 		}
 
 		public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
+
+		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+		public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
 
 		public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
 		public override bool Equals(object other) { return other is Color && Equals((Color)other); }

@@ -34,7 +34,7 @@ namespace Crashers
 				float t = Mathf.Clamp01(time / Preset.TransitionTime);
 				if (Preset.Transition != null)
 					t = Preset.Transition.Evaluate(t);
-				Apply(Mathf.LerpUnclamped(startDistance, Preset.TargetDistance, t), Mathf.LerpUnclamped(startFOV, Preset.TargetFOV, t));
+				Apply(Mathf.Lerp(startDistance, Preset.TargetDistance, t), Mathf.Lerp(startFOV, Preset.TargetFOV, t));
 				yield return null;
 			}
 			Apply(Preset.TargetDistance, Preset.TargetFOV);

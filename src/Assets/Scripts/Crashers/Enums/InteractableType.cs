@@ -14,6 +14,16 @@ namespace Crashers
 		AcmeDamageMagnifier,
 		TurboNutterBastardNitrous,
 		MegaTurbo,
-		EmptyPedestrian
+		EmptyPedestrian,
+		Ped_speed,
+		Cash_50_Pick,
+		Cash_100_Pick,
+		Cash_200_Pick,
+		Cash_500_Pick,
+		Self_Shield,
+		Armor,
+		Invincibility,
+		NitroRefill,
+		Missile
 	}
 }

@@ -70,7 +70,7 @@ namespace Crashers
             upgrade.Slot = CarUpgrade.SlotType.Power;
             upgrade.Level = 1;
             upgrade.MaxLevel = 1;
-            upgrade.Cost = new Price(70);
+            upgrade.Cost = new Price(70, 0);
             upgrade.StatMods = new System.Collections.Generic.List<StatMod>()
 			{
 				new StatMod(StatId.Armor, StatModType.BaseFlat, 10),

@@ -46,6 +46,11 @@ namespace Crashers.GameStates.Menu
             };
 
             yield return AssetProvider.LoadAssetsAsync(assetList, LOADER_ID);            
+
+            GetHideoutEnvironment();
+            HideoutCar = new HideoutCar(CarPresentationView);
+            Container.Bind<CarPresentationView>().ToInstance(CarPresentationView);
+            Container.Bind<HideoutCar>().ToInstance(HideoutCar);
         }        
 
         private void GetHideoutEnvironment()
