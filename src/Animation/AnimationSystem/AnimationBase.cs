@@ -191,7 +191,7 @@ namespace Crashers
 
         #region Methods
 
-        public virtual void GoToTransition(int id, bool isMirrored)
+        public virtual void GoToTransition(int id, bool isMirrored = false)
         {
 
             if (id >= AnimationSettings.Transitions.Length || id < 0)
@@ -244,7 +244,7 @@ namespace Crashers
             SavedStartRotZ = Rotation_Z_Pivot.localRotation;
         }
 
-        public virtual void ResetAnimation(bool isMirrored)
+        public virtual void ResetAnimation(bool isMirrored = false)
         {
             Position_Pivot.localPosition = SavedStartPos;
             Offset_Pivot.localPosition = SavedStartOffset;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Happy.EffectSystem.Internal;
 using UnityEngine;
 
@@ -29,6 +30,26 @@ namespace Happy.EffectSystem
 
 		// the effect releases itself once it has played through
 		public bool WillAutoRelease { get; set; }
+
+		private List<int> pedIds;
+
+		// per child of the effect (one beam each, e.g. the pedestrian repulse effect): the id of the pedestrian it is
+		// aimed at, -1 while free
+		public List<int> PedIds
+		{
+			get
+			{
+				if (pedIds == null)
+				{
+					pedIds = new List<int>();
+					for (int i = 0; i < transform.childCount; i++)
+					{
+						pedIds.Add(-1);
+					}
+				}
+				return pedIds;
+			}
+		}
 
 		public virtual void ActivateEffect(IEffectProvider effectProvider)
 		{

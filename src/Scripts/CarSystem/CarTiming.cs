@@ -1,5 +1,4 @@
 using System;
-using Crashers.Balance.UI;
 
 namespace Crashers
 {

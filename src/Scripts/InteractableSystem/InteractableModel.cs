@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenject;
-using Tests;
 using Happy.Messages;
 
 namespace Crashers

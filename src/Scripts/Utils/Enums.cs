@@ -1,6 +1,5 @@
 using Happy.Random;
 using Crashers.PowerUps;
-using PowerUps;
 
 namespace Crashers
 {

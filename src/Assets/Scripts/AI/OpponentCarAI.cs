@@ -74,7 +74,7 @@ namespace Crashers
     	/// The range for the delay calculations.
     	/// The offset time will be clamped in the range of this interval.
     	/// </summary>
-    	private Interval<float> TimeOffsetRange = new Interval<float>(min: -1f, max: 0.5f);
+    	private Interval<float> TimeOffsetRange = new Interval<float>(-1f, 0.5f);
 
     	/// <summary>
     	/// The Message subscription token for the launch message.
@@ -86,7 +86,7 @@ namespace Crashers
     	/// The range for impact force increase calculations.
     	/// The impact force ratio will be clamped in the range of this interval.
     	/// </summary>
-    	Interval<float> ImpactForceRatioRange = new Interval<float>(min: .75f, max: 1.5f);
+    	Interval<float> ImpactForceRatioRange = new Interval<float>(.75f, 1.5f);
 
     	/// <summary>
     	/// The random number generator, used when creating the delay.

@@ -7,13 +7,13 @@ using Happy;
 using Happy.MathUtility;
 using Happy.Extensions;
 using Happy.SimpleStateMachine;
+using Feedback_ = Happy.Feedback_;
+using _FloatExtensions = Happy.Extensions.FloatExtensions;
 
 using Foundation;
 
-using LevelStateMachine;
 
 using Crashers.GameStates;
-using Crashers.CarStates.CrashStates;
 
 namespace Crashers
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Happy.Extensions;
-using LevelStateMachine;
 
 namespace Crashers {
 	public class DynamicCrashValues

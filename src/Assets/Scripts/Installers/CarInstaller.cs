@@ -1,9 +1,3 @@
-using Crashers.CarControllers;
-using Crashers.CarViews;
-using Crashers.CarControllers.Aids;
-using Crashers.CarViews.Aids;
-using Crashers.CarControllers.AI;
-using Crashers.CarControllers.Physics;
 
 namespace Crashers.Installers.Systems
 {

@@ -2,7 +2,6 @@ using Crashers;
 using Crashers.GameStates;
 using UnityEngine;
 using Zenject;
-using Crashers.Unlockables;
 using Crashers.Telemetry;
 
 namespace Crashers.GameStates.Race

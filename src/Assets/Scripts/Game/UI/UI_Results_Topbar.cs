@@ -1,8 +1,5 @@
 using System.Collections;
-using Constants;
-using EventHandling;
 using Foundation;
-using Framework.Events;
 using Happy.Sound;
 using Happy.UI;
 using UnityEngine;

@@ -1,7 +1,5 @@
-using Tests;
 using UnityEngine;
 using Zenject;
-using PowerUps;
 using Happy.Utils;
 using Crashers;
 using Crashers.Installers.Systems;

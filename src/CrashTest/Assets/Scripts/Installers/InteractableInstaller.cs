@@ -1,4 +1,3 @@
-using Tests;
 using Zenject;
 
 namespace Crashers.Installers

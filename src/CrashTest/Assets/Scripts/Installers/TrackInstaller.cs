@@ -1,5 +1,4 @@
 using Crashers.Telemetry;
-using Tests;
 using UnityEngine;
 using Zenject;
 using Crashers.TrackSystem;

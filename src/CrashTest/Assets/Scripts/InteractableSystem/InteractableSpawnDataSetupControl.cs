@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PowerUps;
 using Crashers.PowerUps;
 using System.Linq;
 using UnityEngine;

@@ -16,6 +16,8 @@ namespace Crashers
             Left,
             Right,
             Bottom,
+            RoofFront,
+            RoofBack,
         }
 
         public BoxCollider AttachedCollider;

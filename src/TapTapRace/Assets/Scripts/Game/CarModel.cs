@@ -406,6 +406,30 @@ namespace Crashers
 
         public void AddActivePowerUp(string powerUpId)
         {
+            IPowerUp powerUp = PowerUpFactory.Create(new PowerUpInfo { Id = powerUpId });
+            if (powerUp == null)
+            {
+                return;
+            }
+
+            PowerUpBase powerUpBase = powerUp as PowerUpBase;
+            if (powerUpBase != null)
+            {
+                Action<IPowerUp> expired = null;
+                expired = expiredPowerUp =>
+                {
+                    powerUpBase.OnPowerupExpired -= expired;
+                    if (HasActivePowerUp(expiredPowerUp))
+                    {
+                        RemoveActivePowerUp(expiredPowerUp);
+                    }
+                };
+                powerUpBase.OnPowerupExpired += expired;
+                powerUpBase.ActivatePowerUp(CarStats);
+            }
+
+            ActivePowerUps.Add(powerUp);
+            OnPowerupActivated(powerUp);
         }
 
         public void RemoveActivePowerUp(IPowerUp powerUp)

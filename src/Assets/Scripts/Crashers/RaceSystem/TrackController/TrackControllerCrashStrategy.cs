@@ -251,8 +251,8 @@ namespace Crashers
         {
             if (TimeUntilCrash <= 0.25f && !AlreadyPlayedSlowMoSound)
             {
-                PlaySoundsOnce (new string[]{ AudioItems.Crash_Bed_SlowDown, AudioItems.Crash_Shards_SlowDown }, ref AlreadyPlayedSlowMoSound, 1, 0.0f);
-                PlaySoundsOnce (new string[]{ AudioItems.Crash_Bed_SpeedUp, AudioItems.Crash_Shards_SpeedUp }, ref AlreadyPlayedSpeedUpSound, 1, 2.0f);
+                PlaySoundsOnce (new string[]{ AudioItems.Crash_Bed_SlowDown.ToString(), AudioItems.Crash_Shards_SlowDown.ToString() }, ref AlreadyPlayedSlowMoSound, 1, 0.0f);
+                PlaySoundsOnce (new string[]{ AudioItems.Crash_Bed_SpeedUp.ToString(), AudioItems.Crash_Shards_SpeedUp.ToString() }, ref AlreadyPlayedSpeedUpSound, 1, 2.0f);
             }
 
             if (TimeUntilCrash <= 0.0f)
@@ -268,7 +268,7 @@ namespace Crashers
                     carImpactSound = TrackModel.PlayerCar.View.CrashImpactSound;
                 }
 
-                PlaySoundsOnce (new string[]{ AudioItems.Crash_Glass_Impact1, carImpactSound }, ref AlreadyPlayedCrashSounds, 1, 0.0f);
+                PlaySoundsOnce (new string[]{ AudioItems.Crash_Glass_Impact1.ToString(), carImpactSound }, ref AlreadyPlayedCrashSounds, 1, 0.0f);
 
                 if (!TrackModel.PlayerCar.Model.IsWinner)
                 {
@@ -280,7 +280,7 @@ namespace Crashers
             {
                 TrackModel.EnemyCar.View.StartFireLoopSound();
                 TrackModel.PlayerCar.View.PlayWinEngineIdle ();
-                PlaySoundsOnce (new string[]{ AudioItems.Win }, ref AlreadyPlayedWinAmbience, 0.7f, 1f);
+                PlaySoundsOnce (new string[]{ AudioItems.Win.ToString() }, ref AlreadyPlayedWinAmbience, 0.7f, 1f);
                 if (TrackModel.PlayerCar.Model.IsWinner)
                 {
 					PlaySoundsOnce (new string[]{ AudioItems.Win_Announcer.ToString() }, ref AlreadyPlayedWinAnnouncer, 1, 3);

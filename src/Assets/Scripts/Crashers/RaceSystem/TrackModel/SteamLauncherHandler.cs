@@ -5,6 +5,7 @@ using Happy.Settings;
 using Happy.Events;
 using Happy.Messages;
 using Happy.Types;
+using Range = Happy.Types.Range;
 
 namespace Crashers
 {

@@ -4,7 +4,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Valteren.Game;
 using Happy.Localization;
 
 namespace Crashers

@@ -1,8 +1,6 @@
-using Crashers.Powerups;
 
 namespace Crashers.PowerUps
 {
-    using Cars;
     using Happy.Messages;
 
     /// <summary>

@@ -221,7 +221,6 @@ namespace Crashers
             private set;
         }
 
-        [HideInInspector]
         public Bounds Bounds
         {
             get
