@@ -4,17 +4,14 @@ using UnityEngine;
 
 namespace Crashers
 {
-	/// <summary>
-	/// Moves the hideout's presentation camera to a preset of its CarPresentationViewCamera (a car of small, middle or
-	/// big size): over the preset's transition time, along its curve, the distance modifier goes to the target distance
-	/// (behind the car, on its local z axis) and the camera to the target field of view.
-	/// </summary>
+	// Moves the showroom camera to a preset: its distance to the car (the modifier's local z) and its field of view,
+	// along the preset's transition curve over its transition time.
 	public class CarPresentationCameraTransition
 	{
 		public Transform TargetDistanceModifier;
 		public Camera TargetCamera;
 
-		private CarPresentationViewCamera.CameraTypePreset Preset;
+		private readonly CarPresentationViewCamera.CameraTypePreset Preset;
 
 		public CarPresentationCameraTransition(CarPresentationViewCamera.CameraTypePreset preset)
 		{
@@ -23,32 +20,36 @@ namespace Crashers
 
 		public void Play()
 		{
-			TaskManager.StartRoutine(Co_Play(), string.Empty);
+			TaskManager.StartRoutine(Co_Play());
 		}
 
 		private IEnumerator Co_Play()
 		{
-			float startDistance = -TargetDistanceModifier.localPosition.z;
-			float startFOV = TargetCamera.fieldOfView;
+			float startDistance = TargetDistanceModifier != null ? TargetDistanceModifier.localPosition.z : 0f;
+			float startFOV = TargetCamera != null ? TargetCamera.fieldOfView : Preset.TargetFOV;
 			float time = 0f;
-
 			while (time < Preset.TransitionTime)
 			{
 				time += Time.deltaTime;
-				Apply(startDistance, startFOV, Mathf.Clamp01(time / Preset.TransitionTime));
+				float t = Mathf.Clamp01(time / Preset.TransitionTime);
+				if (Preset.Transition != null)
+					t = Preset.Transition.Evaluate(t);
+				Apply(Mathf.LerpUnclamped(startDistance, Preset.TargetDistance, t), Mathf.LerpUnclamped(startFOV, Preset.TargetFOV, t));
 				yield return null;
 			}
-			Apply(startDistance, startFOV, 1f);
+			Apply(Preset.TargetDistance, Preset.TargetFOV);
 		}
 
-		private void Apply(float startDistance, float startFOV, float progress)
+		private void Apply(float distance, float fov)
 		{
-			float blend = Preset.Transition != null && Preset.Transition.length > 0 ? Preset.Transition.Evaluate(progress) : progress;
-
-			Vector3 position = TargetDistanceModifier.localPosition;
-			position.z = -(startDistance + (Preset.TargetDistance - startDistance) * blend);
-			TargetDistanceModifier.localPosition = position;
-			TargetCamera.fieldOfView = startFOV + (Preset.TargetFOV - startFOV) * blend;
+			if (TargetDistanceModifier != null)
+			{
+				Vector3 position = TargetDistanceModifier.localPosition;
+				position.z = distance;
+				TargetDistanceModifier.localPosition = position;
+			}
+			if (TargetCamera != null)
+				TargetCamera.fieldOfView = fov;
 		}
 	}
 }
