@@ -59,8 +59,9 @@ namespace Crashers
 
         private readonly List<HappyMessageSubscriptionToken> StateTokens = new List<HappyMessageSubscriptionToken>();
 
-        partial void SubscribeGameMessages();
-        partial void UnsubscribeGameMessages();
+        // The messages of the other parts of TutorialEntry (the race's interactables, the popups).
+        partial void SubscribeRaceMessages();
+        partial void SubscribePopupMessages();
 
         [Zenject.PostInject]
         public void SubscribeStateMessages()
@@ -78,7 +79,8 @@ namespace Crashers
             StateTokens.Add(m_messengerHub.Subscribe<ArenaStateEnteredMessage>(msg => OnArenaStateIsReady(msg.LoaderId)));
             StateTokens.Add(m_messengerHub.Subscribe<CarControlPressedMessage>(msg => OnChangeLane()));
             StateTokens.Add(m_messengerHub.Subscribe<PopupClosedMessage>(msg => OnPopupClosed(msg.PopupInfo.Id)));
-            SubscribeGameMessages();
+            SubscribeRaceMessages();
+            SubscribePopupMessages();
         }
 
         protected void UnsubscribeStateMessages()
@@ -91,7 +93,6 @@ namespace Crashers
                 m_messengerHub.Unsubscribe(token);
             }
             StateTokens.Clear();
-            UnsubscribeGameMessages();
         }
 
         void OnDestroy()
@@ -151,6 +152,16 @@ namespace Crashers
                 RunningTutorial = null;
                 RunningEntry = null;
             }
+        }
+
+        /// <summary>
+        /// Lets this entry's tutorial start even though another one is marked as running.
+        /// </summary>
+        [Fraction.FractionFunction]
+        public void ForceUnlockTutorial()
+        {
+            RunningTutorial = null;
+            RunningEntry = null;
         }
 
         [Fraction.FractionFunction]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Crashers;
-using Crashers.Data;
 using UnityEngine;
 
 namespace Crashers

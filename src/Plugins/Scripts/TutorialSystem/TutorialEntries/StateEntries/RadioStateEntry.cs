@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Crashers;
-using Crashers.Data;
 using UnityEngine;
 
 namespace Crashers

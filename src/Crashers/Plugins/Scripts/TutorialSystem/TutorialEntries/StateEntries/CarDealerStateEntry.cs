@@ -1,5 +1,4 @@
 using System;
-using Crashers.Data;
 using UnityEngine;
 
 namespace Crashers

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Crashers.Data;
 using Crashers.GameStates.Menu;
 using UnityEngine;
 
