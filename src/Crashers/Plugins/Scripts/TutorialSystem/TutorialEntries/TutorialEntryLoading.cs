@@ -27,7 +27,8 @@ namespace Crashers
         protected UserAccount m_userAccountData;
 
         /// <summary>
-        /// Loads the first tutorial of the event's entry points whose unlocks and checks are met.
+        /// Loads the tutorials of the event's entry points whose unlocks and checks are met (the trees themselves see
+        /// that only one runs at a time; some, like the race counter, run beside them).
         /// </summary>
         [Fraction.FractionFunction]
         public void HandleTutorialLoading(string eventName, string loaderId)
@@ -41,7 +42,6 @@ namespace Crashers
                 if (AreUnlocksMet(entryPoint) && AreAdditionalChecksMet(entryPoint))
                 {
                     LoadTutorial(entryPoint.TutorialName, loaderId);
-                    return;
                 }
             }
         }
