@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.IO;
+using Happy.Localization;
+using Happy.Messages;
+using Happy.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	public class HappyUITests
+	{
+		// A text popup as the popup system shows it: title, message and an OK button, each text a HappyText shown by
+		// a LocalizedText; the audio controller prefab beside it.
+		const string PopupScene = @"[
+			{""name"": ""SceneContext"", ""components"": {
+				""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}},
+			{""name"": ""ClockStoneAudioController"", ""components"": {""Happy.AudioToolkit.AudioController"": {}}},
+			{""name"": ""Popup"", ""components"": {""Canvas"": {}, ""Crashers.UIPopupButtonText"": {
+				""Title"": ""Popup/Title"", ""Message"": ""Popup/Message"", ""Buttons"": [""Popup/OK""]}},
+			 ""children"": [
+				{""name"": ""Title"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}},
+				{""name"": ""Message"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}},
+				{""name"": ""OK"", ""components"": {""UnityEngine.UI.Image"": {}, ""Happy.UI.HappyButton"": {}}, ""children"": [
+					{""name"": ""Label"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}}]}]}]";
+
+		// The boot screen's version error panel (tag FrontendVersionError): title, body and a continue button.
+		const string VersionErrorScene = @"[
+			{""name"": ""SceneContext"", ""components"": {
+				""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}},
+			{""name"": ""EventSystem"", ""components"": {""UnityEngine.EventSystems.EventSystem"": {}}},
+			{""name"": ""Frontend"", ""components"": {""Canvas"": {}}, ""children"": [
+				{""name"": ""VersionError"", ""tag"": ""FrontendVersionError"", ""components"": {""Animator"": {}}, ""children"": [
+					{""name"": ""Title"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}},
+					{""name"": ""Body"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}},
+					{""name"": ""Continue"", ""components"": {""UnityEngine.UI.Image"": {}, ""Happy.UI.HappyButton"": {}},
+					 ""children"": [{""name"": ""Label"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}}]}]}]}]";
+
+		static DiContainer LoadScene(string name, string view)
+		{
+			Player.Reset();
+			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
+			Directory.CreateDirectory(Player.ViewsFolder);
+			File.WriteAllText(Path.Combine(Player.ViewsFolder, name + ".json"), view);
+			SceneManager.LoadScene(name);
+			DiContainer container = GlobalCompositionRoot.Instance.Container;
+			container.Bind<ILocalizationService>().ToSingle<HappyCSVLocalizationService>();
+			container.Bind<ILocaTagStorage>().ToSingle<LocaTagStorage>();
+			return container;
+		}
+
+		static string TextOf(string target)
+		{
+			return GameObject.Find(target).GetComponent<HappyText>().text;
+		}
+
+		[Fact]
+		public void APopupShowsItsLocalisedMessageWithTheLocaTagValueAndFollowsTheTag()
+		{
+			DiContainer container = LoadScene("SponsorPopup", PopupScene);
+			var hub = new HappyMessengerHub();
+			container.Bind<IHappyMessengerHub>().ToInstance(hub);
+			var audio = new AudioController(null, hub);
+			container.Bind<IAudioController>().ToInstance(audio);
+			Player.Frame();
+			audio.AudioControllerGO = GameObject.Find("ClockStoneAudioController");
+			var opened = new List<PopupOpenMessage>();
+			hub.Subscribe<PopupOpenMessage>(msg => opened.Add(msg));
+
+			// as the dark web does when the player picks a sponsor while another one is active
+			var tags = container.Resolve<ILocaTagStorage>();
+			tags.SetLocaTag("SPONSOR", "Crash Cola");
+			var popup = GameObject.Find("Popup").GetComponent<UIPopupButtonText>();
+			popup.Init(new PopupInfo
+			{
+				Type = PopupInfo.PopupType.Normal,
+				TitleId = "UI_DWeb_Powerup_Already_Active_Title",
+				MessageId = "UI_Dweb_Sponsor_Already_Active_Desc",
+				PopupButtonTextIds = new List<string> { "UI_OK" }
+			});
+
+			Assert.Equal("Already active", TextOf("Title"));
+			Assert.Equal("Crash Cola is already your sponsor.", TextOf("Message"));
+			Assert.Equal("OK", TextOf("OK/Label"));
+			Assert.Single(opened);
+			Assert.Equal(new[] { "UI_Window_Slide_In" }, Happy.AudioToolkit.AudioController.StandIn.Played);
+
+			tags.SetLocaTag("SPONSOR", "Nitro Burgers");
+			Assert.Equal("Nitro Burgers is already your sponsor.", TextOf("Message"));
+		}
+
+		[Fact]
+		public void ATapOnTheVersionErrorButtonRunsTheActionThePopupUtilsGaveItUnlessItIsDisabled()
+		{
+			LoadScene("Frontend", VersionErrorScene);
+			Player.Frame();
+			int continued = 0;
+			var popupUtils = new PopupSystemUtils(null);
+
+			// the boot, told by the server that it is in maintenance
+			popupUtils.ShowGSVersionChangedError(true, () => continued++);
+			Assert.Equal("Maintenance", TextOf("Title"));
+			Assert.Equal("Continue", TextOf("Continue/Label"));
+
+			Assert.True(Phone.Tap("Continue"));
+			Assert.Equal(1, continued);
+
+			GameObject.Find("Continue").GetComponent<HappyButton>().DisableButton();
+			Assert.True(Phone.Tap("Continue/Label"));
+			Assert.Equal(1, continued);
+		}
+	}
+}
