@@ -184,7 +184,9 @@ namespace Happy.Facebook
 					Feedback.Warning(LOG_TAG, "Profile picture of " + user.Id + " not loaded: " + www.error);
 					yield break;
 				}
-				//TODO-HAPPYUI www.LoadImageIntoTexture(target.texture);
+				// Open: decoding the picture into the sprite's texture needs WWW.LoadImageIntoTexture in the engine
+				// stand-in. On this device the download never gets here: there is no network.
+				Feedback.Warning(LOG_TAG, "Profile picture of " + user.Id + " downloaded but not decoded");
 			}
 		}
 	}
