@@ -1,7 +1,11 @@
-// Stand-in for Unity (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners (no
-// persistent listeners: views do not declare any).
+// Stand-in for Unity (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners and the
+// persistent listeners a view declares (the editor's wiring of a button to a method of a component), e.g.
+// "m_OnClick": {"m_PersistentCalls": [{"m_Target": "UI_Screen:UI_Screen", "m_MethodName": "Continue"}]}: on Invoke each
+// calls its target's public method of that name, with no argument or with the event's own argument.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -10,7 +14,37 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
-	public abstract class UnityEventBase { }
+	public class PersistentCall
+	{
+		[SerializeField] Object m_Target;
+		[SerializeField] string m_MethodName;
+
+		internal void Invoke(object[] args)
+		{
+			if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
+			MethodInfo method = m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+				.Where(m => m.Name == m_MethodName && m.GetParameters().Length <= args.Length)
+				.OrderByDescending(m => m.GetParameters().Length).FirstOrDefault();
+			if (method == null)
+			{
+				Debug.LogError("UnityEvent: " + m_Target.GetType().Name + " has no public method " + m_MethodName);
+				return;
+			}
+			try { method.Invoke(m_Target, args.Take(method.GetParameters().Length).ToArray()); }
+			catch (TargetInvocationException e) { throw e.InnerException; }
+		}
+	}
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		[SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+		protected void InvokePersistent(params object[] args)
+		{
+			foreach (PersistentCall call in m_PersistentCalls.ToArray()) call.Invoke(args);
+		}
+	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
@@ -19,7 +53,11 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) { listeners.Add(call); }
 		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+		public void Invoke()
+		{
+			InvokePersistent();
+			foreach (UnityAction a in listeners.ToArray()) a();
+		}
 	}
 
 	[Serializable]
@@ -29,6 +67,10 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
+		public void Invoke(T0 arg0)
+		{
+			InvokePersistent(arg0);
+			foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0);
+		}
 	}
 }

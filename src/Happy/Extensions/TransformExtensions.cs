@@ -21,5 +21,15 @@ namespace Happy.Extensions
 				}
 			}
 		}
+
+		/// <summary>
+		/// Moves the transform along its parent's x axis to the given local x, keeping y and z.
+		/// </summary>
+		public static void SetLocalX(this Transform transform, float x)
+		{
+			Vector3 position = transform.localPosition;
+			position.x = x;
+			transform.localPosition = position;
+		}
 	}
 }

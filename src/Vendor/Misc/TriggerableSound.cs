@@ -78,7 +78,7 @@ namespace Crashers
         }
         else
         {
-          AudioObject = AudioController.Play(AudioItemName, overrideVolume: OverrideVolume, offset: Offset, fadeIn: FadeInTime);
+          AudioObject = AudioController.Play(AudioItemName, volume: OverrideVolume, offset: Offset, fadeIn: FadeInTime);
           if (AudioObject != null && AudioObject.transform != null) AudioObject.transform.parent = null;
         }
       }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Valteren;
 using UnityEngine.SocialPlatforms;
 using Happy.CheckpointUtils;
 using Happy.Audio;
