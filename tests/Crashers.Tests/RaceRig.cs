@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+using Crashers.GameStates;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	// The race's pieces as the game wires them: the game booted from its boot scene (Views/Boot.json) on the stand-ins
+	// until Tap to Start (the balance data and the new player's account loaded: the Hawk), then a scene with the race
+	// HUD's screen (UI_Ingame) and a main camera with a CameraShaker; the cars made by Car.Factory with their models set
+	// up as Car.Setup does (the car views, prefabs of the run, are left out), a track model from TrackModel.Factory.
+	// Race logic is ticked by the game's UpdateManager in the fixed step, frames are driven by the Player.
+	class RaceRig
+	{
+		const string Scene = @"[
+			{""name"": ""MainCamera"", ""tag"": ""MainCamera"", ""components"": {""Camera"": {}, ""Crashers.CameraShaker"": {}}},
+			{""name"": ""UI_Ingame"", ""components"": {""Crashers.UI_Ingame"": {}}}]";
+
+		public readonly DiContainer Container;
+		public readonly IBalanceDataProvider Balance;
+		public readonly UserAccount Account;
+		public readonly TrackModel Track;
+		public readonly UI_Ingame Hud;
+
+		class Ticker : IFixedTickable
+		{
+			public Action Tick;
+			public void FixedTick() { Tick(); }
+		}
+
+		public RaceRig(string enemyCarId = "Hawk")
+		{
+			Player.Reset();
+			GameSparks.StandIn.Server.Reset();
+			string views = Path.Combine(Path.GetTempPath(), "crashers-race-views");
+			Directory.CreateDirectory(views);
+			foreach (string view in Directory.GetFiles(Player.ViewsFolder))
+				File.Copy(view, Path.Combine(views, Path.GetFileName(view)), true);
+			File.WriteAllText(Path.Combine(views, "RaceRig.json"), Scene);
+			Player.ViewsFolder = views;
+			SceneManager.LoadScene("Boot");
+			Player.Frame();
+			Container = GlobalCompositionRoot.Instance.Container;
+			IGameStateMachine<GameStateId> gsm = Container.Resolve<IGameStateMachine<GameStateId>>();
+			Assert.True(Player.RunUntil(() => !gsm.IsInTransition && gsm.CurrentStateId == GameStateId.TapToStart, 30f));
+
+			SceneManager.LoadScene("RaceRig", LoadSceneMode.Additive);
+			Player.Frame();
+			Balance = Container.Resolve<IBalanceDataProvider>();
+			Account = Container.Resolve<UserAccount>();
+
+			Track = Container.Resolve<TrackModel.Factory>().Create();
+			Track.SteamLauncherBalanceData = Balance.SteamLauncherBalanceData;
+			Track.PlayerCar = CreateCar(Account.CurrentCar, CarProvider.CarRole.Player);
+			Track.EnemyCar = CreateCar(CreateConfig(enemyCarId), CarProvider.CarRole.Enemy);
+			Track.PlayerCar.Model.OppositeCarModel = Track.EnemyCar.Model;
+			Track.EnemyCar.Model.OppositeCarModel = Track.PlayerCar.Model;
+			Track.SetupDynamicCrashValues(Track.PlayerCar.Model.WeightClass, Balance.WeightclassBalanceData[Track.PlayerCar.Model.WeightClass.ToString()]);
+
+			Hud = GameObject.Find("UI_Ingame").GetComponent<UI_Ingame>();
+			Hud.Setup(Track);
+		}
+
+		public CarConfig CreateConfig(string carId)
+		{
+			return new CarConfig(new CarConfigValues(carId, Balance.CarBaseValues[carId]), Balance, Container.Resolve<IUnlockSystem<UnlockId>>(), Account);
+		}
+
+		// as Car.Setup does for a car, without its view
+		Car CreateCar(CarConfig config, CarProvider.CarRole role)
+		{
+			Car car = Container.Resolve<Car.Factory>().Create(config);
+			var model = new CarModel(Container.Resolve<Crashers.PowerUps.PowerUpFactory>(), config, role, Account);
+			model.WheelsEnabled = true;
+			model.BodyPivot = new GameObject(role + "Body").transform;
+			car.Model = model;
+			car.Controller = Container.Resolve<CarController.Factory>().Create(model);
+			return car;
+		}
+
+		// the action runs in each fixed step, as the track's logic does (UpdateManager.FixedTick)
+		public void EveryFixedStep(Action action)
+		{
+			Container.Resolve<IUpdateManager>().RegisterFixedUpdate(new Ticker { Tick = action });
+		}
+	}
+}
