@@ -53,12 +53,19 @@ namespace Crashers.Tests
 			Balance = Container.Resolve<IBalanceDataProvider>();
 			Account = Container.Resolve<UserAccount>();
 
+			// the track's places, as Track.Setup copies them from the track's view
 			Track = Container.Resolve<TrackModel.Factory>().Create();
 			Track.SteamLauncherBalanceData = Balance.SteamLauncherBalanceData;
+			Track.PlayerStartPos = new Vector3(0f, 0f, -600f);
+			Track.EnemyStartPos = new Vector3(0f, 0f, 600f);
+			Track.PlayerStartRotation = Quaternion.identity;
+			Track.EnemyStartRotation = Quaternion.Euler(0f, 180f, 0f);
+			Track.TrackCenter = Vector3.zero;
+			Track.TriggerCrashStatePos = new Vector3(0f, 0f, -40f);
 			Track.PlayerCar = CreateCar(Account.CurrentCar, CarProvider.CarRole.Player);
 			Track.EnemyCar = CreateCar(CreateConfig(enemyCarId), CarProvider.CarRole.Enemy);
-			Track.PlayerCar.Model.OppositeCarModel = Track.EnemyCar.Model;
-			Track.EnemyCar.Model.OppositeCarModel = Track.PlayerCar.Model;
+			PlaceOnStart(Track.PlayerCar.Model, Track.PlayerStartPos, Track.PlayerStartRotation, Track.EnemyCar.Model);
+			PlaceOnStart(Track.EnemyCar.Model, Track.EnemyStartPos, Track.EnemyStartRotation, Track.PlayerCar.Model);
 			Track.SetupDynamicCrashValues(Track.PlayerCar.Model.WeightClass, Balance.WeightclassBalanceData[Track.PlayerCar.Model.WeightClass.ToString()]);
 
 			Hud = GameObject.Find("UI_Ingame").GetComponent<UI_Ingame>();
@@ -70,13 +77,24 @@ namespace Crashers.Tests
 			return new CarConfig(new CarConfigValues(carId, Balance.CarBaseValues[carId]), Balance, Container.Resolve<IUnlockSystem<UnlockId>>(), Account);
 		}
 
+		// as TrackController.SetupPlayerCar / SetupEnemyCar place the cars
+		static void PlaceOnStart(ICarModel_Writeable model, Vector3 position, Quaternion rotation, ICarModel opposite)
+		{
+			model.Position = position;
+			model.CarTransform.rotation = rotation;
+			model.Direction = model.CarTransform.forward;
+			model.OppositeCarModel = opposite;
+			model.StartPosition = position;
+			model.TrackCrashPoint = Vector3.zero;
+		}
+
 		// as Car.Setup does for a car, without its view
 		Car CreateCar(CarConfig config, CarProvider.CarRole role)
 		{
 			Car car = Container.Resolve<Car.Factory>().Create(config);
 			var model = new CarModel(Container.Resolve<Crashers.PowerUps.PowerUpFactory>(), config, role, Account);
 			model.WheelsEnabled = true;
-			model.BodyPivot = new GameObject(role + "Body").transform;
+			model.CarTransform = model.BodyPivot = new GameObject(role + "Car").transform;
 			car.Model = model;
 			car.Controller = Container.Resolve<CarController.Factory>().Create(model);
 			return car;

@@ -41,5 +41,56 @@ namespace Crashers.Tests
 			if (expected == SteamLauncherTiming.Missed) Assert.Equal(0f, bonus);
 			else Assert.True(bonus > 0f);
 		}
+	
+
+		// Driving: five gear shift markers lie ahead; a tap on the HUD shifts gear, timed by the car's (input lag
+		// compensated) distance to the next marker: just around it Perfect, a little before (or after) Good, further
+		// before Early; a shift adds impact force by its timing (Perfect twice Good, Early none). A car that passes the
+		// marker untapped shifts by itself, Late.
+		[Theory]
+		[InlineData(3f, GearShiftTiming.Perfect)]
+		[InlineData(10f, GearShiftTiming.Good)]
+		[InlineData(25f, GearShiftTiming.Early)]
+		[InlineData(-1f, GearShiftTiming.Late)]
+		public void AGearShiftIsTimedByTheCarsDistanceToTheNextMarker(float tapBeforeMarker, GearShiftTiming expected)
+		{
+			var rig = new RaceRig();
+			var gearShiftSettings = Resources.Load<GearShiftBalanceData>("InteractableSpawnerSettings/GearShiftSettings1");
+			rig.Track.ActionMomentHandlerModel.GearShiftConfig = gearShiftSettings;
+			rig.Container.Resolve<ActionMomentHandler.Factory>().Create(rig.Track, gearShiftSettings).Setup();
+			var gearShifts = rig.Container.Resolve<GearShiftHandler.Factory>().Create(rig.Track.PlayerCar.Model, gearShiftSettings, rig.Track.ActionMomentHandlerModel);
+			gearShifts.Setup();
+			var hub = rig.Container.Resolve<Happy.Messages.IHappyMessengerHub>();
+			var shifts = new List<GearShiftMessageChangedGear>();
+			var bonuses = new List<float>();
+			hub.Subscribe<GearShiftMessageChangedGear>(shifts.Add);
+			hub.Subscribe<ImpactForceBonusMessage>(msg => bonuses.Add(msg.Amount));
+			ICarModel_Writeable car = rig.Track.PlayerCar.Model;
+			float firstMarker = rig.Track.ActionMomentHandlerModel.NextActionMoment.SpawnPosition.z;
+			rig.Track.PlayerCar.Controller.SetStrategy(CarStrategyId.Race);
+
+			bool tapped = false;
+			rig.EveryFixedStep(() =>
+			{
+				rig.Track.PlayerCar.Controller.Update();
+				if (!tapped && tapBeforeMarker > 0f && firstMarker - car.CurrentGearShiftPosition <= tapBeforeMarker)
+				{
+					rig.Hud.TriggerActionMoment();
+					tapped = true;
+				}
+				gearShifts.Update();
+			});
+
+			Assert.True(Player.RunUntil(() => shifts.Count > 0, 10f));
+			Assert.Equal(expected, shifts[0].Timing);
+			Assert.Equal(1, car.EngineGear);
+			Assert.Equal(1, rig.Track.ActionMomentHandlerModel.PassedActionMomentsCount);
+
+			float perfectBonus = car.Config.Stats.ImpactForceCalculator.CalculateGearShiftImpactForce(GearShiftTiming.Perfect, 0);
+			Assert.True(perfectBonus > 0f);
+			if (expected == GearShiftTiming.Perfect) Assert.Equal(new[] { perfectBonus }, bonuses);
+			else if (expected == GearShiftTiming.Good) Assert.Equal(new[] { perfectBonus / 2f }, bonuses);
+			else Assert.Empty(bonuses);
+		}
 	}
 }
