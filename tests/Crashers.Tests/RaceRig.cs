@@ -77,8 +77,8 @@ namespace Crashers.Tests
 			return new CarConfig(new CarConfigValues(carId, Balance.CarBaseValues[carId]), Balance, Container.Resolve<IUnlockSystem<UnlockId>>(), Account);
 		}
 
-		// as TrackController.SetupPlayerCar / SetupEnemyCar place the cars
-		static void PlaceOnStart(ICarModel_Writeable model, Vector3 position, Quaternion rotation, ICarModel opposite)
+		// as TrackController.SetupPlayerCar / SetupEnemyCar place the cars, with their starting impact force
+		void PlaceOnStart(ICarModel_Writeable model, Vector3 position, Quaternion rotation, ICarModel opposite)
 		{
 			model.Position = position;
 			model.CarTransform.rotation = rotation;
@@ -86,6 +86,7 @@ namespace Crashers.Tests
 			model.OppositeCarModel = opposite;
 			model.StartPosition = position;
 			model.TrackCrashPoint = Vector3.zero;
+			model.ImpactForce = model.Config.Stats.ImpactForceMaxStatic * Balance.WeightclassBalanceData[model.WeightClass.ToString()].StartingIF;
 		}
 
 		// as Car.Setup does for a car, without its view

@@ -92,5 +92,89 @@ namespace Crashers.Tests
 			else if (expected == GearShiftTiming.Good) Assert.Equal(new[] { perfectBonus / 2f }, bonuses);
 			else Assert.Empty(bonuses);
 		}
+	
+
+		// Pick-ups on the track: the spawner lays the race's interactables out (Resources InteractableSpawnerSettings/
+		// Default) with the given power-up (a Turbo); when the car reaches the pick-up, the interactable controller hits
+		// it if the car is in its lane, else misses it; the hit Turbo goes to the car, whose impact force rises at once
+		// by the Turbo's share (15% of its impact force, balance data).
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void APickUpIsHitInItsLaneAndItsHitAddsImpactForce(bool inThePickUpsLane)
+		{
+			var rig = new RaceRig();
+			ICarModel_Writeable car = rig.Track.PlayerCar.Model;
+			var laneAnimation = new CarTimingData { CarMaxSpeed = Car.CAR_MAX_SPEED, MoveToLaneTime = 0.3f, OutOfControlTimeOnLaneTime = 0.2f, MoveToCenterTime = 0.3f };
+			List<InteractableData> layout = rig.Container.Resolve<IInteractableSpawner>().CreateSpawnList(
+				Resources.Load<InteractableSpawnData>("InteractableSpawnerSettings/Default"), laneAnimation, new List<PowerUpInfo> { new PowerUpInfo { Id = "Turbo" } });
+			InteractableData turbo = layout.Find(interactable => interactable.Type == InteractableType.Turbo);
+			Assert.NotNull(turbo);
+			IInteractableController interactables = rig.Container.Resolve<IInteractableControllerFactory>().Create(rig.Track.InteractableModel);
+			interactables.SpawnInteractables(layout, car.Config);
+			var hub = rig.Container.Resolve<Happy.Messages.IHappyMessengerHub>();
+			var turboHits = new List<InteractableHitTiming>();
+			hub.Subscribe<InteractableHitMessage>(msg => { if (msg.Interactable == turbo) turboHits.Add(msg.HitTiming); });
+			hub.Publish(new FinishCarPornMessage(this));
+			rig.Track.PlayerCar.Controller.SetStrategy(CarStrategyId.Race);
+
+			// the car drives in the pick-up's lane or in the other one (as the lane animation leaves it, out on its side)
+			float laneX = inThePickUpsLane ? turbo.PositionOffsetToSide : -turbo.PositionOffsetToSide;
+			const float carWidth = 2f;
+			float impactForceBefore = 0f, impactForceAfter = 0f;
+			rig.EveryFixedStep(() =>
+			{
+				rig.Track.PlayerCar.Controller.Update();
+				if (turboHits.Count > 0) return;
+				impactForceBefore = car.ImpactForceTotal;
+				interactables.Update(rig.Track, laneX, carWidth, CarLaneState.Out, car.Config);
+				impactForceAfter = car.ImpactForceTotal;
+			});
+
+			Assert.True(Player.RunUntil(() => turboHits.Count > 0, 15f));
+			Assert.True(car.Position.z >= rig.Track.PlayerStartPos.z + turbo.PositionOffsetAlongTrack);
+			if (inThePickUpsLane)
+			{
+				Assert.Equal(new[] { InteractableHitTiming.Perfect }, turboHits);
+				Assert.Equal(new[] { "Turbo" }, car.ActivePowerUps.ConvertAll(powerUp => powerUp.Id));
+				Assert.Equal(impactForceBefore * 1.15f, impactForceAfter, 2);
+			}
+			else
+			{
+				Assert.Equal(new[] { InteractableHitTiming.Missed }, turboHits);
+				Assert.Empty(car.ActivePowerUps);
+				Assert.Equal(impactForceBefore, impactForceAfter);
+			}
+		}
+	
+
+		// A power-up on the car: the Turbo picked up (CarModel.AddActivePowerUp, as the race does on a hit) raises the
+		// car's impact force by 15% for its two seconds (balance data), then its effect ends and it leaves the car.
+		[Fact]
+		public void TheTurboRaisesTheImpactForceForItsDurationThenLeavesTheCar()
+		{
+			var rig = new RaceRig();
+			ICarModel_Writeable car = rig.Track.PlayerCar.Model;
+			var activated = new List<string>();
+			var deactivated = new List<string>();
+			car.OnPowerupActivated += powerUp => activated.Add(powerUp.Id);
+			car.OnPowerupDeActivated += powerUp => deactivated.Add(powerUp.Id);
+			rig.EveryFixedStep(() => rig.Track.PlayerCar.Controller.Update());
+			float impactForce = car.ImpactForceTotal;
+			Assert.True(impactForce > 0f);
+
+			car.AddActivePowerUp("Turbo");
+
+			Assert.Equal(new[] { "Turbo" }, activated);
+			Assert.Equal(impactForce * 1.15f, car.ImpactForceTotal, 2);
+			Player.Run(1.9f);
+			Assert.Equal(impactForce * 1.15f, car.ImpactForceTotal, 2);
+			Assert.Single(car.ActivePowerUps);
+
+			Player.Run(0.2f);
+			Assert.Equal(impactForce, car.ImpactForceTotal, 2);
+			Assert.Empty(car.ActivePowerUps);
+			Assert.Equal(new[] { "Turbo" }, deactivated);
+		}
 	}
 }
