@@ -5,26 +5,33 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Crashers.GameStates;
+using Happy.Messages;
 using Zenject;
 
 namespace Crashers.Tests
 {
 	// The race's pieces as the game wires them: the game booted from its boot scene (Views/Boot.json) on the stand-ins
-	// until Tap to Start (the balance data and the new player's account loaded: the Hawk), then a scene with the race
-	// HUD's screen (UI_Ingame) and a main camera with a CameraShaker; the cars made by Car.Factory with their models set
+	// until Tap to Start (the balance data and the new player's account loaded: the Hawk), a race selected as on the zone
+	// map (the opponent of the balance data's race, by default the first Light one), then a scene with the race
+	// HUD's screen (UI_Ingame), the crash screen (UI_Race), the track's view (not set up: a test that needs it does) and a
+	// main camera with a CameraShaker; the cars made by Car.Factory with their models set
 	// up as Car.Setup does (the car views, prefabs of the run, are left out), a track model from TrackModel.Factory.
 	// Race logic is ticked by the game's UpdateManager in the fixed step, frames are driven by the Player.
 	class RaceRig
 	{
 		const string Scene = @"[
 			{""name"": ""MainCamera"", ""tag"": ""MainCamera"", ""components"": {""Camera"": {}, ""Crashers.CameraShaker"": {}}},
-			{""name"": ""UI_Ingame"", ""components"": {""Crashers.UI_Ingame"": {}}}]";
+			{""name"": ""UI_Ingame"", ""components"": {""Crashers.UI_Ingame"": {}}},
+			{""name"": ""UI_Race"", ""components"": {""Crashers.UI_Race"": {}}},
+			{""name"": ""Track"", ""components"": {""Crashers.TrackView"": {""CrashAreaFog"": ""Track/Fog"", ""FogFadingTime"": 1}},
+				""children"": [{""name"": ""Fog"", ""components"": {""MeshRenderer"": {}}}]}]";
 
 		public readonly DiContainer Container;
 		public readonly IBalanceDataProvider Balance;
 		public readonly UserAccount Account;
 		public readonly TrackModel Track;
 		public readonly UI_Ingame Hud;
+		public readonly TrackView View;
 
 		class Ticker : IFixedTickable
 		{
@@ -32,7 +39,7 @@ namespace Crashers.Tests
 			public void FixedTick() { Tick(); }
 		}
 
-		public RaceRig(string enemyCarId = "Hawk")
+		public RaceRig(string raceId = "Light_Main1")
 		{
 			Player.Reset();
 			GameSparks.StandIn.Server.Reset();
@@ -53,6 +60,13 @@ namespace Crashers.Tests
 			Balance = Container.Resolve<IBalanceDataProvider>();
 			Account = Container.Resolve<UserAccount>();
 
+			// the race chosen on the zone map (SelectRaceMsg -> SelectRaceCommand -> the server's SelectRace answer)
+			var hub = Container.Resolve<IHappyMessengerHub>();
+			bool selected = false;
+			hub.Subscribe<SelectRaceMsg.Success>(msg => selected = true);
+			hub.Publish(new SelectRaceMsg(this, "MainLocation", "Light", raceId));
+			Assert.True(Player.RunUntil(() => selected, 5f));
+
 			// the track's places, as Track.Setup copies them from the track's view
 			Track = Container.Resolve<TrackModel.Factory>().Create();
 			Track.SteamLauncherBalanceData = Balance.SteamLauncherBalanceData;
@@ -63,18 +77,14 @@ namespace Crashers.Tests
 			Track.TrackCenter = Vector3.zero;
 			Track.TriggerCrashStatePos = new Vector3(0f, 0f, -40f);
 			Track.PlayerCar = CreateCar(Account.CurrentCar, CarProvider.CarRole.Player);
-			Track.EnemyCar = CreateCar(CreateConfig(enemyCarId), CarProvider.CarRole.Enemy);
+			Track.EnemyCar = CreateCar(Account.SelectedRaceData.Opponent.CarConfig, CarProvider.CarRole.Enemy);
 			PlaceOnStart(Track.PlayerCar.Model, Track.PlayerStartPos, Track.PlayerStartRotation, Track.EnemyCar.Model);
 			PlaceOnStart(Track.EnemyCar.Model, Track.EnemyStartPos, Track.EnemyStartRotation, Track.PlayerCar.Model);
 			Track.SetupDynamicCrashValues(Track.PlayerCar.Model.WeightClass, Balance.WeightclassBalanceData[Track.PlayerCar.Model.WeightClass.ToString()]);
 
 			Hud = GameObject.Find("UI_Ingame").GetComponent<UI_Ingame>();
 			Hud.Setup(Track);
-		}
-
-		public CarConfig CreateConfig(string carId)
-		{
-			return new CarConfig(new CarConfigValues(carId, Balance.CarBaseValues[carId]), Balance, Container.Resolve<IUnlockSystem<UnlockId>>(), Account);
+			View = GameObject.Find("Track").GetComponent<TrackView>();
 		}
 
 		// as TrackController.SetupPlayerCar / SetupEnemyCar place the cars, with their starting impact force
@@ -86,7 +96,8 @@ namespace Crashers.Tests
 			model.OppositeCarModel = opposite;
 			model.StartPosition = position;
 			model.TrackCrashPoint = Vector3.zero;
-			model.ImpactForce = model.Config.Stats.ImpactForceMaxStatic * Balance.WeightclassBalanceData[model.WeightClass.ToString()].StartingIF;
+			float maximumImpactForce = model.Role == CarProvider.CarRole.Player ? model.Config.Stats.ImpactForceMaxStatic : Account.CurrentRaceOpponentMaximumIF;
+			model.ImpactForce = maximumImpactForce * Balance.WeightclassBalanceData[model.WeightClass.ToString()].StartingIF;
 		}
 
 		// as Car.Setup does for a car, without its view

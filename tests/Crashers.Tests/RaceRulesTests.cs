@@ -176,5 +176,38 @@ namespace Crashers.Tests
 			Assert.Empty(car.ActivePowerUps);
 			Assert.Equal(new[] { "Turbo" }, deactivated);
 		}
+	
+
+		// The crash: entering it, the track's view takes the initial crash moment, where the winner is decided by the
+		// impact force: the player wins with at least the opponent's (its own rounded), else the opponent wins; the crash
+		// screen shows it.
+		[Theory]
+		[InlineData(0f, true)]
+		[InlineData(5f, true)]
+		[InlineData(-0.4f, true)]
+		[InlineData(-0.6f, false)]
+		[InlineData(-5f, false)]
+		public void TheCrashIsWonByTheCarWithTheGreaterImpactForce(float playerAdvantage, bool playerWins)
+		{
+			var rig = new RaceRig();
+			ICarModel_Writeable player = rig.Track.PlayerCar.Model, opponent = rig.Track.EnemyCar.Model;
+			Assert.True(opponent.ImpactForceTotal > 0f);
+			player.ImpactForce = opponent.ImpactForceTotal + playerAdvantage;
+			var decided = new List<bool>();
+			rig.Track.OnInitialCrashFinished += (won, intensity) => decided.Add(won);
+			UI_Race crashScreen = GameObject.Find("UI_Race").GetComponent<UI_Race>();
+			rig.View.Setup(rig.Track);
+
+			// as the crash state enters: the track's strategies switch to the crash, the crash screen is set up and shown
+			rig.Track.RaceStateChanged(RaceStateId.Crash);
+			crashScreen.Setup(rig.Track);
+			crashScreen.ShowCrash();
+			Player.Run(0.5f);
+
+			Assert.Equal(new[] { playerWins }, decided);
+			Assert.Equal(playerWins, player.IsWinner);
+			Assert.Equal(!playerWins, opponent.IsWinner);
+			Assert.Equal(playerWins, crashScreen.PlayerWon);
+		}
 	}
 }
