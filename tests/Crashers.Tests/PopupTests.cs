@@ -1,0 +1,83 @@
+using System.IO;
+using Crashers.GameStates;
+using Crashers.GameStates.Menu;
+using GameSparks.StandIn;
+using Happy.Messages;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	// Popups and loading screens, from the hideout the start reaches.
+	public class PopupTests
+	{
+		// A returning player (named, past the first install's tutorial) taps Tap to Start and is in the hideout.
+		static DiContainer BootToHideout()
+		{
+			Player.Reset();
+			Server.Reset();
+			Server.SetAnswer("AccountDetailsRequest", File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Requests",
+				"AccountDetailsRequest.json")).Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"]"));
+			SceneManager.LoadScene("Boot");
+			Player.Frame();
+			DiContainer container = GlobalCompositionRoot.Instance.Container;
+			Assert.True(Player.RunUntil(() => GameObject.Find("ContinueButton") != null, 30f));
+			Assert.True(Phone.Tap("ContinueButton"));
+			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(RootState(container)) && !Hideout(container).IsInTransition, 30f));
+			return container;
+		}
+
+		static object RootState(DiContainer container)
+		{
+			return ((RootGameStateMachine<RootStateId>)container.Resolve<IGameStateMachine<RootStateId>>()).ActiveState;
+		}
+
+		static IGameStateMachine<HideoutStateId> Hideout(DiContainer container)
+		{
+			return container.Resolve<IGameStateMachine<HideoutStateId>>();
+		}
+
+		[Fact]
+		public void TheQuitConfirmOpensOverTheHideoutAndItsTwoAnswersCloseItOrQuit()
+		{
+			DiContainer container = BootToHideout();
+			PopupSystemUtils popups = container.Resolve<PopupSystemUtils>();
+			CanvasGroup hideout = GameObject.Find("UI_Hideout_Overview").GetComponent<CanvasGroup>();
+
+			popups.ShowQuitPopup();
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("UI_Popup_2ButtonText"), 5f));
+			Assert.Equal(HideoutStateId.GenericPopup, Hideout(container).CurrentStateId);
+			Assert.False(hideout.interactable);
+			Assert.Contains("== UI_Popup_2ButtonText ==\n  \"Quit\"\n  \"Do you want to quit the game?\"\n  [Button0] \"OK\"\n  [Button1] \"Nah\"\n", Phone.Screen());
+
+			Assert.True(Phone.Tap("Button1"));
+			Assert.True(Player.RunUntil(() => Hideout(container).CurrentStateId == HideoutStateId.Overview && !Phone.Screen().Contains("UI_Popup_2ButtonText"), 5f));
+			Assert.False(Player.QuitRequested);
+			Assert.True(hideout.interactable);
+
+			popups.ShowQuitPopup();
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("UI_Popup_2ButtonText"), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.QuitRequested);
+		}
+
+		[Fact]
+		public void LoadingAnotherAccountShowsTheLoadingScreensHintUntilTheHideoutIsBack()
+		{
+			DiContainer container = BootToHideout();
+
+			container.Resolve<IHappyMessengerHub>().Publish(new GotoGSMState<GameStateId>(this, GameStateId.LoadOtherAccount));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_LoadingScreen =="), 5f));
+
+			string screen = Phone.Screen();
+			Assert.Matches("== UI_LoadingScreen ==\n  \"Loading...\"\n  \"[^\"]+\"\n", screen);
+			Assert.DoesNotContain("Loading_Hint", screen);
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Hideout_Overview =="), 10f));
+			Assert.DoesNotContain("UI_LoadingScreen", Phone.Screen());
+			Assert.Equal(2, Server.Sent("AccountDetailsRequest").Count);
+		}
+	}
+}
