@@ -65,6 +65,22 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
+		public void TheLoadingPopupShowsWhatLoadsUntilTheServerCallClosesIt()
+		{
+			DiContainer container = BootToHideout();
+			PopupSystemUtils popups = container.Resolve<PopupSystemUtils>();
+
+			popups.ShowLoadingPopup("Loading_Purchase_Car");
+			Assert.True(Player.RunUntil(() => popups.CloseLoadingPopup != null, 5f));
+			Assert.Matches("== UI_Popup_Loading ==\n  \"Buying your car...\"\n  \"[^\"]+\"\n", Phone.Screen());
+
+			popups.CloseLoadingPopup();
+			Assert.True(Player.RunUntil(() => container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId == GameStateId.Menu, 5f));
+			Assert.DoesNotContain("UI_Popup_Loading", Phone.Screen());
+			Assert.Null(popups.CloseLoadingPopup);
+		}
+
+		[Fact]
 		public void LoadingAnotherAccountShowsTheLoadingScreensHintUntilTheHideoutIsBack()
 		{
 			DiContainer container = BootToHideout();
