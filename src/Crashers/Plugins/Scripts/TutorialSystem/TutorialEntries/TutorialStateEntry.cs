@@ -18,6 +18,7 @@ namespace Crashers
     /// </summary>
     public class TutorialStateEntry : TutorialEntry
     {
+        private const string LOG_TAG = "TutorialStateEntry";
         private const string STORY_OVERLAY_ASSET_ID = "UI_StoryOverlay";
 
         // Zenject Variables
