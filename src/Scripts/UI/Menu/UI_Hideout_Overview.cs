@@ -10,7 +10,6 @@ using Happy.Logging;
 using Zenject;
 using System;
 using Foundation;
-using Crashers.GameSparksTypes;
 
 namespace Crashers
 {

@@ -33,6 +33,9 @@ namespace Crashers
 		// seconds left before the intro can be skipped
 		public float timerToSkip;
 
+		// seconds the count down waits after the first press of the steam launcher (the first race's tutorial)
+		private float CountDownDelay;
+
 		public event Action OnSetup = delegate { };
 		public event Action<RaceStateId> OnRaceStateChanged = delegate { };
 		public event Action<SteamLauncherTiming> OnSteamLauncherLaunched = delegate { };
@@ -197,7 +200,12 @@ namespace Crashers
 
 		public void PressSteam()
 		{
-			MessengerHub.Publish(new SteamLauncherPressedMessage(this, Time.time, 0f));
+			MessengerHub.Publish(new SteamLauncherPressedMessage(this, Time.time, CountDownDelay));
+		}
+
+		public void SetCountDownDelay(float delay)
+		{
+			CountDownDelay = delay;
 		}
 
 		public void ReleaseSteam()
