@@ -10,7 +10,6 @@ using Facebook.Unity;
 using GameSparks.RT;
 using System.Security.Cryptography;
 using Crashers;
-using Crashers.Invasion;
 using Selrania;
 namespace Raltebex.Generated
 {
@@ -22,7 +21,7 @@ namespace Raltebex.Generated
         public Crashers.StoryOverlay StoryOverlay;
         Crashers.GearShiftTiming GearShiftTiming;
         bool PlayerShifted;
-        public void Crashers_RaceStateEntry_OnRaceStateTutorialIsReady ()
+        public void Crashers_RaceStateEntry_OnRaceStateTutorialIsReady (Crashers.UI_Ingame obj)
         {
             SecondRace fsm_this = this;
 

@@ -10,7 +10,6 @@ using Facebook.Unity;
 using GameSparks.RT;
 using System.Security.Cryptography;
 using Crashers;
-using Crashers.Invasion;
 using Selrania;
 namespace Raltebex.Generated
 {

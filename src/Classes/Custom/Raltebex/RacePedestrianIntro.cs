@@ -33,7 +33,7 @@ namespace Raltebex.Generated
             StoryUI.OnContinuClicked += new System.Action(Crashers_StoryOverlay_OnContinuClicked);
         }
 
-        public void Crashers_RaceStateEntry_OnCrash(bool playerIsWinner, float playerIF, float enemyIF)
+        public void Crashers_RaceStateEntry_OnCrash(bool playerIsWinner, float playerIF, float enemyIF, string raceId)
         {
             RaceState.SetPersistentUnlock(UnlockId.PedestrianIntroDone, UnlockState.UnlockedNew);
             StoryUI.FadeOutMusic();

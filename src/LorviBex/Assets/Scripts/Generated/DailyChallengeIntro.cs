@@ -1,5 +1,3 @@
-using Crashers.Colosseum;
-using Crashers.Navigation;
 using Foundation;
 using System.Collections;
 using System.Collections.Generic;
