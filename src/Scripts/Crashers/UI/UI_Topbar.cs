@@ -133,10 +133,12 @@ namespace Crashers
 				BackButton.interactable = enabled;
 		}
 
-		public void LockLockableButtons(bool locked)
+		// The callers give the buttons' usability: a story line locks them (false), hiding the story or the shop's
+		// EnableUIButtons gives them back (true).
+		public void LockLockableButtons(bool usable)
 		{
 			foreach (HappyButton button in LockableButtons)
-				button.interactable = !locked;
+				button.interactable = usable;
 		}
 
 		// Tutorials take the top bar away from the player, and give it back.
