@@ -6,8 +6,8 @@ using UnityEngine.EventSystems;
 namespace Crashers
 {
     /// <summary>
-    /// Pages side by side (the children of Content), one shown at a time: a swipe on the drag panel snaps to the
-    /// next or previous page; every page it snaps to is reported.
+    /// Pages side by side (the children of Content), one shown at a time: a swipe on the drag panel (while dragging
+    /// is allowed) or a call snaps to the next or previous page; every page it snaps to is reported.
     /// </summary>
     public class UI_PageDragSnap : MonoBehaviour
     {
@@ -22,6 +22,13 @@ namespace Crashers
         public bool AllowChangingPages
         {
             set { allowChangingPages = value; }
+        }
+
+        public bool AllowDragging { get; set; } = true;
+
+        public int CurrentPage
+        {
+            get { return currentPage; }
         }
 
         private int PageCount
@@ -52,14 +59,32 @@ namespace Crashers
             OnSnapToPage(currentPage);
         }
 
+        public void SelectPage(int page, bool instant)
+        {
+            SetCurrentPage(page, instant);
+        }
+
+        public void SelectNextPage()
+        {
+            MoveBy(1);
+        }
+
+        public void SelectPreviousPage()
+        {
+            MoveBy(-1);
+        }
+
+        private void MoveBy(int pages)
+        {
+            int page = currentPage + pages;
+            if (allowChangingPages && page >= 0 && page < PageCount)
+                SetCurrentPage(page, false);
+        }
+
         private void HandleDragEnd(PointerEventData eventData)
         {
-            if (!allowChangingPages)
-                return;
-
-            int page = currentPage + (eventData.position.x < eventData.pressPosition.x ? 1 : -1);
-            if (page >= 0 && page < PageCount)
-                SetCurrentPage(page, false);
+            if (AllowDragging)
+                MoveBy(eventData.position.x < eventData.pressPosition.x ? 1 : -1);
         }
     }
 }

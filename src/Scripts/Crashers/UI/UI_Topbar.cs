@@ -38,6 +38,9 @@ namespace Crashers
 		public List<HappyButton> LockableButtons = new List<HappyButton>();
 		public UI_HighlightStar BackButtonHighlight;
 
+		// The zone map's race info panel while its expanded race info is open: the back button closes that first.
+		private UI_RaceInfoPanel OpenRaceInfoPanel;
+
 		private bool showBackButton;
 		private readonly List<HappyMessageSubscriptionToken> tokens = new List<HappyMessageSubscriptionToken>();
 
@@ -108,7 +111,17 @@ namespace Crashers
 		#region Buttons
 		public void GoBack()
 		{
+			if (OpenRaceInfoPanel != null)
+			{
+				OpenRaceInfoPanel.CloseExpandedRaceInfo();
+				return;
+			}
 			MessageHub.Publish(new GotoLastGSMState(this));
+		}
+
+		public void SetRaceInfoPanelOpen(UI_RaceInfoPanel raceInfoPanel)
+		{
+			OpenRaceInfoPanel = raceInfoPanel;
 		}
 
 		public void ShowOptionsMenu()

@@ -25,6 +25,8 @@ namespace Crashers
         public IUnlockSystem<UnlockId> UnlockSystem;
         [Inject]
         private IAudioController AudioController;
+        [Inject]
+        private Happy.Messages.IHappyMessengerHub MessageHub;
 
         private List<UI_PUP_Bank_Element> bankElement = new List<UI_PUP_Bank_Element>();
         private Dictionary<string, int> powerupLevelMapper = new Dictionary<string, int>();
