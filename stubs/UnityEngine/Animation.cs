@@ -2,6 +2,8 @@
 // changes value, a trigger or Play, it enters its state on the next frame (OnStateEnter of its StateMachineBehaviours,
 // the state reported as played through: normalizedTime 1) and leaves it on the frame after (OnStateExit). Its
 // behaviours are declared in the view (Animator "behaviours": ["StateEnteredFinishableAction"]), one copy per Animator.
+// Of its controller the view may give the default state ("defaultState": "Init", the state before anything plays) and
+// the states that move on by themselves once played through ("exitTransitions": ["Out>Init"]).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +35,8 @@ namespace UnityEngine
 		static readonly List<Animator> all = new List<Animator>();
 
 		[SerializeField] List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+		[SerializeField] string defaultState;
+		[SerializeField] List<string> exitTransitions = new List<string>();
 		[NonSerialized] List<StateMachineBehaviour> instances;
 		[NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		[NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
@@ -78,7 +82,10 @@ namespace UnityEngine
 		public void Play(string stateName, int layer, float normalizedTime) { nextState = stateName; changed = true; }
 		public void StopPlayback() { }
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return state; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return state.stateName != null ? state : new AnimatorStateInfo { stateName = defaultState, normalizedTime = 1f };
+		}
 
 		List<StateMachineBehaviour> Behaviours()
 		{
@@ -101,12 +108,14 @@ namespace UnityEngine
 			{
 				entered = false;
 				foreach (StateMachineBehaviour b in Behaviours().ToArray()) Call(() => b.OnStateExit(this, state, 0));
+				string exit = exitTransitions.FirstOrDefault(t => t.StartsWith(state.stateName + ">"));
+				if (exit != null && !changed) { nextState = exit.Substring(exit.IndexOf('>') + 1); changed = true; }
 			}
 			if (!changed) return;
 			changed = false;
 			foreach (string trigger in triggers) parameters.Remove(trigger);
 			triggers.Clear();
-			state = new AnimatorStateInfo { stateName = nextState ?? state.stateName, normalizedTime = 1f };
+			state = new AnimatorStateInfo { stateName = nextState ?? state.stateName ?? defaultState, normalizedTime = 1f };
 			nextState = null;
 			entered = true;
 			foreach (StateMachineBehaviour b in Behaviours().ToArray()) Call(() => b.OnStateEnter(this, state, 0));
