@@ -1,7 +1,8 @@
 // Stand-in for Unity (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners and the
 // persistent listeners a view declares (the editor's wiring of a button to a method of a component), e.g.
 // "m_OnClick": {"m_PersistentCalls": [{"m_Target": "UI_Screen:UI_Screen", "m_MethodName": "Continue"}]}: on Invoke each
-// calls its target's public method of that name, with no argument or with the event's own argument.
+// calls its target's public method of that name, with no argument or with the event's own argument; or with the
+// editor's constant int argument: "m_Mode": "Int", "m_Arguments": {"m_IntArgument": -1}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,15 +14,26 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
+
+	[Serializable]
+	public class ArgumentCache
+	{
+		[SerializeField] internal int m_IntArgument;
+	}
+
 	[Serializable]
 	public class PersistentCall
 	{
 		[SerializeField] Object m_Target;
 		[SerializeField] string m_MethodName;
+		[SerializeField] PersistentListenerMode m_Mode;
+		[SerializeField] ArgumentCache m_Arguments = new ArgumentCache();
 
 		internal void Invoke(object[] args)
 		{
 			if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
+			if (m_Mode == PersistentListenerMode.Int) args = new object[] { m_Arguments.m_IntArgument };
 			MethodInfo method = m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 				.Where(m => m.Name == m_MethodName && m.GetParameters().Length <= args.Length)
 				.OrderByDescending(m => m.GetParameters().Length).FirstOrDefault();

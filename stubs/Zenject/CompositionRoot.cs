@@ -52,7 +52,8 @@ namespace Zenject
 	/// Wakes before the other components of its scene: runs the installers and injects the scene (inactive objects
 	/// too unless OnlyInjectWhenActive); later scenes are injected when they load. On Start the bound initializables
 	/// are initialized; the first root of the container ticks its tickables each frame and disposes its disposables
-	/// when destroyed.
+	/// when destroyed. A root that comes with a scene loaded while the first root runs (a prefab scene with its own
+	/// installers) keeps its installers' bindings only while its scene is loaded, as the sub-container it has in Zenject.
 	/// </summary>
 	[DefaultExecutionOrder(-10000)]
 	public sealed class CompositionRoot : MonoBehaviour
@@ -64,15 +65,18 @@ namespace Zenject
 		List<ITickable> _tickables = new List<ITickable>();
 		List<IFixedTickable> _fixedTickables = new List<IFixedTickable>();
 		List<IDisposable> _disposables = new List<IDisposable>();
+		List<KeyValuePair<Type, Binding>> _sceneBindings;
 
 		void Awake()
 		{
 			_container = GlobalCompositionRoot.Instance.Container;
 			SceneManager.sceneLoaded += OnSceneLoaded;
+			if (_container.Kernel != null) _container.Recording = _sceneBindings = new List<KeyValuePair<Type, Binding>>();
 			foreach (var installer in Installers) {
 				_container.Inject(installer);
 				installer.InstallBindings();
 			}
+			_container.Recording = null;
 			InjectScene(gameObject.scene);
 		}
 
@@ -101,6 +105,7 @@ namespace Zenject
 		void OnDestroy()
 		{
 			SceneManager.sceneLoaded -= OnSceneLoaded;
+			if (_sceneBindings != null) _container.RemoveBindings(_sceneBindings);
 			if (_container == null || _container.Kernel != this) return;
 			_container.Kernel = null;
 			foreach (var disposable in _disposables) disposable.Dispose();

@@ -103,6 +103,17 @@ namespace Zenject
 			List<Binding> list;
 			if (!_bindings.TryGetValue(contract, out list)) _bindings[contract] = list = new List<Binding>();
 			list.Add(binding);
+			if (Recording != null) Recording.Add(new KeyValuePair<Type, Binding>(contract, binding));
+		}
+
+		// The bindings made while a later scene's root runs its installers (CompositionRoot), removed with its scene.
+		internal List<KeyValuePair<Type, Binding>> Recording;
+
+		internal void RemoveBindings(List<KeyValuePair<Type, Binding>> bindings)
+		{
+			List<Binding> list;
+			foreach (var pair in bindings)
+				if (_bindings.TryGetValue(pair.Key, out list) && list.Remove(pair.Value) && list.Count == 0) _bindings.Remove(pair.Key);
 		}
 
 		/// <summary>Fills the [Inject] members of an existing object (a scene component), then calls its [PostInject] methods; once per object.</summary>

@@ -20,7 +20,6 @@ namespace Crashers
 		public void Activate()
 		{
 			CarView.StopDriveEngineSound();
-			CarView.StopEngineIdle();
 		}
 
 		public void Update(float deltaTime)
