@@ -56,6 +56,11 @@ namespace GameSparks.Api.Responses
 			public string GooglePlayProductId { get { return GetString("googlePlayProductId"); } }
 
 			public long? Currency1Cost { get { return GetLong("currency1Cost"); } }
+
+			public long? Currency2Cost { get { return GetLong("currency2Cost"); } }
+
+			/// <summary>The good's own properties, as the game's designers set them on the server.</summary>
+			public GSData PropertySet { get { return GetGSData("propertySet"); } }
 		}
 	}
 
