@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Crashers.Analytics;
 
 namespace Crashers
 {

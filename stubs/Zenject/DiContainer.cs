@@ -106,7 +106,7 @@ namespace Zenject
 		}
 
 		/// <summary>Fills the [Inject] members of an existing object (a scene component), then calls its [PostInject] methods; once per object.</summary>
-		internal void Inject(object target)
+		public void Inject(object target)
 		{
 			if (_injected.TryGetValue(target, out _)) return;
 			_injected.Add(target, null);

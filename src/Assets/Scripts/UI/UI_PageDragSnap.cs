@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Happy.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,7 +8,8 @@ namespace Crashers
 {
     /// <summary>
     /// Pages side by side (the children of Content), one shown at a time: a swipe on the drag panel snaps to the
-    /// next or previous page; every page it snaps to is reported.
+    /// next or previous page; every page it snaps to is reported. Pages may also be added at run time (AddPage); of
+    /// those, only the current one is active.
     /// </summary>
     public class UI_PageDragSnap : MonoBehaviour
     {
@@ -18,6 +20,23 @@ namespace Crashers
 
         private bool allowChangingPages = true;
         private int currentPage;
+        private readonly List<UI_SinglePage> pages = new List<UI_SinglePage>();
+
+        /// <summary>The pages added at run time, in order.</summary>
+        public List<UI_SinglePage> Pages
+        {
+            get { return pages; }
+        }
+
+        public bool CanGoLeft
+        {
+            get { return currentPage > 0; }
+        }
+
+        public bool CanGoRight
+        {
+            get { return currentPage < PageCount - 1; }
+        }
 
         public bool AllowChangingPages
         {
@@ -49,7 +68,62 @@ namespace Crashers
             if (PageCount > 0)
                 page = Mathf.Clamp(page, 0, PageCount - 1);
             currentPage = page;
+            for (int i = 0; i < pages.Count; i++)
+                pages[i].gameObject.SetActive(i == currentPage);
             OnSnapToPage(currentPage);
+        }
+
+        public void SelectPage(int page, bool instant)
+        {
+            SetCurrentPage(page, instant);
+        }
+
+        public void SelectNextPage()
+        {
+            if (CanGoRight)
+                SetCurrentPage(currentPage + 1, false);
+        }
+
+        public void SelectPreviousPage()
+        {
+            if (CanGoLeft)
+                SetCurrentPage(currentPage - 1, false);
+        }
+
+        /// <summary>
+        /// Removes the pages added before.
+        /// </summary>
+        public void CreateEmptyPageList()
+        {
+            foreach (UI_SinglePage page in pages)
+            {
+                page.transform.SetParent(null, false);
+                Destroy(page.gameObject);
+            }
+            pages.Clear();
+            currentPage = 0;
+        }
+
+        /// <summary>
+        /// Puts the page after the others and sets it up.
+        /// </summary>
+        public UI_SinglePage AddPage(GameObject pageObject)
+        {
+            pageObject.transform.SetParent(Content, false);
+            UI_SinglePage page = pageObject.GetComponent<UI_SinglePage>();
+            page.Init();
+            pages.Add(page);
+            return page;
+        }
+
+        public void RemovePage(int index)
+        {
+            UI_SinglePage page = pages[index];
+            pages.RemoveAt(index);
+            page.transform.SetParent(null, false);
+            Destroy(page.gameObject);
+            if (currentPage >= PageCount)
+                currentPage = Mathf.Max(PageCount - 1, 0);
         }
 
         private void HandleDragEnd(PointerEventData eventData)

@@ -80,7 +80,7 @@ namespace Crashers
                 //save changes
                 if (anyModification)
                 {
-                    MessageHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
+                    MessengerHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
                 }
 
                 Close();
@@ -91,7 +91,7 @@ namespace Crashers
                 {
                     if (anyModification)
                     {
-                        MessageHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
+                        MessengerHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
                     }
 
                     Close();
