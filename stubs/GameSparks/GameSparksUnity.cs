@@ -1,5 +1,5 @@
 // Stand-in for the GameSparks server and SDK (Unity glue): the GameSparksUnity object. Once started, GameSparks is
-// available; each frame it delivers the answers of the requests sent on earlier frames, as from the network.
+// available; each frame it delivers the answers of the requests sent on earlier frames, after the network's round trip.
 using GameSparks.Core;
 using GameSparks.StandIn;
 using UnityEngine;

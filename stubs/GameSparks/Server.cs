@@ -1,5 +1,6 @@
 // Stand-in for the GameSparks server and SDK: the server's side, in process. Not part of the SDK (namespace
-// GameSparks.StandIn). It keeps the requests sent and answers each one on a later frame (GameSparksUnity.Update) from a
+// GameSparks.StandIn). It keeps the requests sent and answers each one on a later frame, after the network's round trip
+// (Latency, simulated time; GameSparksUnity.Update), from a
 // JSON data file: GameSparks/Events/<eventKey>.json for a LogEventRequest, GameSparks/Requests/<RequestType>.json for
 // the others (beside the program, copied from stubs/GameSparks/). A file holds the response: its "scriptData" and
 // fields, or an "error". A string value "$Name" repeats the request's attribute Name; an object {"$Name": {value: answer}}
@@ -20,8 +21,12 @@ namespace GameSparks.StandIn
 			public GSRequestData Request;
 			public string Name;
 			public int Frame;
+			public float SentAt;
 			public Action<GSData> Answer;
 		}
+
+		/// <summary>The network's round trip: an answer arrives this long (unscaled simulated time) after its request.</summary>
+		public const float Latency = 0.2f;
 
 		static readonly List<Pending> pending = new List<Pending>();
 		static readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -49,15 +54,16 @@ namespace GameSparks.StandIn
 		{
 			GSRequestData sent = new GSRequestData(GSJson.Parse(request.JSON) as IDictionary<string, object>);
 			Requests.Add(sent);
-			pending.Add(new Pending { Request = sent, Name = NameOf(sent), Frame = Time.frameCount, Answer = answer });
+			pending.Add(new Pending { Request = sent, Name = NameOf(sent), Frame = Time.frameCount, SentAt = Time.unscaledTime, Answer = answer });
 		}
 
-		/// <summary>Answers the requests sent before this frame (called by GameSparksUnity.Update).</summary>
+		/// <summary>Answers the requests sent before this frame and at least Latency ago (called by GameSparksUnity.Update).</summary>
 		internal static void Deliver()
 		{
 			int frame = Time.frameCount;
+			float now = Time.unscaledTime;
 			Pending next;
-			while ((next = pending.Find(item => item.Frame < frame)) != null)
+			while ((next = pending.Find(item => item.Frame < frame && now - item.SentAt >= Latency - 1e-4f)) != null)
 			{
 				pending.Remove(next);
 				next.Answer(Answer(next.Name, next.Request));

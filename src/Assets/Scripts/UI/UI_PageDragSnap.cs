@@ -110,6 +110,7 @@ namespace Crashers
         public UI_SinglePage AddPage(GameObject pageObject)
         {
             pageObject.transform.SetParent(Content, false);
+            pageObject.SetActive(pages.Count == currentPage);
             UI_SinglePage page = pageObject.GetComponent<UI_SinglePage>();
             page.Init();
             pages.Add(page);

@@ -31,6 +31,7 @@ namespace Crashers
 		[Inject] private IUnlockSystem<UnlockId> UnlockSystem;
 		[Inject] private IPopupSystem PopupSystem;
 		[Inject] private IGameStateMachine<GameStateId> GSM;
+		[Inject] private IGameStateMachine<MenuStateId> MenuGSM;
 
 		public HappyButton BackButton;
 		public HappyButton HealthButton;
@@ -114,6 +115,16 @@ namespace Crashers
 		public void ShowOptionsMenu()
 		{
 			PopupSystem.ShowPopup("Options", GameStateId.Menu);
+		}
+
+		// The cash and gold buttons lead to the shop's gold; in the shop they turn to its gold page.
+		public void GoToShop()
+		{
+			UserAccount.ShopCategoryToJumpTo = ShopCategories.Gold;
+			if (MenuGSM.CurrentStateId == MenuStateId.Shop)
+				MessageHub.Publish(new ShopTopCurrencyIconPressedMessage(this));
+			else
+				MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true));
 		}
 
 		public void ShowDevUI()

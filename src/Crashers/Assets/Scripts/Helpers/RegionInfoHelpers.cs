@@ -17,6 +17,7 @@ namespace Crashers
 				
 				foreach( CultureInfo culture in cultures )
 				{
+					if ( culture.LCID == 0x1000 ) continue; // a culture without an LCID of its own (.NET's ICU cultures)
 					RegionInfo region = new RegionInfo ( culture.LCID );
 					string rCode = region.CurrencySymbol;
 					string iSOrCode = region.ISOCurrencySymbol;
