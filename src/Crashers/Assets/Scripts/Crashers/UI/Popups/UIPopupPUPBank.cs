@@ -25,8 +25,6 @@ namespace Crashers
         public IUnlockSystem<UnlockId> UnlockSystem;
         [Inject]
         private IAudioController AudioController;
-        [Inject]
-        private Happy.Messages.IHappyMessengerHub MessageHub;
 
         private List<UI_PUP_Bank_Element> bankElement = new List<UI_PUP_Bank_Element>();
         private Dictionary<string, int> powerupLevelMapper = new Dictionary<string, int>();
@@ -82,7 +80,7 @@ namespace Crashers
                 //save changes
                 if (anyModification)
                 {
-                    MessageHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
+                    MessengerHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
                 }
 
                 Close();
@@ -93,7 +91,7 @@ namespace Crashers
                 {
                     if (anyModification)
                     {
-                        MessageHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
+                        MessengerHub.Publish(new SetEquipPowerMsg(this, UserAccount.EquippedPowerups));
                     }
 
                     Close();
