@@ -423,7 +423,7 @@ namespace Crashers
         [FractionFunction]
         public void GoToHideout()
         {
-            MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Hideout, false));
+            MessageHub.Publish(new GotoGSMState<HideoutStateId>(this, HideoutStateId.Overview, false));
         }
             
         public void Update()

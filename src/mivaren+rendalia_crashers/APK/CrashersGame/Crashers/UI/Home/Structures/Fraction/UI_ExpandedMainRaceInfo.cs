@@ -1,23 +1,39 @@
 using UnityEngine;
 using Zenject;
 using Happy.Localization;
+using Happy.Messages;
 using Happy.UI;
 
 namespace Crashers
 {
     /// <summary>
     /// The expanded info of a main (campaign) race on the zone map (opened by UI_RaceInfoPanel): the player's current
-    /// car against the selected race's opponent, each with its impact force (the player's with the equipped power-ups).
+    /// car against the selected race's opponent, each with its impact force (the player's with the equipped power-ups);
+    /// another car chosen meanwhile is shown at once.
     /// </summary>
     public class UI_ExpandedMainRaceInfo : MonoBehaviour
     {
         [Inject] UserAccount UserAccount;
         [Inject] Crashers.PowerUps.PowerUpFactory PowerUpFactory;
+        [Inject] IHappyMessengerHub MessageHub;
+
+        private HappyMessageSubscriptionToken SelectCarSuccessToken;
 
         public LocalizedText TxtPlayerCarName;
         public HappyText TxtPlayerImpactForce;
         public LocalizedText TxtOpponentCarName;
         public HappyText TxtOpponentImpactForce;
+
+        [PostInject]
+        void ConnectEvents()
+        {
+            SelectCarSuccessToken = MessageHub.Subscribe<SelectCarMsg.Success>(msg => Initialize());
+        }
+
+        void OnDestroy()
+        {
+            MessageHub.Unsubscribe<SelectCarMsg.Success>(SelectCarSuccessToken);
+        }
 
         public void Initialize()
         {
