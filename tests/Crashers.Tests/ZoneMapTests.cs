@@ -1,0 +1,160 @@
+using System.IO;
+using System.Linq;
+using Crashers.GameStates;
+using Crashers.GameStates.Menu;
+using GameSparks.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	// The zone map: from the hideout to the zones and their race locations (the GetZonesData answer), a location's race
+	// info, the car chosen for it, and the race, selected on the server, that starts.
+	public class ZoneMapTests
+	{
+		// A returning player past the hideout's tutorials, with two lightweight cars (the Hawk selected, the Eagle),
+		// taps Race in the hideout and is on the zone map, ready to choose.
+		static DiContainer BootToZoneMap()
+		{
+			DiContainer container = PopupTests.BootToHideout(details => details
+				.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\"]")
+				.Replace("\"OwnedCars\": {", "\"OwnedCars\": {\"Eagle\": {\"CarId\": \"Eagle\", \"InstalledUpgrades\": {}, \"UnlockedItems\": [], \"IsNew\": false}, "));
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Ready(container), 30f));
+			return container;
+		}
+
+		static bool Ready(DiContainer container)
+		{
+			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
+			return zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect && !zoneMap.IsInTransition
+				&& GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable;
+		}
+
+		// What one canvas shows.
+		static string Screen(string canvas)
+		{
+			string screen = Phone.Screen();
+			int start = screen.IndexOf("== " + canvas + " ==\n");
+			if (start < 0)
+				return "";
+			int end = screen.IndexOf("== ", start + canvas.Length + 6);
+			return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
+		}
+
+		// Closes the popup over the zone map, which takes the touches again.
+		static void ClosePopup(string button)
+		{
+			Assert.True(Phone.Tap(button));
+			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_") && GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 5f));
+		}
+
+		[Fact]
+		public void FromTheHideoutThePlayerOpensARaceLocationSeesItsRaceChoosesACarAndReachesThatRaceSelectedOnTheServer()
+		{
+			DiContainer container = BootToZoneMap();
+			UserAccount account = container.Resolve<UserAccount>();
+
+			// the zones and their race locations as the zones data has them: the player's lightweight district open
+			Assert.Single(Server.Sent("GetZonesData"));
+			string map = Screen("UI_ZoneMap");
+			Assert.Contains("\"Lightweight district\"\n  [ButtonRight] \">\"\n  \"0%\"\n  [MainLocation] \"Campaign\"\n  [GrindLocation] \"Grinder\"\n"
+				+ "  [MultiplayerLocation] \"Arena\"\n  [Garage] \"Garage\"\n  \"Middleweight district\"\n  [ButtonLeft] \"<\"\n  [ButtonRight] \">\"\n  \"0%\"\n  \"Locked\"\n", map);
+			Assert.Contains("[RaceButton] \"Race\" (not interactable)", map);
+
+			// a race location: its race, the campaign's first, with the opponent, the reward and the health it costs
+			Assert.True(Phone.Tap("Light/MainLocation"));
+			Player.Run(0.5f);
+			Assert.Equal("Light_Main1", account.SelectedRaceData.RaceId);
+			Assert.Contains("== UI_ZoneMap_ZoneSelect ==\n  \"Hawk\"\n  \"A local show-off in a borrowed Hawk.\"\n  \"Easy\"\n  \"IF:1200\"\n"
+				+ "  \"Reward\"\n  \"150\"\n  \"Health cost\"\n  \"10\"\n", Phone.Screen());
+			Assert.Contains("[RaceButton] \"Race\"\n", Screen("UI_ZoneMap"));
+
+			// the car: the popup's garage of the zone's weight class; the Eagle chosen on the server
+			Assert.True(Phone.Tap("ChooseCarButton"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[Slot0]"), 5f));
+			Assert.Contains("\"Lightweight\"\n  [Slot0] \"Eagle\"\n  [Slot1] \"Hawk\" \"Selected\"\n  [Slot2] \"Buy a car\"\n  [Slot3] (not interactable)\n",
+				Screen("UI_Popup_ZoneMapCarSelect"));
+			Assert.True(Phone.Tap("Slot0"));
+			Assert.True(Player.RunUntil(() => account.CurrentCarId == "Eagle", 5f));
+			Assert.Equal("Eagle", Server.Sent("SelectCar").Single().GetString("CarId"));
+			Assert.Contains("[Slot0] \"Eagle\" \"Selected\"\n  [Slot1] \"Hawk\"\n", Screen("UI_Popup_ZoneMapCarSelect"));
+			ClosePopup("Outside");
+			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
+
+			// the race: selected on the server with the car, the health it costs taken, the versus screen, the race
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Screen("UI_Versus").Contains("[ContinueButton] \"Continue\"\n"), 30f));
+			GameSparks.Core.GSData selectRace = Server.Sent("SelectRace").Single();
+			Assert.Equal(new[] { "Light_Main1", "MainLocation", "Light", "Eagle", "Light" },
+				new[] { "RaceId", "LocationId", "ZoneId", "CarId", "WeightClass" }.Select(selectRace.GetString));
+			Assert.True(Phone.Tap("ContinueButton"));
+			IGameStateMachine<GameStateId> game = container.Resolve<IGameStateMachine<GameStateId>>();
+			Assert.True(Player.RunUntil(() => game.CurrentStateId == GameStateId.Race && !game.IsInTransition, 30f));
+			Assert.Equal("Light_Main1", account.SelectedRaceData.RaceId);
+			Assert.Equal("Eagle", account.CurrentCar.CarId);
+		}
+
+		[Fact]
+		public void ALockedLocationOrZoneShowsTheGamesPopupWhyAndSelectsNoRace()
+		{
+			DiContainer container = BootToZoneMap();
+			UserAccount account = container.Resolve<UserAccount>();
+			IGameStateMachine<MenuStateId> menu = container.Resolve<IGameStateMachine<MenuStateId>>();
+
+			// locations locked until their unlock
+			Assert.True(Phone.Tap("Light/GrindLocation"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("UI_Popup_1ButtonText"), 5f));
+			Assert.Contains("== UI_Popup_1ButtonText ==\n  \"Not yet\"\n  \"Win more races in this district to open the grinder.\"\n  [Button0] \"OK\"\n", Phone.Screen());
+			ClosePopup("Button0");
+			Assert.True(Phone.Tap("Light/MultiplayerLocation"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("UI_Popup_1ButtonText"), 5f));
+			Assert.Contains("\"Win more races in this district to open the arena.\"", Phone.Screen());
+			ClosePopup("Button0");
+			Assert.Null(account.SelectedRaceData);
+			Assert.Equal(MenuStateId.ZoneMap, menu.CurrentStateId);
+
+			// a zone for which the player has no car
+			Assert.True(Phone.Tap("Indicators/Middle"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("UI_Popup_2ButtonText"), 5f));
+			Assert.Contains("== UI_Popup_2ButtonText ==\n  \"Middleweight zone\"\n  \"You need a middleweight car to race here.\"\n  [Button0] \"Car dealer\"\n  [Button1] \"Nah\"\n",
+				Phone.Screen());
+			ClosePopup("Button1");
+			Assert.Equal("Middle", account.CurrentZoneId);
+			Assert.Equal(WeightClass.Light, account.CurrentlySelectedWeightClass);
+			Assert.Contains("[RaceButton] \"Race\" (not interactable)", Screen("UI_ZoneMap"));
+			Assert.Empty(Server.Sent("SelectRace"));
+		}
+
+		[Fact]
+		public void TheServersRefusalsLeadBackToTheHideoutWithoutZonesAndStartNoRaceItDidNotSelect()
+		{
+			// the zones data refused (and refused again): back to the hideout
+			DiContainer container = PopupTests.BootToHideout(details => details.Replace("\"Unlocks\": [\"PlayerNameSet\"]",
+				"\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\"]"));
+			Server.SetAnswer("GetZonesData", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}");
+			Assert.True(Phone.Tap("RaceButton"));
+			IGameStateMachine<HideoutStateId> hideout = container.Resolve<IGameStateMachine<HideoutStateId>>();
+			Assert.True(Player.RunUntil(() => Server.Sent("GetZonesData").Count == 2 && hideout.CurrentStateId == HideoutStateId.Overview
+				&& !hideout.IsInTransition && Phone.Screen().Contains("== UI_Hideout_Overview =="), 30f));
+			Assert.Null(GameObject.Find("UI_ZoneMap"));
+
+			// the zones data given, the race refused: no race starts
+			Server.SetAnswer("GetZonesData", File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "GetZonesData.json")));
+			Server.SetAnswer("SelectRace", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}");
+			Assert.True(Player.RunUntil(() => GameObject.Find("RaceButton")?.GetComponent<UnityEngine.UI.Button>().IsInteractable() == true, 10f));
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Ready(container), 30f));
+			Assert.True(Phone.Tap("Light/MainLocation"));
+			Player.Run(0.5f);
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Server.Sent("SelectRace").Count == 1, 5f));
+			Player.Run(10f);
+			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
+			Assert.DoesNotContain("UI_Versus", Phone.Screen());
+			Assert.Contains("\"100/100\"", Screen("UI_Topbar"));
+		}
+	}
+}
