@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
 using Crashers.GameStates;
-using Crashers.GameStates.Messages;
 using Happy.Messages;
 using Happy.Lives.Messages;
 using Happy.Packages.Messages;

@@ -1,4 +1,3 @@
-using Automation.UI;
 using UnityEngine;
 
 namespace Crashers
