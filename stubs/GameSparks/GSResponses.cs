@@ -55,6 +55,10 @@ namespace GameSparks.Api.Responses
 
 			public string GooglePlayProductId { get { return GetString("googlePlayProductId"); } }
 
+			public string IosAppStoreProductId { get { return GetString("iosAppStoreProductId"); } }
+
+			public string Description { get { return GetString("description"); } }
+
 			public long? Currency1Cost { get { return GetLong("currency1Cost"); } }
 		}
 	}
