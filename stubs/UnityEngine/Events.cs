@@ -1,7 +1,9 @@
 // Stand-in for Unity (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners and the
 // persistent listeners a view declares (the editor's wiring of a button to a method of a component), e.g.
 // "m_OnClick": {"m_PersistentCalls": [{"m_Target": "UI_Screen:UI_Screen", "m_MethodName": "Continue"}]}: on Invoke each
-// calls its target's public method of that name, with no argument or with the event's own argument.
+// calls its target's public method of that name, with no argument or with the event's own argument; or, as the editor
+// sets a static argument, with "m_Mode" (2 Object, 3 Int, 4 Float, 5 String, 6 Bool) and that argument in "m_Arguments",
+// e.g. {"m_Target": "UI_Dev:UI_Dev", "m_MethodName": "ShowTab", "m_Mode": 3, "m_Arguments": {"m_IntArgument": 1}}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,9 +20,14 @@ namespace UnityEngine.Events
 	{
 		[SerializeField] Object m_Target;
 		[SerializeField] string m_MethodName;
+		[SerializeField] int m_Mode;
+		[SerializeField] ArgumentCache m_Arguments = new ArgumentCache();
 
 		internal void Invoke(object[] args)
 		{
+			object fixedArgument = m_Arguments.Get(m_Mode);
+			if (m_Mode == 1) args = new object[0];
+			else if (fixedArgument != null || m_Mode == 2) args = new[] { fixedArgument };
 			if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
 			MethodInfo method = m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 				.Where(m => m.Name == m_MethodName && m.GetParameters().Length <= args.Length)
@@ -32,6 +39,30 @@ namespace UnityEngine.Events
 			}
 			try { method.Invoke(m_Target, args.Take(method.GetParameters().Length).ToArray()); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
+		}
+	}
+
+	// The static argument of a persistent call, by the call's mode.
+	[Serializable]
+	class ArgumentCache
+	{
+		[SerializeField] Object m_ObjectArgument;
+		[SerializeField] int m_IntArgument;
+		[SerializeField] float m_FloatArgument;
+		[SerializeField] string m_StringArgument;
+		[SerializeField] bool m_BoolArgument;
+
+		internal object Get(int mode)
+		{
+			switch (mode)
+			{
+				case 2: return m_ObjectArgument;
+				case 3: return m_IntArgument;
+				case 4: return m_FloatArgument;
+				case 5: return m_StringArgument ?? "";
+				case 6: return m_BoolArgument;
+				default: return null;
+			}
 		}
 	}
 

@@ -72,6 +72,7 @@ namespace Crashers.UI
 		public void CloseDevUI()
 		{
 			Close();
+			GSM.PopState();
 		}		
 	}
 }

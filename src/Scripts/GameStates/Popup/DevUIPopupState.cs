@@ -50,7 +50,7 @@ namespace Crashers.GameStates
 
 		public virtual Foundation.Task Enter(GameStateId oldStateId)
 		{
-			return Foundation.Task.EmptyTask;
+			return UISystem.ShowAndPrepareUIForState(LOADER_ID);
 		}
 
 		public virtual void Pause()

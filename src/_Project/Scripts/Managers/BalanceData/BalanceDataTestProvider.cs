@@ -67,7 +67,7 @@ namespace Crashers
 
 		public Dictionary<string, FunnelData> MetricsFunnelData { get; set; }
 		public CampaignData CampaignData { get; set; }
-		public PlayerHealthBalanceData PlayerHealthBalanceData { get { return _playerHealthBalanceData; } set { } }
+		public PlayerHealthBalanceData PlayerHealthBalanceData { get { return _playerHealthBalanceData; } set { _playerHealthBalanceData = value; } }
 		public GearShiftBalanceData GearShiftBalanceData { get { return _gearShiftBalanceData; } set { } }
 		public Dictionary<string, CarBaseValues> CarBaseValues { get { return _carBaseValues; } set { } }
 		public Dictionary<string, Dictionary<CarUpgrade.SlotType, List<CarUpgrade>>> CarUpgrades { get { return _carUpgrades; } set { } }
@@ -76,7 +76,7 @@ namespace Crashers
 		public Dictionary<string, SponsorBalanceData> Sponsors { get { return _sponsors; } set { } }
 		public Dictionary<string, RaceData> RaceBalanceData { get { return _raceBalanceData; } set { } }
 		public SteamLauncherBalanceData SteamLauncherBalanceData { get { return _steamLauncherBalanceData; } set { } }
-		public PlayerExperienceBalanceData PlayerExperienceBalanceData { get { return _playerExperienceBalanceData; } set { } }
+		public PlayerExperienceBalanceData PlayerExperienceBalanceData { get { return _playerExperienceBalanceData; } set { _playerExperienceBalanceData = value; } }
 		public InteractableBalanceData InteractableBalanceData { get { return _trackInteractableBalanceData; } set { } }
 		public Dictionary<string, WeightclassBalanceData> WeightclassBalanceData { get { return _weightclassBalanceData; } set { } }
 		public Dictionary<string, ZoneBalanceData> ZoneBalanceData { get { return _zoneBalanceData; } set { } }
