@@ -48,12 +48,21 @@ namespace UnityEngine
 		public static void ForceUpdateCanvases() { }
 	}
 
+	// A change of interactable or ignoreParentGroups tells the UI behaviours below it (OnCanvasGroupChanged), as in Unity.
 	public sealed class CanvasGroup : Behaviour
 	{
+		[SerializeField] bool m_Interactable = true;
+		[SerializeField] bool m_IgnoreParentGroups;
+
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
+		public bool interactable { get { return m_Interactable; } set { if (m_Interactable != value) { m_Interactable = value; Changed(); } } }
 		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
+		public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { if (m_IgnoreParentGroups != value) { m_IgnoreParentGroups = value; Changed(); } } }
+
+		void Changed()
+		{
+			foreach (EventSystems.UIBehaviour b in GetComponentsInChildren<EventSystems.UIBehaviour>()) b.CanvasGroupChanged();
+		}
 	}
 
 	public sealed class CanvasRenderer : Component

@@ -15,6 +15,8 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 		public bool IsDestroyed() { return !this; }
+		protected virtual void OnCanvasGroupChanged() { }
+		internal void CanvasGroupChanged() { OnCanvasGroupChanged(); }
 	}
 
 	public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }

@@ -98,6 +98,7 @@ namespace UnityEngine.UI
 		}
 
 		void OnSetProperty() { if (IsActive()) DoStateTransition(currentSelectionState, false); }
+		protected override void OnCanvasGroupChanged() { OnSetProperty(); }
 
 		protected virtual void InstantClearState()
 		{

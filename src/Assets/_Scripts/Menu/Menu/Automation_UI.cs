@@ -74,7 +74,7 @@ public class Automation_UI : MonoBehaviour
 	// Adds data to the dropdown menu
 	public void SetupDropdown()
 	{
-		Dropdown dropdown_list = MenuObject.GetComponentInChildren<Dropdown>();
+		Dropdown dropdown_list = MenuObject.GetComponentInChildren<Dropdown>(true);
 		if (dropdown_list != null)
 		{
 			List<string> data = new List<string>();
@@ -96,7 +96,7 @@ public class Automation_UI : MonoBehaviour
 	// Returns value of ScriptDropdown
 	public int GetScriptDropdownValue()
 	{
-		Dropdown dropdown_list = MenuObject.GetComponentInChildren<Dropdown>();
+		Dropdown dropdown_list = MenuObject.GetComponentInChildren<Dropdown>(true);
 		if (dropdown_list == null)
 		{
 			return -1;

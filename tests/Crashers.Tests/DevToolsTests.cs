@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using Crashers.GameStates;
+using Crashers.GameStates.Menu;
+using GameSparks.StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	// The developer tools, in a developer build (Resources/Settings.json with DevUIEnabled): the dev menu and its cheats,
+	// the automation bot; and the offline balance data (the boot scene's GlobalInstaller.UseOfflineConfigValues).
+	public class DevToolsTests
+	{
+		// A copy of the program's folder (Resources or Views) for this test run, with one file's text replaced.
+		static string CopyWith(string folder, string file, string oldText, string newText)
+		{
+			string source = Path.Combine(AppContext.BaseDirectory, folder);
+			string copy = Path.Combine(Path.GetTempPath(), "crashers-devtools-" + Environment.ProcessId, folder);
+			foreach (string path in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(copy, Path.GetRelativePath(source, path));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(path, target, true);
+			}
+			string changed = Path.Combine(copy, file);
+			string text = File.ReadAllText(changed);
+			Assert.Contains(oldText, text);
+			File.WriteAllText(changed, text.Replace(oldText, newText));
+			return copy;
+		}
+
+		static DiContainer Boot(bool devBuild, bool offline = false)
+		{
+			Player.Reset();
+			Server.Reset();
+			if (devBuild) Player.ResourcesFolder = CopyWith("Resources", "Settings.json", "\"DevUIEnabled\": false", "\"DevUIEnabled\": true");
+			if (offline) Player.ViewsFolder = CopyWith("Views", "Boot.json", "\"UseOfflineConfigValues\": false", "\"UseOfflineConfigValues\": true");
+			SceneManager.LoadScene("Boot");
+			Player.Frame();
+			return GlobalCompositionRoot.Instance.Container;
+		}
+
+		static bool At<TStateId>(DiContainer container, TStateId state) where TStateId : IConvertible
+		{
+			IGameStateMachine<TStateId> gsm = container.Resolve<IGameStateMachine<TStateId>>();
+			return !gsm.IsInTransition && gsm.CurrentStateId.Equals(state);
+		}
+
+		static bool NamePrompt()
+		{
+			return GameObject.Find("PlayerNameInput")?.GetComponent<CanvasGroup>().interactable == true;
+		}
+
+		[Fact]
+		public void TheDevMenuOpensOnFourFingersAndItsCurrencyCheatChangesTheAccountAsAnswered()
+		{
+			DiContainer container = Boot(devBuild: true);
+			Assert.True(Player.RunUntil(() => At(container, GameStateId.TapToStart) && NamePrompt(), 30f));
+			Assert.True(Phone.Type("PlayerNameInputField", "Max"));
+			Assert.True(Phone.Tap("OkButton"));
+			Assert.True(Player.RunUntil(() => At(container, HideoutStateId.Overview), 30f));
+
+			Assert.True(Phone.MultiTouch(4));
+			Assert.True(Player.RunUntil(() => At(container, GameStateId.DevUIPopup) && GameObject.Find("UI_Dev") != null, 10f));
+			Assert.True(Phone.Tap("AddCurrencyButton"));
+			UserAccount account = container.Resolve<UserAccount>();
+			Assert.True(Player.RunUntil(() => account.Currency.SoftCurrency != 500, 10f));
+
+			GameSparks.Core.GSData request = Server.Sent("CheatCurrency").Single();
+			Assert.Equal("Add", request.GetString("ActionType"));
+			Assert.Contains("500000", request.GetString("Currency"));
+			Assert.Equal(500500, account.Currency.SoftCurrency);
+			Assert.Equal(5020, account.Currency.HardCurrency);
+			Assert.Contains("[CurrencyButton] \"500500\"", Phone.Screen());
+
+			Assert.True(Phone.Tap("CloseButton"));
+			Assert.True(Player.RunUntil(() => At(container, GameStateId.Menu), 10f));
+			Assert.DoesNotContain("== UI_Dev ==", Phone.Screen());
+		}
+
+		[Fact]
+		public void TheAutomationBotPlaysItsScriptToItsEndLoggingEachAction()
+		{
+			DiContainer container = Boot(devBuild: true);
+			// Four fingers while the boot waits for the bot: its menu, with the scripts of Resources/AutomationScripts.
+			Assert.True(Player.RunUntil(() => Phone.MultiTouch(4) && GameObject.Find("AutomationMenu") != null, 30f));
+			Assert.Contains("ScriptDropdown: dropdown \"NewPlayerToHideout(C)\"", Phone.Screen());
+			Assert.True(Phone.Tap("StartAutomationButton"));
+
+			UnityEngine.UI.Text log = Automation.Instance.AutomationUI.OutputText;
+			Assert.True(Player.RunUntil(() => log.text.Contains("Script finished"), 120f));
+
+			string[] lines = log.text.Split('\n');
+			Assert.Equal(new[] {
+				"Automation: Currency awarding message returned - Success",
+				"Automation: Input Screen: UI_TapToContinue Button: PlayerNameInputField",
+				"Automation: Click Screen: UI_TapToContinue Button: OkButton",
+				"Automation: Wait Screen: UI_Hideout_Overview Wait: Finished waiting" },
+				lines.Where(line => line.Contains("Currency awarding") || line.Contains(" Button: ") || line.Contains("UI_Hideout_Overview Wait: Finished")));
+			Assert.StartsWith("Automation: No actions remaining. Script finished.", lines[lines.Length - 2]);
+			UserAccount account = container.Resolve<UserAccount>();
+			Assert.Equal("AUTOMATON_1", Server.Sent("ChangePlayerName").Single().GetString("NewName"));
+			Assert.Equal(500500, account.Currency.SoftCurrency);
+			Assert.True(At(container, HideoutStateId.Overview));
+		}
+
+		[Fact]
+		public void TheOfflineModeBootsToTapToStartWithTheLocalBalanceData()
+		{
+			DiContainer container = Boot(devBuild: false, offline: true);
+			Assert.True(Player.RunUntil(() => At(container, GameStateId.TapToStart) && NamePrompt(), 30f));
+
+			IBalanceDataProvider balanceData = container.Resolve<IBalanceDataProvider>();
+			Assert.IsType<BalanceDataTestProvider>(balanceData);
+			Assert.Equal(new[] { "DummyCar" }, balanceData.CarBaseValues.Keys);
+			Assert.Equal(600, balanceData.WeightclassBalanceData["Middle"].MaxArmor);
+			Assert.Equal(100, container.Resolve<UserAccount>().PlayerHealthData.CurrentHealth);
+		}
+	}
+}
