@@ -96,17 +96,20 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => log.text.Contains("Script finished"), 120f));
 
 			string[] lines = log.text.Split('\n');
+			const string story = "Automation: Click Screen: UI_StoryOverlay Button: StoryContinue";
 			Assert.Equal(new[] {
 				"Automation: Currency awarding message returned - Success",
 				"Automation: Input Screen: UI_TapToContinue Button: PlayerNameInputField",
 				"Automation: Click Screen: UI_TapToContinue Button: OkButton",
-				"Automation: Wait Screen: UI_Hideout_Overview Wait: Finished waiting" },
-				lines.Where(line => line.Contains("Currency awarding") || line.Contains(" Button: ") || line.Contains("UI_Hideout_Overview Wait: Finished")));
+				story, story, story, story },
+				lines.Where(line => line.Contains("Currency awarding") || line.Contains(" Button: ")));
 			Assert.StartsWith("Automation: No actions remaining. Script finished.", lines[lines.Length - 2]);
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.Equal("AUTOMATON_1", Server.Sent("ChangePlayerName").Single().GetString("NewName"));
 			Assert.Equal(500500, account.Currency.SoftCurrency);
 			Assert.True(At(container, HideoutStateId.Overview));
+			Assert.True(TutorialEntry.IsTheTutorialRunning("HideoutFirst"));
+			Assert.Contains("\"Here she is. Take her out and show the boss what you can do.\"", Phone.Screen());
 		}
 
 		[Fact]
