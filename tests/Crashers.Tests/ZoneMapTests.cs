@@ -11,7 +11,7 @@ using Zenject;
 namespace Crashers.Tests
 {
 	// The zone map: from the hideout to the zones and their race locations (the GetZonesData answer), a location's race
-	// info, the car chosen for it, and the race, selected on the server, that starts.
+	// info, the car chosen for it, the race's story, and the race, selected on the server, that starts.
 	public class ZoneMapTests
 	{
 		// A returning player past the hideout's tutorials, with two lightweight cars (the Hawk selected, the Eagle),
@@ -84,8 +84,13 @@ namespace Crashers.Tests
 			ClosePopup("Outside");
 			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
 
-			// the race: selected on the server with the car, the health it costs taken, the versus screen, the race
+			// the race: its story first, then selected on the server with the car, the health it costs taken, the versus
+			// screen, the race
 			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("Show him he doesn't."), 5f));
+			Assert.Contains("== UI_StoryOverlay ==\n  \"Cleaver\"\n  \"That kid in the Hawk thinks he owns this block. Show him he doesn't.\"\n", Phone.Screen());
+			Assert.Empty(Server.Sent("SelectRace"));
+			Assert.True(Phone.Tap("StoryContinue"));
 			Assert.True(Player.RunUntil(() => Screen("UI_Versus").Contains("[ContinueButton] \"Continue\"\n"), 30f));
 			GameSparks.Core.GSData selectRace = Server.Sent("SelectRace").Single();
 			Assert.Equal(new[] { "Light_Main1", "MainLocation", "Light", "Eagle", "Light" },
@@ -150,6 +155,8 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("Light/MainLocation"));
 			Player.Run(0.5f);
 			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("Show him he doesn't."), 5f));
+			Assert.True(Phone.Tap("StoryContinue"));
 			Assert.True(Player.RunUntil(() => Server.Sent("SelectRace").Count == 1, 5f));
 			Player.Run(10f);
 			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
