@@ -84,8 +84,7 @@ namespace Crashers.Tests
 			ClosePopup("Outside");
 			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
 
-			// the race: its story first, then selected on the server with the car, the health it costs taken, the versus
-			// screen, the race
+			// the race: its story first, then selected on the server with the car, the versus screen, the race
 			Assert.True(Phone.Tap("RaceButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("Show him he doesn't."), 5f));
 			Assert.Contains("== UI_StoryOverlay ==\n  \"Cleaver\"\n  \"That kid in the Hawk thinks he owns this block. Show him he doesn't.\"\n", Phone.Screen());
