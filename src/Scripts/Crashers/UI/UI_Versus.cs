@@ -77,9 +77,10 @@ namespace Crashers
             get { return LocalizationService.GetLocalizedText(Opponent.CarId); }
         }
 
+        // the opponent's pilot by its localized id, as the result screen names it
         public string OpponentPilotName
         {
-            get { return Opponent.Name; }
+            get { return LocalizationService.GetLocalizedText(Opponent.PilotId); }
         }
 
         public string OpponentCarImageId
