@@ -1,4 +1,3 @@
-using Garage;
 using Happy.Audio;
 using Happy.Localization;
 using UnityEngine;
@@ -59,7 +58,7 @@ namespace Crashers.FractionReplacements
         {
             WeightclassLabel.SetTextId(UI_ZoneMap_CarSelect.SelectedWeightClass.ToString(), returnStringCheck: true);
 
-            Garage.Garage garage = UI_ZoneMap_CarSelect.Garage;
+            Garage garage = UI_ZoneMap_CarSelect.Garage;
             for( int i = 0; i < GarageSlotViews.Length && i < garage.GarageSlots.Count; i++ )
             {
                 GarageSlotViews[i].gameObject.SetActive( true );

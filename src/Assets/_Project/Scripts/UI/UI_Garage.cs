@@ -2,7 +2,6 @@ namespace Crashers
 {
 	using System.Collections.Generic;
 	using UnityEngine;
-	using DataAbstraction;
 	using Foundation;
 	using Zenject;
 	using Happy.Messages;

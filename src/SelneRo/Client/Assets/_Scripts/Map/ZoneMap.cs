@@ -134,7 +134,7 @@ namespace Crashers {
                         Debug.LogError("get_RaceCost SelectedRaceData == null and MainLocationProgress is out of range: " + SelectedZone.MainLocationProgress);
                         return 15;
                     }
-                    race = campaignLocationData.Campaign[SelectedZone.MainLocationProgress];
+                    race = campaignLocationData.Campaign[(int)SelectedZone.MainLocationProgress];
                     if(race == null)
                     {
                         Debug.LogError("get_RaceCost SelectedRaceData == null and race is null: " + race);
