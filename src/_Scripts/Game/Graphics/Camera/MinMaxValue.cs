@@ -1,8 +1,8 @@
 namespace Crashers
 {
 	/// <summary>
-	/// A balance value given from its minimum to its maximum in five steps (Values, by ValueType); _ValueType is
-	/// the step in use, which the crash setup test scene switches to try the values out.
+	/// A balance value of the crash camera given from its minimum to its maximum (five steps, see ValueType);
+	/// _ValueType is the step a test scene looks at.
 	/// </summary>
 	[System.Serializable]
 	public class MinMaxValue
@@ -18,21 +18,24 @@ namespace Crashers
 
 		public static ValueType _ValueType = ValueType.Medium;
 
-		public float[] Values;
-
-		public MinMaxValue()
-		{
-			Values = new float[5];
-		}
+		public float Min;
+		public float Low;
+		public float Medium;
+		public float High;
+		public float Max;
 
 		public MinMaxValue(float min, float low, float medium, float high, float max)
 		{
-			Values = new float[] { min, low, medium, high, max };
+			Min = min;
+			Low = low;
+			Medium = medium;
+			High = high;
+			Max = max;
 		}
 
 		public static MinMaxValue GetEmpty()
 		{
-			return new MinMaxValue();
+			return new MinMaxValue(0f, 0f, 0f, 0f, 0f);
 		}
 	}
 }
