@@ -111,7 +111,7 @@ namespace Crashers.UI.DarkWeb {
 			popupInfo.TitleId = "UI_DWeb_Powerup_Already_Active_Title";
 			popupInfo.MessageId = "UI_Dweb_Sponsor_Already_Active_Desc";
 
-			SingleSponsorInfo activeSponsor = this.UserAccount.GetActivePowerItemInCategory(ShopCategories.Criticism);
+			IPowerItemInfo activeSponsor = this.UserAccount.GetActivePowerItemInCategory((int)ShopCategories.Criticism);
 			string activeSponsorName = activeSponsor.LocalizedTitleId;
 
 			string localizedName = LocalizationService.GetLocalizedText(activeSponsorName);

@@ -7,5 +7,7 @@ namespace Crashers
 		Powerups = 2,
 		Sponsors = 3,
 		WeekendDeal = 4,
+		// The power item category of the sponsors (IPowerItemInfo.Category), as the dark web's and the shop's sponsor pages ask for it.
+		Criticism = -1,
 	}
 }

@@ -7,23 +7,19 @@ using Zenject;
 namespace Crashers
 {
 	/// <summary>
-	/// One slot of a garage (UI_Garage, UI_ZoneMap_CarSelect): a car of the player, the selected car,
-	/// a free place to buy a car, or a slot not used. A click hands the slot to the screen.
+	/// One slot of a garage (UI_Garage, UI_ZoneMap_CarSelect): an owned car, the selected car, a free place to buy a
+	/// car or an empty slot. A click on a slot that is not empty hands the slot to the screen's view.
 	/// </summary>
 	public class UI_GarageSlot : MonoBehaviour
 	{
-		private const string CAR_IMAGE_POSTFIX = "_S";
+		private const string BUY_CAR_TEXT_ID = "UI_GarageSlot_BuyCar";
 
 		[Inject]
 		private UserAccount UserAccount;
 
 		public HappyButton Button;
-		public HappySpriteSelector CarImage;
-		public LocalizedText CarName;
-		public GameObject CarPanel;
+		public LocalizedText TxtLabel;
 		public GameObject SelectedMarker;
-		public GameObject PurchasePanel;
-		public GameObject NotUsedPanel;
 		public GameObject LowHealthWarning;
 
 		public event Action<Garage.Slot> OnGarageSlotClicked = slot => { };
@@ -32,12 +28,13 @@ namespace Crashers
 
 		private void Awake()
 		{
-			Button.onClick.AddListener(Click);
+			Button.onClick.AddListener(HandleClick);
+			TxtLabel.DefaultText = string.Empty;
 		}
 
 		private void OnDestroy()
 		{
-			Button.onClick.RemoveListener(Click);
+			Button.onClick.RemoveListener(HandleClick);
 		}
 
 		public void UpdateView(Garage.Slot slot)
@@ -46,29 +43,23 @@ namespace Crashers
 		}
 
 		/// <summary>
-		/// Shows the slot; a car slot warns when the player's car health is below the health the race needs.
+		/// Shows the slot; a car's slot warns when the player's health is below the health the race needs.
 		/// </summary>
 		public void UpdateView(Garage.Slot slot, int requiredCarHealth)
 		{
 			Slot = slot;
-
 			bool hasCar = slot.State == Garage.Slot.EState.Used || slot.State == Garage.Slot.EState.Selected;
-			CarPanel.SetActive(hasCar);
-			SelectedMarker.SetActive(slot.State == Garage.Slot.EState.Selected);
-			PurchasePanel.SetActive(slot.State == Garage.Slot.EState.PurchasePossible);
-			NotUsedPanel.SetActive(slot.State == Garage.Slot.EState.NotUsed);
+
+			TxtLabel.SetTextId(hasCar ? slot.Car.CarId : slot.State == Garage.Slot.EState.PurchasePossible ? BUY_CAR_TEXT_ID : string.Empty);
 			Button.interactable = slot.State != Garage.Slot.EState.NotUsed;
-
-			if (hasCar)
+			SelectedMarker.SetActive(slot.State == Garage.Slot.EState.Selected);
+			if (LowHealthWarning != null)
 			{
-				CarImage.SetInstant(slot.Car.AssetId + CAR_IMAGE_POSTFIX);
-				CarName.TextID = slot.Car.CarId;
+				LowHealthWarning.SetActive(hasCar && UserAccount.PlayerHealth.UpdatedCurrentHealth < requiredCarHealth);
 			}
-
-			LowHealthWarning.SetActive(hasCar && requiredCarHealth > 0 && UserAccount.PlayerHealth.UpdatedCurrentHealth < requiredCarHealth);
 		}
 
-		private void Click()
+		private void HandleClick()
 		{
 			if (Slot != null)
 			{
