@@ -597,6 +597,34 @@ namespace Crashers
             }
         }
 
+        /// <summary>
+        /// Repairs the car to full health with materials (the instant repair button): MaterialCosts of the repair material.
+        /// </summary>
+        public void BuyInstantRepair()
+        {
+            if (Locked || !CanBuyInstantRepair)
+            {
+                return;
+            }
+
+            if (!HasEnoughMaterials)
+            {
+                AudioController.Play(AudioItems.UI_Invalid);
+                return;
+            }
+
+            AudioController.Play(AudioItems.UI_Claim_Material);
+            HPBeforeBuy = CurrentPlayerUpdatedHealth;
+            LoadingIndicator.SetActive(true);
+            InstantRepairMsg msg = new InstantRepairMsg(this, UserAccount.CurrentCar);
+            Locked = true; TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<InstantRepairMsg,
+                                                   InstantRepairMsg.Success,
+                                                   InstantRepairMsg.Failure>(msg,
+                                                   (response) => { HandleBuyStandardRepairSuccess(); LoadingIndicator.SetActive(false); },
+                                                   (response) => { HandleBuyStandardRepairFailure(); LoadingIndicator.SetActive(false); }
+                ));
+        }
+
         private void HandleBuyStandardRepairSuccess(float speedModifier = 1)
         {
             AudioController.Play(AudioItems.UI_Overcharge);
