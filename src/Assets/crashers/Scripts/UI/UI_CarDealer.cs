@@ -42,13 +42,6 @@ namespace Crashers
         // The car the player has to buy before the one chosen (null: none).
         public string prevCarName { get; set; }
 
-        // Whether the dealer shows the light weight class (the dealer's reminder tutorial runs there only).
-        [FractionFunction]
-        public bool isLightweightClass()
-        {
-            return UserAccount.SelectedCarDealerWeightclass == WeightClass.Light;
-        }
-
         private HappyMessageSubscriptionToken ListToken, ListFailedToken, BuyToken, BuyFailedToken, PreSelectToken;
 
         public override void Show()
