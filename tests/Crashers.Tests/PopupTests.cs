@@ -15,11 +15,12 @@ namespace Crashers.Tests
 	public class PopupTests
 	{
 		// A returning player (named, past the first install's tutorial) taps Tap to Start and is in the hideout; a test
-		// may change the player's account further.
-		internal static DiContainer BootToHideout(System.Func<string, string> account = null)
+		// may change the player's account further, and set up the device (e.g. its PlayerPrefs) before the game starts.
+		internal static DiContainer BootToHideout(System.Func<string, string> account = null, System.Action device = null)
 		{
 			Player.Reset();
 			Server.Reset();
+			device?.Invoke();
 			string details = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Requests",
 				"AccountDetailsRequest.json")).Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"]");
 			Server.SetAnswer("AccountDetailsRequest", account != null ? account(details) : details);

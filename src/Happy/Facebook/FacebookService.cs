@@ -80,6 +80,7 @@ namespace Happy.Facebook
 				}
 				else if (result.Cancelled || !FB.IsLoggedIn)
 				{
+					Feedback.Log(LOG_TAG, "Login cancelled");
 					onError("Login cancelled");
 				}
 				else
