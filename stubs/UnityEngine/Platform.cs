@@ -1,6 +1,7 @@
 // Stand-in for Unity (UnityEngine, UnityEngine.SocialPlatforms, UnityEngine.Profiling): the phone's platform
 // services, none there. WWW reads local files only (no network: other URLs answer an error); asset bundles are
-// empty; Java calls do nothing; the social platform's local user is not signed in; the profiler namespace is empty.
+// empty; Java calls do nothing (the Java objects they answer do nothing either); the social platform's local user is
+// not signed in; the profiler namespace is empty.
 using System;
 using System.IO;
 using UnityEngine.SocialPlatforms;
@@ -76,12 +77,18 @@ namespace UnityEngine
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		public T Call<T>(string methodName, params object[] args) { return Nothing<T>(); }
 		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T Get<T>(string fieldName) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T CallStatic<T>(string methodName, params object[] args) { return Nothing<T>(); }
+		public T Get<T>(string fieldName) { return Nothing<T>(); }
+		public T GetStatic<T>(string fieldName) { return Nothing<T>(); }
 		public void Dispose() { }
+
+		// What a Java call answers: a Java object that does nothing in turn, or the type's default value.
+		static T Nothing<T>()
+		{
+			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("java.lang.Object") : default(T);
+		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

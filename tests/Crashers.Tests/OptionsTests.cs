@@ -157,5 +157,169 @@ namespace Crashers.Tests
 			Assert.Contains("[MusicButton] \"Off\"\n  \"Sound effects\"\n  [SoundEffectsButton] \"On\"\n  \"Notifications\"\n  [NotificationsButton] \"Off\"\n",
 				Canvas("UI_Popup_Options"));
 		}
+
+		[Fact]
+		public void APlayerWithFacebookConnectsFromTheOptionsTakesTheFacebookNameAndDisconnectsAgain()
+		{
+			DiContainer container = BootToHideout();
+			UserAccount account = container.Resolve<UserAccount>();
+			// the player has logged in to Facebook on this phone before (the SDK then logs in again without asking)
+			Facebook.Unity.FB.StandIn.LogIn("4711", "Maxine", "Maxine Crash");
+			Facebook.Unity.FB.LogOut();
+			OpenOptions();
+
+			Assert.True(Phone.Tap("FacebookButton"));
+			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_Options").Contains("[FacebookButton] \"Disconnect\"") && Interactable("UI_Popup_Options")
+				&& account.PlayerName == "Maxine", 10f));
+			GameSparks.Core.GSData connect = Server.Sent("FacebookConnectRequest").Single();
+			Assert.Equal(Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, connect.GetString("accessToken"));
+			Assert.True(connect.GetBoolean("errorOnSwitch"));
+			Assert.Equal("Maxine", Server.Sent("ChangePlayerName").Single().GetString("NewName"));
+			Assert.Equal(2, Server.Sent("AccountDetailsRequest").Count);
+
+			Assert.True(Phone.Tap("FacebookButton"));
+			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_Options").Contains("[FacebookButton] \"Connect\"") && Interactable("UI_Popup_Options"), 10f));
+			Assert.False(Facebook.Unity.FB.IsLoggedIn);
+			Assert.Equal("FB", Server.Sent("SocialDisconnectRequest").Single().GetString("systemId"));
+			Assert.Equal(2, Server.Sent("DeviceAuthenticationRequest").Count);
+			Assert.Equal(4, Server.Sent("AccountDetailsRequest").Count);
+		}
+
+		// The player's Facebook account belongs to another player's game: the connect from the options shows the mismatch
+		// popup with both accounts' currencies.
+		static DiContainer ShowAccountMismatch()
+		{
+			DiContainer container = BootToHideout();
+			Server.SetAnswer("FacebookConnectRequest", "{\"$errorOnSwitch\": {"
+				+ "\"True\": {\"error\": {\"accessToken\": \"ACCOUNT_ALREADY_LINKED\"}, \"switchSummary\": {\"id\": \"5c1e2a7f0b3d4e0017a9c002\", \"displayName\": \"Maxine\"}},"
+				+ "\"\": {\"userId\": \"5c1e2a7f0b3d4e0017a9c002\", \"newPlayer\": false}}}");
+			Server.SetAnswer("OtherAccountDetails", "{\"scriptData\": {\"SoftCurrency\": 7000, \"HardCurrency\": 90}}");
+			Facebook.Unity.FB.StandIn.LogIn("4711", "Maxine", "Maxine Crash");
+			Facebook.Unity.FB.LogOut();
+			OpenOptions();
+			Assert.True(Phone.Tap("FacebookButton"));
+			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_AccountMismatch"), 10f));
+			Assert.Equal("5c1e2a7f0b3d4e0017a9c002", Server.Sent("OtherAccountDetails").Single().GetString("playerID"));
+			Assert.Equal("== UI_Popup_AccountMismatch ==\n  \"Another account\"\n  \"This Facebook account already has a game. Which one do you keep?\"\n"
+				+ "  \"This device\"\n  \"500\"\n  \"20\"\n  \"Facebook\"\n  \"7000\"\n  \"90\"\n"
+				+ "  [KeepLocalButton] \"Keep this one\"\n  [KeepFacebookButton] \"Switch to Facebook's\"\n", Canvas("UI_Popup_AccountMismatch"));
+			return container;
+		}
+
+		[Fact]
+		public void OnAnAccountMismatchThePlayerKeepsThisDevicesAccountAndFacebookIsLoggedOut()
+		{
+			DiContainer container = ShowAccountMismatch();
+
+			Assert.True(Phone.Tap("KeepLocalButton"));
+			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_AccountMismatch") == "" && Interactable("UI_Popup_Options"), 10f));
+			Assert.False(Facebook.Unity.FB.IsLoggedIn);
+			Assert.Single(Server.Sent("FacebookConnectRequest"));
+			Assert.Equal(500, container.Resolve<UserAccount>().Currency.SoftCurrency);
+			Assert.Contains("[FacebookButton] \"Connect\"", Canvas("UI_Popup_Options"));
+		}
+
+		[Fact]
+		public void OnAnAccountMismatchThePlayerSwitchesToTheFacebookAccountsGame()
+		{
+			DiContainer container = ShowAccountMismatch();
+			Server.SetAnswer("AccountDetailsRequest", System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Requests",
+				"AccountDetailsRequest.json")).Replace("\"SoftCurrency\": 500, \"HardCurrency\": 20", "\"SoftCurrency\": 7000, \"HardCurrency\": 90"));
+
+			Assert.True(Phone.Tap("KeepFacebookButton"));
+			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_AccountMismatch") == "" && Interactable("UI_Popup_Options"), 10f));
+			Assert.Null(Server.Sent("FacebookConnectRequest")[1].GetBoolean("errorOnSwitch"));
+			Assert.True(Facebook.Unity.FB.IsLoggedIn);
+			Assert.Equal(7000, container.Resolve<UserAccount>().Currency.SoftCurrency);
+			Assert.Contains("[FacebookButton] \"Disconnect\"", Canvas("UI_Popup_Options"));
+			Assert.Contains("[GoldButton] \"90\"", Canvas("UI_Topbar"));
+		}
+
+		// A player with this progress in the lightweight district's campaign and a level to claim closes the level-up popup.
+		static DiContainer BootToLevelUp(int lightProgress)
+		{
+			DiContainer container = BootToHideout(details => details.Replace("\"LevelCanClaim\": false", "\"LevelCanClaim\": true")
+				.Replace("\"WeightClass\": \"Light\", \"MainLocationProgress\": 0", "\"WeightClass\": \"Light\", \"MainLocationProgress\": " + lightProgress));
+			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_LevelUp"), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			return container;
+		}
+
+		[Fact]
+		public void AfterALevelUpTheRateMePopupAsksAndRatingNowOpensTheStorePageAndTellsTheServer()
+		{
+			DiContainer container = BootToLevelUp(15);
+
+			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_3ButtonText"), 5f));
+			Assert.Equal("== UI_Popup_3ButtonText ==\n  \"Enjoying Crashers?\"\n  \"Please take a moment to rate the game.\"\n"
+				+ "  [Button0] \"No thanks\"\n  [Button1] \"Later\"\n  [Button2] \"Rate now\"\n", Canvas("UI_Popup_3ButtonText"));
+			Assert.True(Phone.Tap("Button2"));
+			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_3ButtonText") == "" && Interactable("UI_Hideout_Overview"), 5f));
+			GameSparks.Core.GSData rated = Server.Sent("RatedApp").Single();
+			Assert.Equal((long)UserRatedEnum.YES, rated.GetLong("Response"));
+			Assert.Equal(0, rated.GetLong("FromDaily"));
+			Assert.Equal((int)UserRatedEnum.YES, container.Resolve<UserAccount>().UserHasRatedApp);
+			Assert.Equal("https://play.google.com/store/apps/details?id=com.quavetix.crashers", Player.OpenedURLs.Single());
+		}
+
+		[Fact]
+		public void ThePlayerIsNotAskedToRateBeforeFifteenRacesNorAgainOnceAnswered()
+		{
+			BootToLevelUp(14);
+			Player.Run(2f);
+			Assert.Equal("", Canvas("UI_Popup_3ButtonText"));
+
+			DiContainer container = BootToLevelUp(15);
+			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_3ButtonText"), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_3ButtonText") == "", 5f));
+			Assert.Equal((long)UserRatedEnum.NO, Server.Sent("RatedApp").Single().GetLong("Response"));
+			Assert.Empty(Player.OpenedURLs);
+			UserAccount account = container.Resolve<UserAccount>();
+			account.ShownRateThisSession = false;
+			Assert.False(new UI_RateMe(container.Resolve<IPopupSystem>(), account, container.Resolve<Happy.Messages.IHappyMessengerHub>()).ShouldShowRateMe());
+		}
+
+		[Fact]
+		public void ANotificationThePlayerOpensIsToldToTheServerUnlessNotificationsAreOff()
+		{
+			BootToHideout();
+			var data = new Dictionary<string, string> { { "metrics_id", "daily_bonus_ready" } };
+
+			Assert.True(UTNotifications.Manager.StandIn.Deliver(new UTNotifications.ReceivedNotification("Crashers", "Your bonus is ready", 1, data), false));
+			Player.Run(1f);
+			Assert.Empty(Server.Sent("NotificationReceived"));
+			Assert.True(UTNotifications.Manager.StandIn.Deliver(new UTNotifications.ReceivedNotification("Crashers", "Your bonus is ready", 1, data), true));
+			Assert.True(Player.RunUntil(() => Server.Sent("NotificationReceived").Count == 1, 5f));
+			GameSparks.Core.GSData sent = Server.Sent("NotificationReceived").Single();
+			Assert.Equal("daily_bonus_ready", sent.GetString("NotificationID"));
+			Assert.Equal("True", sent.GetString("Clicked"));
+			Assert.Equal("stand-in-session", sent.GetString("SessionId"));
+
+			OpenOptions();
+			Assert.True(Phone.Tap("NotificationsButton"));
+			CloseOptions();
+			Assert.False(UTNotifications.Manager.StandIn.Deliver(new UTNotifications.ReceivedNotification("Crashers", "Your bonus is ready", 1, data), true));
+		}
+
+		[Fact]
+		public void ADistrictFullyOwnedOffersToShareItOnTheZoneMap()
+		{
+			BootToHideout();
+			Server.SetAnswer("GetZonesData", System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "GetZonesData.json"))
+				.Replace("\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 0, \"PreviousOwnership\": 0",
+					"\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 100, \"PreviousOwnership\": 98"));
+			Assert.True(Phone.Tap("RaceButton"));
+
+			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_ShareZone"), 20f));
+			Player.Frame();
+			Assert.Equal("== UI_Popup_ShareZone ==\n  \"District dominated!\"\n  [ShareButton] \"Share\"\n  [CloseButton] \"Close\"\n", Canvas("UI_Popup_ShareZone"));
+			Assert.Contains("\"100%\"", Canvas("UI_ZoneMap"));
+			// the phone's share sheet gets the district's picture
+			Assert.True(Phone.Tap("ShareButton"));
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "FB-Crashers-Share-MaxZoneOwnership.jpg")));
+			Assert.True(Phone.Tap("CloseButton"));
+			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_ShareZone") == "" && Interactable("UI_ZoneMap"), 5f));
+		}
 	}
 }

@@ -101,7 +101,7 @@ namespace Crashers
         IEnumerator Co_ShowAccountMismatchPopup(string softCurrency, string hardCurrency)
         {
             PopupInfo popupInfo = PopupSystem.GetPredefinedPopupInfo(PopupId.AccountMismatch);
-            yield return AssetProvider.LoadAssetAsync(popupInfo.AssetId, this.GetType().ToString()).WaitInCoroutine();
+            yield return AssetProvider.LoadAssetAsync(popupInfo.AssetId, "ACCOUNT_MISMATCH").WaitInCoroutine();
 
             UnityEngine.SceneManagement.Scene sceneObj = UnityEngine.SceneManagement.SceneManager.GetSceneByName(popupInfo.AssetId);
             // Instantiate Scene...
