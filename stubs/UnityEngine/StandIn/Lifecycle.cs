@@ -124,6 +124,8 @@ namespace UnityEngine.StandIn
 			foreach (GameObject g in Subtree(root, true).ToList())
 				foreach (Component c in g.components.ToArray())
 				{
+					// an object that an earlier OnDisable moved out of the hierarchy stays active and enabled
+					if (!Within(g.transform, root.transform)) break;
 					if (c is MonoBehaviour mb) Coroutines.Stop(mb, r => true);
 					if (c is Behaviour b && b.onEnabled)
 					{
@@ -131,6 +133,12 @@ namespace UnityEngine.StandIn
 						Messages.Call(c, "OnDisable");
 					}
 				}
+		}
+
+		static bool Within(Transform t, Transform root)
+		{
+			for (; t != null; t = t.parentTransform) if (t == root) return true;
+			return false;
 		}
 
 		internal static void ComponentAdded(Component c) { WakeComponent(c); }

@@ -9,7 +9,8 @@ namespace Crashers
 {
     /// <summary>
     /// Shows the interactables of the track: one object per pedestrian (asset "Pedestrian") and power-up pick-up (asset
-    /// "Powerup"), placed from the player's start position, shown while near the car, knocked away when hit.
+    /// "Powerup"), placed from the player's start position, shown while near the car, knocked away when hit. The track's
+    /// view is set up before its assets load: the objects are made once they have loaded.
     /// </summary>
     public class InteractableView : IInteractableView
     {
@@ -29,11 +30,20 @@ namespace Crashers
         private string LoaderId;
         private readonly Dictionary<string, GameObject> Templates = new Dictionary<string, GameObject>();
         private readonly List<InteractableBehaviour> Behaviours = new List<InteractableBehaviour>();
+        private readonly List<InteractableData> NotYetShown = new List<InteractableData>();
+        private bool AssetsLoaded;
 
         public Task LoadAssets(string loaderId)
         {
             LoaderId = loaderId;
-            return AssetProvider.LoadAssetsAsync(new List<string> { PEDESTRIAN_ASSET_ID, POWERUP_ASSET_ID }, loaderId);
+            Task loading = AssetProvider.LoadAssetsAsync(new List<string> { PEDESTRIAN_ASSET_ID, POWERUP_ASSET_ID }, loaderId);
+            loading.ContinueWith(task =>
+            {
+                AssetsLoaded = true;
+                NotYetShown.ForEach(AddInteractable);
+                NotYetShown.Clear();
+            });
+            return loading;
         }
 
         public void UnloadAssets()
@@ -55,6 +65,8 @@ namespace Crashers
                 AssetProvider.Release(template, typeof(InteractableView));
             }
             Templates.Clear();
+            NotYetShown.Clear();
+            AssetsLoaded = false;
             if (LoaderId != null)
             {
                 AssetProvider.UnloadByLoaderId(LoaderId);
@@ -114,6 +126,11 @@ namespace Crashers
             string assetId = GetAssetId(interactable.Type);
             if (assetId == null)
             {
+                return;
+            }
+            if (!AssetsLoaded)
+            {
+                NotYetShown.Add(interactable);
                 return;
             }
 

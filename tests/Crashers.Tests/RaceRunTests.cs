@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameSparks.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Crashers.Tests
+{
+	// The race as the game runs it, played on the phone (RaceRun: a returning player enters a race from the zone map).
+	public class RaceRunTests
+	{
+		// Part 1: the intro plays (on the stand-in's animator it plays through at once), the count down runs while the gas
+		// pedal is held and let go, the launch is judged; in the drive a lane button moves the car out to its lane, and a
+		// tap on the gear shift button in the marker's perfect range is judged Perfect and raises the impact force; the
+		// cars reach the crash.
+		[Fact]
+		public void ARaceFromTheZoneMapIsDrivenOnThePhoneFromTheIntroToTheCrash()
+		{
+			var run = new RaceRun();
+			var launches = new List<SteamLauncherTiming>();
+			UI_Ingame.Instance.OnSteamLauncherLaunched += launches.Add;
+			var shifts = new List<GearShiftMessageChangedGear>();
+			run.Hub.Subscribe<GearShiftMessageChangedGear>(shifts.Add);
+			Assert.Contains("== UI_Ingame ==", Phone.Screen());
+
+			run.Launch();
+
+			Assert.True(run.IntroPlayed);
+			Assert.Equal(new[] { SteamLauncherTiming.Perfect }, launches);
+			Assert.Equal(new[] { "light", "light", "light", "light" }, run.Lights);
+			Assert.Equal(0f, run.PlayerCar.position.x, 2);
+			Assert.True(Phone.Tap("BTN_SteerRight"));
+			Player.Run(0.4f);
+			Assert.InRange(run.PlayerCar.position.x, 2.5f, 3f);
+
+			float impactForce = UI_Ingame.Instance.PlayerImpactForce;
+			run.ShiftAtTheNextMarker();
+			Player.Frame();
+			Assert.Equal(GearShiftTiming.Perfect, shifts.Single().Timing);
+			Assert.True(UI_Ingame.Instance.PlayerImpactForce > impactForce + 100f);
+
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Crash), 20f));
+			Assert.Equal(5, shifts.Count);
+		}
+
+		// Part 2: pedestrians stand in the lanes as the spawn data lays them out; the car swerving into the lane of the
+		// first pedestrian runs it over and its impact force rises. A power-up equipped on the account acts on the car:
+		// the Turbo's flames burn at both exhausts while the car races.
+		[Fact]
+		public void PedestriansStandInTheLanesAndOneRunOverRaisesTheImpactForceAndAnEquippedTurboActsOnTheCar()
+		{
+			var run = new RaceRun(account: RaceRun.ReturningPlayer(
+				powerItems: "[{\"Id\": \"Turbo\", \"Charges\": 3, \"Category\": 1, \"Type\": \"PowerUp\"}]", equipped: "{\"C1\": \"Turbo\"}"));
+			InteractableData pedestrian = null;
+			run.Hub.Subscribe<InteractableIsNextMessage>(msg => pedestrian = pedestrian ?? (msg.Interactable.Type == InteractableType.Pedestrian ? msg.Interactable : null));
+			var hits = new List<InteractableHitMessage>();
+			run.Hub.Subscribe<InteractableHitMessage>(hits.Add);
+
+			run.Launch();
+			CarView car = GameObject.Find("Player").GetComponent<CarView>();
+			foreach (EffectLocationRig.EffectLocation exhaust in new[] { EffectLocationRig.EffectLocation.Exhaust1, EffectLocationRig.EffectLocation.Exhaust2 })
+			{
+				Happy.EffectSystem.Effect flames = car.EffectLocationRig.GetEffectAtPos("CR_FX_Pfx_BoostLoop_Exhaust_Small", exhaust);
+				Assert.True(flames.IsPlaying);
+				Assert.Same(car.EffectLocationRig.GetLocationTransform(exhaust), flames.transform.parent);
+			}
+
+			// swerve into the pedestrian's lane where its bracket starts
+			Assert.True(Player.RunUntil(() => pedestrian != null, 10f));
+			Assert.True(Player.RunUntil(() => run.PlayerCar.position.z + 600f >= pedestrian.BracketPositionOffsetAlongTrack, 10f));
+			float impactForce = UI_Ingame.Instance.PlayerImpactForce;
+			Assert.True(Phone.Tap(pedestrian.PositionOffsetToSide > 0 ? "BTN_SteerRight" : "BTN_SteerLeft"));
+			Assert.True(Player.RunUntil(() => hits.Any(hit => hit.Interactable == pedestrian), 5f));
+
+			Assert.Equal(InteractableHitTiming.Perfect, hits.Single(hit => hit.Interactable == pedestrian).HitTiming);
+			Assert.True(UI_Ingame.Instance.PlayerImpactForce > impactForce);
+		}
+
+		// Part 3: the cars crash, the winner is the car with the greater impact force, the crash screen gives way to
+		// the result screen with the rewards of the server's Crash answer, and the account is updated from it; a lost
+		// race can be raced again.
+		[Fact]
+		public void TheCrashEndsOnTheResultScreenWithTheServersRewardsAndALostRaceIsRacedAgain()
+		{
+			var run = new RaceRun();
+			run.Launch();
+			for (int i = 0; i < 5; i++)
+			{
+				run.ShiftAtTheNextMarker();
+			}
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Crash), 20f));
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result), 30f));
+
+			Assert.Single(Server.Sent("Crash"));
+			Assert.True(run.Account.LastRaceResult.PlayerIsWinner);
+			Assert.Equal(675, run.Account.Currency.SoftCurrency);
+			Assert.Equal(40, run.Account.ExperienceData.Experience);
+			Assert.Equal(1, run.Account.Materials["Material1Common"].Amount);
+			Player.Run(5f);
+			string screen = Phone.Screen();
+			Assert.Contains("== UI_Victory ==", screen);
+			Assert.Contains("\"Victory Bonus\"\n  \"125\"", screen);
+			Assert.Contains("\"Launch Bonus\"\n  \"25\"", screen);
+			Assert.Contains("\"Total\"\n  \"175\"", screen);
+			Assert.Contains("[ReRace] \"Race again\" (not interactable)", screen);
+
+			// a lost race: the result offers the race again, which restarts it
+			run = new RaceRun();
+			run.Launch();
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result), 60f));
+			Assert.False(run.Account.LastRaceResult.PlayerIsWinner);
+			Assert.True(Player.RunUntil(() => Phone.Tap("ReRace"), 10f));
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.CarPorn), 30f));
+			Assert.True(run.Account.IsRaceRestart);
+		}
+	}
+}
