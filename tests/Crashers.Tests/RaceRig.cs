@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -12,20 +12,14 @@ namespace Crashers.Tests
 {
 	// The race's pieces as the game wires them: the game booted from its boot scene (Views/Boot.json) on the stand-ins
 	// until Tap to Start (the balance data and the new player's account loaded: the Hawk), a race selected as on the zone
-	// map (the opponent of the balance data's race, by default the first Light one), then a scene with the race
-	// HUD's screen (UI_Ingame), the crash screen (UI_Race), the track's view (not set up: a test that needs it does) and a
-	// main camera with a CameraShaker; the cars made by Car.Factory with their models set
-	// up as Car.Setup does (the car views, prefabs of the run, are left out), a track model from TrackModel.Factory.
+	// map (the opponent of the balance data's race, by default the first Light one), then the race's own views loaded as
+	// the race loads them (the race HUD UI_Ingame, the crash screen UI_Race, the track RaceTrack_Lanes with its view, not
+	// set up: a test that needs it does, and the follow camera PlayerCamera, the main camera with its CameraShaker); the
+	// cars made by Car.Factory with their models set up as Car.Setup does (without their views), a track model from
+	// TrackModel.Factory.
 	// Race logic is ticked by the game's UpdateManager in the fixed step, frames are driven by the Player.
 	class RaceRig
 	{
-		const string Scene = @"[
-			{""name"": ""MainCamera"", ""tag"": ""MainCamera"", ""components"": {""Camera"": {}, ""Crashers.CameraShaker"": {}}},
-			{""name"": ""UI_Ingame"", ""components"": {""Crashers.UI_Ingame"": {}}},
-			{""name"": ""UI_Race"", ""components"": {""Crashers.UI_Race"": {}}},
-			{""name"": ""Track"", ""components"": {""Crashers.TrackView"": {""CrashAreaFog"": ""Track/Fog"", ""FogFadingTime"": 1}},
-				""children"": [{""name"": ""Fog"", ""components"": {""MeshRenderer"": {}}}]}]";
-
 		public readonly DiContainer Container;
 		public readonly IBalanceDataProvider Balance;
 		public readonly UserAccount Account;
@@ -43,20 +37,17 @@ namespace Crashers.Tests
 		{
 			Player.Reset();
 			GameSparks.StandIn.Server.Reset();
-			string views = Path.Combine(Path.GetTempPath(), "crashers-race-views");
-			Directory.CreateDirectory(views);
-			foreach (string view in Directory.GetFiles(Player.ViewsFolder))
-				File.Copy(view, Path.Combine(views, Path.GetFileName(view)), true);
-			File.WriteAllText(Path.Combine(views, "RaceRig.json"), Scene);
-			Player.ViewsFolder = views;
 			SceneManager.LoadScene("Boot");
 			Player.Frame();
 			Container = GlobalCompositionRoot.Instance.Container;
 			IGameStateMachine<GameStateId> gsm = Container.Resolve<IGameStateMachine<GameStateId>>();
 			Assert.True(Player.RunUntil(() => !gsm.IsInTransition && gsm.CurrentStateId == GameStateId.TapToStart, 30f));
 
-			SceneManager.LoadScene("RaceRig", LoadSceneMode.Additive);
-			Player.Frame();
+			var assets = Container.Resolve<IAssetProvider>();
+			var views = new List<string> { "UI_Ingame", "UI_Race", "RaceTrack_Lanes", "PlayerCamera" };
+			Foundation.Task loading = assets.LoadAssetsAsync(views, "RaceRig");
+			Assert.True(Player.RunUntil(() => loading.IsCompleted, 5f));
+			views.ForEach(view => assets.Instantiate(view, GetType()));
 			Balance = Container.Resolve<IBalanceDataProvider>();
 			Account = Container.Resolve<UserAccount>();
 
@@ -84,7 +75,7 @@ namespace Crashers.Tests
 
 			Hud = GameObject.Find("UI_Ingame").GetComponent<UI_Ingame>();
 			Hud.Setup(Track);
-			View = GameObject.Find("Track").GetComponent<TrackView>();
+			View = GameObject.Find("RaceTrack_Lanes").GetComponent<TrackView>();
 		}
 
 		// as TrackController.SetupPlayerCar / SetupEnemyCar place the cars, with their starting impact force
