@@ -39,6 +39,9 @@ namespace Crashers
 		public List<HappyButton> LockableButtons = new List<HappyButton>();
 		public UI_HighlightStar BackButtonHighlight;
 
+		// The zone map's race info panel while its expanded race info is open: the back button closes that first.
+		private UI_RaceInfoPanel OpenRaceInfoPanel;
+
 		private bool showBackButton;
 		private readonly List<HappyMessageSubscriptionToken> tokens = new List<HappyMessageSubscriptionToken>();
 
@@ -92,7 +95,8 @@ namespace Crashers
 			tokens.Add(MessageHub.Subscribe<UpgradeStateEnteredMessage>(msg => ShowBackButton = true));
 			tokens.Add(MessageHub.Subscribe<DarkWebStateEnteredMessage>(msg => ShowBackButton = true));
 			tokens.Add(MessageHub.Subscribe<ShopStateEnteredMessage>(msg => ShowBackButton = true));
-			tokens.Add(MessageHub.Subscribe<ZoneMapOverviewEnteredMessage>(msg => ShowBackButton = true));
+			// The hideout takes the top bar away while it leaves for the zone map; the zone map gives it back.
+			tokens.Add(MessageHub.Subscribe<ZoneMapOverviewEnteredMessage>(msg => { ShowBackButton = true; EnableTopBar(); }));
 		}
 
 		void OnDestroy()
@@ -109,7 +113,17 @@ namespace Crashers
 		#region Buttons
 		public void GoBack()
 		{
+			if (OpenRaceInfoPanel != null)
+			{
+				OpenRaceInfoPanel.CloseExpandedRaceInfo();
+				return;
+			}
 			MessageHub.Publish(new GotoLastGSMState(this));
+		}
+
+		public void SetRaceInfoPanelOpen(UI_RaceInfoPanel raceInfoPanel)
+		{
+			OpenRaceInfoPanel = raceInfoPanel;
 		}
 
 		public void ShowOptionsMenu()
