@@ -27,12 +27,13 @@ namespace Crashers.Tests
 		public readonly List<string> Lights = new List<string>();
 		public bool IntroPlayed;
 
-		// The account answer with the player's unlocks, and (JSON) the power items owned and equipped.
+		// The account answer with the player's name and unlocks, and (JSON) the power items owned and equipped.
 		public static string ReturningPlayer(string powerItems = "[]", string equipped = "{}")
 		{
 			string account = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameSparks", "Requests", "AccountDetailsRequest.json"));
 			const string unlocks = "\"PlayerNameSet\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"ThirdCrash\", \"PedestriansUnlocked\", \"PedestrianIntroDone\"";
 			return account.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"FirstInstall\", " + unlocks + "]")
+				.Replace("\"Currency\": {", "\"PlayerName\": \"Max\", \"Currency\": {")
 				.Replace("\"PowerItems\": []", "\"PowerItems\": " + powerItems).Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": " + equipped);
 		}
 

@@ -114,5 +114,33 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => run.At(RaceStateId.CarPorn), 30f));
 			Assert.True(run.Account.IsRaceRestart);
 		}
+
+		// Part 3, a boss race: after the rewards are counted the boss's reward is shown and collected into the account,
+		// then the boss's offer, one of the shop's packs for a while, which the player may decline.
+		[Fact]
+		public void ABossRaceEndsWithTheBossRewardCollectedAndTheBossOffer()
+		{
+			var run = new RaceRun();
+			string crash = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "Crash.json"));
+			Server.SetAnswer("Crash", crash.Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": {}, \"BossReward\": {\"Currency\": "
+				+ "{\"SoftCurrency\": 1000, \"HardCurrency\": 0}}, \"BossOffer\": {\"OfferId\": \"CRATE_BIG\", \"StartTime\": 0, \"EndTime\": 4.1E+12}"));
+			run.Launch();
+			for (int i = 0; i < 5; i++)
+			{
+				run.ShiftAtTheNextMarker();
+			}
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result), 40f));
+
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Rewards =="), 10f));
+			Assert.True(Phone.Tap("UI_Popup_Rewards/Button0"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_BossSpecial =="), 10f));
+			Assert.Equal(675, run.Account.Currency.SoftCurrency);
+			Assert.Contains("\"Boss offer\"", Phone.Screen());
+			Assert.Contains("cash for only", Phone.Screen());
+			Assert.True(Phone.Tap("UI_Popup_BossSpecial/Button0"));
+			Player.Run(1f);
+			Assert.DoesNotContain("UI_Popup_BossSpecial", Phone.Screen());
+			Assert.Empty(Server.Sent("PurchaseIAPItem"));
+		}
 	}
 }
