@@ -37,10 +37,15 @@ namespace Crashers.Tests
 				.Replace("\"PowerItems\": []", "\"PowerItems\": " + powerItems).Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": " + equipped);
 		}
 
-		public RaceRun(string raceId = "Light_Main1", string account = null)
+		// swipeGestures: the developer setting for lane changes by swipes (else the HUD's lane buttons)
+		public RaceRun(string raceId = "Light_Main1", string account = null, bool swipeGestures = false)
 		{
 			Player.Reset();
 			Server.Reset();
+			if (swipeGestures)
+			{
+				PlayerPrefs.SetString("SwipeGestures", "true");
+			}
 			Server.SetAnswer("AccountDetailsRequest", account ?? ReturningPlayer());
 			SceneManager.LoadScene("Boot");
 			Player.Frame();

@@ -45,13 +45,13 @@ namespace Crashers.Tests
 		}
 
 		// Part 2: pedestrians stand in the lanes as the spawn data lays them out; the car swerving into the lane of the
-		// first pedestrian runs it over and its impact force rises. A power-up equipped on the account acts on the car:
+		// first pedestrian (a swipe, with the developer setting for swipes on) runs it over and its impact force rises. A power-up equipped on the account acts on the car:
 		// the Turbo's flames burn at both exhausts while the car races.
 		[Fact]
 		public void PedestriansStandInTheLanesAndOneRunOverRaisesTheImpactForceAndAnEquippedTurboActsOnTheCar()
 		{
 			var run = new RaceRun(account: RaceRun.ReturningPlayer(
-				powerItems: "[{\"Id\": \"Turbo\", \"Charges\": 3, \"Category\": 1, \"Type\": \"PowerUp\"}]", equipped: "{\"C1\": \"Turbo\"}"));
+				powerItems: "[{\"Id\": \"Turbo\", \"Charges\": 3, \"Category\": 1, \"Type\": \"PowerUp\"}]", equipped: "{\"C1\": \"Turbo\"}"), swipeGestures: true);
 			InteractableData pedestrian = null;
 			run.Hub.Subscribe<InteractableIsNextMessage>(msg => pedestrian = pedestrian ?? (msg.Interactable.Type == InteractableType.Pedestrian ? msg.Interactable : null));
 			var hits = new List<InteractableHitMessage>();
@@ -66,11 +66,11 @@ namespace Crashers.Tests
 				Assert.Same(car.EffectLocationRig.GetLocationTransform(exhaust), flames.transform.parent);
 			}
 
-			// swerve into the pedestrian's lane where its bracket starts
+			// swipe into the pedestrian's lane where its bracket starts
 			Assert.True(Player.RunUntil(() => pedestrian != null, 10f));
 			Assert.True(Player.RunUntil(() => run.PlayerCar.position.z + 600f >= pedestrian.BracketPositionOffsetAlongTrack, 10f));
 			float impactForce = UI_Ingame.Instance.PlayerImpactForce;
-			Assert.True(Phone.Tap(pedestrian.PositionOffsetToSide > 0 ? "BTN_SteerRight" : "BTN_SteerLeft"));
+			Assert.True(Phone.Swipe(pedestrian.PositionOffsetToSide > 0 ? "right" : "left"));
 			Assert.True(Player.RunUntil(() => hits.Any(hit => hit.Interactable == pedestrian), 5f));
 
 			Assert.Equal(InteractableHitTiming.Perfect, hits.Single(hit => hit.Interactable == pedestrian).HitTiming);
