@@ -16,20 +16,21 @@ namespace Crashers.Tests
 	// the server's virtual goods, bought with gold (GameSparks) or real money (the store, then the server checks the receipt).
 	public class ShopTests
 	{
-		static string Answer(string folder, string name)
+		internal static string Answer(string folder, string name)
 		{
 			return File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", folder, name + ".json"));
 		}
 
-		// A returning player (named; no hideout tutorial due) with these unlocks and virtual goods taps Tap to Start and is
-		// in the hideout.
-		static DiContainer BootToHideout(string unlocks = "", string virtualGoods = "{}")
+		// A returning player (named; no hideout tutorial due) with these unlocks and virtual goods (and what else the account
+		// function changes in the account's answer) taps Tap to Start and is in the hideout.
+		internal static DiContainer BootToHideout(string unlocks = "", string virtualGoods = "{}", System.Func<string, string> account = null)
 		{
 			Player.Reset();
 			Server.Reset();
-			Server.SetAnswer("AccountDetailsRequest", Answer("Requests", "AccountDetailsRequest")
+			string answer = Answer("Requests", "AccountDetailsRequest")
 				.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"" + unlocks + "]")
-				.Replace("\"virtualGoods\": {}", "\"virtualGoods\": " + virtualGoods));
+				.Replace("\"virtualGoods\": {}", "\"virtualGoods\": " + virtualGoods);
+			Server.SetAnswer("AccountDetailsRequest", account != null ? account(answer) : answer);
 			Server.SetAnswer("GetBalanceData", Answer("Events", "GetBalanceData")
 				.Replace("[{\"TutorialName\": \"HideoutFirst\", \"Unlocks\": {\"ShowCarAllowed\": false}}]", "[]"));
 			SceneManager.LoadScene("Boot");
@@ -41,7 +42,7 @@ namespace Crashers.Tests
 			return container;
 		}
 
-		static DiContainer BootToShop(string unlocks = "")
+		internal static DiContainer BootToShop(string unlocks = "")
 		{
 			DiContainer container = BootToHideout(unlocks);
 			Assert.True(Phone.Tap("GoldButton"));
@@ -50,17 +51,17 @@ namespace Crashers.Tests
 			return container;
 		}
 
-		static object RootState(DiContainer container)
+		internal static object RootState(DiContainer container)
 		{
 			return ((RootGameStateMachine<RootStateId>)container.Resolve<IGameStateMachine<RootStateId>>()).ActiveState;
 		}
 
-		static IGameStateMachine<MenuStateId> Menu(DiContainer container)
+		internal static IGameStateMachine<MenuStateId> Menu(DiContainer container)
 		{
 			return container.Resolve<IGameStateMachine<MenuStateId>>();
 		}
 
-		static bool OnScreen(string text)
+		internal static bool OnScreen(string text)
 		{
 			return Phone.Screen().Contains(text);
 		}

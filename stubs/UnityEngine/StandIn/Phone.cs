@@ -4,7 +4,8 @@
 // ExecuteEvents to the object's handlers and up its parents). Screen() prints what is on screen as text.
 //
 // A target is the name of an active object in the loaded scenes, or a path "Parent/Child" (the end of its path) to
-// tell apart objects of one name. The finger lands on the object itself, at its position (no layout: what might lie
+// tell apart objects of one name; "Name#2" is the second of the touchable objects of that name or path, in screen order
+// (copies of one prefab, e.g. the elements of a list, have one name). The finger lands on the object itself, at its position (no layout: what might lie
 // above it is not considered), unless a CanvasGroup above it has blocksRaycasts off (up to one that ignores its
 // parents) or a Canvas above it is disabled: then it is not tappable. The touches go through EventSystem.current
 // (none: the screen takes no touches). A missing, inactive, ambiguous or untappable target is reported on the console
@@ -71,6 +72,10 @@ namespace UnityEngine.StandIn
 
 		static GameObject Find(string target)
 		{
+			int pick = 0;
+			int hash = (target ?? "").LastIndexOf('#');
+			if (hash > 0 && int.TryParse(target.Substring(hash + 1), out pick) && pick > 0) target = target.Substring(0, hash);
+			else pick = 0;
 			string[] parts = (target ?? "").Trim().Trim('/').Split('/');
 			List<GameObject> found = ActiveObjects().Where(g =>
 			{
@@ -90,9 +95,15 @@ namespace UnityEngine.StandIn
 				Fail("'" + target + "' cannot be touched (a CanvasGroup above it blocks raycasts, or its Canvas is disabled)");
 				return null;
 			}
+			if (pick > tappable.Count)
+			{
+				Fail("there are only " + tappable.Count + " touchable '" + target + "' on screen");
+				return null;
+			}
+			if (pick > 0) return tappable[pick - 1];
 			if (tappable.Count > 1)
 			{
-				Fail("'" + target + "' is ambiguous, write one of: " + string.Join(", ", tappable.Select(PathOf)));
+				Fail("'" + target + "' is ambiguous, write one of: " + string.Join(", ", tappable.Select(PathOf)) + " (or " + target + "#1..#" + tappable.Count + ")");
 				return null;
 			}
 			return tappable[0];

@@ -11,7 +11,8 @@ namespace Crashers
 {
 	/// <summary>
 	/// One special offer on the dark web's specials page (UIDarkWeb_Fraction keeps a few and sets them up from the timed
-	/// offers): its texts, its price, the time left, and the buy button, which buys the offer for the current car.
+	/// offers): its texts, its price, the time left (the timer TimedOfferRefresher keeps by the offer's id), and the buy
+	/// button, which buys the offer for the current car.
 	/// </summary>
 	public class UI_Darkweb_Offer : MonoBehaviour
 	{
@@ -43,7 +44,6 @@ namespace Crashers
 		private void OnDestroy()
 		{
 			BuyButton.onClick.RemoveListener(Buy);
-			RemoveTimer();
 		}
 
 		private void Update()
@@ -64,14 +64,12 @@ namespace Crashers
 
 		public void Hide()
 		{
-			RemoveTimer();
 			Offer = null;
 			gameObject.SetActive(false);
 		}
 
 		public void SetupOffer(DarkwebSpecialOfferData offer)
 		{
-			RemoveTimer();
 			Offer = offer;
 
 			HeaderText.TextID = offer.HeaderLocalizationId;
@@ -79,7 +77,6 @@ namespace Crashers
 			DescriptionText.TextID = offer.DescriptionLocalizationId;
 			PriceText.text = (offer.Price.SoftCurrency > 0 ? offer.Price.SoftCurrency : offer.Price.HardCurrency).ToString();
 			BuyButton.interactable = offer.CanBePurchased;
-			UI_Timer.AddTimer(offer.OfferId, offer.RemainingDurationInSeconds);
 		}
 
 		private void Buy()
@@ -98,14 +95,6 @@ namespace Crashers
 					Feedback.Warning(LOG_TAG, "Buying the offer {0} failed: {1}", Offer.OfferId, failure.error);
 					BuyButton.interactable = true;
 				}));
-		}
-
-		private void RemoveTimer()
-		{
-			if (Offer != null)
-			{
-				UI_Timer.RemoveTimer(Offer.OfferId);
-			}
 		}
 	}
 }
