@@ -1,0 +1,143 @@
+using System.Linq;
+using Crashers.GameStates.Menu;
+using GameSparks.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	// Power-ups: bought in the shop or on the dark web (BuyPowerUp), then equipped for the next race in the power-up bank
+	// (one a category; SetEquipPowerUp when the bank closes with changes).
+	public class PowerUpTests
+	{
+		static string Popup(string asset)
+		{
+			string screen = Phone.Screen();
+			return screen.Substring(screen.IndexOf("== " + asset + " =="));
+		}
+
+		static string Bank()
+		{
+			return Popup("UI_Popup_PUPBank");
+		}
+
+		// In the shop's power-ups: buys the power-up of the pack element, then opens the bank from the purchase's popup.
+		static void BuyAndOpenTheBank(string element)
+		{
+			Assert.True(Phone.Tap("PowerupsTab"));
+			Player.Frame();
+			Assert.True(Phone.Tap(element));
+			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("[Button0] \"Power-up bank\""), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("== UI_Popup_PUPBank ==") && GameObject.Find("UI_Popup_PUPBank").GetComponent<CanvasGroup>().interactable, 5f));
+		}
+
+		static void CloseTheBank(DiContainer container)
+		{
+			Assert.True(Phone.Tap("Button1"));
+			Assert.True(Player.RunUntil(() => !ShopTests.OnScreen("UI_Popup_PUPBank") && ShopTests.Menu(container).CurrentStateId == MenuStateId.Shop
+				&& GameObject.Find("UI_Shop").GetComponent<CanvasGroup>().interactable, 5f));
+		}
+
+		[Fact]
+		public void ThePlayerBuysAPowerUpInTheShopAndEquipsItInThePowerUpBankForTheNextRace()
+		{
+			DiContainer container = ShopTests.BootToShop(", \"ShopIntroDone\"");
+			UserAccount account = container.Resolve<UserAccount>();
+
+			BuyAndOpenTheBank("BuyPack1");
+			GameSparks.Core.GSData purchase = Server.Sent("BuyPowerUp").Single();
+			Assert.Equal("Turbo", purchase.GetString("PowerUpId"));
+			Assert.Equal("HardCurrency", purchase.GetString("CurrencyId"));
+			Assert.Equal(3f, account.GetPowerupInfoById("Turbo").Charges);
+			Assert.Equal(18, account.Currency.HardCurrency);
+
+			// the bank: Turbo owned with its three charges, nothing equipped yet
+			Assert.Equal("== UI_Popup_PUPBank ==\n  \"Power-up bank\"\n  \"Impact force\"\n  \"1784\"\n  [Equipped1]\n  [Equipped2]\n  [Equipped3]\n"
+				+ "  [Equippable1] \"Turbo\" \"3\"\n  [Equippable2] \"Armadildo\"\n  [Equippable3] \"Lane Lunger\"\n  [Equippable4] \"NOS\"\n  [Equippable5] \"Flasher\"\n"
+				+ "  [Button0] \"Buy more\"\n  [Button1] \"OK\"\n", Bank());
+
+			// equipped: its slot shows it, one charge is taken by the next race
+			Assert.True(Phone.Tap("Equippable1"));
+			Player.Frame();
+			Assert.Contains("  [Equipped1] \"Turbo\"\n", Bank());
+			Assert.Contains("  [Equippable1] \"Turbo\" \"2\"\n", Bank());
+			Assert.Equal("Turbo", account.EquippedPowerups["C1"]);
+
+			// OK stores it on the server
+			CloseTheBank(container);
+			Assert.Equal("{\"C1\":\"Turbo\"}", Server.Sent("SetEquipPowerUp").Single().GetString("EquipConfig").Replace("\n", "").Replace(" ", ""));
+			Assert.True(account.IsPowerUpActive(account.GetPowerupInfoById("Turbo")));
+		}
+
+		[Fact]
+		public void OnePowerUpACategoryIsEquippedOnlyAnOwnedOneCanBeAndABankLeftUnchangedStoresNothing()
+		{
+			DiContainer container = ShopTests.BootToShop(", \"ShopIntroDone\"");
+			UserAccount account = container.Resolve<UserAccount>();
+			// the player owned Turbo and NOS (both impact) and buys Armadildo (pedestrians)
+			Server.SetAnswer("BuyPowerUp", "{\"scriptData\": {\"PowerItems\": [{\"Id\": \"Turbo\", \"Charges\": 3, \"Type\": \"PowerUp\"},"
+				+ " {\"Id\": \"NOS\", \"Charges\": 2, \"Type\": \"PowerUp\"}, {\"Id\": \"Armadildo\", \"Charges\": 3, \"Type\": \"PowerUp\"}],"
+				+ " \"Currency\": {\"SoftCurrency\": 500, \"HardCurrency\": 18}}}");
+			BuyAndOpenTheBank("BuyPack2");
+
+			// an impact power-up replaces the other
+			Assert.True(Phone.Tap("Equippable4"));
+			Assert.True(Phone.Tap("Equippable1"));
+			Player.Frame();
+			Assert.Equal("Turbo", account.EquippedPowerups["C1"]);
+			Assert.Contains("  [Equipped1] \"Turbo\"\n", Bank());
+			Assert.Contains("  [Equippable1] \"Turbo\" \"2\"\n  [Equippable2] \"Armadildo\" \"3\"\n  [Equippable3] \"Lane Lunger\"\n  [Equippable4] \"NOS\" \"2\"\n", Bank());
+
+			// one not owned is not equipped; a tap on an equipped slot takes its power-up off
+			Assert.True(Phone.Tap("Equippable3"));
+			Assert.False(account.EquippedPowerups.ContainsKey("C3"));
+			Assert.True(Phone.Tap("Equipped1"));
+			Assert.True(Phone.Tap("Equippable2"));
+			Player.Frame();
+			Assert.Equal("C2=Armadildo", string.Join(",", account.EquippedPowerups.Select(pair => pair.Key + "=" + pair.Value)));
+			CloseTheBank(container);
+			Assert.Equal("{\"C2\":\"Armadildo\"}", Server.Sent("SetEquipPowerUp").Single().GetString("EquipConfig").Replace("\n", "").Replace(" ", ""));
+
+			// opened again and closed without a change: nothing is sent
+			BuyAndOpenTheBank("BuyPack2");
+			Assert.Contains("  [Equipped2] \"Armadildo\"\n", Bank());
+			CloseTheBank(container);
+			Assert.Single(Server.Sent("SetEquipPowerUp"));
+		}
+
+		[Fact]
+		public void ADarkWebPowerUpIsBoughtAfterItsConfirmationAndOneTheServerFindsUnaffordableLeadsToTheShop()
+		{
+			DiContainer container = ShopTests.BootToHideout(", \"UpgradeTutorialDone\", \"DarkwebUnlocked\", \"DarkwebIntroDone\"");
+			UserAccount account = container.Resolve<UserAccount>();
+			Assert.True(Phone.Tap("DarkwebButton"));
+			Assert.True(Player.RunUntil(() => MenuStateId.DarkWeb.Equals(ShopTests.RootState(container)) && !ShopTests.Menu(container).IsInTransition
+				&& GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 10f));
+			Assert.True(Phone.Tap("PowerupsTab"));
+
+			// Turbo for 75 cash (the timed offer's half price), confirmed
+			Assert.True(Phone.Tap("BuyWithCash#1"));
+			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("\"Buy Turbo for 75 Cash?\""), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => account.GetPowerupInfoById("Turbo") != null, 5f));
+			Assert.Equal("SoftCurrency", Server.Sent("BuyPowerUp").Single().GetString("CurrencyId"));
+			Assert.Equal(350, account.Currency.SoftCurrency);
+
+			// NOS for 4 gold: the server finds the gold missing; the popup leads to the shop's gold
+			Server.SetAnswer("BuyPowerUp", "{\"error\": {\"locaId\": \"INSUFFICIENT_FUNDS\"}}");
+			Assert.True(Player.RunUntil(() => GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Phone.Tap("BuyWithGold#5"));
+			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("\"Buy NOS for 4 Gold?\""), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("\"Not enough gold\""), 5f));
+			Assert.Contains("  \"Not enough gold\"\n  \"You do not have enough gold for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n", Popup("UI_Popup_2ButtonText"));
+			Assert.Null(account.GetPowerupInfoById("NOS"));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(ShopTests.RootState(container)) && !ShopTests.Menu(container).IsInTransition, 10f));
+			Assert.Equal(ShopCategories.Gold, account.ShopCategoryToJumpTo);
+		}
+	}
+}
