@@ -7,9 +7,9 @@ using UnityEngine.EventSystems;
 namespace Crashers
 {
     /// <summary>
-    /// Pages side by side (the children of Content), one shown at a time: a swipe on the drag panel snaps to the
-    /// next or previous page; every page it snaps to is reported. Pages may also be added at run time (AddPage); of
-    /// those, only the current one is active.
+    /// Pages side by side (the children of Content), one shown at a time: a swipe on the drag panel (while dragging
+    /// is allowed) or a call snaps to the next or previous page; every page it snaps to is reported. Pages may also be
+    /// added at run time (AddPage); of those, only the current one is active.
     /// </summary>
     public class UI_PageDragSnap : MonoBehaviour
     {
@@ -41,6 +41,13 @@ namespace Crashers
         public bool AllowChangingPages
         {
             set { allowChangingPages = value; }
+        }
+
+        public bool AllowDragging { get; set; } = true;
+
+        public int CurrentPage
+        {
+            get { return currentPage; }
         }
 
         private int PageCount
@@ -80,13 +87,13 @@ namespace Crashers
 
         public void SelectNextPage()
         {
-            if (CanGoRight)
+            if (allowChangingPages && CanGoRight)
                 SetCurrentPage(currentPage + 1, false);
         }
 
         public void SelectPreviousPage()
         {
-            if (CanGoLeft)
+            if (allowChangingPages && CanGoLeft)
                 SetCurrentPage(currentPage - 1, false);
         }
 
@@ -129,7 +136,7 @@ namespace Crashers
 
         private void HandleDragEnd(PointerEventData eventData)
         {
-            if (!allowChangingPages)
+            if (!allowChangingPages || !AllowDragging)
                 return;
 
             int page = currentPage + (eventData.position.x < eventData.pressPosition.x ? 1 : -1);
