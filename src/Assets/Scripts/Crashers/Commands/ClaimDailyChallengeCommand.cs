@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common;
 using Crashers.Messages;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;

@@ -1,4 +1,3 @@
-using Common;
 using Crashers.Messages;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
