@@ -87,12 +87,14 @@ namespace Crashers
 			DailyQuestCollectFailedSubscription = MessageHub.Subscribe<CollectDailyQuestMsg.Failure>(msg =>
 			{
 				LoadingIndicator.SetActive(false);
+				CanvasGroup.interactable = true;
 			});
 
 			DailyQuestCrateCollectedSubscription = MessageHub.Subscribe<CollectDailyQuestCrateMsg.Success>(DailyQuestCrateCollected);
 			DailyQuestCrateCollectFailedSubscription = MessageHub.Subscribe<CollectDailyQuestCrateMsg.Failure>(msg =>
 			{
 				LoadingIndicator.SetActive(false);
+				CanvasGroup.interactable = true;
 			});
 		}
 		
