@@ -3,11 +3,13 @@ using System.Collections.Generic;
 
 namespace Crashers
 {
-	// Balance data of the arena (multiplayer ladder), keyed by weight class name where it differs per class.
+	// Balance data of the arena (multiplayer ladder), keyed by weight class name where it differs per class; a ticket's
+	// price in gold.
 	[Serializable]
 	public class MultiplayerBalanceData
 	{
 		public int MaxTickets;
+		public int TicketPrice;
 		public Dictionary<string, int> LadderPlaceThresholds;
 		public Dictionary<string, int> LadderLengths;
 		public Dictionary<string, string> ArenaNames;

@@ -285,6 +285,7 @@ namespace Crashers
 				},
 				delegate
 				{
+					_onUserAccountRefreshed();
 					if (WaitingToShowNotEnoughMoney)
 					{
 						WaitingToShowNotEnoughMoney = false;
@@ -332,10 +333,17 @@ namespace Crashers
 				if (_optionSelected == (int)PopupOptions.Option1)
 				{
 					UserAccount.ShopCategoryToJumpTo = ShopCategories.Gold;
-					MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true, false));
+					StartCoroutine(Co_GotoShop());
 				}
 			}
 			);
+		}
+
+		// The popup's state is still closing: the shop once it has.
+		IEnumerator Co_GotoShop()
+		{
+			yield return null;
+			MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true, false));
 		}
 
 		public void SetNotEnoughMoneyFlag()
