@@ -68,7 +68,7 @@ namespace Crashers.Tests
 
 		static bool Trophy(int number)
 		{
-			return GameObject.Find("Trophy" + number).GetComponent<Animator>().GetBool("On");
+			return GameObject.Find("Trophy" + number).transform.Find("Filled").gameObject.activeSelf;
 		}
 
 		[Fact]
@@ -95,10 +95,10 @@ namespace Crashers.Tests
 
 			// a ticket bought with gold: the server's tickets and currencies
 			Assert.True(Phone.Tap("TicketsButton"));
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[BuyButton]"), 5f));
-			Assert.Equal("== UI_Popup_Arena_BuyTickets ==\n  \"Arena tickets\"\n  \"Buy a ticket for the arena?\"\n  \"2/5\"\n"
-				+ "  [BuyButton] \"Gold\" \"5\"\n  [CloseButton] \"Nah\"\n", Screen("UI_Popup_Arena_BuyTickets"));
-			Assert.True(Phone.Tap("BuyButton"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Arena_BuyTickets =="), 5f));
+			Assert.Equal("== UI_Popup_Arena_BuyTickets ==\n  \"Arena tickets\"\n  \"Buy an arena ticket with gold?\"\n  [Button0] \"Buy\"\n  [Button1] \"Nah\"\n",
+				Screen("UI_Popup_Arena_BuyTickets"));
+			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => InArena(container), 10f));
 			Assert.Equal("HardCurrency", Server.Sent("BuyMPTicket").Single().GetString("CurrencyId"));
 			Assert.Equal(3, account.MultiplayerTickets.Amount);
@@ -123,20 +123,21 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
-		public void WithoutTheGoldForATicketTheGameSaysSoAndItsShopButtonOpensTheShop()
+		public void WithoutTheGoldForATicketTheServerRefusesItTheGameSaysSoAndItsShopButtonOpensTheShop()
 		{
 			DiContainer container = BootToArena(2);
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.True(Player.RunUntil(() => InArena(container), 30f));
+			Server.SetAnswer("BuyMPTicket", "{\"error\": {\"locaId\": \"INSUFFICIENT_FUNDS\"}}");
 
 			Assert.True(Phone.Tap("TicketsButton"));
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[BuyButton]"), 5f));
-			Assert.True(Phone.Tap("BuyButton"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Arena_BuyTickets =="), 5f));
+			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_2ButtonText =="), 5f));
 			Assert.Equal("== UI_Popup_2ButtonText ==\n  \"Not enough gold\"\n  \"You do not have enough gold for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n",
 				Screen("UI_Popup_2ButtonText"));
 			Assert.DoesNotContain("UI_Popup_Arena_BuyTickets", Phone.Screen());
-			Assert.Empty(Server.Sent("BuyMPTicket"));
+			Assert.Equal("HardCurrency", Server.Sent("BuyMPTicket").Single().GetString("CurrencyId"));
 			Assert.Equal(2, account.MultiplayerTickets.Amount);
 			Assert.Equal(2, account.Currency.HardCurrency);
 
@@ -156,7 +157,6 @@ namespace Crashers.Tests
 
 			Assert.True(Phone.Tap("CrashButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Arena_BuyTickets =="), 5f));
-			Assert.Contains("\"0/5\"", Screen("UI_Popup_Arena_BuyTickets"));
 			Player.Run(1f);
 			Assert.Empty(Server.Sent("SelectRace"));
 			Assert.Null(GameObject.Find("UI_Versus"));
@@ -171,9 +171,9 @@ namespace Crashers.Tests
 			Server.SetAnswer("BuyMPTicket", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}");
 
 			Assert.True(Phone.Tap("TicketsButton"));
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[BuyButton]"), 5f));
-			Assert.True(Phone.Tap("BuyButton"));
-			Assert.False(GameObject.Find("BuyButton").GetComponent<UnityEngine.UI.Button>().IsInteractable());
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Arena_BuyTickets =="), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.False(GameObject.Find("UI_Popup_Arena_BuyTickets/Button0").GetComponent<UnityEngine.UI.Button>().IsInteractable());
 			Assert.True(Player.RunUntil(() => Server.Sent("BuyMPTicket").Count == 1 && InArena(container), 5f));
 			Assert.Equal(2, account.MultiplayerTickets.Amount);
 			Assert.Equal(20, account.Currency.HardCurrency);
