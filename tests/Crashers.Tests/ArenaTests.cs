@@ -189,9 +189,9 @@ namespace Crashers.Tests
 				.Replace("\"LadderProgress\": 6, \"LadderPlace\": 3, \"MysteryCrateAvailable\": false", "\"LadderProgress\": 15, \"LadderPlace\": 1, \"MysteryCrateAvailable\": true"));
 
 			// the three trophies, then the ladder's win to share
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_MultiplayerShare =="), 30f));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_ShareMPLadderWin =="), 30f));
 			Assert.True(Trophy(1) && Trophy(2) && Trophy(3));
-			Assert.Equal("== UI_Popup_MultiplayerShare ==\n  \"Ladder won!\"\n  \"You beat the whole ladder.\"\n  [CloseButton] \"Continue\"\n", Screen("UI_Popup_MultiplayerShare"));
+			Assert.Equal("== UI_Popup_ShareMPLadderWin ==\n  \"Arena ladder won!\"\n  [ShareButton] \"Share\"\n  [CloseButton] \"Close\"\n", Screen("UI_Popup_ShareMPLadderWin"));
 
 			// then the crate: collected on the server, its rewards added
 			Assert.True(Phone.Tap("CloseButton"));
