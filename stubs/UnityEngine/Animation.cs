@@ -3,7 +3,8 @@
 // the state reported as played through: normalizedTime 1) and leaves it on the frame after (OnStateExit). Its
 // behaviours are declared in the view (Animator "behaviours": ["StateEnteredFinishableAction"]), one copy per Animator.
 // Of its controller the view may give the default state ("defaultState": "Init", the state before anything plays) and
-// the states that move on by themselves once played through ("exitTransitions": ["Out>Init"]).
+// the states that move on by themselves once played through ("exitTransitions": ["Out>Init"]), and the bool whose
+// clips show the object ("shownBy": "In": its CanvasGroup is shown and takes touches while the bool is on, hidden while off).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +38,7 @@ namespace UnityEngine
 		[SerializeField] List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		[SerializeField] string defaultState;
 		[SerializeField] List<string> exitTransitions = new List<string>();
+		[SerializeField] string shownBy;
 		[NonSerialized] List<StateMachineBehaviour> instances;
 		[NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		[NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
@@ -48,7 +50,7 @@ namespace UnityEngine
 
 		internal static void Reset() { all.Clear(); }
 
-		void OnEnable() { if (!all.Contains(this)) all.Add(this); }
+		void OnEnable() { if (!all.Contains(this)) all.Add(this); Show(); }
 		void OnDestroy() { all.Remove(this); }
 
 		public static int StringToHash(string name)
@@ -69,7 +71,7 @@ namespace UnityEngine
 			changed = true;
 		}
 
-		public void SetBool(string name, bool value) { Set(name, value); }
+		public void SetBool(string name, bool value) { Set(name, value); if (name == shownBy) Show(); }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public void SetFloat(string name, float value) { Set(name, value); }
 		public void SetInteger(string name, int value) { Set(name, value); }
@@ -81,6 +83,14 @@ namespace UnityEngine
 		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 		public void Play(string stateName, int layer, float normalizedTime) { nextState = stateName; changed = true; }
 		public void StopPlayback() { }
+
+		void Show()
+		{
+			CanvasGroup group = string.IsNullOrEmpty(shownBy) ? null : GetComponent<CanvasGroup>();
+			if (group == null) return;
+			group.alpha = GetBool(shownBy) ? 1f : 0f;
+			group.blocksRaycasts = GetBool(shownBy);
+		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Foundation;
 using Happy.Messages;
@@ -97,6 +98,8 @@ namespace Crashers
 			tokens.Add(MessageHub.Subscribe<ShopStateEnteredMessage>(msg => ShowBackButton = true));
 			// The hideout takes the top bar away while it leaves for the zone map; the zone map gives it back.
 			tokens.Add(MessageHub.Subscribe<ZoneMapOverviewEnteredMessage>(msg => { ShowBackButton = true; EnableTopBar(); }));
+			// The car health popup closed for the player to buy gold: the shop's gold, once the popup is gone.
+			tokens.Add(MessageHub.Subscribe<HealthPopupClosedMessage>(msg => StartCoroutine(Co_GoToShopAfterPopup())));
 		}
 
 		void OnDestroy()
@@ -139,6 +142,20 @@ namespace Crashers
 				MessageHub.Publish(new ShopTopCurrencyIconPressedMessage(this));
 			else
 				MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true));
+		}
+
+		// The health's "+": the car health popup (repairs, overcharge).
+		public void ShowCarHealthPopup()
+		{
+			PopupSystem.ShowPopup("CarHealthPopup", GameStateId.Menu);
+		}
+
+		private IEnumerator Co_GoToShopAfterPopup()
+		{
+			yield return null;
+			while (GSM.IsInTransition)
+				yield return null;
+			GoToShop();
 		}
 
 		public void ShowDevUI()

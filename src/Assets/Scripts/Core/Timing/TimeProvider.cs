@@ -28,9 +28,12 @@ namespace Crashers
             set { UnityEngine.Time.timeScale = value; }
         }
 
+        // The start of the game on the device's clock; the time since is the engine's (simulated outside Unity).
+        static readonly DateTime StartUTC = DateTime.UtcNow.AddSeconds(-UnityEngine.Time.realtimeSinceStartup);
+
         public static long UnixTimeUTC
         {
-            get { return (long)Math.Truncate(DateTime.UtcNow.Subtract(new DateTime(1970,1,1)).TotalSeconds); }
+            get { return (long)Math.Truncate(StartUTC.AddSeconds(UnityEngine.Time.realtimeSinceStartup).Subtract(new DateTime(1970,1,1)).TotalSeconds); }
         }
 
         public static long UnixTimeLocal

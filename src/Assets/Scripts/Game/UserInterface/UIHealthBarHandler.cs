@@ -151,7 +151,7 @@ namespace Crashers
                 return;
             }
 
-            if (SetCurrentHealth(currentHealth)) SetHealthLabel(CurrentHealth, PresentedFullHealth);
+            SetCurrentHealth(currentHealth); SetHealthLabel(CurrentHealth, PresentedFullHealth);
             SetFill(FillCurrentHealth, ActualFullHealth);
         }
 

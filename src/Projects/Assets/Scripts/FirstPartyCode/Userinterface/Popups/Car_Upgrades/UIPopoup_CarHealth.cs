@@ -182,7 +182,7 @@ namespace Crashers
         {
             get
             {
-                return UserAccount.Materials[RepairMaterialId].Amount >= MaterialCosts;
+                return UserAccount.Materials.ContainsKey(RepairMaterialId) && UserAccount.Materials[RepairMaterialId].Amount >= MaterialCosts;
             }
         }
 
