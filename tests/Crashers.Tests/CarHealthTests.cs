@@ -26,6 +26,19 @@ namespace Crashers.Tests
 				.Replace("\"RawMaterialsData\": {}", "\"RawMaterialsData\": " + materials));
 		}
 
+		// The same player taps Race in the hideout and, on the zone map, the first campaign race (it costs 10 health).
+		static DiContainer BootToRaceInfo(int health)
+		{
+			DiContainer container = BootDamaged(health);
+			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect && !zoneMap.IsInTransition
+				&& GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 30f));
+			Assert.True(Phone.Tap("Light/MainLocation"));
+			Player.Run(0.5f);
+			return container;
+		}
+
 		// The top bar's health "+" opens the popup.
 		static void OpenFromTopBar()
 		{
@@ -60,16 +73,11 @@ namespace Crashers.Tests
 		[Fact]
 		public void ACarTooDamagedToRaceShowsItsHealthInThePopupWhichRisesWithTimeAndARepairForGoldLetsItRace()
 		{
-			DiContainer container = BootDamaged(5);
+			DiContainer container = BootToRaceInfo(5);
 			UserAccount account = container.Resolve<UserAccount>();
 			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
-			Assert.True(Phone.Tap("RaceButton"));
-			Assert.True(Player.RunUntil(() => zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect && !zoneMap.IsInTransition
-				&& GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 30f));
 
 			// the race costs 10 health: the car, at 5, is sent to the car health popup instead
-			Assert.True(Phone.Tap("Light/MainLocation"));
-			Player.Run(0.5f);
 			Assert.True(Phone.Tap("RaceButton"));
 			Assert.True(Player.RunUntil(() => Popup().Contains("[CloseButton]"), 5f));
 			Assert.StartsWith("== UI_Popup_CarHealth ==\n  \"Car health\"\n  \"5/100\"\n  \"Full health in\"\n  \"00:5", Popup());
@@ -107,6 +115,21 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("RaceButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_StoryOverlay =="), 5f));
 			Assert.Equal(ZonemapStateId.Story, zoneMap.CurrentStateId);
+		}
+
+		[Fact]
+		public void TheCarSelectOpensThePopupOverItForTheSelectedCarTooDamagedForTheRace()
+		{
+			BootToRaceInfo(5);
+			Assert.True(Phone.Tap("ChooseCarButton"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[Slot0]"), 5f));
+			Assert.Contains("[Slot0] \"Hawk\" \"Selected\" \"Low health\"\n", Phone.Screen());
+
+			Assert.True(Phone.Tap("Slot0"));
+			Assert.True(Player.RunUntil(() => Popup().Contains("[CloseButton] \"Close\""), 5f));
+			Assert.StartsWith("== UI_Popup_CarHealth ==\n  \"Car health\"\n  \"5/100\"\n", Popup());
+			Assert.True(Phone.Tap("CloseButton"));
+			Assert.True(Player.RunUntil(() => Popup() == "" && Phone.Screen().Contains("[Slot0] \"Hawk\" \"Selected\" \"Low health\"\n  [Slot1]"), 5f));
 		}
 
 		[Fact]

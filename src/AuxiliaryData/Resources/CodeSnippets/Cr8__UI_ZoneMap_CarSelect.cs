@@ -86,7 +86,7 @@ namespace Crashers
 		public void ShowCarHealthPopup()
 		{
 			PopupInfo popupInfo = PopupSystem.GetPredefinedPopupInfo("CarHealthPopup");
-			PopupSystem.ShowPopup<GameStateId>(popupInfo, GameStateId.Menu);
+			PopupSystem.ShowPopup<GameStateId>(popupInfo, GameStateId.ZoneMapCarSelectPopup);
 		}
 
 		[PostInject]
