@@ -10,7 +10,7 @@ using Zenject;
 
 namespace Crashers.Tests
 {
-	// Car health and repair: the car health popup (from the zone map, or the top bar's health "+"), its repairs and
+	// Car health and repair: the car health popup (from the zone map, its car select, the top bar's health "+"), its repairs and
 	// overcharge as the server answers them, health for a video (none available), and the health that comes back with
 	// time (the balance data's 36 seconds a point, on the game's clock).
 	public class CarHealthTests
