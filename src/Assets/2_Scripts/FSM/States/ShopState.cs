@@ -27,6 +27,12 @@ namespace Crashers
             StartCoroutine(Co_WaitForScreenToBeLoaded(loaderId));
         }
 
+        [FractionFunction]
+        public int GetUserMaterialAmount(string materialId)
+        {
+            return m_userAccountData.Materials.ContainsKey(materialId) ? m_userAccountData.Materials[materialId].Amount : 0;
+        }
+
         IEnumerator Co_WaitForScreenToBeLoaded(string loaderId)
         {
             while (!UISystem.HasActiveUIForState(ParentStateLoaderID))

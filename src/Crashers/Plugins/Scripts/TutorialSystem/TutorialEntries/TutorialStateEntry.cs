@@ -187,9 +187,9 @@ namespace Crashers
         }
 
         [Fraction.FractionFunction]
-        public Scrollbar GetScrollbarById(string elementId, UIScreenBase screen)
+        public HappyScrollbar GetScrollbarById(string elementId, UIScreenBase screen)
         {
-            return GetScreenElementById(elementId, screen).GetComponent<Scrollbar>();
+            return GetScreenElementById(elementId, screen).GetComponent<HappyScrollbar>();
         }
 
         /// <summary>

@@ -64,6 +64,12 @@ namespace Crashers
             }
         }
 
+        [Fraction.FractionFunction]
+        public void GetTimedOffers()
+        {
+            m_messengerHub.Publish(new GetTimedOffersMsg(this, m_userAccountData.CurrentCar));
+        }
+
         public override void UnloadTutorialEntry()
         {
             m_messengerHub.Unsubscribe<DarkWebCraftingPopupOpenedMsg>(m_darkWebCraftingPopupOpenedSubscription);

@@ -56,5 +56,11 @@ namespace Crashers
 
             OnArenaTutorialIsReady(ArenaScreen);
         }
+
+        [Fraction.FractionFunction]
+        public int GetUserArenaTicketAmount()
+        {
+            return m_userAccountData.MultiplayerTickets.Amount;
+        }
     }
 }
