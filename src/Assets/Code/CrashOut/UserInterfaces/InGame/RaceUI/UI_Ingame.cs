@@ -33,7 +33,7 @@ namespace Crashers
 		// seconds left before the intro can be skipped
 		public float timerToSkip;
 
-		// seconds the count down waits after the first press on the gas (a tutorial explains the launcher meanwhile)
+		// seconds the count down waits after the first press of the steam launcher (the first race's tutorial)
 		private float CountDownDelay;
 
 		public event Action OnSetup = delegate { };
@@ -198,14 +198,14 @@ namespace Crashers
 
 		#region Input
 
-		public void SetCountDownDelay(float delay)
-		{
-			CountDownDelay = delay;
-		}
-
 		public void PressSteam()
 		{
 			MessengerHub.Publish(new SteamLauncherPressedMessage(this, Time.time, CountDownDelay));
+		}
+
+		public void SetCountDownDelay(float delay)
+		{
+			CountDownDelay = delay;
 		}
 
 		public void ReleaseSteam()
