@@ -60,6 +60,11 @@ namespace GameSparks.Api.Responses
 			public string Description { get { return GetString("description"); } }
 
 			public long? Currency1Cost { get { return GetLong("currency1Cost"); } }
+
+			public long? Currency2Cost { get { return GetLong("currency2Cost"); } }
+
+			/// <summary>The good's own properties, as the game's designers set them on the server.</summary>
+			public GSData PropertySet { get { return GetGSData("propertySet"); } }
 		}
 	}
 
