@@ -187,6 +187,12 @@ namespace Crashers
             });
         }
 
+        // The dealer shows the light weight class (the class the player has selected).
+        public bool isLightweightClass()
+        {
+            return UserAccount.CurrentlySelectedWeightClass == WeightClass.Light;
+        }
+
         public void SelectCar(string carId, WeightClass weightClass)
         {
             TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<SelectCarMsg, SelectCarMsg.Success, SelectCarMsg.Failure>(
