@@ -1,5 +1,3 @@
-using Constants;
-using Framework.Events;
 using Happy.Messages;
 using UnityEngine;
 using Zenject;

@@ -4,12 +4,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Crashers.GameStates;
-using Crashers.ZoneMap;
 using Happy.Localization;
 using Happy.Messages;
 using Happy.Feedback_;
 using Happy.UI;
-using Garage;
 using Zenject;
 
 namespace Crashers

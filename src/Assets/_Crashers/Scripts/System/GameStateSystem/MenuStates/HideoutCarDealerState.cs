@@ -38,8 +38,8 @@ namespace Crashers.GameStates.Menu
 		private System.Collections.IEnumerator Co_Load()
 		{
 			System.Collections.Generic.List<string>  assetList = new System.Collections.Generic.List<string>(); 
-			assetList.Add("UI_CarDealer");
 			assetList.Add("CarIcons");
+			assetList.Add("UI_CarDealer");
 
 			yield return AssetProvider.LoadAssetsAsync(assetList, LOADER_ID, 0).WaitInCoroutine();
 
