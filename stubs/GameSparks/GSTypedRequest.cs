@@ -1,5 +1,5 @@
 // Stand-in for the GameSparks server and SDK (GameSparks.Core): the base of the typed requests. Send hands the
-// request to the stand-in server (GameSparks.StandIn.Server), which answers on a later frame from its data files.
+// request to the stand-in server (GameSparks.StandIn.Server), which answers a network round trip later from its data files.
 using System;
 using GameSparks.Api.Responses;
 using GameSparks.StandIn;

@@ -1,9 +1,10 @@
 // Stand-in for the GameSparks server and SDK: the server's side, in process. Not part of the SDK (namespace
-// GameSparks.StandIn). It keeps the requests sent and answers each one on a later frame (GameSparksUnity.Update) from a
-// JSON data file: GameSparks/Events/<eventKey>.json for a LogEventRequest, GameSparks/Requests/<RequestType>.json for
-// the others (beside the program, copied from stubs/GameSparks/). A file holds the response: its "scriptData" and
-// fields, or an "error". A string value "$Name" repeats the request's attribute Name; an object {"$Name": {value: answer}}
-// answers by the attribute's value (e.g. PersistentUnlock's Type). No game rule is computed here.
+// GameSparks.StandIn). It keeps the requests sent and answers each one a network round trip later (0.3 s of simulated
+// time, in GameSparksUnity.Update) from a JSON data file: GameSparks/Events/<eventKey>.json for a LogEventRequest,
+// GameSparks/Requests/<RequestType>.json for the others (beside the program, copied from stubs/GameSparks/). A file
+// holds the response: its "scriptData" and fields, or an "error". A string value "$Name" repeats the request's attribute
+// Name; an object {"$Name": {value: answer}} answers by the attribute's value (e.g. PersistentUnlock's Type). No game
+// rule is computed here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,9 +20,12 @@ namespace GameSparks.StandIn
 		{
 			public GSRequestData Request;
 			public string Name;
-			public int Frame;
+			public float SentAt;
 			public Action<GSData> Answer;
 		}
+
+		// A mobile network's round trip, in which the game shows what it shows while it waits (e.g. its loading popups).
+		const float RoundTrip = 0.3f;
 
 		static readonly List<Pending> pending = new List<Pending>();
 		static readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -49,15 +53,15 @@ namespace GameSparks.StandIn
 		{
 			GSRequestData sent = new GSRequestData(GSJson.Parse(request.JSON) as IDictionary<string, object>);
 			Requests.Add(sent);
-			pending.Add(new Pending { Request = sent, Name = NameOf(sent), Frame = Time.frameCount, Answer = answer });
+			pending.Add(new Pending { Request = sent, Name = NameOf(sent), SentAt = Time.unscaledTime, Answer = answer });
 		}
 
-		/// <summary>Answers the requests sent before this frame (called by GameSparksUnity.Update).</summary>
+		/// <summary>Answers the requests sent a round trip ago (called by GameSparksUnity.Update).</summary>
 		internal static void Deliver()
 		{
-			int frame = Time.frameCount;
+			float now = Time.unscaledTime;
 			Pending next;
-			while ((next = pending.Find(item => item.Frame < frame)) != null)
+			while ((next = pending.Find(item => now - item.SentAt >= RoundTrip - 1e-4f)) != null)
 			{
 				pending.Remove(next);
 				next.Answer(Answer(next.Name, next.Request));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Foundation;
 using Happy.Messages;
@@ -35,6 +36,7 @@ namespace Crashers
 
         [Inject] private IHappyMessengerHub MessengerHub;
         [Inject] private IPopupSystem PopupSystem;
+        [Inject] private PopupSystemUtils PopupUtils;
         [Inject] private UserAccount UserAccount;
         [Inject] private GameSparksUtil GameSparksUtil;
         [Inject] public IBalanceDataProvider BalanceData;
@@ -49,7 +51,7 @@ namespace Crashers
             ListToken = MessengerHub.Subscribe<GetListOfAvailableCarsMsg.Success>(ReceiveList);
             ListFailedToken = MessengerHub.Subscribe<GetListOfAvailableCarsMsg.Failure>(msg => OnReceiveListFailed("GetListOfAvailableCars failed"));
             BuyToken = MessengerHub.Subscribe<BuyCarMsg.Success>(msg => { RequestCarList(); OnBuyCarSuccess(msg.NewCar.CarId); });
-            BuyFailedToken = MessengerHub.Subscribe<BuyCarMsg.Failure>(msg => OnBuyCarFail(msg.Message));
+            BuyFailedToken = MessengerHub.Subscribe<BuyCarMsg.Failure>(BuyCarFailed);
             PreSelectToken = MessengerHub.Subscribe<PreSelectCarDealerMessage>(PreSelect);
             RequestCarList();
             base.Show();
@@ -87,6 +89,34 @@ namespace Crashers
             }
             offers.Sort((a, b) => a.Car.CarDealerPriority.CompareTo(b.Car.CarDealerPriority));
             OnListReceived(offers);
+        }
+
+        // The server refused the purchase: once the purchase's loading popup is gone (a frame later, when its state has
+        // left the stack), the player is told why (its error).
+        private void BuyCarFailed(BuyCarMsg.Failure msg)
+        {
+            OnBuyCarFail(msg.Message);
+            PopupUtils.SetLoadingPopupClosedAction(() => TaskManager.StartRoutine(Co_ShowBuyCarFailedPopup(msg.Message), string.Empty));
+        }
+
+        private IEnumerator Co_ShowBuyCarFailedPopup(string messageId)
+        {
+            yield return null;
+            PopupInfo info = PopupSystem.GetPredefinedPopupInfo("GenericError");
+            info.TitleId = "ERROR";
+            info.MessageId = string.IsNullOrEmpty(messageId) ? "SERVER_ERROR_MESSAGE" : messageId;
+            info.PopupButtonTextIds = new List<string> { "UI_OK" };
+            PopupSystem.ShowPopup<HideoutStateId>(info, HideoutStateId.CarDealer, popup =>
+            {
+                UIPopupButtonText myPopup = popup as UIPopupButtonText;
+                myPopup.Buttons[0].onClick.AddListener(() => myPopup.Close());
+            });
+        }
+
+        // Whether the dealer shows the lightweight class (the first class, where a new player buys cars).
+        public bool isLightweightClass()
+        {
+            return UserAccount.SelectedCarDealerWeightclass == WeightClass.Light;
         }
 
         private void PreSelect(PreSelectCarDealerMessage msg)
