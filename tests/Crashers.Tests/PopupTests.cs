@@ -14,13 +14,15 @@ namespace Crashers.Tests
 	// Popups and loading screens, from the hideout the start reaches.
 	public class PopupTests
 	{
-		// A returning player (named, past the first install's tutorial) taps Tap to Start and is in the hideout.
-		static DiContainer BootToHideout()
+		// A returning player (named, past the first install's tutorial) taps Tap to Start and is in the hideout; a test may
+		// change the account first.
+		internal static DiContainer BootToHideout(System.Func<string, string> account = null)
 		{
 			Player.Reset();
 			Server.Reset();
-			Server.SetAnswer("AccountDetailsRequest", File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Requests",
-				"AccountDetailsRequest.json")).Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"]"));
+			string json = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Requests",
+				"AccountDetailsRequest.json")).Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"]");
+			Server.SetAnswer("AccountDetailsRequest", account == null ? json : account(json));
 			SceneManager.LoadScene("Boot");
 			Player.Frame();
 			DiContainer container = GlobalCompositionRoot.Instance.Container;

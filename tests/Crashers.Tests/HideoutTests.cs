@@ -1,0 +1,122 @@
+using System.Linq;
+using Crashers.GameStates;
+using Crashers.GameStates.Menu;
+using GameSparks.StandIn;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Zenject;
+
+namespace Crashers.Tests
+{
+	// The hideout: the overview, its garage (the player's cars; another one made the current car), the weight class
+	// selection on the way to the car dealer, and where the overview's buttons lead.
+	public class HideoutTests
+	{
+		// The account of a returning player past the hideout's tutorials, with this cash and these cars besides the Hawk
+		// (the Hawk selected), who has raced once in the Light zone.
+		internal static System.Func<string, string> Account(int cash, params string[] cars)
+		{
+			return json =>
+			{
+				JObject answer = JObject.Parse(json);
+				JObject account = (JObject)answer["scriptData"]["UserAccount"];
+				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked", "CarmaUnlocked");
+				account["Currency"]["SoftCurrency"] = cash;
+				account["Zones"]["Light"]["MainLocationProgress"] = 1;
+				foreach (string car in cars)
+					account["OwnedCars"][car] = new JObject { { "CarId", car }, { "InstalledUpgrades", new JObject() }, { "UnlockedItems", new JArray() }, { "IsNew", false } };
+				return answer.ToString();
+			};
+		}
+
+		internal static IGameStateMachine<HideoutStateId> Hideout(DiContainer container)
+		{
+			return container.Resolve<IGameStateMachine<HideoutStateId>>();
+		}
+
+		internal static bool At(DiContainer container, HideoutStateId state)
+		{
+			return Hideout(container).CurrentStateId == state && !Hideout(container).IsInTransition;
+		}
+
+		// Runs until the hideout is in the state and the root's change to it is done (the next change is taken).
+		internal static bool Reach(DiContainer container, HideoutStateId state)
+		{
+			RootGameStateMachine<RootStateId> root = (RootGameStateMachine<RootStateId>)container.Resolve<IGameStateMachine<RootStateId>>();
+			return Player.RunUntil(() => At(container, state) && state.Equals(root.ActiveState), 5f);
+		}
+
+		[Fact]
+		public void AnotherCarTappedInTheGarageIsTheCurrentCarOfTheOverviewAndTheShowroomAndTheServerIsToldWhenTheGarageHides()
+		{
+			DiContainer container = PopupTests.BootToHideout(Account(5000, "Eagle"));
+			UserAccount account = container.Resolve<UserAccount>();
+			Assert.Contains("== UI_Garage ==\n  [GarageSlot0] \"Hawk\" \"In use\"\n  [GarageSlot1] \"Eagle\"\n  [GarageSlot2] \"Buy a car\"\n"
+				+ "  [GarageSlot3] (not interactable)\n", Phone.Screen());
+
+			Assert.True(Phone.Tap("GarageSlot1"));
+			Player.Run(0.5f);
+
+			Assert.Equal("Eagle", account.CurrentCarId);
+			Assert.Equal("Eagle", GameObject.Find("UI_Hideout_Overview").GetComponent<UI_Hideout_Overview>().GetSelectedCar().CarId);
+			Assert.Equal("Eagle", container.Resolve<HideoutCar>().ActiveConfig.CarId);
+			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"In use\"\n", Phone.Screen());
+			Assert.True(At(container, HideoutStateId.Overview));
+			Assert.Empty(Server.Sent("SelectCar"));
+
+			// the garage hidden (the hideout left), the server is told; its answer is the account's
+			container.Resolve<IUISystem>().HideUIForState("State://Menu/Hideout");
+			Assert.True(Player.RunUntil(() => Server.Sent("SelectCar").Count == 1, 2f));
+			Assert.Equal("Eagle", Server.Sent("SelectCar").Single().GetString("CarId"));
+			Assert.Equal("Light", Server.Sent("SelectCar").Single().GetString("WeightClass"));
+			Player.Run(1f);
+			Assert.Equal("Eagle", account.SelectedCars[WeightClass.Light]);
+		}
+
+		[Fact]
+		public void TheGaragesFreeSlotLeadsThroughTheWeightClassSelectionToTheDealerWhoseClassesShowTheirCars()
+		{
+			DiContainer container = PopupTests.BootToHideout(Account(5000));
+			Assert.Contains("[GarageSlot0] \"Hawk\" \"In use\"\n  [GarageSlot1] \"Buy a car\"\n  [GarageSlot2] (not interactable)\n", Phone.Screen());
+
+			Assert.True(Phone.Tap("GarageSlot1"));
+			Assert.True(Reach(container, HideoutStateId.WeightclassSelection));
+			Assert.Contains("== UI_WeightclassSelection ==\n  \"Choose a weight class\"\n  [Light] \"Lightweight\"\n  [Middle] \"Middleweight\"\n", Phone.Screen());
+
+			// back, and there again: a class chosen leads to the dealer
+			Assert.True(Phone.Tap("UI_WeightclassSelection/BackButton"));
+			Assert.True(Reach(container, HideoutStateId.Overview));
+			Assert.True(Phone.Tap("GarageSlot1"));
+			Assert.True(Reach(container, HideoutStateId.WeightclassSelection));
+			Assert.True(Phone.Tap("Middle"));
+			Assert.True(Reach(container, HideoutStateId.CarDealer));
+			Player.Run(0.5f);
+
+			// the dealer opens on the current car's class; each class swiped to shows its cars
+			Assert.Contains("  \"Lightweight\"\n  \"Hawk\"\n", Phone.Screen());
+			Assert.True(Phone.Swipe("left"));
+			Player.Frame();
+			Assert.Contains("  \"Middleweight\"\n  \"Degoryan\"\n  [SoftCurrencyPurchaseButton] \"8000\" \"Locked\"\n", Phone.Screen());
+			Assert.True(Phone.Swipe("right"));
+			Player.Frame();
+			Assert.Contains("  \"Lightweight\"\n  \"Hawk\"\n", Phone.Screen());
+		}
+
+		[Fact]
+		public void TheOverviewsButtonsLeadToTheirStatesAndTheTopBarsBackButtonReturns()
+		{
+			DiContainer container = PopupTests.BootToHideout(Account(5000));
+
+			Assert.True(Phone.Tap("CarDealerButton"));
+			Assert.True(Reach(container, HideoutStateId.CarDealer));
+			Assert.Contains("== UI_CarDealer ==", Phone.Screen());
+			Assert.DoesNotContain("== UI_Hideout_Overview ==", Phone.Screen());
+			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
+			Assert.True(Reach(container, HideoutStateId.Overview));
+			Assert.Contains("== UI_Hideout_Overview ==", Phone.Screen());
+
+		}
+	}
+}
