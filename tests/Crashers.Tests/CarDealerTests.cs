@@ -44,6 +44,14 @@ namespace Crashers.Tests
 			return Phone.Screen().Contains("== " + view + " ==");
 		}
 
+		// Runs until the popup is on screen, and on for the player's glance at it.
+		static bool Shown(string view)
+		{
+			bool shown = Player.RunUntil(() => PopupShown(view), 3f);
+			Player.Run(0.5f);
+			return shown;
+		}
+
 		[Fact]
 		public void TheDealerShowsTheClassesCarsWithPricesAndBuysOneForCashAsTheServerAnswers()
 		{
@@ -58,7 +66,7 @@ namespace Crashers.Tests
 
 			Server.SetAnswer("BuyCar", Bought(account, "Eagle", 2500));
 			Assert.True(Phone.Tap("SoftCurrencyPurchaseButton"));
-			Assert.True(Player.RunUntil(() => PopupShown("UI_Popup_2ButtonText"), 3f));
+			Assert.True(Shown("UI_Popup_2ButtonText"));
 			Assert.Contains("  \"Buy this car?\"\n  \"Do you want to buy this car for cash?\"\n  [Button0] \"Buy\"\n  [Button1] \"Nah\"\n", Phone.Screen());
 			Assert.Empty(Server.Sent("BuyCar"));
 			Assert.True(Phone.Tap("Button0"));
@@ -74,7 +82,7 @@ namespace Crashers.Tests
 			string screen = Phone.Screen();
 			Assert.Contains("  \"Owned\"\n  \"Lightweight\"\n  \"Eagle\"\n", screen);
 			Assert.Contains("[CurrencyButton] \"2500\"", screen);
-			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"In use\"\n", screen);
+			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"Selected\"\n", screen);
 			Assert.DoesNotContain("UI_Popup_Loading", screen);
 			Assert.True(HideoutTests.At(container, HideoutStateId.CarDealer));
 		}
@@ -90,7 +98,7 @@ namespace Crashers.Tests
 			Assert.Contains("  \"Eagle\"\n  [SoftCurrencyPurchaseButton] \"2500\"\n", Phone.Screen());
 			Assert.Equal(Color.red, PriceColour());
 			Assert.True(Phone.Tap("SoftCurrencyPurchaseButton"));
-			Assert.True(Player.RunUntil(() => PopupShown("UI_Popup_2ButtonText"), 3f));
+			Assert.True(Shown("UI_Popup_2ButtonText"));
 			Assert.Contains("  \"Not enough cash\"\n  \"You do not have enough cash for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n", Phone.Screen());
 			Assert.True(Phone.Tap("Button1"));
 			Assert.True(Player.RunUntil(() => !PopupShown("UI_Popup_2ButtonText") && HideoutTests.At(container, HideoutStateId.CarDealer), 3f));
@@ -100,7 +108,7 @@ namespace Crashers.Tests
 			Player.Frame();
 			Assert.Contains("  \"Degoryan\"\n  [SoftCurrencyPurchaseButton] \"8000\" \"Locked\"\n", Phone.Screen());
 			Assert.True(Phone.Tap("SoftCurrencyPurchaseButton"));
-			Assert.True(Player.RunUntil(() => PopupShown("UI_Popup_1ButtonText"), 3f));
+			Assert.True(Shown("UI_Popup_1ButtonText"));
 			Assert.Contains("  \"Zone locked\"\n  \"Unlock this car's zone first.\"\n  [Button0] \"OK\"\n", Phone.Screen());
 
 			Assert.Empty(Server.Sent("BuyCar"));
@@ -116,9 +124,9 @@ namespace Crashers.Tests
 
 			Assert.True(Phone.Tap("Car1"));
 			Assert.True(Phone.Tap("SoftCurrencyPurchaseButton"));
-			Assert.True(Player.RunUntil(() => PopupShown("UI_Popup_2ButtonText"), 3f));
+			Assert.True(Shown("UI_Popup_2ButtonText"));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => PopupShown("UI_Popup_1ButtonText"), 3f));
+			Assert.True(Shown("UI_Popup_1ButtonText"));
 
 			string screen = Phone.Screen();
 			Assert.Contains("== UI_Popup_1ButtonText ==\n  \"Error\"\n  \"This car is not for sale yet.\"\n  [Button0] \"OK\"\n", screen);
@@ -147,7 +155,7 @@ namespace Crashers.Tests
 			Assert.Equal("Eagle", Server.Sent("SelectCar").Single().GetString("CarId"));
 			Player.Frame();
 			Assert.Contains("  \"Owned\"\n  \"Lightweight\"\n  \"Eagle\"\n  [HardCurrencyPurchaseButton] \"25\"\n  [UpgradeButton] \"Upgrade\"\n", Phone.Screen());
-			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"In use\"\n", Phone.Screen());
+			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"Selected\"\n", Phone.Screen());
 		}
 	}
 }

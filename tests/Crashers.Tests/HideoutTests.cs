@@ -49,11 +49,11 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
-		public void AnotherCarTappedInTheGarageIsTheCurrentCarOfTheOverviewAndTheShowroomAndTheServerIsToldWhenTheGarageHides()
+		public void AnotherCarTappedInTheGarageIsTheCurrentCarOfTheOverviewAndTheShowroomAndTheServerIsToldWhenTheHideoutIsLeft()
 		{
 			DiContainer container = PopupTests.BootToHideout(Account(5000, "Eagle"));
 			UserAccount account = container.Resolve<UserAccount>();
-			Assert.Contains("== UI_Garage ==\n  [GarageSlot0] \"Hawk\" \"In use\"\n  [GarageSlot1] \"Eagle\"\n  [GarageSlot2] \"Buy a car\"\n"
+			Assert.Contains("== UI_Garage ==\n  [GarageSlot0] \"Hawk\" \"Selected\"\n  [GarageSlot1] \"Eagle\"\n  [GarageSlot2] \"Buy a car\"\n"
 				+ "  [GarageSlot3] (not interactable)\n", Phone.Screen());
 
 			Assert.True(Phone.Tap("GarageSlot1"));
@@ -62,24 +62,25 @@ namespace Crashers.Tests
 			Assert.Equal("Eagle", account.CurrentCarId);
 			Assert.Equal("Eagle", GameObject.Find("UI_Hideout_Overview").GetComponent<UI_Hideout_Overview>().GetSelectedCar().CarId);
 			Assert.Equal("Eagle", container.Resolve<HideoutCar>().ActiveConfig.CarId);
-			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"In use\"\n", Phone.Screen());
+			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"Selected\"\n", Phone.Screen());
 			Assert.True(At(container, HideoutStateId.Overview));
 			Assert.Empty(Server.Sent("SelectCar"));
 
-			// the garage hidden (the hideout left), the server is told; its answer is the account's
-			container.Resolve<IUISystem>().HideUIForState("State://Menu/Hideout");
-			Assert.True(Player.RunUntil(() => Server.Sent("SelectCar").Count == 1, 2f));
+			// the hideout left for the zone map, the garage hides and the server is told; its answer is the account's
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Server.Sent("SelectCar").Count == 1, 5f));
 			Assert.Equal("Eagle", Server.Sent("SelectCar").Single().GetString("CarId"));
 			Assert.Equal("Light", Server.Sent("SelectCar").Single().GetString("WeightClass"));
-			Player.Run(1f);
+			Assert.True(Player.RunUntil(() => container.Resolve<IGameStateMachine<MenuStateId>>().CurrentStateId == MenuStateId.ZoneMap, 5f));
 			Assert.Equal("Eagle", account.SelectedCars[WeightClass.Light]);
+			Assert.Equal("Eagle", account.CurrentCar.CarId);
 		}
 
 		[Fact]
 		public void TheGaragesFreeSlotLeadsThroughTheWeightClassSelectionToTheDealerWhoseClassesShowTheirCars()
 		{
 			DiContainer container = PopupTests.BootToHideout(Account(5000));
-			Assert.Contains("[GarageSlot0] \"Hawk\" \"In use\"\n  [GarageSlot1] \"Buy a car\"\n  [GarageSlot2] (not interactable)\n", Phone.Screen());
+			Assert.Contains("[GarageSlot0] \"Hawk\" \"Selected\"\n  [GarageSlot1] \"Buy a car\"\n  [GarageSlot2] (not interactable)\n", Phone.Screen());
 
 			Assert.True(Phone.Tap("GarageSlot1"));
 			Assert.True(Reach(container, HideoutStateId.WeightclassSelection));

@@ -31,12 +31,16 @@ namespace Crashers
 		[Inject] private IUnlockSystem<UnlockId> UnlockSystem;
 		[Inject] private IPopupSystem PopupSystem;
 		[Inject] private IGameStateMachine<GameStateId> GSM;
+		[Inject] private IGameStateMachine<MenuStateId> MenuGSM;
 
 		public HappyButton BackButton;
 		public HappyButton HealthButton;
 		// Buttons that a story or the shop locks while they are shown.
 		public List<HappyButton> LockableButtons = new List<HappyButton>();
 		public UI_HighlightStar BackButtonHighlight;
+
+		// The zone map's race info panel while its expanded race info is open: the back button closes that first.
+		private UI_RaceInfoPanel OpenRaceInfoPanel;
 
 		private bool showBackButton;
 		private readonly List<HappyMessageSubscriptionToken> tokens = new List<HappyMessageSubscriptionToken>();
@@ -91,7 +95,8 @@ namespace Crashers
 			tokens.Add(MessageHub.Subscribe<UpgradeStateEnteredMessage>(msg => ShowBackButton = true));
 			tokens.Add(MessageHub.Subscribe<DarkWebStateEnteredMessage>(msg => ShowBackButton = true));
 			tokens.Add(MessageHub.Subscribe<ShopStateEnteredMessage>(msg => ShowBackButton = true));
-			tokens.Add(MessageHub.Subscribe<ZoneMapOverviewEnteredMessage>(msg => ShowBackButton = true));
+			// The hideout takes the top bar away while it leaves for the zone map; the zone map gives it back.
+			tokens.Add(MessageHub.Subscribe<ZoneMapOverviewEnteredMessage>(msg => { ShowBackButton = true; EnableTopBar(); }));
 		}
 
 		void OnDestroy()
@@ -108,12 +113,32 @@ namespace Crashers
 		#region Buttons
 		public void GoBack()
 		{
+			if (OpenRaceInfoPanel != null)
+			{
+				OpenRaceInfoPanel.CloseExpandedRaceInfo();
+				return;
+			}
 			MessageHub.Publish(new GotoLastGSMState(this));
+		}
+
+		public void SetRaceInfoPanelOpen(UI_RaceInfoPanel raceInfoPanel)
+		{
+			OpenRaceInfoPanel = raceInfoPanel;
 		}
 
 		public void ShowOptionsMenu()
 		{
 			PopupSystem.ShowPopup("Options", GameStateId.Menu);
+		}
+
+		// The cash and gold buttons lead to the shop's gold; in the shop they turn to its gold page.
+		public void GoToShop()
+		{
+			UserAccount.ShopCategoryToJumpTo = ShopCategories.Gold;
+			if (MenuGSM.CurrentStateId == MenuStateId.Shop)
+				MessageHub.Publish(new ShopTopCurrencyIconPressedMessage(this));
+			else
+				MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true));
 		}
 
 		public void ShowDevUI()

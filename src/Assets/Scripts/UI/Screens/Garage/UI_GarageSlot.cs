@@ -7,22 +7,19 @@ using Zenject;
 namespace Crashers
 {
 	/// <summary>
-	/// One slot of a garage (UI_Garage, UI_ZoneMap_CarSelect): a car of the player, the car selected, the place of a
-	/// car still to buy, or a slot not used. A tap on the slot hands it to the screen.
+	/// One slot of a garage (UI_Garage, UI_ZoneMap_CarSelect): an owned car, the selected car, a free place to buy a
+	/// car or an empty slot. A click on a slot that is not empty hands the slot to the screen's view.
 	/// </summary>
 	public class UI_GarageSlot : MonoBehaviour
 	{
-		private const string CAR_IMAGE_POSTFIX = "_S";
+		private const string BUY_CAR_TEXT_ID = "UI_GarageSlot_BuyCar";
 
-		[Inject] private UserAccount UserAccount;
+		[Inject]
+		private UserAccount UserAccount;
 
 		public HappyButton Button;
-		public GameObject CarPanel;
-		public LocalizedText CarName;
-		public HappySpriteSelector CarImage;
+		public LocalizedText TxtLabel;
 		public GameObject SelectedMarker;
-		public GameObject PurchasePanel;
-		public UI_HighlightStar HighlightStar;
 		public GameObject LowHealthWarning;
 
 		public event Action<Garage.Slot> OnGarageSlotClicked = slot => { };
@@ -31,12 +28,13 @@ namespace Crashers
 
 		private void Awake()
 		{
-			Button.onClick.AddListener(Click);
+			Button.onClick.AddListener(HandleClick);
+			TxtLabel.DefaultText = string.Empty;
 		}
 
 		private void OnDestroy()
 		{
-			Button.onClick.RemoveListener(Click);
+			Button.onClick.RemoveListener(HandleClick);
 		}
 
 		public void UpdateView(Garage.Slot slot)
@@ -44,36 +42,24 @@ namespace Crashers
 			UpdateView(slot, 0);
 		}
 
-		// A car's slot warns when the player's car health is below the health the race needs.
+		/// <summary>
+		/// Shows the slot; a car's slot warns when the player's health is below the health the race needs.
+		/// </summary>
 		public void UpdateView(Garage.Slot slot, int requiredCarHealth)
 		{
 			Slot = slot;
-
 			bool hasCar = slot.State == Garage.Slot.EState.Used || slot.State == Garage.Slot.EState.Selected;
-			CarPanel.SetActive(hasCar);
-			SelectedMarker.SetActive(slot.State == Garage.Slot.EState.Selected);
-			PurchasePanel.SetActive(slot.State == Garage.Slot.EState.PurchasePossible);
+
+			TxtLabel.SetTextId(hasCar ? slot.Car.CarId : slot.State == Garage.Slot.EState.PurchasePossible ? BUY_CAR_TEXT_ID : string.Empty);
 			Button.interactable = slot.State != Garage.Slot.EState.NotUsed;
-
-			if (hasCar && CarName.TextID != slot.Car.CarId)
+			SelectedMarker.SetActive(slot.State == Garage.Slot.EState.Selected);
+			if (LowHealthWarning != null)
 			{
-				CarName.TextID = slot.Car.CarId;
-				CarImage.SetInstant(slot.Car.AssetId + CAR_IMAGE_POSTFIX);
+				LowHealthWarning.SetActive(hasCar && UserAccount.PlayerHealth.UpdatedCurrentHealth < requiredCarHealth);
 			}
-
-			if (slot.State == Garage.Slot.EState.PurchasePossible)
-			{
-				HighlightStar.ShowGarageSlotHighlight();
-			}
-			else
-			{
-				HighlightStar.Hide();
-			}
-
-			LowHealthWarning.SetActive(hasCar && UserAccount.PlayerHealth.UpdatedCurrentHealth < requiredCarHealth);
 		}
 
-		private void Click()
+		private void HandleClick()
 		{
 			if (Slot != null)
 			{
