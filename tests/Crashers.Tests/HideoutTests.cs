@@ -22,7 +22,7 @@ namespace Crashers.Tests
 			{
 				JObject answer = JObject.Parse(json);
 				JObject account = (JObject)answer["scriptData"]["UserAccount"];
-				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked", "CarmaUnlocked");
+				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked");
 				account["Currency"]["SoftCurrency"] = cash;
 				account["Zones"]["Light"]["MainLocationProgress"] = 1;
 				foreach (string car in cars)
@@ -118,6 +118,11 @@ namespace Crashers.Tests
 			Assert.True(Reach(container, HideoutStateId.Overview));
 			Assert.Contains("== UI_Hideout_Overview ==", Phone.Screen());
 
+			Assert.True(Phone.Tap("UpgradeButton"));
+			Assert.True(Reach(container, HideoutStateId.Upgrade));
+			Assert.Contains("== UI_Hideout_Upgrade ==", Phone.Screen());
+			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
+			Assert.True(Reach(container, HideoutStateId.Overview));
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace Crashers
         [Fraction.FractionFunction(Category = "Crasher/UI_API/Hideout")]
         public void HighlightPurchaseButton()
         {
-            UpgradeScreen.GetComponent<UI_Hideout_Upgrade_Fraction>().HighlightPurchaseButton();
+            UpgradeScreen.GetComponent<UIHideout_Upgrade_Fraction>().HighlightPurchaseButton();
         }
     }
 }
