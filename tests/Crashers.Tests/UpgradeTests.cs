@@ -11,6 +11,8 @@ namespace Crashers.Tests
 	// Car upgrades: a slot's next upgrade bought as the server answers it, the server's refusal, and the level-up's claim.
 	public class UpgradeTests
 	{
+		const string MissingCash = "== UI_Popup_2ButtonText ==\n  \"Not enough cash\"\n  \"You do not have enough cash for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n";
+
 		static DiContainer BootToUpgrades(int cash)
 		{
 			DiContainer container = PopupTests.BootToHideout(HideoutTests.Account(cash));
@@ -61,25 +63,30 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
-		public void AnUpgradeTheServerRefusesForWantOfCashIsToldWithTheMissingCashPopupAndChangesNothing()
+		public void AnUpgradeThePlayerCannotAffordIsRefusedWithTheMissingCashPopupByTheScreenOrByTheServer()
 		{
-			DiContainer container = BootToUpgrades(5000);
+			// the screen refuses what the account's cash does not cover, without asking the server
+			DiContainer container = BootToUpgrades(200);
+			Assert.Contains("[PurchaseButton] \"Upgrade\" \"<color=#FF0000>300</color>\"", Phone.Screen());
+			Assert.True(Phone.Tap("PurchaseButton"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains(MissingCash), 3f));
+			Assert.Empty(Server.Sent("BuyUpgrade"));
+
+			// the server refuses for want of cash: told the same way once its loading popup is gone
+			container = BootToUpgrades(5000);
 			UserAccount account = container.Resolve<UserAccount>();
 			Server.SetAnswer("BuyUpgrade", "{\"error\": {\"locaId\": \"INSUFFICIENT_FUNDS\"}}");
-
 			Assert.True(Phone.Tap("PurchaseButton"));
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_2ButtonText =="), 3f));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains(MissingCash), 3f));
 			Player.Run(0.5f);
 
-			string screen = Phone.Screen();
-			Assert.Contains("== UI_Popup_2ButtonText ==\n  \"Not enough cash\"\n  \"You do not have enough cash for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n", screen);
-			Assert.DoesNotContain("UI_Popup_Loading", screen);
+			Assert.DoesNotContain("UI_Popup_Loading", Phone.Screen());
 			Assert.Equal("Power", Server.Sent("BuyUpgrade").Single().GetString("Slot"));
 			Assert.Empty(account.CurrentCar.InstalledUpgrades);
 			Assert.Equal(5000, account.Currency.SoftCurrency);
-
 			Assert.True(Phone.Tap("Button1"));
 			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_2ButtonText") && HideoutTests.At(container, HideoutStateId.Upgrade), 3f));
+			Player.Run(1f);
 			Assert.Contains("  \"Power level 1\"\n  \"More power: your car hits harder.\"\n  [PurchaseButton] \"Upgrade\" \"300\"\n", Phone.Screen());
 		}
 

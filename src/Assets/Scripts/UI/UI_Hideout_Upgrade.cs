@@ -3,21 +3,29 @@ using System.Collections;
 using System.Collections.Generic;
 using Crashers.GameStates.Menu;
 using Foundation;
+using Happy.Feedback_;
 using Happy.Messages;
 using Zenject;
 
 namespace Crashers
 {
     /// <summary>
-    /// The car upgrade screen (asset UI_Hideout_Upgrade, loaded by the hideout's upgrade state): the current car's upgrade
-    /// slots (Power, Armor, Handling, Carma), the slot selected with its installed upgrade and its next one, the next one
-    /// bought through the server, and the tutorials' hooks. UIHideout_Upgrade_Fraction is its view half.
+    /// The car upgrade screen (asset UI_Hideout_Upgrade): the slot chosen (power, armor, handling, Carma), its installed
+    /// upgrade and the next one, the discount the player's materials give, and the purchase of the next upgrade with
+    /// credits. UIHideout_Upgrade_Fraction is its view half; the upgrade and crafting tutorials drive it too.
     /// </summary>
     public class UI_Hideout_Upgrade : UIScreen
     {
         private const string LOG_TAG = "UI_Hideout_Upgrade";
 
         public delegate void CarUpgradeSlotChangedDelegate(CarUpgrade.SlotType newSlot);
+
+        [Inject] private IHappyMessengerHub MessengerHub;
+        [Inject] private UserAccount UserAccount;
+        [Inject] private IBalanceDataProvider BalanceDataProvider;
+        [Inject] private IUnlockSystem<UnlockId> UnlockSystem;
+        [Inject] private IPopupSystem PopupSystem;
+        [Inject] private PopupSystemUtils PopupUtils;
 
         [FractionEvent(Category = "Crashers/UI_API")]
         public event Action<CarUpgrade.SlotType, CarUpgrade> OnSelectedSlotChanged = (newSlot, upgrade) => { };
@@ -29,19 +37,12 @@ namespace Crashers
         public event Action OnCarmaUnlocked = () => { };
         public event Action OnUpgradeTutorialFinished = () => { };
 
-        [Inject] private IHappyMessengerHub MessengerHub;
-        [Inject] private UserAccount UserAccount;
-        [Inject] private IBalanceDataProvider BalanceDataProvider;
-        [Inject] private IUnlockSystem<UnlockId> UnlockSystem;
-        [Inject] private IPopupSystem PopupSystem;
-        [Inject] private PopupSystemUtils PopupUtils;
-
         private HappyMessageSubscriptionToken BuyUpgradeSuccessToken;
         private HappyMessageSubscriptionToken BuyUpgradeFailureToken;
 
         public CarUpgrade.SlotType SelectedSlot { get; private set; }
 
-        // The next upgrade of the selected slot (null when the slot has all its levels).
+        // The next upgrade of the chosen slot (null when the slot is fully upgraded).
         public CarUpgrade SelectedUpgrade
         {
             get
@@ -51,16 +52,18 @@ namespace Crashers
             }
         }
 
-        // The upgrade installed in the selected slot (null when none is).
+        // The upgrade installed in the chosen slot (null when none is).
         public CarUpgrade CurrentUpgrade
         {
             get
             {
                 CarConfig car = GetSelectedCar();
-                int level;
-                if (!car.InstalledUpgrades.TryGetValue(SelectedSlot, out level) || level == 0)
+                int installedLevel;
+                if (car.InstalledUpgrades == null || !car.InstalledUpgrades.TryGetValue(SelectedSlot, out installedLevel) || installedLevel <= 0)
+                {
                     return null;
-                return BalanceDataProvider.GetUpgradesForSlot(car.CarId, SelectedSlot).Find(upgrade => upgrade.Level == level);
+                }
+                return BalanceDataProvider.GetUpgrade(car.CarId, SelectedSlot, installedLevel);
             }
         }
 
@@ -74,6 +77,19 @@ namespace Crashers
             get { return UnlockSystem.IsUnlocked(UnlockId.UpgradeTutorialDone); }
         }
 
+        [PostInject]
+        private void Init()
+        {
+            BuyUpgradeSuccessToken = MessengerHub.Subscribe<BuyUpgradeMsg.Success>(UpgradeBought);
+            BuyUpgradeFailureToken = MessengerHub.Subscribe<BuyUpgradeMsg.Failure>(UpgradeFailed);
+        }
+
+        private void OnDestroy()
+        {
+            MessengerHub.Unsubscribe<BuyUpgradeMsg.Success>(BuyUpgradeSuccessToken);
+            MessengerHub.Unsubscribe<BuyUpgradeMsg.Failure>(BuyUpgradeFailureToken);
+        }
+
         [FractionFunction]
         public CarConfig GetSelectedCar()
         {
@@ -85,17 +101,16 @@ namespace Crashers
             return UserAccount.Currency;
         }
 
-        // The discount the player's materials give on the upgrade.
+        // The discount on the upgrade that the player's materials give.
         public MaterialDiscountInfo GetDiscountInfo(CarUpgrade upgrade)
         {
-            List<SingleMaterialInfo> requiredMaterials = new List<SingleMaterialInfo>();
-            foreach (string materialId in upgrade.DiscountMaterialIds)
-            {
-                requiredMaterials.Add(BalanceDataProvider.MaterialFrontendData.Materials[materialId]);
-            }
+            List<SingleMaterialInfo> requiredMaterials = upgrade.DiscountMaterials == null || upgrade.DiscountMaterials.Length == 0
+                ? new List<SingleMaterialInfo>()
+                : BalanceDataProvider.GetMaterialInfoById(upgrade.DiscountMaterialIds);
             return new MaterialDiscountInfo(requiredMaterials, UserAccount.Materials, BalanceDataProvider.MaterialDiscountBalanceData);
         }
 
+        // A slot button of the view (the slot's name).
         public void ChangeSelectedUpgradeSlot(string slotType)
         {
             ChangeSelectedUpgradeSlot((CarUpgrade.SlotType)Enum.Parse(typeof(CarUpgrade.SlotType), slotType));
@@ -105,18 +120,26 @@ namespace Crashers
         public void ChangeSelectedUpgradeSlot(CarUpgrade.SlotType slotType)
         {
             SelectedSlot = slotType;
-            OnSelectedSlotChanged(SelectedSlot, SelectedUpgrade);
-            OnUpgradeSlotChanged(SelectedSlot);
+            OnUpgradeSlotChanged(slotType);
+            OnSelectedSlotChanged(slotType, SelectedUpgrade);
         }
 
-        // The purchase button: the selected slot's next upgrade, for cash.
-        public void UpgradeCarCredits()
+        // The purchase button of the view: the next upgrade of the slot, with credits.
+        public void BuyUpgrade()
         {
             CarUpgrade upgrade = SelectedUpgrade;
-            if (upgrade != null)
+            if (upgrade == null)
             {
-                MessengerHub.Publish(new BuyUpgradeMsg(this, upgrade, CurrencyId.SoftCurrency));
+                return;
             }
+
+            if (UserAccount.Currency.SoftCurrency < upgrade.Cost.SoftCurrency)
+            {
+                ShowMissingCreditsPopup();
+                return;
+            }
+
+            MessengerHub.Publish(new BuyUpgradeMsg(this, upgrade, CurrencyId.SoftCurrency));
         }
 
         [FractionFunction]
@@ -130,6 +153,7 @@ namespace Crashers
         {
             UserAccount.SetPersistentUnlock(UnlockId.CarmaUnlocked, UnlockState.UnlockedNew);
             OnCarmaUnlocked();
+            ChangeSelectedUpgradeSlot(CarUpgrade.SlotType.Carma);
         }
 
         [FractionFunction]
@@ -138,43 +162,42 @@ namespace Crashers
             OnUpgradeTutorialFinished();
         }
 
-        public override void Show()
+        private void UpgradeBought(BuyUpgradeMsg.Success msg)
         {
-            BuyUpgradeSuccessToken = MessengerHub.Subscribe<BuyUpgradeMsg.Success>(msg => OnUpgradeSucceeded());
-            BuyUpgradeFailureToken = MessengerHub.Subscribe<BuyUpgradeMsg.Failure>(BuyUpgradeFailed);
-            base.Show();
+            Feedback.Log(LOG_TAG, "Upgrade of the {0} slot bought", SelectedSlot);
+            OnUpgradeSucceeded();
         }
 
-        public override Task Hide()
+        // The server refused: the popup once the purchase's loading popup is gone (a frame later, when its state has
+        // left the stack; a popup asked for before would find it still there and not be shown).
+        private void UpgradeFailed(BuyUpgradeMsg.Failure msg)
         {
-            MessengerHub.Unsubscribe<BuyUpgradeMsg.Success>(BuyUpgradeSuccessToken);
-            MessengerHub.Unsubscribe<BuyUpgradeMsg.Failure>(BuyUpgradeFailureToken);
-            return base.Hide();
+            Feedback.Log(LOG_TAG, "Buying the upgrade of the {0} slot failed", SelectedSlot);
+            PopupUtils.SetLoadingPopupClosedAction(() => TaskManager.StartRoutine(Co_ShowMissingCreditsPopup(), string.Empty));
         }
 
-        // The server refused the upgrade for want of cash: once the loading popup is gone (a frame later, when its
-        // state has left the stack), the player is told and offered the shop.
-        private void BuyUpgradeFailed(BuyUpgradeMsg.Failure msg)
-        {
-            Happy.Feedback_.Feedback.Log(LOG_TAG, "The upgrade was refused");
-            PopupUtils.SetLoadingPopupClosedAction(() => TaskManager.StartRoutine(Co_ShowMissingFundPopup(), string.Empty));
-        }
-
-        private IEnumerator Co_ShowMissingFundPopup()
+        private IEnumerator Co_ShowMissingCreditsPopup()
         {
             yield return null;
+            ShowMissingCreditsPopup();
+        }
+
+        private void ShowMissingCreditsPopup()
+        {
             PopupInfo info = PopupSystem.GetPredefinedPopupInfo("CurrencyMissingPopup");
             info.TitleId = "UI_MissingCredits_Title";
             info.MessageId = "UI_MissingCredits_Msg";
-            PopupSystem.ShowPopup<HideoutStateId>(info, HideoutStateId.Upgrade, popup =>
+
+            PopupSystem.ShowPopup(info, MenuStateId.Hideout, popup =>
             {
                 UIPopupButtonText myPopup = popup as UIPopupButtonText;
                 myPopup.Buttons[0].onClick.AddListener(() =>
                 {
                     myPopup.Close();
-                    MessengerHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop));
+                    UserAccount.ShopCategoryToJumpTo = ShopCategories.Gold;
+                    MessengerHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true));
                 });
-                myPopup.Buttons[1].onClick.AddListener(() => myPopup.Close());
+                myPopup.Buttons[1].onClick.AddListener(myPopup.Close);
             });
         }
     }
