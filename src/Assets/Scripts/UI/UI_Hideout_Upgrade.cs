@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Crashers.GameStates.Menu;
 using Foundation;
@@ -24,6 +25,7 @@ namespace Crashers
         [Inject] private IBalanceDataProvider BalanceDataProvider;
         [Inject] private IUnlockSystem<UnlockId> UnlockSystem;
         [Inject] private IPopupSystem PopupSystem;
+        [Inject] private PopupSystemUtils PopupUtils;
 
         [FractionEvent(Category = "Crashers/UI_API")]
         public event Action<CarUpgrade.SlotType, CarUpgrade> OnSelectedSlotChanged = (newSlot, upgrade) => { };
@@ -166,9 +168,17 @@ namespace Crashers
             OnUpgradeSucceeded();
         }
 
+        // The server refused: the popup once the purchase's loading popup is gone (a frame later, when its state has
+        // left the stack; a popup asked for before would find it still there and not be shown).
         private void UpgradeFailed(BuyUpgradeMsg.Failure msg)
         {
             Feedback.Log(LOG_TAG, "Buying the upgrade of the {0} slot failed", SelectedSlot);
+            PopupUtils.SetLoadingPopupClosedAction(() => TaskManager.StartRoutine(Co_ShowMissingCreditsPopup(), string.Empty));
+        }
+
+        private IEnumerator Co_ShowMissingCreditsPopup()
+        {
+            yield return null;
             ShowMissingCreditsPopup();
         }
 
