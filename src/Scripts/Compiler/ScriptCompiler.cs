@@ -146,7 +146,7 @@ namespace Raltebex
 			FractionPin key = pin;
 			if (pin.IsInput && pin.IsConnected)
 			{
-				key = pin.FirstConnectedPin;
+				key = (FractionPin) pin.FirstConnectedPin;
 			}
 
 			// Attempt to get the associated symbol and register it

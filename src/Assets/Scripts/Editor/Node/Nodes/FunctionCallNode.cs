@@ -101,7 +101,7 @@ namespace Raltebex.Graph
 		{
 			FractionPin[] outputPins = DataOutputs;
 
-			foreach (GraphPin pin in outputPins)
+			foreach (FractionPin pin in outputPins)
 			{
 				var symbol = new ScriptSymbol(pin.DisplayName, SymbolType.Local, pin.DataType, pin);
 				context.RegisterDataOutputPin((FractionPin) pin, symbol);
