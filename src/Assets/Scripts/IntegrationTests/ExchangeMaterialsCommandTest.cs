@@ -109,7 +109,7 @@ namespace Crashers
         {
             ExchangeMaterialsMsg msg = new ExchangeMaterialsMsg(this, exchangedMaterialId);
 
-            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse(msg,
+            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<ExchangeMaterialsMsg, ExchangeMaterialsMsg.Success, ExchangeMaterialsMsg.Failure>(msg,
             success: success =>
             {
             }, failure: failure =>

@@ -88,7 +88,7 @@ namespace Crashers.IntegrationTests
         private IEnumerator Co_GiveMaterials(Dictionary<string, MaterialData> materialsToGive)
         {
             GiveMaterialsMsg msg = new GiveMaterialsMsg(this, materialsToGive);
-            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse(msg,
+            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<GiveMaterialsMsg, GiveMaterialsMsg.Success, GiveMaterialsMsg.Failure>(msg,
             success: success =>
             {
             }, failure: failure =>

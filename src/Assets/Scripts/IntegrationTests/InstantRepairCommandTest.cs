@@ -97,7 +97,7 @@ namespace Crashers.IntegrationTests
         private IEnumerator Co_InstantRepair(CarConfig car, bool shouldFail = false, string failMsg = "InstantRepair failed")
         {
             InstantRepairMsg msg = new InstantRepairMsg(this, car);
-            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse(msg,
+            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<InstantRepairMsg, InstantRepairMsg.Success, InstantRepairMsg.Failure>(msg,
             success: success =>
             {
                 if (shouldFail)

@@ -60,7 +60,7 @@ namespace Crashers.IntegrationTests
         private IEnumerator RequestAccountDetails()
         {
             var msg = new RequestAccountDetailsMsg(this);
-            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse(msg,
+            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<RequestAccountDetailsMsg, RequestAccountDetailsMsg.Success, RequestAccountDetailsMsg.Failure>(msg,
             success: response =>
             {
                 return;

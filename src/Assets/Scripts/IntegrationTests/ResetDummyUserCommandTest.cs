@@ -81,7 +81,7 @@ namespace Crashers.IntegrationTests
         {
             var resetMsg = new ResetDummyUserMsg(this, account);
 
-            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse(resetMsg,
+            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<ResetDummyUserMsg, ResetDummyUserMsg.Success, ResetDummyUserMsg.Failure>(resetMsg,
             success: response =>
             {
                 return;

@@ -120,7 +120,7 @@ namespace Crashers.IntegrationTests
         IEnumerator SelectRace(string zoneId, string locationId, string raceId, int opponentIndex)
         {
             var msg = new SelectRaceMsg(this, locationId, zoneId, raceId, opponentIndex);
-            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse(msg,
+            yield return TaskManager.StartRoutine(GameSparksUtil.Co_PublishMessageAndAwaitResponse<SelectRaceMsg, SelectRaceMsg.Success, SelectRaceMsg.Failure>(msg,
                 success: _ =>
                 {
                 },

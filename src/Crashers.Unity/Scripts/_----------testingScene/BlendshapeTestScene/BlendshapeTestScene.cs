@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Zenject;
+using Happy.Utils;
 
 namespace Crashers
 {

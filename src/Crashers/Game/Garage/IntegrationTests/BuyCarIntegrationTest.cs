@@ -49,7 +49,7 @@ namespace Crashers.IntegrationTests
         IEnumerator BuyCar()
         {
             return GameSparksUtil.Co_PublishMessageAndAwaitResponse<BuyCarMsg, BuyCarMsg.Success, BuyCarMsg.Failure>(
-                new BuyCarMsg(this, CarId, Currency),    
+                new BuyCarMsg(this, CarId, Currency, true),    
                 (BuyCarMsg.Success response) =>
                 {
                     if (!UserAccount.OwnedCars.ContainsKey(CarId))

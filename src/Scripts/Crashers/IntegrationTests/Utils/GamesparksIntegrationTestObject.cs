@@ -26,12 +26,12 @@ namespace Crashers.IntegrationTests
         /// success/failure callback when it receives a response
         /// </summary>
         public IEnumerator Co_PublishMessageAndAwaitResponse<TMessage, TSuccess, TFailure>(
-            TMessage message, System.Action<TSuccess> successCb, System.Action<TFailure> failureCb)
+            TMessage requestMessage, System.Action<TSuccess> success, System.Action<TFailure> failure)
             where TMessage : class, IHappyMessage
             where TSuccess : class, IHappyMessage
             where TFailure : class, IHappyMessage
         {
-            return GameSparksUtil.Co_PublishMessageAndAwaitResponse<TMessage,TSuccess,TFailure>(message,successCb,failureCb);
+            return GameSparksUtil.Co_PublishMessageAndAwaitResponse<TMessage,TSuccess,TFailure>(requestMessage,success,failure);
         }
 
         /// <summary>
