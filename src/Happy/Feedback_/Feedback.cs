@@ -30,6 +30,14 @@ namespace Happy.Feedback_
 		}
 
 		/// <summary>
+		/// Logs an error about the given object (the context), as Debug.LogError with a context does.
+		/// </summary>
+		public static void Error(string tag, UnityEngine.Object context, string message, params object[] args)
+		{
+			Debug.LogError(Format(tag, message, args), context);
+		}
+
+		/// <summary>
 		/// Logs the exception; the context is a message (with its format arguments) or the object concerned.
 		/// </summary>
 		public static void Exception(string tag, Exception exception, params object[] context)

@@ -9,7 +9,6 @@ using Zenject;
 using System;
 using Foundation;
 using System.Linq;
-using Crashers.Util;
 
 namespace Crashers
 {
