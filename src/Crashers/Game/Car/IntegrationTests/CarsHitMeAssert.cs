@@ -3,36 +3,33 @@ using UnityEngine;
 namespace Crashers
 {
     /// <summary>
-    /// An area of an integration test scene that both test cars ("Car1", "Car2") are meant to hit: fails the test
-    /// with the subclass's message if, once the wait time is over, they have not.
+    /// An area of a crash integration test scene (a trigger) that the test cars ("Car1", "Car2") are expected to reach
+    /// during the crash; when the test scene ends, the test fails if its condition is not met (by default: both cars
+    /// reached it).
     /// </summary>
     public abstract class CarsHitMeAssert : MonoBehaviour
     {
-        public float WaitTime = 3;
-
         protected bool Car1HitMe;
-
         protected bool Car2HitMe;
 
-        private bool Checked;
-
-        public void OnCollisionEnter(Collision collision)
+        public void OnTriggerEnter(Collider collider)
         {
-            string carName = collision.transform.root.name;
-            Car1HitMe |= carName == "Car1";
-            Car2HitMe |= carName == "Car2";
+            Transform root = collider.transform.root;
+            if (root.name == "Car1")
+            {
+                Car1HitMe = true;
+            }
+            else if (root.name == "Car2")
+            {
+                Car2HitMe = true;
+            }
         }
 
-        void Update()
+        private void OnDisable()
         {
-            WaitTime -= Time.deltaTime;
-            if (WaitTime <= 0 && !Checked)
+            if (IsFailConditionHit())
             {
-                Checked = true;
-                if (IsFailConditionHit())
-                {
-                    IntegrationTest.Fail(GetFailureMessage());
-                }
+                IntegrationTest.Fail(GetFailureMessage());
             }
         }
 
