@@ -150,6 +150,9 @@ namespace Crashers.Tests
 		{
 			DiContainer container = BootToShop(", \"ShopIntroDone\"");
 			Prime31.IAP.StandIn.PayFor("crashers.gold.stack");
+			// the server validates the store's receipt: the stack of gold on the new player's account
+			Server.SetAnswer("GooglePlayBuyGoodsRequest", "{\"boughtItems\": [{\"shortCode\": \"GOLD_STACK\", \"quantity\": 1}], "
+				+ "\"scriptData\": {\"UpdatedPlayerCurrency\": {\"SoftCurrency\": 500, \"HardCurrency\": 120}, \"AddedCurrency\": {\"SoftCurrency\": 0, \"HardCurrency\": 100}}}");
 
 			Buy("BuyPack2");
 			Assert.True(Player.RunUntil(() => OnScreen("== UI_Popup_Rewards =="), 10f));
