@@ -32,14 +32,10 @@ namespace Crashers.Tests
 		// Race in the hideout and the arena's location on the zone map.
 		static DiContainer BootToArena(int gold = 20)
 		{
-			DiContainer container = PopupTests.BootToHideout(details => details
-				.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\", \"LightMultiplayerUnlocked\"]")
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"LightMultiplayerUnlocked\"")
 				.Replace("\"CurrentZoneId\": \"Light\",", "\"CurrentZoneId\": \"Light\", \"PlayerName\": \"Max\",")
 				.Replace("\"HardCurrency\": 20}", "\"HardCurrency\": " + gold + "}"));
-			Assert.True(Phone.Tap("RaceButton"));
-			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
-			Assert.True(Player.RunUntil(() => zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect && !zoneMap.IsInTransition
-				&& GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 30f));
+			Game.OpenZoneMap(container);
 			Assert.True(Phone.Tap("Light/MultiplayerLocation"));
 			return container;
 		}
@@ -48,17 +44,7 @@ namespace Crashers.Tests
 		{
 			IGameStateMachine<ArenaStateId> arena = container.Resolve<IGameStateMachine<ArenaStateId>>();
 			return arena.CurrentStateId == ArenaStateId.Overview && !arena.IsInTransition && !Phone.Screen().Contains("UI_Popup_")
-				&& GameObject.Find("UI_Arena").GetComponent<CanvasGroup>().interactable;
-		}
-
-		static string Screen(string canvas)
-		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== " + canvas + " ==\n");
-			if (start < 0)
-				return "";
-			int end = screen.IndexOf("== ", start + canvas.Length + 6);
-			return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
+				&& Game.Interactable("UI_Arena");
 		}
 
 		static bool Selected(string opponent)
@@ -88,7 +74,7 @@ namespace Crashers.Tests
 				+ "  [Opponent0] \"Rusty\" \"Hawk\" \"IF:1400    Easy\" \"300\"\n"
 				+ "  [Opponent1] \"Dusty\" \"Eagle\" \"IF:1800    Normal\" \"300\"\n"
 				+ "  [Opponent2] \"Crusher\" \"Eagle\" \"IF:2100    Hard\" \"300\"\n"
-				+ "  \"Max\"\n  \"Hawk\"\n  \"IF:1784\"\n  [CrashButton] \"Crash!\"\n", Screen("UI_Arena"));
+				+ "  \"Max\"\n  \"Hawk\"\n  \"IF:1784\"\n  [CrashButton] \"Crash!\"\n", Game.Canvas("UI_Arena"));
 			Assert.True(Player.RunUntil(() => Trophy(1), 2f));
 			Assert.False(Trophy(2));
 			Assert.True(Selected("Opponent2"));
@@ -97,25 +83,25 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("TicketsButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Arena_BuyTickets =="), 5f));
 			Assert.Equal("== UI_Popup_Arena_BuyTickets ==\n  \"Arena tickets\"\n  \"Buy an arena ticket with gold?\"\n  [Button0] \"Buy\"\n  [Button1] \"Nah\"\n",
-				Screen("UI_Popup_Arena_BuyTickets"));
+				Game.Canvas("UI_Popup_Arena_BuyTickets"));
 			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => InArena(container), 10f));
 			Assert.Equal("HardCurrency", Server.Sent("BuyMPTicket").Single().GetString("CurrencyId"));
 			Assert.Equal(3, account.MultiplayerTickets.Amount);
 			Assert.Equal(15, account.Currency.HardCurrency);
-			Assert.Contains("  \"Tickets\"\n  \"3\"\n", Screen("UI_Arena"));
-			Assert.True(Player.RunUntil(() => Screen("UI_Topbar").Contains("[GoldButton] \"15\""), 5f));
+			Assert.Contains("  \"Tickets\"\n  \"3\"\n", Game.Canvas("UI_Arena"));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Topbar").Contains("[GoldButton] \"15\""), 5f));
 
 			// the second opponent chosen and crashed: the ladder race selected on the server, then the race
 			Assert.True(Phone.Tap("Opponent1"));
 			Assert.True(Selected("Opponent1"));
 			Assert.False(Selected("Opponent2"));
 			Assert.True(Phone.Tap("CrashButton"));
-			Assert.True(Player.RunUntil(() => Screen("UI_Versus").Contains("[ContinueButton] \"Continue\"\n"), 30f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Versus").Contains("[ContinueButton] \"Continue\"\n"), 30f));
 			GameSparks.Core.GSData selectRace = Server.Sent("SelectRace").Single();
 			Assert.Equal(new[] { "MultiplayerLocation", "Light", "Light_MPVeryHard" }, new[] { "LocationId", "ZoneId", "RaceId" }.Select(selectRace.GetString));
 			Assert.Equal(1, selectRace.GetInt("OpponentIndex"));
-			Assert.Contains("\"Pilot: Dusty\"\n  \"Eagle\"\n  \"IF: 1800\"\n", Screen("UI_Versus"));
+			Assert.Contains("\"Pilot: Dusty\"\n  \"Eagle\"\n  \"IF: 1800\"\n", Game.Canvas("UI_Versus"));
 			Assert.True(Phone.Tap("ContinueButton"));
 			IGameStateMachine<GameStateId> game = container.Resolve<IGameStateMachine<GameStateId>>();
 			Assert.True(Player.RunUntil(() => game.CurrentStateId == GameStateId.Race && !game.IsInTransition, 30f));
@@ -135,7 +121,7 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_2ButtonText =="), 5f));
 			Assert.Equal("== UI_Popup_2ButtonText ==\n  \"Not enough gold\"\n  \"You do not have enough gold for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n",
-				Screen("UI_Popup_2ButtonText"));
+				Game.Canvas("UI_Popup_2ButtonText"));
 			Assert.DoesNotContain("UI_Popup_Arena_BuyTickets", Phone.Screen());
 			Assert.Equal("HardCurrency", Server.Sent("BuyMPTicket").Single().GetString("CurrencyId"));
 			Assert.Equal(2, account.MultiplayerTickets.Amount);
@@ -150,10 +136,10 @@ namespace Crashers.Tests
 		public void WithoutTicketsTheCrashOpensTheTicketShopAndSelectsNoRace()
 		{
 			DiContainer container = BootToArena();
-			Server.SetAnswer("GetMultiplayerLadderData", System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "GetMultiplayerLadderData.json"))
+			Server.SetAnswer("GetMultiplayerLadderData", Game.Answer("Events", "GetMultiplayerLadderData")
 				.Replace("\"MultiplayerTickets\": {\"Amount\": 2", "\"MultiplayerTickets\": {\"Amount\": 0"));
 			Assert.True(Player.RunUntil(() => InArena(container), 30f));
-			Assert.Contains("  \"Tickets\"\n  \"0\"\n", Screen("UI_Arena"));
+			Assert.Contains("  \"Tickets\"\n  \"0\"\n", Game.Canvas("UI_Arena"));
 
 			Assert.True(Phone.Tap("CrashButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Arena_BuyTickets =="), 5f));
@@ -177,7 +163,7 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => Server.Sent("BuyMPTicket").Count == 1 && InArena(container), 5f));
 			Assert.Equal(2, account.MultiplayerTickets.Amount);
 			Assert.Equal(20, account.Currency.HardCurrency);
-			Assert.Contains("  \"Tickets\"\n  \"2\"\n", Screen("UI_Arena"));
+			Assert.Contains("  \"Tickets\"\n  \"2\"\n", Game.Canvas("UI_Arena"));
 		}
 
 		[Fact]
@@ -185,13 +171,13 @@ namespace Crashers.Tests
 		{
 			DiContainer container = BootToArena();
 			UserAccount account = container.Resolve<UserAccount>();
-			Server.SetAnswer("GetMultiplayerLadderData", System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "GetMultiplayerLadderData.json"))
+			Server.SetAnswer("GetMultiplayerLadderData", Game.Answer("Events", "GetMultiplayerLadderData")
 				.Replace("\"LadderProgress\": 6, \"LadderPlace\": 3, \"MysteryCrateAvailable\": false", "\"LadderProgress\": 15, \"LadderPlace\": 1, \"MysteryCrateAvailable\": true"));
 
 			// the three trophies, then the ladder's win to share
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_ShareMPLadderWin =="), 30f));
 			Assert.True(Trophy(1) && Trophy(2) && Trophy(3));
-			Assert.Equal("== UI_Popup_ShareMPLadderWin ==\n  \"Arena ladder won!\"\n  [ShareButton] \"Share\"\n  [CloseButton] \"Close\"\n", Screen("UI_Popup_ShareMPLadderWin"));
+			Assert.Equal("== UI_Popup_ShareMPLadderWin ==\n  \"Arena ladder won!\"\n  [ShareButton] \"Share\"\n  [CloseButton] \"Close\"\n", Game.Canvas("UI_Popup_ShareMPLadderWin"));
 
 			// then the crate: collected on the server, its rewards added
 			Assert.True(Phone.Tap("CloseButton"));
@@ -207,20 +193,17 @@ namespace Crashers.Tests
 				Assert.True(Phone.Tap("Button0"));
 			}
 			Assert.True(Player.RunUntil(() => InArena(container), 5f));
-			Assert.True(Player.RunUntil(() => Screen("UI_Topbar").Contains("[CurrencyButton] \"1000\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Topbar").Contains("[CurrencyButton] \"1000\""), 5f));
 		}
 
 		[Fact]
 		public void LadderDataTheServerRefusesLeadsBackToTheZoneMap()
 		{
-			DiContainer container = PopupTests.BootToHideout(details => details
-				.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\", \"LightMultiplayerUnlocked\"]"));
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"LightMultiplayerUnlocked\""));
 			Server.SetAnswer("GetMultiplayerLadderData", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}");
-			Assert.True(Phone.Tap("RaceButton"));
-			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
-			Assert.True(Player.RunUntil(() => zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect && !zoneMap.IsInTransition
-				&& GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 30f));
+			Game.OpenZoneMap(container);
 			Assert.True(Phone.Tap("Light/MultiplayerLocation"));
+			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
 
 			Assert.True(Player.RunUntil(() => Server.Sent("GetMultiplayerLadderData").Count == 1 && zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect
 				&& container.Resolve<IGameStateMachine<MenuStateId>>().CurrentStateId == MenuStateId.ZoneMap && !zoneMap.IsInTransition, 30f));

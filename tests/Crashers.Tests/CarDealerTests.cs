@@ -16,7 +16,7 @@ namespace Crashers.Tests
 	{
 		static DiContainer BootToDealer(int cash, params string[] cars)
 		{
-			DiContainer container = PopupTests.BootToHideout(HideoutTests.Account(cash, cars));
+			DiContainer container = Game.BootToHideout(HideoutTests.Account(cash, cars));
 			Assert.True(Phone.Tap("CarDealerButton"));
 			Assert.True(HideoutTests.Reach(container, HideoutStateId.CarDealer));
 			Player.Run(0.5f);
@@ -84,7 +84,7 @@ namespace Crashers.Tests
 			Assert.Contains("[CurrencyButton] \"2500\"", screen);
 			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"Selected\"\n", screen);
 			Assert.DoesNotContain("UI_Popup_Loading", screen);
-			Assert.True(HideoutTests.At(container, HideoutStateId.CarDealer));
+			Assert.True(Game.At(container, HideoutStateId.CarDealer));
 		}
 
 		[Fact]
@@ -101,7 +101,7 @@ namespace Crashers.Tests
 			Assert.True(Shown("UI_Popup_2ButtonText"));
 			Assert.Contains("  \"Not enough cash\"\n  \"You do not have enough cash for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n", Phone.Screen());
 			Assert.True(Phone.Tap("Button1"));
-			Assert.True(Player.RunUntil(() => !PopupShown("UI_Popup_2ButtonText") && HideoutTests.At(container, HideoutStateId.CarDealer), 3f));
+			Assert.True(Player.RunUntil(() => !PopupShown("UI_Popup_2ButtonText") && Game.At(container, HideoutStateId.CarDealer), 3f));
 
 			// the Degoryan's zone is not unlocked
 			Assert.True(Phone.Swipe("left"));
@@ -136,7 +136,7 @@ namespace Crashers.Tests
 			Assert.Equal(5000, account.Currency.SoftCurrency);
 			Assert.Equal("Hawk", account.CurrentCarId);
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => !PopupShown("UI_Popup_1ButtonText") && HideoutTests.At(container, HideoutStateId.CarDealer), 3f));
+			Assert.True(Player.RunUntil(() => !PopupShown("UI_Popup_1ButtonText") && Game.At(container, HideoutStateId.CarDealer), 3f));
 			Assert.Contains("  \"Buy car\"\n  \"Lightweight\"\n  \"Eagle\"\n", Phone.Screen());
 		}
 

@@ -1,9 +1,6 @@
-using System.IO;
 using System.Linq;
-using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -19,8 +16,7 @@ namespace Crashers.Tests
 		// gold and materials, is in the hideout.
 		static DiContainer BootDamaged(int health, int gold = 20, string materials = "{}")
 		{
-			return PopupTests.BootToHideout(details => details
-				.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\", \"CarHealthIntroDone\"]")
+			return Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"CarHealthIntroDone\"")
 				.Replace("\"PlayerHealthData\": {\"CurrentHealth\": 100", "\"PlayerHealthData\": {\"CurrentHealth\": " + health)
 				.Replace("\"HardCurrency\": 20", "\"HardCurrency\": " + gold)
 				.Replace("\"RawMaterialsData\": {}", "\"RawMaterialsData\": " + materials));
@@ -30,10 +26,7 @@ namespace Crashers.Tests
 		static DiContainer BootToRaceInfo(int health)
 		{
 			DiContainer container = BootDamaged(health);
-			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
-			Assert.True(Phone.Tap("RaceButton"));
-			Assert.True(Player.RunUntil(() => zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect && !zoneMap.IsInTransition
-				&& GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 30f));
+			Game.OpenZoneMap(container);
 			Assert.True(Phone.Tap("Light/MainLocation"));
 			Player.Run(0.5f);
 			return container;
@@ -48,17 +41,7 @@ namespace Crashers.Tests
 
 		static string Popup()
 		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== UI_Popup_CarHealth ==\n");
-			return start < 0 ? "" : screen.Substring(start);
-		}
-
-		static string TopBar()
-		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== UI_Topbar ==\n");
-			int end = screen.IndexOf("== ", start + 5);
-			return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
+			return Game.Popup("UI_Popup_CarHealth");
 		}
 
 		// A purchase for gold: its button, then the confirmation's buy.
@@ -89,7 +72,7 @@ namespace Crashers.Tests
 			Player.Run(73f);
 			Assert.Equal(7, account.PlayerHealth.UpdatedCurrentHealth);
 			Assert.Contains("\"7/100\"", Popup());
-			Assert.Contains("\"7/100\"", TopBar());
+			Assert.Contains("\"7/100\"", Game.Canvas("UI_Topbar"));
 
 			// no video to watch for health: the popup says so
 			Assert.True(Phone.Tap("VideoButton"));
@@ -104,14 +87,14 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => account.Currency.HardCurrency == 15, 5f));
 			Assert.Equal("stand-in-session", Server.Sent("BuyStandardRepair").Single().GetString("SessionId"));
 			Assert.Equal(100, account.PlayerHealth.UpdatedCurrentHealth);
-			Assert.Contains("[GoldButton] \"15\"", TopBar());
+			Assert.Contains("[GoldButton] \"15\"", Game.Canvas("UI_Topbar"));
 			Assert.True(Player.RunUntil(() => Popup().Contains("\"100/100\"\n  \"Full health in\"\n  \"00:00:00\"\n"), 60f));
 			Assert.Contains("[StandardRepairButton] \"Repair\" \"5\" (not interactable)", Popup());
 
 			// closed once the bar has counted up, the race goes on to its story
 			Assert.True(Player.RunUntil(() => Popup().Contains("[CloseButton] \"Close\"\n"), 5f));
 			Assert.True(Phone.Tap("CloseButton"));
-			Assert.True(Player.RunUntil(() => Popup() == "" && GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => Popup() == "" && Game.Interactable("UI_ZoneMap"), 5f));
 			Assert.True(Phone.Tap("RaceButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_StoryOverlay =="), 5f));
 			Assert.Equal(ZonemapStateId.Story, zoneMap.CurrentStateId);
@@ -150,7 +133,7 @@ namespace Crashers.Tests
 			Assert.True(health.SecondsUntilFullHealthReached <= 0);
 			Player.Run(100f);
 			Assert.Equal(100, health.UpdatedCurrentHealth);
-			Assert.Contains("\"100/100\"", TopBar());
+			Assert.Contains("\"100/100\"", Game.Canvas("UI_Topbar"));
 
 			// an overcharge stays as bought: it neither regenerates nor wears off with time
 			OpenFromTopBar();
@@ -178,15 +161,15 @@ namespace Crashers.Tests
 			Assert.DoesNotContain("(not interactable)", Popup());
 
 			// answered: 150 health for 10 gold, with the car's weight class sent
-			Server.SetAnswer("BuyHealthOverdrive", File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "BuyHealthOverdrive.json")));
+			Server.SetAnswer("BuyHealthOverdrive", Game.Answer("Events", "BuyHealthOverdrive"));
 			BuyConfirmed("OverchargeButton", "Overcharge your car to 150 health for 10 gold?");
 			Assert.True(Player.RunUntil(() => account.Currency.HardCurrency == 10, 5f));
 			GameSparks.Core.GSData sent = Server.Sent("BuyHealthOverdrive").Last();
 			Assert.Equal(new[] { "Light", "stand-in-session" }, new[] { "WeightClass", "SessionId" }.Select(sent.GetString));
 			Assert.Equal(150, account.PlayerHealth.UpdatedCurrentHealth);
 			Assert.True(Player.RunUntil(() => Popup().Contains("\"150/100\""), 60f));
-			Assert.Contains("\"150/100\"", TopBar());
-			Assert.Contains("[GoldButton] \"10\"", TopBar());
+			Assert.Contains("\"150/100\"", Game.Canvas("UI_Topbar"));
+			Assert.Contains("[GoldButton] \"10\"", Game.Canvas("UI_Topbar"));
 		}
 
 		[Fact]

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Reflection;
-using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using UnityEngine;
@@ -14,8 +13,6 @@ namespace Crashers.Tests
 	// (a popup from the zone map: the day's quests, their progress, a finished one's reward collected; all three: a crate).
 	public class DailyTests : System.IDisposable
 	{
-		const string Unlocks = "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\", \"DailyChallengeButton\"";
-
 		// The hideout keeps the daily bonus across visits (the time of its next update, an unclaimed bonus shown again): each
 		// game of these tests starts, and leaves, as a new one.
 		public void Dispose()
@@ -27,40 +24,19 @@ namespace Crashers.Tests
 			}
 		}
 
-		// A returning player past the hideout's tutorials, with these unlocks more and the server's answers of the test, is in
-		// the hideout, which asks for the daily bonus on entering.
+		// A returning player past the hideout's tutorials, with the daily quests and these unlocks more and the server's
+		// answers of the test, is in the hideout, which asks for the daily bonus on entering.
 		DiContainer BootToHideout(string moreUnlocks = "", System.Action answers = null)
 		{
 			Dispose();
-			return PopupTests.BootToHideout(details =>
-			{
-				answers?.Invoke();
-				return details.Replace("\"Unlocks\": [\"PlayerNameSet\"", Unlocks + moreUnlocks);
-			});
+			return Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"DailyChallengeButton\"" + moreUnlocks), answers);
 		}
 
 		DiContainer BootToZoneMap(string moreUnlocks = "", System.Action answers = null)
 		{
 			DiContainer container = BootToHideout(moreUnlocks, answers);
-			Assert.True(Phone.Tap("RaceButton"));
-			Assert.True(Player.RunUntil(() => container.Resolve<IGameStateMachine<ZonemapStateId>>().CurrentStateId == ZonemapStateId.ZoneSelect
-				&& !container.Resolve<IGameStateMachine<ZonemapStateId>>().IsInTransition && GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 30f));
+			Game.OpenZoneMap(container);
 			return container;
-		}
-
-		static string Screen(string canvas)
-		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== " + canvas + " ==\n");
-			if (start < 0)
-				return "";
-			int end = screen.IndexOf("== ", start + canvas.Length + 6);
-			return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
-		}
-
-		static bool Interactable(string screen)
-		{
-			return GameObject.Find(screen).GetComponent<CanvasGroup>().interactable;
 		}
 
 		static void ClaimableBonus()
@@ -79,7 +55,7 @@ namespace Crashers.Tests
 			Assert.Single(Server.Sent("DailyBonusUpdate"));
 			Assert.Equal("== UI_DailyBonus ==\n  \"Daily bonus\"\n  \"Day 1\"\n  \"100\"\n  \"Cash\"\n  \"Day 2\"\n  \"1\"\n  \"Turbo\"\n"
 				+ "  \"Day 3\"\n  \"200\"\n  \"Cash\"\n  \"Day 4\"\n  \"5\"\n  \"Gold\"\n  \"Day 5\"\n  \"300\"\n  \"Cash\"\n  [ClaimButton] \"Claim\"\n",
-				Screen("UI_DailyBonus"));
+				Game.Canvas("UI_DailyBonus"));
 			Assert.True(GameObject.Find("Day0").GetComponent<Animator>().GetBool("Active"));
 			Assert.True(GameObject.Find("Day1").GetComponent<Animator>().GetBool("Idle"));
 
@@ -95,7 +71,7 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CurrencyButton] \"600\""), 5f));
 
 			Assert.True(Phone.Tap("CloseButton"));
-			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_DailyBonus") && Interactable("UI_Hideout_Overview"), 5f));
+			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_DailyBonus") && Game.Interactable("UI_Hideout_Overview"), 5f));
 			Assert.Equal(HideoutStateId.Overview, container.Resolve<IGameStateMachine<HideoutStateId>>().CurrentStateId);
 		}
 
@@ -114,7 +90,7 @@ namespace Crashers.Tests
 			});
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[ClaimButton]"), 10f));
 			Assert.True(Phone.Tap("ClaimButton"));
-			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_DailyBonus") && Interactable("UI_Hideout_Overview"), 5f));
+			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_DailyBonus") && Game.Interactable("UI_Hideout_Overview"), 5f));
 			Assert.Single(Server.Sent("DailyBonusClaim"));
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.Equal(500, account.Currency.SoftCurrency);
@@ -128,8 +104,8 @@ namespace Crashers.Tests
 			UserAccount account = container.Resolve<UserAccount>();
 
 			Assert.True(Phone.Tap("QuestButton"));
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CloseButton] \"Close\"") && Interactable("UI_DailyChallenge"), 5f));
-			string quests = Screen("UI_DailyChallenge");
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CloseButton] \"Close\"") && Game.Interactable("UI_DailyChallenge"), 5f));
+			string quests = Game.Canvas("UI_DailyChallenge");
 			Assert.Contains("  \"Winning streak\"\n  \"Win 3 races.\"\n  \"3/3\"\n  \"250\"\n", quests);
 			Assert.Contains("  [CollectQuest1] \"Collect\"\n  \"Road rage\"\n  \"Hit 10 pedestrians.\"\n  \"4/10\"\n  \"300\"\n", quests);
 			Assert.Contains("  [CollectQuest2] \"Collect\" (not interactable)\n  \"Gladiator\"\n  \"Race in the arena.\"\n  \"400\"\n", quests);
@@ -137,16 +113,16 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => Server.Sent("MarkDailyQuestsAsSeen").Count == 1 && !account.HasNewDailyChallenges, 5f));
 
 			Assert.True(Phone.Tap("CollectQuest1"));
-			Assert.True(Player.RunUntil(() => account.DailyQuests[0].IsCollected && Interactable("UI_DailyChallenge"), 5f));
+			Assert.True(Player.RunUntil(() => account.DailyQuests[0].IsCollected && Game.Interactable("UI_DailyChallenge"), 5f));
 			Assert.Equal("DQ_WinRaces", Server.Sent("CollectDailyQuest").Single().GetString("DailyQuestId"));
 			Assert.Empty(Server.Sent("CollectDailyQuestCrate"));
 			Assert.Equal(750, account.Currency.SoftCurrency);
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CurrencyButton] \"750\""), 5f));
-			Assert.Contains("[CollectQuest1] \"Collect\" (not interactable)", Screen("UI_DailyChallenge"));
+			Assert.Contains("[CollectQuest1] \"Collect\" (not interactable)", Game.Canvas("UI_DailyChallenge"));
 			Assert.True(GameObject.Find("RewardCrate").GetComponent<Animator>().GetBool("Light_1"));
 
 			Assert.True(Phone.Tap("CloseButton"));
-			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_DailyChallenge") && Interactable("UI_ZoneMap"), 5f));
+			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_DailyChallenge") && Game.Interactable("UI_ZoneMap"), 5f));
 		}
 
 		[Fact]
@@ -155,14 +131,14 @@ namespace Crashers.Tests
 			DiContainer container = BootToZoneMap("", () => Server.SetAnswer("CollectDailyQuest", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}"));
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.True(Phone.Tap("QuestButton"));
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CloseButton] \"Close\"") && Interactable("UI_DailyChallenge"), 5f));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CloseButton] \"Close\"") && Game.Interactable("UI_DailyChallenge"), 5f));
 
 			Assert.True(Phone.Tap("CollectQuest1"));
-			Assert.False(Interactable("UI_DailyChallenge"));
-			Assert.True(Player.RunUntil(() => Server.Sent("CollectDailyQuest").Count == 1 && Interactable("UI_DailyChallenge"), 5f));
+			Assert.False(GameObject.Find("UI_DailyChallenge").GetComponent<CanvasGroup>().interactable);
+			Assert.True(Player.RunUntil(() => Server.Sent("CollectDailyQuest").Count == 1 && Game.Interactable("UI_DailyChallenge"), 5f));
 			Assert.Equal(500, account.Currency.SoftCurrency);
 			Assert.False(account.DailyQuests[0].IsCollected);
-			Assert.Contains("[CollectQuest1] \"Collect\"\n", Screen("UI_DailyChallenge"));
+			Assert.Contains("[CollectQuest1] \"Collect\"\n", Game.Canvas("UI_DailyChallenge"));
 		}
 
 		[Fact]
@@ -174,7 +150,7 @@ namespace Crashers.Tests
 				+ "{\"Id\": \"DQ_Arena\", \"IsCompleted\": true, \"IsCollected\": false, \"TitleId\": \"DQ_Arena_Title\", \"DescriptionId\": \"DQ_Arena_Desc\", \"ProgressStyle\": \"Single\", \"Progress\": 1, \"ProgressTarget\": 1, \"RemainingDurationSeconds\": 600, \"Reward\": {\"Currency\": {\"SoftCurrency\": 400, \"HardCurrency\": 0}}}]}}"));
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.True(Phone.Tap("QuestButton"));
-			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CollectQuest3] \"Collect\"\n") && Interactable("UI_DailyChallenge"), 5f));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CollectQuest3] \"Collect\"\n") && Game.Interactable("UI_DailyChallenge"), 5f));
 			Assert.True(GameObject.Find("RewardCrate").GetComponent<Animator>().GetBool("Light_2"));
 
 			Server.SetAnswer("CollectDailyQuest", "{\"scriptData\": {\"Reward\": {\"Currency\": {\"SoftCurrency\": 400, \"HardCurrency\": 0}, \"Materials\": {}, \"PUps\": {}}}}");
@@ -189,7 +165,7 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("\"Gold\"\n  \"10\"\n  [Button0] \"Collect\""), 5f));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_CrateRewards") && Interactable("UI_DailyChallenge"), 5f));
+			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_CrateRewards") && Game.Interactable("UI_DailyChallenge"), 5f));
 			Assert.True(GameObject.Find("RewardCrate").GetComponent<Animator>().GetBool("Light_3"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[CurrencyButton] \"1900\"") && Phone.Screen().Contains("[GoldButton] \"30\""), 5f));
 		}

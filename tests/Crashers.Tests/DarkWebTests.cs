@@ -30,23 +30,16 @@ namespace Crashers.Tests
 		static DiContainer BootToDarkWeb(string materials = OwnedMaterials)
 		{
 			DiContainer container = BootToHideout(materials);
-			Assert.True(Phone.Tap("DarkwebButton"));
-			Assert.True(Player.RunUntil(() => MenuStateId.DarkWeb.Equals(ShopTests.RootState(container)) && !ShopTests.Menu(container).IsInTransition
-				&& GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 10f));
+			OpenDarkWeb(container);
 			return container;
 		}
 
-		static string DarkWeb()
+		// The hideout's dark web button opens the dark web, which takes the touches.
+		internal static void OpenDarkWeb(DiContainer container)
 		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== UI_DarkWeb ==");
-			return screen.Substring(start, screen.IndexOf("== UI_Topbar ==") - start);
-		}
-
-		static string Popup(string asset)
-		{
-			string screen = Phone.Screen();
-			return screen.Substring(screen.IndexOf("== " + asset + " =="));
+			Assert.True(Phone.Tap("DarkwebButton"));
+			Assert.True(Player.RunUntil(() => MenuStateId.DarkWeb.Equals(Game.RootState(container)) && !Game.Menu(container).IsInTransition
+				&& Game.Interactable("UI_DarkWeb"), 10f));
 		}
 
 		static void Tab(string tab)
@@ -58,7 +51,7 @@ namespace Crashers.Tests
 		static void OpenTrade(string material)
 		{
 			Assert.True(Phone.Tap(material));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("== UI_Popup_TradeMaterial =="), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_TradeMaterial =="), 5f));
 		}
 
 		static int Owned(UserAccount account, string materialId)
@@ -75,47 +68,47 @@ namespace Crashers.Tests
 			// the specials: the running offer with the time it has left, counting down
 			Assert.Equal("== UI_DarkWeb ==\n  \"Dark web\"\n  [OverviewTab] \"Specials\" \"Offer!\"\n  [PowerupsTab] \"PowerUps.bro\" \"Offer!\"\n"
 				+ "  [SponsorsTab] \"Sellout.biz\"\n  [ShadyBayTab] \"ShadyBay.com\"\n  \"Turbo pack\"\n  \"3 Turbos\"\n"
-				+ "  \"Three Turbos for your next races, cheap.\"\n  \"00:59:58\"\n  [BuyOffer1] \"5\"\n  [CloseButton] \"Close\"\n", DarkWeb());
+				+ "  \"Three Turbos for your next races, cheap.\"\n  \"00:59:58\"\n  [BuyOffer1] \"5\"\n  [CloseButton] \"Close\"\n", Game.Canvas("UI_DarkWeb"));
 			Player.Run(10f);
-			Assert.Contains("  \"00:59:48\"\n", DarkWeb());
+			Assert.Contains("  \"00:59:48\"\n", Game.Canvas("UI_DarkWeb"));
 
 			// the power-ups: Turbo at the offer's half price
 			Tab("PowerupsTab");
-			Assert.Contains("  \"Turbo\"\n  \"Hit harder for a moment.\"\n  \"-50%\"\n  [BuyWithCash] \"Cash\" \"75\"\n  [BuyWithGold] \"Gold\" \"1\"\n", DarkWeb());
+			Assert.Contains("  \"Turbo\"\n  \"Hit harder for a moment.\"\n  \"-50%\"\n  [BuyWithCash] \"Cash\" \"75\"\n  [BuyWithGold] \"Gold\" \"1\"\n", Game.Canvas("UI_DarkWeb"));
 
 			// the sponsors: the first one bought with gold, after the confirmation
 			Tab("SponsorsTab");
 			Assert.Contains("  \"The Disinterested Company\"\n  \"10% more cash from every race.\"\n  \"3h 0m 0s\"\n  [BuyWithGold] \"Gold\" \"5\"\n"
-				+ "  \"Pipsqueak Investments Inc.\"\n  \"25% more cash from every race.\"\n  \"3h 0m 0s\"\n  [NotPurchasable] \"Locked\"\n", DarkWeb());
+				+ "  \"Pipsqueak Investments Inc.\"\n  \"25% more cash from every race.\"\n  \"3h 0m 0s\"\n  [NotPurchasable] \"Locked\"\n", Game.Canvas("UI_DarkWeb"));
 			Assert.True(Phone.Tap("BuyWithGold#1"));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("== UI_Popup_2ButtonText =="), 5f));
-			Assert.Contains("\"Buy The Disinterested Company for 5 Gold?\"\n  [Button0] \"Buy\"\n  [Button1] \"Nah\"\n", Popup("UI_Popup_2ButtonText"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_2ButtonText =="), 5f));
+			Assert.Contains("\"Buy The Disinterested Company for 5 Gold?\"\n  [Button0] \"Buy\"\n  [Button1] \"Nah\"\n", Game.Popup("UI_Popup_2ButtonText"));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => account.ActiveSponsor != null && ShopTests.OnScreen("[NotPurchasable] \"Active\""), 5f));
+			Assert.True(Player.RunUntil(() => account.ActiveSponsor != null && Game.OnScreen("[NotPurchasable] \"Active\""), 5f));
 			Assert.Equal("TheDisiniterestedCompany", Server.Sent("BuySponsor").Single().GetString("SponsorId"));
 			Assert.Equal("TheDisiniterestedCompany", account.ActiveSponsor.Id);
 			Assert.Equal(15, account.Currency.HardCurrency);
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("[GoldButton] \"15\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[GoldButton] \"15\""), 5f));
 
 			// the material trade: one common scrap for one good scrap
 			Tab("ShadyBayTab");
-			Assert.Contains("  \"Scrap metal\"\n  [Common] \"Rusty scrap\" \"3\" (not interactable)\n  [Uncommon] \"Good scrap\" \"2\"\n  [Rare] \"Fine scrap\" \"0\"\n", DarkWeb());
+			Assert.Contains("  \"Scrap metal\"\n  [Common] \"Rusty scrap\" \"3\" (not interactable)\n  [Uncommon] \"Good scrap\" \"2\"\n  [Rare] \"Fine scrap\" \"0\"\n", Game.Canvas("UI_DarkWeb"));
 			OpenTrade("Material1/Uncommon");
 			Assert.Equal("== UI_Popup_TradeMaterial ==\n  \"Trade materials\"\n  \"Trade 1 for 1:\"\n  \"Rusty scrap\"\n  \"3\"\n  \"Good scrap\"\n  \"2\"\n"
-				+ "  \"You have 3.\"\n  [Button0] \"Trade\"\n  [Button1] \"Close\"\n", Popup("UI_Popup_TradeMaterial"));
+				+ "  \"You have 3.\"\n  [Button0] \"Trade\"\n  [Button1] \"Close\"\n", Game.Popup("UI_Popup_TradeMaterial"));
 			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => Owned(account, "Material1Uncommon") == 3, 5f));
 			Assert.Equal("1", Server.Sent("ExchangeMaterials").Single().GetString("ExchangedMaterialId"));
 			Assert.Equal(2, Owned(account, "Material1Common"));
 			Player.Frame();
-			Assert.Contains("  \"Rusty scrap\"\n  \"2\"\n  \"Good scrap\"\n  \"3\"\n", Popup("UI_Popup_TradeMaterial"));
+			Assert.Contains("  \"Rusty scrap\"\n  \"2\"\n  \"Good scrap\"\n  \"3\"\n", Game.Popup("UI_Popup_TradeMaterial"));
 			Assert.True(Phone.Tap("Button1"));
-			Assert.True(Player.RunUntil(() => !ShopTests.OnScreen("UI_Popup_TradeMaterial") && GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 5f));
-			Assert.Contains("  [Common] \"Rusty scrap\" \"2\" (not interactable)\n  [Uncommon] \"Good scrap\" \"3\"\n", DarkWeb());
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_TradeMaterial") && Game.Interactable("UI_DarkWeb"), 5f));
+			Assert.Contains("  [Common] \"Rusty scrap\" \"2\" (not interactable)\n  [Uncommon] \"Good scrap\" \"3\"\n", Game.Canvas("UI_DarkWeb"));
 
 			// closed: back in the hideout
 			Assert.True(Phone.Tap("CloseButton"));
-			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(ShopTests.RootState(container)) && !ShopTests.Menu(container).IsInTransition, 10f));
+			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(Game.RootState(container)) && !Game.Menu(container).IsInTransition, 10f));
 		}
 
 		[Fact]
@@ -127,19 +120,19 @@ namespace Crashers.Tests
 
 			// two good scrap for a fine one, with none: the dialog says what is missing and offers no trade
 			OpenTrade("Material1/Rare");
-			Assert.Contains("  \"You need 2 more.\"\n  [Button1] \"OK\"\n", Popup("UI_Popup_TradeMaterial"));
+			Assert.Contains("  \"You need 2 more.\"\n  [Button1] \"OK\"\n", Game.Popup("UI_Popup_TradeMaterial"));
 			Assert.True(Phone.Tap("Button1"));
-			Assert.True(Player.RunUntil(() => !ShopTests.OnScreen("UI_Popup_TradeMaterial") && GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_TradeMaterial") && Game.Interactable("UI_DarkWeb"), 5f));
 			Assert.Empty(Server.Sent("ExchangeMaterials"));
 
 			// the server refuses the trade: the materials stay
 			Server.SetAnswer("ExchangeMaterials", "{\"error\": {\"locaId\": \"NOT_ENOUGH_MATERIALS\"}}");
 			OpenTrade("Material1/Uncommon");
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => Server.Sent("ExchangeMaterials").Count == 1 && !ShopTests.OnScreen("Processing"), 5f));
+			Assert.True(Player.RunUntil(() => Server.Sent("ExchangeMaterials").Count == 1 && !Game.OnScreen("Processing"), 5f));
 			Assert.Equal(3, Owned(account, "Material1Common"));
 			Assert.Equal(0, Owned(account, "Material1Uncommon"));
-			Assert.Contains("  \"Rusty scrap\"\n  \"3\"\n  \"Good scrap\"\n  \"0\"\n", Popup("UI_Popup_TradeMaterial"));
+			Assert.Contains("  \"Rusty scrap\"\n  \"3\"\n  \"Good scrap\"\n  \"0\"\n", Game.Popup("UI_Popup_TradeMaterial"));
 		}
 
 		[Fact]
@@ -174,13 +167,13 @@ namespace Crashers.Tests
 			// a locked sponsor's button asks the server, which names the race that unlocks it
 			Tab("SponsorsTab");
 			Assert.True(Phone.Tap("NotPurchasable#1"));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("== UI_Popup_1ButtonText =="), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_1ButtonText =="), 5f));
 			Assert.Equal("PipsqueakInvestmentsInc", Server.Sent("BuySponsor").Single().GetString("SponsorId"));
-			Assert.Contains("  \"Sponsor locked\"\n  \"Beat Eagle in the Lightweight zone to unlock this sponsor.\"\n  [Button0] \"OK\"\n", Popup("UI_Popup_1ButtonText"));
+			Assert.Contains("  \"Sponsor locked\"\n  \"Beat Eagle in the Lightweight zone to unlock this sponsor.\"\n  [Button0] \"OK\"\n", Game.Popup("UI_Popup_1ButtonText"));
 			Assert.Null(account.ActiveSponsor);
 			Assert.Equal(20, account.Currency.HardCurrency);
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_DarkWeb"), 5f));
 
 			// the special offer: bought for the current car, the account as answered, the offers fetched again
 			Tab("OverviewTab");

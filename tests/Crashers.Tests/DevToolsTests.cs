@@ -5,7 +5,6 @@ using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -34,39 +33,26 @@ namespace Crashers.Tests
 			return copy;
 		}
 
-		static DiContainer Boot(bool devBuild, bool offline = false)
+		// The program's folders as the build has them: a developer build's settings, the boot scene's offline balance data.
+		static Action Build(bool devBuild, bool offline = false)
 		{
-			Player.Reset();
-			Server.Reset();
-			if (devBuild) Player.ResourcesFolder = CopyWith("Resources", "Settings.json", "\"DevUIEnabled\": false", "\"DevUIEnabled\": true");
-			if (offline) Player.ViewsFolder = CopyWith("Views", "Boot.json", "\"UseOfflineConfigValues\": false", "\"UseOfflineConfigValues\": true");
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			return GlobalCompositionRoot.Instance.Container;
-		}
-
-		static bool At<TStateId>(DiContainer container, TStateId state) where TStateId : IConvertible
-		{
-			IGameStateMachine<TStateId> gsm = container.Resolve<IGameStateMachine<TStateId>>();
-			return !gsm.IsInTransition && gsm.CurrentStateId.Equals(state);
-		}
-
-		static bool NamePrompt()
-		{
-			return GameObject.Find("PlayerNameInput")?.GetComponent<CanvasGroup>().interactable == true;
+			return () =>
+			{
+				if (devBuild) Player.ResourcesFolder = CopyWith("Resources", "Settings.json", "\"DevUIEnabled\": false", "\"DevUIEnabled\": true");
+				if (offline) Player.ViewsFolder = CopyWith("Views", "Boot.json", "\"UseOfflineConfigValues\": false", "\"UseOfflineConfigValues\": true");
+			};
 		}
 
 		[Fact]
 		public void TheDevMenuOpensOnFourFingersAndItsCurrencyCheatChangesTheAccountAsAnswered()
 		{
-			DiContainer container = Boot(devBuild: true);
-			Assert.True(Player.RunUntil(() => At(container, GameStateId.TapToStart) && NamePrompt(), 30f));
+			DiContainer container = Game.BootToNamePrompt(Build(devBuild: true));
 			Assert.True(Phone.Type("PlayerNameInputField", "Max"));
 			Assert.True(Phone.Tap("OkButton"));
-			Assert.True(Player.RunUntil(() => At(container, HideoutStateId.Overview), 30f));
+			Assert.True(Player.RunUntil(() => Game.At(container, HideoutStateId.Overview), 30f));
 
 			Assert.True(Phone.MultiTouch(4));
-			Assert.True(Player.RunUntil(() => At(container, GameStateId.DevUIPopup) && GameObject.Find("UI_Dev") != null, 10f));
+			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.DevUIPopup) && GameObject.Find("UI_Dev") != null, 10f));
 			Assert.True(Phone.Tap("AddCurrencyButton"));
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.True(Player.RunUntil(() => account.Currency.SoftCurrency != 500, 10f));
@@ -79,14 +65,14 @@ namespace Crashers.Tests
 			Assert.Contains("[CurrencyButton] \"500500\"", Phone.Screen());
 
 			Assert.True(Phone.Tap("CloseButton"));
-			Assert.True(Player.RunUntil(() => At(container, GameStateId.Menu), 10f));
+			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.Menu), 10f));
 			Assert.DoesNotContain("== UI_Dev ==", Phone.Screen());
 		}
 
 		[Fact]
 		public void TheAutomationBotPlaysItsScriptToItsEndLoggingEachAction()
 		{
-			DiContainer container = Boot(devBuild: true);
+			DiContainer container = Game.Boot(Build(devBuild: true));
 			// Four fingers while the boot waits for the bot: its menu, with the scripts of Resources/AutomationScripts.
 			Assert.True(Player.RunUntil(() => Phone.MultiTouch(4) && GameObject.Find("AutomationMenu") != null, 30f));
 			Assert.Contains("ScriptDropdown: dropdown \"NewPlayerToHideout(C)\"", Phone.Screen());
@@ -107,7 +93,7 @@ namespace Crashers.Tests
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.Equal("AUTOMATON_1", Server.Sent("ChangePlayerName").Single().GetString("NewName"));
 			Assert.Equal(500500, account.Currency.SoftCurrency);
-			Assert.True(At(container, HideoutStateId.Overview));
+			Assert.True(Game.At(container, HideoutStateId.Overview));
 			Assert.True(TutorialEntry.IsTheTutorialRunning("HideoutFirst"));
 			Assert.Contains("\"Here she is. Take her out and show the boss what you can do.\"", Phone.Screen());
 		}
@@ -115,8 +101,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheOfflineModeBootsToTapToStartWithTheLocalBalanceData()
 		{
-			DiContainer container = Boot(devBuild: false, offline: true);
-			Assert.True(Player.RunUntil(() => At(container, GameStateId.TapToStart) && NamePrompt(), 30f));
+			DiContainer container = Game.BootToNamePrompt(Build(devBuild: false, offline: true));
 
 			IBalanceDataProvider balanceData = container.Resolve<IBalanceDataProvider>();
 			Assert.IsType<BalanceDataTestProvider>(balanceData);

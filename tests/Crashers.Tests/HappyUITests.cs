@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using Happy.Localization;
 using Happy.Messages;
 using Happy.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -15,9 +13,7 @@ namespace Crashers.Tests
 	{
 		// A text popup as the popup system shows it: title, message and an OK button, each text a HappyText shown by
 		// a LocalizedText; the audio controller prefab beside it.
-		const string PopupScene = @"[
-			{""name"": ""SceneContext"", ""components"": {
-				""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}},
+		const string PopupScene = "[" + Game.SceneContext + @",
 			{""name"": ""ClockStoneAudioController"", ""components"": {""Happy.AudioToolkit.AudioController"": {}}},
 			{""name"": ""Popup"", ""components"": {""Canvas"": {}, ""Crashers.UIPopupButtonText"": {
 				""Title"": ""Popup/Title"", ""Message"": ""Popup/Message"", ""Buttons"": [""Popup/OK""]}},
@@ -28,9 +24,7 @@ namespace Crashers.Tests
 					{""name"": ""Label"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}}]}]}]";
 
 		// The boot screen's version error panel (tag FrontendVersionError): title, body and a continue button.
-		const string VersionErrorScene = @"[
-			{""name"": ""SceneContext"", ""components"": {
-				""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}},
+		const string VersionErrorScene = "[" + Game.SceneContext + @",
 			{""name"": ""EventSystem"", ""components"": {""UnityEngine.EventSystems.EventSystem"": {}}},
 			{""name"": ""Frontend"", ""components"": {""Canvas"": {}}, ""children"": [
 				{""name"": ""VersionError"", ""tag"": ""FrontendVersionError"", ""components"": {""Animator"": {}}, ""children"": [
@@ -41,12 +35,7 @@ namespace Crashers.Tests
 
 		static DiContainer LoadScene(string name, string view)
 		{
-			Player.Reset();
-			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
-			Directory.CreateDirectory(Player.ViewsFolder);
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, name + ".json"), view);
-			SceneManager.LoadScene(name);
-			DiContainer container = GlobalCompositionRoot.Instance.Container;
+			DiContainer container = Game.LoadScene(name, view);
 			container.Bind<ILocalizationService>().ToSingle<HappyCSVLocalizationService>();
 			container.Bind<ILocaTagStorage>().ToSingle<LocaTagStorage>();
 			return container;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using Newtonsoft.Json.Linq;
@@ -31,27 +30,16 @@ namespace Crashers.Tests
 			};
 		}
 
-		internal static IGameStateMachine<HideoutStateId> Hideout(DiContainer container)
-		{
-			return container.Resolve<IGameStateMachine<HideoutStateId>>();
-		}
-
-		internal static bool At(DiContainer container, HideoutStateId state)
-		{
-			return Hideout(container).CurrentStateId == state && !Hideout(container).IsInTransition;
-		}
-
 		// Runs until the hideout is in the state and the root's change to it is done (the next change is taken).
 		internal static bool Reach(DiContainer container, HideoutStateId state)
 		{
-			RootGameStateMachine<RootStateId> root = (RootGameStateMachine<RootStateId>)container.Resolve<IGameStateMachine<RootStateId>>();
-			return Player.RunUntil(() => At(container, state) && state.Equals(root.ActiveState), 5f);
+			return Player.RunUntil(() => Game.At(container, state) && state.Equals(Game.RootState(container)), 5f);
 		}
 
 		[Fact]
 		public void AnotherCarTappedInTheGarageIsTheCurrentCarOfTheOverviewAndTheShowroomAndTheServerIsToldWhenTheHideoutIsLeft()
 		{
-			DiContainer container = PopupTests.BootToHideout(Account(5000, "Eagle"));
+			DiContainer container = Game.BootToHideout(Account(5000, "Eagle"));
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.Contains("== UI_Garage ==\n  [GarageSlot0] \"Hawk\" \"Selected\"\n  [GarageSlot1] \"Eagle\"\n  [GarageSlot2] \"Buy a car\"\n"
 				+ "  [GarageSlot3] (not interactable)\n", Phone.Screen());
@@ -63,7 +51,7 @@ namespace Crashers.Tests
 			Assert.Equal("Eagle", GameObject.Find("UI_Hideout_Overview").GetComponent<UI_Hideout_Overview>().GetSelectedCar().CarId);
 			Assert.Equal("Eagle", container.Resolve<HideoutCar>().ActiveConfig.CarId);
 			Assert.Contains("[GarageSlot0] \"Hawk\"\n  [GarageSlot1] \"Eagle\" \"Selected\"\n", Phone.Screen());
-			Assert.True(At(container, HideoutStateId.Overview));
+			Assert.True(Game.At(container, HideoutStateId.Overview));
 			Assert.Empty(Server.Sent("SelectCar"));
 
 			// the hideout left for the zone map, the garage hides and the server is told; its answer is the account's
@@ -79,7 +67,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheGaragesFreeSlotLeadsThroughTheWeightClassSelectionToTheDealerWhoseClassesShowTheirCars()
 		{
-			DiContainer container = PopupTests.BootToHideout(Account(5000));
+			DiContainer container = Game.BootToHideout(Account(5000));
 			Assert.Contains("[GarageSlot0] \"Hawk\" \"Selected\"\n  [GarageSlot1] \"Buy a car\"\n  [GarageSlot2] (not interactable)\n", Phone.Screen());
 
 			Assert.True(Phone.Tap("GarageSlot1"));
@@ -108,7 +96,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheOverviewsButtonsLeadToTheirStatesAndTheTopBarsBackButtonReturns()
 		{
-			DiContainer container = PopupTests.BootToHideout(Account(5000));
+			DiContainer container = Game.BootToHideout(Account(5000));
 
 			Assert.True(Phone.Tap("CarDealerButton"));
 			Assert.True(Reach(container, HideoutStateId.CarDealer));

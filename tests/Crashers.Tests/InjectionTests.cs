@@ -1,12 +1,9 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Crashers.Installers;
 using Crashers.Installers.Systems;
 using Crashers.IntegrationTests;
 using Happy.Messages;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -22,23 +19,12 @@ namespace Crashers.Tests
 				""Crashers.IntegrationTests.CameraLerpTestInstaller"": {}}},
 			{""name"": ""ClearCam"", ""components"": {""Camera"": {},
 				""Crashers.ClearCamera"": {""ActiveCamera"": ""ClearCam""}, ""Crashers.AudioListenerController"": {}}}]";
-		const string EmptyScene = @"[{""name"": ""SceneContext"", ""components"": {
-			""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}}]";
-
-		static DiContainer LoadScene(string name, string view)
-		{
-			Player.Reset();
-			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
-			Directory.CreateDirectory(Player.ViewsFolder);
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, name + ".json"), view);
-			SceneManager.LoadScene(name);
-			return GlobalCompositionRoot.Instance.Container;
-		}
+		const string EmptyScene = "[" + Game.SceneContext + "]";
 
 		[Fact]
 		public void TheSceneIsInjectedFieldsFirstThenPostInjectThenInitializedWithOneSharedHub()
 		{
-			DiContainer container = LoadScene("CameraLerpTest", CameraScene);
+			DiContainer container = Game.LoadScene("CameraLerpTest", CameraScene);
 			container.Bind<IHappyMessengerHub>().ToSingle<HappyMessengerHub>();
 			container.Install<CameraManagerInstaller>();
 			container.Install<CameraManagerInstaller>(); // installed twice, bound once
@@ -54,7 +40,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void ToSingleSharesOneInstanceAcrossContractsAndEveryBindingOfAContractIsInItsList()
 		{
-			DiContainer container = LoadScene("Timers", EmptyScene);
+			DiContainer container = Game.LoadScene("Timers", EmptyScene);
 			container.Bind<ITimeProvider>().ToSingle<TimeProvider>();
 			container.Bind<ITickable>().ToSingle<TimeProvider>();
 			container.Bind<ITickable>().ToSingle<UpdateManager>();

@@ -18,40 +18,23 @@ namespace Crashers.Tests
 		// A returning player past the tutorials, in the hideout.
 		static DiContainer BootToHideout(System.Func<string, string> account = null, System.Action device = null)
 		{
-			return PopupTests.BootToHideout(details =>
+			return Game.BootToHideout(details =>
 			{
-				details = details.Replace("\"Unlocks\": [\"PlayerNameSet\"]",
-					"\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\"]");
+				details = Game.PastTheTutorials(details);
 				return account != null ? account(details) : details;
 			}, device);
-		}
-
-		static string Canvas(string name)
-		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== " + name + " ==\n");
-			if (start < 0)
-				return "";
-			int end = screen.IndexOf("== ", start + name.Length + 6);
-			return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
-		}
-
-		static bool Interactable(string name)
-		{
-			GameObject popup = GameObject.Find(name);
-			return popup != null && popup.GetComponent<CanvasGroup>().interactable;
 		}
 
 		static void OpenOptions()
 		{
 			Assert.True(Phone.Tap("OptionsButton"));
-			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_Options"), 5f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_Popup_Options"), 5f));
 		}
 
 		static void CloseOptions()
 		{
 			Assert.True(Phone.Tap("CloseButton"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_Options") == "" && Interactable("UI_Hideout_Overview"), 5f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_Options") == "" && Game.Interactable("UI_Hideout_Overview"), 5f));
 		}
 
 		[Fact]
@@ -67,21 +50,21 @@ namespace Crashers.Tests
 				+ "  \"Sound effects\"\n  [SoundEffectsButton] \"On\"\n  \"Notifications\"\n  [NotificationsButton] \"On\"\n"
 				+ "  \"Everyplay\"\n  [EveryplayButton] \"On\"\n  \"Lane centring\"\n  [AutoLaneCentreButton] \"On\"\n"
 				+ "  \"Gear shift timing\"\n  [GearShiftButton] \"Calibrate\"\n  \"Facebook\"\n  [FacebookButton] \"Connect\"\n"
-				+ "  [CreditsButton] \"Credits\"\n  [CloseButton] \"Close\"\n", Canvas("UI_Popup_Options"));
+				+ "  [CreditsButton] \"Credits\"\n  [CloseButton] \"Close\"\n", Game.Canvas("UI_Popup_Options"));
 
 			// music off: the music is silent; and back on
 			Assert.True(Phone.Tap("MusicButton"));
-			Assert.Contains("[MusicButton] \"Off\"", Canvas("UI_Popup_Options"));
+			Assert.Contains("[MusicButton] \"Off\"", Game.Canvas("UI_Popup_Options"));
 			Assert.Equal(0f, AudioStandIn.CategoryVolume("Music"));
 			Assert.True(Phone.Tap("MusicButton"));
-			Assert.Contains("[MusicButton] \"On\"", Canvas("UI_Popup_Options"));
+			Assert.Contains("[MusicButton] \"On\"", Game.Canvas("UI_Popup_Options"));
 			Assert.Equal(1f, AudioStandIn.CategoryVolume("Music"));
 
 			// the other options off: sound effects silent (the music plays on), notifications disabled on the device
 			foreach (string button in new[] { "SoundEffectsButton", "NotificationsButton", "EveryplayButton", "AutoLaneCentreButton" })
 			{
 				Assert.True(Phone.Tap(button));
-				Assert.Contains("[" + button + "] \"Off\"", Canvas("UI_Popup_Options"));
+				Assert.Contains("[" + button + "] \"Off\"", Game.Canvas("UI_Popup_Options"));
 			}
 			Assert.Equal(0f, AudioStandIn.CategoryVolume("SFX"));
 			Assert.Equal(0f, AudioStandIn.CategoryVolume("UI"));
@@ -94,30 +77,30 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("GearShiftButton"));
 			Player.Frame();
 			Assert.Contains("\"Gear shift timing\"\n  \"Before\"\n  \"0.000 ms\"\n  \"Now\"\n  \"-\"\n  [ShiftButton] \"Shift!\"\n  [CalibrateButton] \"Calibrate\"\n",
-				Canvas("UI_Popup_Options"));
+				Game.Canvas("UI_Popup_Options"));
 			Assert.True(Phone.Tap("CalibrateButton"));
 			Player.Run(2.7f + 3 * 0.9f + 0.1f);
 			for (int count = 1; count <= 6; count++)
 			{
-				Assert.Contains("\"Calibrating " + count + "/6\"\n  \"Shift!\"", Canvas("UI_Popup_Options"));
+				Assert.Contains("\"Calibrating " + count + "/6\"\n  \"Shift!\"", Game.Canvas("UI_Popup_Options"));
 				Assert.True(Phone.Tap("ShiftButton"));
 				Player.Run(4 * 0.9f);
 			}
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_Options").Contains("\"Calibration done\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_Options").Contains("\"Calibration done\""), 5f));
 			float delay = account.OptionsSettings.GearShiftInputCompensation;
 			Assert.InRange(delay, 0.08f - 0.005f, 0.1f + 0.005f);
 			Assert.Contains("\"Before\"\n  \"0.000 ms\"\n  \"Now\"\n  \"" + delay.ToString("F3", System.Globalization.CultureInfo.InvariantCulture) + " ms\"\n"
-				+ "  [ShiftButton] \"Shift!\"\n  [CalibrateButton] \"Run again\"\n", Canvas("UI_Popup_Options"));
+				+ "  [ShiftButton] \"Shift!\"\n  [CalibrateButton] \"Run again\"\n", Game.Canvas("UI_Popup_Options"));
 			Assert.True(Phone.Tap("DoneButton"));
-			Assert.DoesNotContain("[ShiftButton]", Canvas("UI_Popup_Options"));
+			Assert.DoesNotContain("[ShiftButton]", Game.Canvas("UI_Popup_Options"));
 
 			// Facebook: nobody is logged in on this device, the login ends as cancelled; nothing is connected
 			Assert.True(Phone.Tap("FacebookButton"));
 			Player.Run(1f);
 			Assert.False(Facebook.Unity.FB.IsLoggedIn);
 			Assert.Empty(Server.Sent("FacebookConnectRequest"));
-			Assert.Contains("[FacebookButton] \"Connect\"", Canvas("UI_Popup_Options"));
-			Assert.True(Interactable("UI_Popup_Options"));
+			Assert.Contains("[FacebookButton] \"Connect\"", Game.Canvas("UI_Popup_Options"));
+			Assert.True(Game.Interactable("UI_Popup_Options"));
 
 			// closed: the options are kept on the device and told to the server
 			CloseOptions();
@@ -133,7 +116,7 @@ namespace Crashers.Tests
 			// opened again, it shows what was kept
 			OpenOptions();
 			Assert.Contains("[MusicButton] \"On\"\n  \"Sound effects\"\n  [SoundEffectsButton] \"Off\"\n  \"Notifications\"\n  [NotificationsButton] \"Off\"\n"
-				+ "  \"Everyplay\"\n  [EveryplayButton] \"Off\"\n  \"Lane centring\"\n  [AutoLaneCentreButton] \"Off\"\n", Canvas("UI_Popup_Options"));
+				+ "  \"Everyplay\"\n  [EveryplayButton] \"Off\"\n  \"Lane centring\"\n  [AutoLaneCentreButton] \"Off\"\n", Game.Canvas("UI_Popup_Options"));
 		}
 
 		[Fact]
@@ -155,7 +138,7 @@ namespace Crashers.Tests
 			Assert.Equal(0.05f, account.OptionsSettings.GearShiftInputCompensation);
 			OpenOptions();
 			Assert.Contains("[MusicButton] \"Off\"\n  \"Sound effects\"\n  [SoundEffectsButton] \"On\"\n  \"Notifications\"\n  [NotificationsButton] \"Off\"\n",
-				Canvas("UI_Popup_Options"));
+				Game.Canvas("UI_Popup_Options"));
 		}
 
 		[Fact]
@@ -169,7 +152,7 @@ namespace Crashers.Tests
 			OpenOptions();
 
 			Assert.True(Phone.Tap("FacebookButton"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_Options").Contains("[FacebookButton] \"Disconnect\"") && Interactable("UI_Popup_Options")
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_Options").Contains("[FacebookButton] \"Disconnect\"") && Game.Interactable("UI_Popup_Options")
 				&& account.PlayerName == "Maxine", 10f));
 			GameSparks.Core.GSData connect = Server.Sent("FacebookConnectRequest").Single();
 			Assert.Equal(Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, connect.GetString("accessToken"));
@@ -178,7 +161,7 @@ namespace Crashers.Tests
 			Assert.Equal(2, Server.Sent("AccountDetailsRequest").Count);
 
 			Assert.True(Phone.Tap("FacebookButton"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_Options").Contains("[FacebookButton] \"Connect\"") && Interactable("UI_Popup_Options"), 10f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_Options").Contains("[FacebookButton] \"Connect\"") && Game.Interactable("UI_Popup_Options"), 10f));
 			Assert.False(Facebook.Unity.FB.IsLoggedIn);
 			Assert.Equal("FB", Server.Sent("SocialDisconnectRequest").Single().GetString("systemId"));
 			Assert.Equal(2, Server.Sent("DeviceAuthenticationRequest").Count);
@@ -198,11 +181,11 @@ namespace Crashers.Tests
 			Facebook.Unity.FB.LogOut();
 			OpenOptions();
 			Assert.True(Phone.Tap("FacebookButton"));
-			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_AccountMismatch"), 10f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_Popup_AccountMismatch"), 10f));
 			Assert.Equal("5c1e2a7f0b3d4e0017a9c002", Server.Sent("OtherAccountDetails").Single().GetString("playerID"));
 			Assert.Equal("== UI_Popup_AccountMismatch ==\n  \"Another account\"\n  \"This Facebook account already has a game. Which one do you keep?\"\n"
 				+ "  \"This device\"\n  \"500\"\n  \"20\"\n  \"Facebook\"\n  \"7000\"\n  \"90\"\n"
-				+ "  [KeepLocalButton] \"Keep this one\"\n  [KeepFacebookButton] \"Switch to Facebook's\"\n", Canvas("UI_Popup_AccountMismatch"));
+				+ "  [KeepLocalButton] \"Keep this one\"\n  [KeepFacebookButton] \"Switch to Facebook's\"\n", Game.Canvas("UI_Popup_AccountMismatch"));
 			return container;
 		}
 
@@ -212,27 +195,27 @@ namespace Crashers.Tests
 			DiContainer container = ShowAccountMismatch();
 
 			Assert.True(Phone.Tap("KeepLocalButton"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_AccountMismatch") == "" && Interactable("UI_Popup_Options"), 10f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_AccountMismatch") == "" && Game.Interactable("UI_Popup_Options"), 10f));
 			Assert.False(Facebook.Unity.FB.IsLoggedIn);
 			Assert.Single(Server.Sent("FacebookConnectRequest"));
 			Assert.Equal(500, container.Resolve<UserAccount>().Currency.SoftCurrency);
-			Assert.Contains("[FacebookButton] \"Connect\"", Canvas("UI_Popup_Options"));
+			Assert.Contains("[FacebookButton] \"Connect\"", Game.Canvas("UI_Popup_Options"));
 		}
 
 		[Fact]
 		public void OnAnAccountMismatchThePlayerSwitchesToTheFacebookAccountsGame()
 		{
 			DiContainer container = ShowAccountMismatch();
-			Server.SetAnswer("AccountDetailsRequest", System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Requests",
-				"AccountDetailsRequest.json")).Replace("\"SoftCurrency\": 500, \"HardCurrency\": 20", "\"SoftCurrency\": 7000, \"HardCurrency\": 90"));
+			Server.SetAnswer("AccountDetailsRequest", Game.Answer("Requests", "AccountDetailsRequest")
+				.Replace("\"SoftCurrency\": 500, \"HardCurrency\": 20", "\"SoftCurrency\": 7000, \"HardCurrency\": 90"));
 
 			Assert.True(Phone.Tap("KeepFacebookButton"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_AccountMismatch") == "" && Interactable("UI_Popup_Options"), 10f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_AccountMismatch") == "" && Game.Interactable("UI_Popup_Options"), 10f));
 			Assert.Null(Server.Sent("FacebookConnectRequest")[1].GetBoolean("errorOnSwitch"));
 			Assert.True(Facebook.Unity.FB.IsLoggedIn);
 			Assert.Equal(7000, container.Resolve<UserAccount>().Currency.SoftCurrency);
-			Assert.Contains("[FacebookButton] \"Disconnect\"", Canvas("UI_Popup_Options"));
-			Assert.Contains("[GoldButton] \"90\"", Canvas("UI_Topbar"));
+			Assert.Contains("[FacebookButton] \"Disconnect\"", Game.Canvas("UI_Popup_Options"));
+			Assert.Contains("[GoldButton] \"90\"", Game.Canvas("UI_Topbar"));
 		}
 
 		// A player with this progress in the lightweight district's campaign and a level to claim closes the level-up popup.
@@ -240,7 +223,7 @@ namespace Crashers.Tests
 		{
 			DiContainer container = BootToHideout(details => details.Replace("\"LevelCanClaim\": false", "\"LevelCanClaim\": true")
 				.Replace("\"WeightClass\": \"Light\", \"MainLocationProgress\": 0", "\"WeightClass\": \"Light\", \"MainLocationProgress\": " + lightProgress));
-			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_LevelUp"), 5f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_Popup_LevelUp"), 5f));
 			Assert.True(Phone.Tap("Button0"));
 			return container;
 		}
@@ -250,11 +233,11 @@ namespace Crashers.Tests
 		{
 			DiContainer container = BootToLevelUp(15);
 
-			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_3ButtonText"), 5f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_Popup_3ButtonText"), 5f));
 			Assert.Equal("== UI_Popup_3ButtonText ==\n  \"Enjoying Crashers?\"\n  \"Please take a moment to rate the game.\"\n"
-				+ "  [Button0] \"No thanks\"\n  [Button1] \"Later\"\n  [Button2] \"Rate now\"\n", Canvas("UI_Popup_3ButtonText"));
+				+ "  [Button0] \"No thanks\"\n  [Button1] \"Later\"\n  [Button2] \"Rate now\"\n", Game.Canvas("UI_Popup_3ButtonText"));
 			Assert.True(Phone.Tap("Button2"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_3ButtonText") == "" && Interactable("UI_Hideout_Overview"), 5f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_3ButtonText") == "" && Game.Interactable("UI_Hideout_Overview"), 5f));
 			GameSparks.Core.GSData rated = Server.Sent("RatedApp").Single();
 			Assert.Equal((long)UserRatedEnum.YES, rated.GetLong("Response"));
 			Assert.Equal(0, rated.GetLong("FromDaily"));
@@ -267,12 +250,12 @@ namespace Crashers.Tests
 		{
 			BootToLevelUp(14);
 			Player.Run(2f);
-			Assert.Equal("", Canvas("UI_Popup_3ButtonText"));
+			Assert.Equal("", Game.Canvas("UI_Popup_3ButtonText"));
 
 			DiContainer container = BootToLevelUp(15);
-			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_3ButtonText"), 5f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_Popup_3ButtonText"), 5f));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_3ButtonText") == "", 5f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_3ButtonText") == "", 5f));
 			Assert.Equal((long)UserRatedEnum.NO, Server.Sent("RatedApp").Single().GetLong("Response"));
 			Assert.Empty(Player.OpenedURLs);
 			UserAccount account = container.Resolve<UserAccount>();
@@ -306,20 +289,20 @@ namespace Crashers.Tests
 		public void ADistrictFullyOwnedOffersToShareItOnTheZoneMap()
 		{
 			BootToHideout();
-			Server.SetAnswer("GetZonesData", System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "GetZonesData.json"))
+			Server.SetAnswer("GetZonesData", Game.Answer("Events", "GetZonesData")
 				.Replace("\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 0, \"PreviousOwnership\": 0",
 					"\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 100, \"PreviousOwnership\": 98"));
 			Assert.True(Phone.Tap("RaceButton"));
 
-			Assert.True(Player.RunUntil(() => Interactable("UI_Popup_ShareZone"), 20f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_Popup_ShareZone"), 20f));
 			Player.Frame();
-			Assert.Equal("== UI_Popup_ShareZone ==\n  \"District dominated!\"\n  [ShareButton] \"Share\"\n  [CloseButton] \"Close\"\n", Canvas("UI_Popup_ShareZone"));
-			Assert.Contains("\"100%\"", Canvas("UI_ZoneMap"));
+			Assert.Equal("== UI_Popup_ShareZone ==\n  \"District dominated!\"\n  [ShareButton] \"Share\"\n  [CloseButton] \"Close\"\n", Game.Canvas("UI_Popup_ShareZone"));
+			Assert.Contains("\"100%\"", Game.Canvas("UI_ZoneMap"));
 			// the phone's share sheet gets the district's picture
 			Assert.True(Phone.Tap("ShareButton"));
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "FB-Crashers-Share-MaxZoneOwnership.jpg")));
 			Assert.True(Phone.Tap("CloseButton"));
-			Assert.True(Player.RunUntil(() => Canvas("UI_Popup_ShareZone") == "" && Interactable("UI_ZoneMap"), 5f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Popup_ShareZone") == "" && Game.Interactable("UI_ZoneMap"), 5f));
 		}
 	}
 }

@@ -1,10 +1,8 @@
-using System.IO;
 using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using Happy.Messages;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -14,30 +12,6 @@ namespace Crashers.Tests
 	// Popups and loading screens, from the hideout the start reaches.
 	public class PopupTests
 	{
-		// A returning player (named, past the first install's tutorial) taps Tap to Start and is in the hideout; a test
-		// may change the player's account further, and set up the device (e.g. its PlayerPrefs) before the game starts.
-		internal static DiContainer BootToHideout(System.Func<string, string> account = null, System.Action device = null)
-		{
-			Player.Reset();
-			Server.Reset();
-			device?.Invoke();
-			string details = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Requests",
-				"AccountDetailsRequest.json")).Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"]");
-			Server.SetAnswer("AccountDetailsRequest", account != null ? account(details) : details);
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			DiContainer container = GlobalCompositionRoot.Instance.Container;
-			Assert.True(Player.RunUntil(() => GameObject.Find("ContinueButton") != null, 30f));
-			Assert.True(Phone.Tap("ContinueButton"));
-			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(RootState(container)) && !Hideout(container).IsInTransition, 30f));
-			return container;
-		}
-
-		internal static object RootState(DiContainer container)
-		{
-			return ((RootGameStateMachine<RootStateId>)container.Resolve<IGameStateMachine<RootStateId>>()).ActiveState;
-		}
-
 		static IGameStateMachine<HideoutStateId> Hideout(DiContainer container)
 		{
 			return container.Resolve<IGameStateMachine<HideoutStateId>>();
@@ -46,7 +20,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheQuitConfirmOpensOverTheHideoutAndItsTwoAnswersCloseItOrQuit()
 		{
-			DiContainer container = BootToHideout();
+			DiContainer container = Game.BootToHideout();
 			PopupSystemUtils popups = container.Resolve<PopupSystemUtils>();
 			CanvasGroup hideout = GameObject.Find("UI_Hideout_Overview").GetComponent<CanvasGroup>();
 
@@ -70,7 +44,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheLoadingPopupShowsWhatLoadsUntilTheServerCallClosesIt()
 		{
-			DiContainer container = BootToHideout();
+			DiContainer container = Game.BootToHideout();
 			PopupSystemUtils popups = container.Resolve<PopupSystemUtils>();
 
 			popups.ShowLoadingPopup("Loading_Purchase_Car");
@@ -86,7 +60,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void LoadingAnotherAccountShowsTheLoadingScreensHintUntilTheHideoutIsBack()
 		{
-			DiContainer container = BootToHideout();
+			DiContainer container = Game.BootToHideout();
 
 			container.Resolve<IHappyMessengerHub>().Publish(new GotoGSMState<GameStateId>(this, GameStateId.LoadOtherAccount));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_LoadingScreen =="), 5f));

@@ -1,7 +1,6 @@
 using System.Linq;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -12,15 +11,9 @@ namespace Crashers.Tests
 	// (one a category; SetEquipPowerUp when the bank closes with changes).
 	public class PowerUpTests
 	{
-		static string Popup(string asset)
-		{
-			string screen = Phone.Screen();
-			return screen.Substring(screen.IndexOf("== " + asset + " =="));
-		}
-
 		static string Bank()
 		{
-			return Popup("UI_Popup_PUPBank");
+			return Game.Popup("UI_Popup_PUPBank");
 		}
 
 		// In the shop's power-ups: buys the power-up of the pack element, then opens the bank from the purchase's popup.
@@ -29,16 +22,16 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("PowerupsTab"));
 			Player.Frame();
 			Assert.True(Phone.Tap(element));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("[Button0] \"Power-up bank\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Button0] \"Power-up bank\""), 5f));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("== UI_Popup_PUPBank ==") && GameObject.Find("UI_Popup_PUPBank").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_PUPBank ==") && Game.Interactable("UI_Popup_PUPBank"), 5f));
 		}
 
 		static void CloseTheBank(DiContainer container)
 		{
 			Assert.True(Phone.Tap("Button1"));
-			Assert.True(Player.RunUntil(() => !ShopTests.OnScreen("UI_Popup_PUPBank") && ShopTests.Menu(container).CurrentStateId == MenuStateId.Shop
-				&& GameObject.Find("UI_Shop").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_PUPBank") && Game.Menu(container).CurrentStateId == MenuStateId.Shop
+				&& Game.Interactable("UI_Shop"), 5f));
 		}
 
 		[Fact]
@@ -113,14 +106,12 @@ namespace Crashers.Tests
 		{
 			DiContainer container = ShopTests.BootToHideout(", \"UpgradeTutorialDone\", \"DarkwebUnlocked\", \"DarkwebIntroDone\"");
 			UserAccount account = container.Resolve<UserAccount>();
-			Assert.True(Phone.Tap("DarkwebButton"));
-			Assert.True(Player.RunUntil(() => MenuStateId.DarkWeb.Equals(ShopTests.RootState(container)) && !ShopTests.Menu(container).IsInTransition
-				&& GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 10f));
+			DarkWebTests.OpenDarkWeb(container);
 			Assert.True(Phone.Tap("PowerupsTab"));
 
 			// Turbo for 75 cash (the timed offer's half price), confirmed
 			Assert.True(Phone.Tap("BuyWithCash#1"));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("\"Buy Turbo for 75 Cash?\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"Buy Turbo for 75 Cash?\""), 5f));
 			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => account.GetPowerupInfoById("Turbo") != null, 5f));
 			Assert.Equal("SoftCurrency", Server.Sent("BuyPowerUp").Single().GetString("CurrencyId"));
@@ -128,15 +119,15 @@ namespace Crashers.Tests
 
 			// NOS for 4 gold: the server finds the gold missing; the popup leads to the shop's gold
 			Server.SetAnswer("BuyPowerUp", "{\"error\": {\"locaId\": \"INSUFFICIENT_FUNDS\"}}");
-			Assert.True(Player.RunUntil(() => GameObject.Find("UI_DarkWeb").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_DarkWeb"), 5f));
 			Assert.True(Phone.Tap("BuyWithGold#5"));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("\"Buy NOS for 4 Gold?\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"Buy NOS for 4 Gold?\""), 5f));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => ShopTests.OnScreen("\"Not enough gold\""), 5f));
-			Assert.Contains("  \"Not enough gold\"\n  \"You do not have enough gold for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n", Popup("UI_Popup_2ButtonText"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"Not enough gold\""), 5f));
+			Assert.Contains("  \"Not enough gold\"\n  \"You do not have enough gold for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n", Game.Popup("UI_Popup_2ButtonText"));
 			Assert.Null(account.GetPowerupInfoById("NOS"));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(ShopTests.RootState(container)) && !ShopTests.Menu(container).IsInTransition, 10f));
+			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && !Game.Menu(container).IsInTransition, 10f));
 			Assert.Equal(ShopCategories.Gold, account.ShopCategoryToJumpTo);
 		}
 	}

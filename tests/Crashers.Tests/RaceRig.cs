@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Crashers.GameStates;
@@ -35,13 +34,8 @@ namespace Crashers.Tests
 
 		public RaceRig(string raceId = "Light_Main1")
 		{
-			Player.Reset();
-			GameSparks.StandIn.Server.Reset();
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			Container = GlobalCompositionRoot.Instance.Container;
-			IGameStateMachine<GameStateId> gsm = Container.Resolve<IGameStateMachine<GameStateId>>();
-			Assert.True(Player.RunUntil(() => !gsm.IsInTransition && gsm.CurrentStateId == GameStateId.TapToStart, 30f));
+			Container = Game.Boot();
+			Assert.True(Player.RunUntil(() => Game.At(Container, GameStateId.TapToStart), 30f));
 
 			var assets = Container.Resolve<IAssetProvider>();
 			var views = new List<string> { "UI_Ingame", "UI_Race", "RaceTrack_Lanes", "PlayerCamera" };

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using Happy.Messages;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -30,7 +28,7 @@ namespace Crashers.Tests
 		// The account answer with the player's name and unlocks, and (JSON) the power items owned and equipped.
 		public static string ReturningPlayer(string powerItems = "[]", string equipped = "{}")
 		{
-			string account = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameSparks", "Requests", "AccountDetailsRequest.json"));
+			string account = Game.Answer("Requests", "AccountDetailsRequest");
 			const string unlocks = "\"PlayerNameSet\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"ThirdCrash\", \"PedestriansUnlocked\", \"PedestrianIntroDone\"";
 			return account.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"FirstInstall\", " + unlocks + "]")
 				.Replace("\"Currency\": {", "\"PlayerName\": \"Max\", \"Currency\": {")
@@ -40,16 +38,14 @@ namespace Crashers.Tests
 		// swipeGestures: the developer setting for lane changes by swipes (else the HUD's lane buttons)
 		public RaceRun(string raceId = "Light_Main1", string account = null, bool swipeGestures = false)
 		{
-			Player.Reset();
-			Server.Reset();
-			if (swipeGestures)
+			Container = Game.Boot(() =>
 			{
-				PlayerPrefs.SetString("SwipeGestures", "true");
-			}
-			Server.SetAnswer("AccountDetailsRequest", account ?? ReturningPlayer());
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			Container = GlobalCompositionRoot.Instance.Container;
+				if (swipeGestures)
+				{
+					PlayerPrefs.SetString("SwipeGestures", "true");
+				}
+				Server.SetAnswer("AccountDetailsRequest", account ?? ReturningPlayer());
+			});
 			Account = Container.Resolve<UserAccount>();
 			Hub = Container.Resolve<IHappyMessengerHub>();
 			Assert.True(Player.RunUntil(() => At(GameStateId.TapToStart) && Phone.Tap("ContinueButton"), 30f));
@@ -77,8 +73,7 @@ namespace Crashers.Tests
 
 		public bool At<TStateId>(TStateId state) where TStateId : IConvertible
 		{
-			IGameStateMachine<TStateId> gsm = Container.Resolve<IGameStateMachine<TStateId>>();
-			return !gsm.IsInTransition && gsm.CurrentStateId.Equals(state);
+			return Game.At(Container, state);
 		}
 
 		// The player's car on the track: its view's car pivot (the lane animation moves it sideways).

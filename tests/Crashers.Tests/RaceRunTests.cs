@@ -121,7 +121,7 @@ namespace Crashers.Tests
 		public void ABossRaceEndsWithTheBossRewardCollectedAndTheBossOffer()
 		{
 			var run = new RaceRun();
-			string crash = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "Crash.json"));
+			string crash = Game.Answer("Events", "Crash");
 			Server.SetAnswer("Crash", crash.Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": {}, \"BossReward\": {\"Currency\": "
 				+ "{\"SoftCurrency\": 1000, \"HardCurrency\": 0}}, \"BossOffer\": {\"OfferId\": \"CRATE_BIG\", \"StartTime\": 0, \"EndTime\": 4.1E+12}"));
 			run.Launch();

@@ -1,11 +1,7 @@
-using System.IO;
 using System.Linq;
-using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using Happy.Messages;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -16,68 +12,33 @@ namespace Crashers.Tests
 	// the server's virtual goods, bought with gold (GameSparks) or real money (the store, then the server checks the receipt).
 	public class ShopTests
 	{
-		internal static string Answer(string folder, string name)
-		{
-			return File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", folder, name + ".json"));
-		}
-
 		// A returning player (named; no hideout tutorial due) with these unlocks and virtual goods (and what else the account
 		// function changes in the account's answer) taps Tap to Start and is in the hideout.
 		internal static DiContainer BootToHideout(string unlocks = "", string virtualGoods = "{}", System.Func<string, string> account = null)
 		{
-			Player.Reset();
-			Server.Reset();
-			string answer = Answer("Requests", "AccountDetailsRequest")
-				.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"" + unlocks + "]")
-				.Replace("\"virtualGoods\": {}", "\"virtualGoods\": " + virtualGoods);
-			Server.SetAnswer("AccountDetailsRequest", account != null ? account(answer) : answer);
-			Server.SetAnswer("GetBalanceData", Answer("Events", "GetBalanceData")
-				.Replace("[{\"TutorialName\": \"HideoutFirst\", \"Unlocks\": {\"ShowCarAllowed\": false}}]", "[]"));
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			DiContainer container = GlobalCompositionRoot.Instance.Container;
-			Assert.True(Player.RunUntil(() => GameObject.Find("ContinueButton") != null, 30f));
-			Assert.True(Phone.Tap("ContinueButton"));
-			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(RootState(container)) && !Menu(container).IsInTransition, 30f));
-			return container;
+			return Game.BootToHideout(details =>
+			{
+				details = details.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\"" + unlocks + "]")
+					.Replace("\"virtualGoods\": {}", "\"virtualGoods\": " + virtualGoods);
+				return account != null ? account(details) : details;
+			}, () => Server.SetAnswer("GetBalanceData", Game.Answer("Events", "GetBalanceData")
+				.Replace("[{\"TutorialName\": \"HideoutFirst\", \"Unlocks\": {\"ShowCarAllowed\": false}}]", "[]")));
 		}
 
 		internal static DiContainer BootToShop(string unlocks = "")
 		{
 			DiContainer container = BootToHideout(unlocks);
 			Assert.True(Phone.Tap("GoldButton"));
-			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(RootState(container)) && !Menu(container).IsInTransition
-				&& GameObject.Find("UI_Shop").GetComponent<CanvasGroup>().interactable, 10f));
+			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && !Game.Menu(container).IsInTransition
+				&& Game.Interactable("UI_Shop"), 10f));
 			return container;
-		}
-
-		internal static object RootState(DiContainer container)
-		{
-			return ((RootGameStateMachine<RootStateId>)container.Resolve<IGameStateMachine<RootStateId>>()).ActiveState;
-		}
-
-		internal static IGameStateMachine<MenuStateId> Menu(DiContainer container)
-		{
-			return container.Resolve<IGameStateMachine<MenuStateId>>();
-		}
-
-		internal static bool OnScreen(string text)
-		{
-			return Phone.Screen().Contains(text);
-		}
-
-		static string Shop()
-		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== UI_Shop ==");
-			return screen.Substring(start, screen.IndexOf("== UI_Topbar ==") - start);
 		}
 
 		// Buys the pack of the element on the current page: its content popup's buy button.
 		static void Buy(string element)
 		{
 			Assert.True(Phone.Tap(element));
-			Assert.True(Player.RunUntil(() => OnScreen("== UI_Popup_2ButtonImage =="), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_2ButtonImage =="), 5f));
 			Assert.True(Phone.Tap("Button0"));
 		}
 
@@ -90,22 +51,22 @@ namespace Crashers.Tests
 			// the first visit: the shop's own tutorial mode opens the gold page, where packs are bought with gold
 			Assert.Equal("== UI_Shop ==\n  \"Shop\"\n  [FeaturedTab] \"Featured\"\n  [PowerupsTab] \"Power-ups\"\n  [SponsorsTab] \"Sponsors\"\n"
 				+ "  [GoldTab] \"Gold\"\n  \"Starter crate\"\n  \"A crate full of cash to get you going.\"\n  [BuyPack1] \"Gold 5\"\n"
-				+ "  \"Stack of gold\"\n  \"100 gold.\"\n  [BuyPack2] \"$0.99\"\n  [LeftButton] \"<\"\n  [RightButton] \">\" (not interactable)\n", Shop());
+				+ "  \"Stack of gold\"\n  \"100 gold.\"\n  [BuyPack2] \"$0.99\"\n  [LeftButton] \"<\"\n  [RightButton] \">\" (not interactable)\n", Game.Canvas("UI_Shop"));
 			Assert.True(container.Resolve<IUnlockSystem<UnlockId>>().IsUnlocked(UnlockId.ShopIntroStarted));
 
 			Assert.True(Phone.Tap("FeaturedTab"));
 			Player.Frame();
-			Assert.Contains("  \"Big crate\"\n", Shop());
-			Assert.Contains("[BuySpecial] \"Buy\"", Shop());
+			Assert.Contains("  \"Big crate\"\n", Game.Canvas("UI_Shop"));
+			Assert.Contains("[BuySpecial] \"Buy\"", Game.Canvas("UI_Shop"));
 			Assert.Equal("CRATE_BIG", Server.Sent("MarkShopSpecialOfferSeen").Single().GetString("OfferId"));
 			Assert.True(Phone.Tap("RightButton"));
-			Assert.Contains("  \"Power-ups\"\n  \"Boosts for your next races.\"\n  \"Turbo\"\n  \"Hit harder for a moment.\"\n  [BuyPack1] \"Gold 2\"\n", Shop());
+			Assert.Contains("  \"Power-ups\"\n  \"Boosts for your next races.\"\n  \"Turbo\"\n  \"Hit harder for a moment.\"\n  [BuyPack1] \"Gold 2\"\n", Game.Canvas("UI_Shop"));
 			Assert.True(Phone.Tap("SponsorsTab"));
-			Assert.Contains("  \"The Disinterested Company\"\n", Shop());
+			Assert.Contains("  \"The Disinterested Company\"\n", Game.Canvas("UI_Shop"));
 			Assert.True(Phone.Tap("GoldTab"));
 
 			Buy("BuyPack1");
-			Assert.True(Player.RunUntil(() => OnScreen("== UI_Popup_CrateRewards =="), 10f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_CrateRewards =="), 10f));
 			GameSparks.Core.GSData request = Server.Sent("BuyVirtualGoodsRequest").Single();
 			Assert.Equal("CRATE_TUT", request.GetString("shortCode"));
 			Assert.Equal(2, request.GetLong("currencyType"));
@@ -114,14 +75,14 @@ namespace Crashers.Tests
 			Assert.Contains("== UI_Popup_CrateRewards ==\n  \"Your crate\"\n  [OpenCrateButton] \"Open\"\n", Phone.Screen());
 
 			Assert.True(Phone.Tap("OpenCrateButton"));
-			Assert.True(Player.RunUntil(() => OnScreen("[Button0] \"Collect\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Button0] \"Collect\""), 5f));
 			Assert.Contains("== UI_Popup_CrateRewards ==\n  \"Your crate\"\n  \"Cash\"\n  \"300\"\n  [Button0] \"Collect\"\n", Phone.Screen());
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => !OnScreen("UI_Popup_CrateRewards") && Menu(container).CurrentStateId == MenuStateId.Shop
-				&& GameObject.Find("UI_Shop").GetComponent<CanvasGroup>().interactable, 10f));
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_CrateRewards") && Game.Menu(container).CurrentStateId == MenuStateId.Shop
+				&& Game.Interactable("UI_Shop"), 10f));
 
-			Assert.True(Player.RunUntil(() => OnScreen("[CurrencyButton] \"800\"") && OnScreen("[GoldButton] \"15\""), 5f));
-			Assert.Contains("[BuyPack1] \"Gold 5\"\n", Shop());
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[CurrencyButton] \"800\"") && Game.OnScreen("[GoldButton] \"15\""), 5f));
+			Assert.Contains("[BuyPack1] \"Gold 5\"\n", Game.Canvas("UI_Shop"));
 		}
 
 		[Fact]
@@ -130,7 +91,7 @@ namespace Crashers.Tests
 			DiContainer container = BootToShop(", \"ShopIntroDone\"");
 
 			Buy("BuyPack2");
-			Assert.True(Player.RunUntil(() => OnScreen("== UI_Popup_1ButtonText =="), 10f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_1ButtonText =="), 10f));
 
 			Assert.Contains("== UI_Popup_1ButtonText ==\n  \"Error\"\n  \"User cancelled the purchase\"\n  [Button0] \"OK\"\n", Phone.Screen());
 			Assert.Empty(Server.Sent("GooglePlayBuyGoodsRequest"));
@@ -140,8 +101,8 @@ namespace Crashers.Tests
 			Assert.Equal(20, account.Currency.HardCurrency);
 
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => !OnScreen("UI_Popup_1ButtonText") && GameObject.Find("UI_Shop").GetComponent<CanvasGroup>().interactable, 5f));
-			Assert.Contains("[BuyPack2] \"$0.99\"\n", Shop());
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_1ButtonText") && Game.Interactable("UI_Shop"), 5f));
+			Assert.Contains("[BuyPack2] \"$0.99\"\n", Game.Canvas("UI_Shop"));
 			Assert.Contains("[GoldButton] \"20\"", Phone.Screen());
 		}
 
@@ -155,7 +116,7 @@ namespace Crashers.Tests
 				+ "\"scriptData\": {\"UpdatedPlayerCurrency\": {\"SoftCurrency\": 500, \"HardCurrency\": 120}, \"AddedCurrency\": {\"SoftCurrency\": 0, \"HardCurrency\": 100}}}");
 
 			Buy("BuyPack2");
-			Assert.True(Player.RunUntil(() => OnScreen("== UI_Popup_Rewards =="), 10f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_Rewards =="), 10f));
 
 			Assert.Equal("STAND-IN-UNSIGNED", Server.Sent("GooglePlayBuyGoodsRequest").Single().GetString("signature"));
 			Assert.Equal(120, container.Resolve<UserAccount>().Currency.HardCurrency);
@@ -165,7 +126,7 @@ namespace Crashers.Tests
 			Assert.Contains("== UI_Popup_Rewards ==\n  \"Your reward\"\n  \"Gold\"\n  \"100\"\n  [Button0] \"Collect\"\n", Phone.Screen());
 
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => !OnScreen("UI_Popup_Rewards") && OnScreen("[GoldButton] \"120\""), 5f));
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_Rewards") && Game.OnScreen("[GoldButton] \"120\""), 5f));
 		}
 
 		[Fact]
@@ -174,13 +135,13 @@ namespace Crashers.Tests
 			DiContainer container = BootToShop();
 
 			Buy("BuyPack2");
-			Assert.True(Player.RunUntil(() => OnScreen("== UI_Popup_1ButtonText =="), 10f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_1ButtonText =="), 10f));
 
 			Assert.Equal("GOLD_STACK", Server.Sent("BuyVirtualGoodsRequest").Single().GetString("shortCode"));
 			Assert.Contains("== UI_Popup_1ButtonText ==\n  \"Error\"\n  \"The purchase could not be completed.\"\n  [Button0] \"OK\"\n", Phone.Screen());
 			Assert.Equal(20, container.Resolve<UserAccount>().Currency.HardCurrency);
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => !OnScreen("UI_Popup_1ButtonText") && GameObject.Find("UI_Shop").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_1ButtonText") && Game.Interactable("UI_Shop"), 5f));
 		}
 
 		[Fact]
@@ -192,21 +153,21 @@ namespace Crashers.Tests
 			DiContainer container = BootToHideout(", \"UpgradeTutorialDone\"", "{\"CRATE_DAILY\": 1}");
 			UserAccount account = container.Resolve<UserAccount>();
 
-			Assert.True(Player.RunUntil(() => OnScreen("[OpenCrateButton]"), 10f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[OpenCrateButton]"), 10f));
 			Assert.Single(Server.Sent("UseVirtualGoods"));
 			Assert.False(account.VirtualGoodsToConsume);
 			Assert.True(Phone.Tap("OpenCrateButton"));
-			Assert.True(Player.RunUntil(() => OnScreen("[Button0] \"Collect\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Button0] \"Collect\""), 5f));
 			Assert.Contains("== UI_Popup_CrateRewards ==\n  \"Bonus gift\"\n  \"Cash\"\n  \"1000\"\n", Phone.Screen());
 
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => OnScreen("\"Gold\"\n  \"10\"\n  [Button0] \"Collect\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"Gold\"\n  \"10\"\n  [Button0] \"Collect\""), 5f));
 			Assert.True(Phone.Tap("Button0"));
-			Assert.True(Player.RunUntil(() => !OnScreen("UI_Popup_CrateRewards"), 5f));
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_CrateRewards"), 5f));
 
 			Assert.Equal(1500, account.Currency.SoftCurrency);
 			Assert.Equal(30, account.Currency.HardCurrency);
-			Assert.True(Player.RunUntil(() => OnScreen("[CurrencyButton] \"1500\"") && OnScreen("[GoldButton] \"30\""), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[CurrencyButton] \"1500\"") && Game.OnScreen("[GoldButton] \"30\""), 5f));
 		}
 
 		[Fact]

@@ -2,8 +2,6 @@ using System.Linq;
 using Crashers.GameStates;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -13,47 +11,18 @@ namespace Crashers.Tests
 	// The start: the boot scene (Views/Boot.json) run on the stand-ins, played on the phone.
 	public class StartTests
 	{
-		static DiContainer Boot()
-		{
-			Player.Reset();
-			Server.Reset();
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			return GlobalCompositionRoot.Instance.Container;
-		}
-
-		static bool At<TStateId>(DiContainer container, TStateId state) where TStateId : System.IConvertible
-		{
-			IGameStateMachine<TStateId> gsm = container.Resolve<IGameStateMachine<TStateId>>();
-			return !gsm.IsInTransition && gsm.CurrentStateId.Equals(state);
-		}
-
 		static string NameOf(GameSparks.Core.GSData request)
 		{
 			string type = request.GetString("@class").TrimStart('.');
 			return type == "LogEventRequest" ? request.GetString("eventKey") : type;
 		}
 
-		static object ActiveState(DiContainer container)
-		{
-			return ((RootGameStateMachine<RootStateId>)container.Resolve<IGameStateMachine<RootStateId>>()).ActiveState;
-		}
-
-		// Boots until the new player is asked for a name.
-		static DiContainer BootToNamePrompt()
-		{
-			DiContainer container = Boot();
-			Assert.True(Player.RunUntil(() => At(container, GameStateId.TapToStart)
-				&& GameObject.Find("PlayerNameInput")?.GetComponent<CanvasGroup>().interactable == true, 30f));
-			return container;
-		}
-
 		static DiContainer BootToHideout()
 		{
-			DiContainer container = BootToNamePrompt();
+			DiContainer container = Game.BootToNamePrompt();
 			Assert.True(Phone.Type("PlayerNameInputField", "Max"));
 			Assert.True(Phone.Tap("OkButton"));
-			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(ActiveState(container)) && At(container, HideoutStateId.Overview), 30f));
+			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(Game.RootState(container)) && Game.At(container, HideoutStateId.Overview), 30f));
 			return container;
 		}
 
@@ -77,15 +46,10 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheBootLogsInToGameSparksFetchesTheBalanceDataAndFillsTheAccountFromTheAccountDetails()
 		{
-			Player.Reset();
-			Server.Reset();
-			Server.SetAnswer("AccountDetailsRequest", System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory,
-				"GameSparks", "Requests", "AccountDetailsRequest.json")).Replace("\"SoftCurrency\": 500, \"HardCurrency\": 20", "\"SoftCurrency\": 1234, \"HardCurrency\": 56"));
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			DiContainer container = GlobalCompositionRoot.Instance.Container;
+			DiContainer container = Game.Boot(() => Server.SetAnswer("AccountDetailsRequest", Game.Answer("Requests", "AccountDetailsRequest")
+				.Replace("\"SoftCurrency\": 500, \"HardCurrency\": 20", "\"SoftCurrency\": 1234, \"HardCurrency\": 56")));
 
-			Assert.True(Player.RunUntil(() => At(container, GameStateId.TapToStart), 30f));
+			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.TapToStart), 30f));
 
 			Assert.Equal(new[] { "DeviceAuthenticationRequest", "SendDeviceData", "GetBalanceData", "ListVirtualGoodsRequest", "AccountDetailsRequest" },
 				Server.Requests.Select(NameOf).Where(n => n != "PersistentUnlock" && n != "PushRegistrationRequest").Take(5));
@@ -101,13 +65,13 @@ namespace Crashers.Tests
 		[Fact]
 		public void AnEmptyPlayerNameIsRefusedWithAnErrorAndNothingIsSent()
 		{
-			DiContainer container = BootToNamePrompt();
+			DiContainer container = Game.BootToNamePrompt();
 
 			Assert.True(Phone.Tap("OkButton"));
 			Player.Run(1f);
 
 			Assert.Empty(Server.Sent("ChangePlayerName"));
-			Assert.Equal(GameStateId.TapToStart, ActiveState(container));
+			Assert.Equal(GameStateId.TapToStart, Game.RootState(container));
 			Assert.Contains("PlayerNameInputField: input \"\"", Phone.Screen());
 			Assert.Contains("== UI_Popup_1ButtonText ==\n  \"Error\"\n  \"Please enter a name.\"", Phone.Screen());
 			Assert.False(container.Resolve<IUnlockSystem<UnlockId>>().IsUnlocked(UnlockId.PlayerNameSet));

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using Crashers.AssetProviderSystem;
 using Crashers.Installers.Systems;
 using Foundation;
 using Happy.Messages;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -14,8 +11,7 @@ namespace Crashers.Tests
 {
 	public class StateLoadingTests
 	{
-		const string Boot = @"[{""name"": ""SceneContext"", ""components"": {
-			""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}}]";
+		const string Boot = "[" + Game.SceneContext + "]";
 
 		// An asset scene as the AssetLoader loads it: a RootObject named as the asset, pointing at the asset's object.
 		static string AssetScene(string assetId)
@@ -27,14 +23,9 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheGarageStateIsLoadedOnceTheTasksLoadingItsScreensHaveRunToTheirEnd()
 		{
-			Player.Reset();
-			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
-			Directory.CreateDirectory(Player.ViewsFolder);
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, "Boot.json"), Boot);
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, "UI_Garage.json"), AssetScene("UI_Garage"));
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, "CarIcons.json"), AssetScene("CarIcons"));
-			SceneManager.LoadScene("Boot");
-			DiContainer container = GlobalCompositionRoot.Instance.Container;
+			DiContainer container = Game.LoadScene("Boot", Boot);
+			Game.WriteView("UI_Garage", AssetScene("UI_Garage"));
+			Game.WriteView("CarIcons", AssetScene("CarIcons"));
 			container.Bind<IHappyMessengerHub>().ToSingle<HappyMessengerHub>();
 			container.Install<AssetSystemInstaller>();
 			Player.Frame();

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using Happy.Messages;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -13,9 +11,7 @@ namespace Crashers.Tests
 	public class TouchScreenTests
 	{
 		// The race's dev buttons: a shift button of the ButtonTest component, in a panel of a canvas.
-		const string DevButtons = @"[
-			{""name"": ""SceneContext"", ""components"": {
-				""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}},
+		const string DevButtons = "[" + Game.SceneContext + @",
 			{""name"": ""EventSystem"", ""components"": {""UnityEngine.EventSystems.EventSystem"": {}}},
 			{""name"": ""DevCanvas"", ""components"": {""Canvas"": {}}, ""children"": [
 				{""name"": ""Panel"", ""components"": {""CanvasGroup"": {}}, ""children"": [
@@ -25,13 +21,9 @@ namespace Crashers.Tests
 		[Fact]
 		public void ATapOnTheShiftButtonPublishesTheGearShiftUnlessItsPanelIsNotInteractable()
 		{
-			Player.Reset();
-			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
-			Directory.CreateDirectory(Player.ViewsFolder);
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, "DevButtons.json"), DevButtons);
-			SceneManager.LoadScene("DevButtons");
+			DiContainer container = Game.LoadScene("DevButtons", DevButtons);
 			var hub = new HappyMessengerHub();
-			GlobalCompositionRoot.Instance.Container.Bind<IHappyMessengerHub>().ToInstance(hub);
+			container.Bind<IHappyMessengerHub>().ToInstance(hub);
 			Player.Frame();
 			var shifts = new List<GearShiftMessageUIButtonPressed>();
 			hub.Subscribe<GearShiftMessageUIButtonPressed>(msg => shifts.Add(msg));

@@ -1,10 +1,7 @@
 using System.Linq;
-using Crashers.GameStates;
-using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using Happy.Messages;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -28,14 +25,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void ANewPlayersFirstHideoutTutorialStartsFromItsEntryPointRunsOnTheTapsAndEndsWithItsUnlockNotToRunAgain()
 		{
-			Player.Reset();
-			Server.Reset();
-			SceneManager.LoadScene("Boot");
-			Player.Frame();
-			DiContainer container = GlobalCompositionRoot.Instance.Container;
-			IGameStateMachine<GameStateId> gsm = container.Resolve<IGameStateMachine<GameStateId>>();
-			Assert.True(Player.RunUntil(() => !gsm.IsInTransition && gsm.CurrentStateId == GameStateId.TapToStart
-				&& GameObject.Find("PlayerNameInput")?.GetComponent<CanvasGroup>().interactable == true, 30f));
+			DiContainer container = Game.BootToNamePrompt();
 			Assert.True(Phone.Type("PlayerNameInputField", "Max"));
 			Assert.True(Phone.Tap("OkButton"));
 

@@ -15,7 +15,7 @@ namespace Crashers.Tests
 
 		static DiContainer BootToUpgrades(int cash)
 		{
-			DiContainer container = PopupTests.BootToHideout(HideoutTests.Account(cash));
+			DiContainer container = Game.BootToHideout(HideoutTests.Account(cash));
 			Assert.True(Phone.Tap("UpgradeButton"));
 			Assert.True(HideoutTests.Reach(container, HideoutStateId.Upgrade));
 			Player.Run(0.5f);
@@ -85,7 +85,7 @@ namespace Crashers.Tests
 			Assert.Empty(account.CurrentCar.InstalledUpgrades);
 			Assert.Equal(5000, account.Currency.SoftCurrency);
 			Assert.True(Phone.Tap("Button1"));
-			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_2ButtonText") && HideoutTests.At(container, HideoutStateId.Upgrade), 3f));
+			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_2ButtonText") && Game.At(container, HideoutStateId.Upgrade), 3f));
 			Player.Run(1f);
 			Assert.Contains("  \"Power level 1\"\n  \"More power: your car hits harder.\"\n  [PurchaseButton] \"Upgrade\" \"300\"\n", Phone.Screen());
 		}
@@ -93,7 +93,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void APendingLevelUpIsShownInTheHideoutAndItsClaimCollectsTheRewardAsAnswered()
 		{
-			DiContainer container = PopupTests.BootToHideout(json =>
+			DiContainer container = Game.BootToHideout(json =>
 			{
 				JObject answer = JObject.Parse(HideoutTests.Account(500)(json));
 				answer["scriptData"]["UserAccount"]["ExperienceData"] = JObject.Parse("{\"Experience\": 0, \"ExperienceToNextLevel\": 200, \"Level\": 2,"

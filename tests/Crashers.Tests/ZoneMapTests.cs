@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Crashers.GameStates;
 using Crashers.GameStates.Menu;
@@ -18,37 +17,17 @@ namespace Crashers.Tests
 		// taps Race in the hideout and is on the zone map, ready to choose.
 		static DiContainer BootToZoneMap()
 		{
-			DiContainer container = PopupTests.BootToHideout(details => details
-				.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\"]")
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details)
 				.Replace("\"OwnedCars\": {", "\"OwnedCars\": {\"Eagle\": {\"CarId\": \"Eagle\", \"InstalledUpgrades\": {}, \"UnlockedItems\": [], \"IsNew\": false}, "));
-			Assert.True(Phone.Tap("RaceButton"));
-			Assert.True(Player.RunUntil(() => Ready(container), 30f));
+			Game.OpenZoneMap(container);
 			return container;
-		}
-
-		static bool Ready(DiContainer container)
-		{
-			IGameStateMachine<ZonemapStateId> zoneMap = container.Resolve<IGameStateMachine<ZonemapStateId>>();
-			return zoneMap.CurrentStateId == ZonemapStateId.ZoneSelect && !zoneMap.IsInTransition
-				&& GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable;
-		}
-
-		// What one canvas shows.
-		static string Screen(string canvas)
-		{
-			string screen = Phone.Screen();
-			int start = screen.IndexOf("== " + canvas + " ==\n");
-			if (start < 0)
-				return "";
-			int end = screen.IndexOf("== ", start + canvas.Length + 6);
-			return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
 		}
 
 		// Closes the popup over the zone map, which takes the touches again.
 		static void ClosePopup(string button)
 		{
 			Assert.True(Phone.Tap(button));
-			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_") && GameObject.Find("UI_ZoneMap").GetComponent<CanvasGroup>().interactable, 5f));
+			Assert.True(Player.RunUntil(() => !Phone.Screen().Contains("UI_Popup_") && Game.Interactable("UI_ZoneMap"), 5f));
 		}
 
 		[Fact]
@@ -59,7 +38,7 @@ namespace Crashers.Tests
 
 			// the zones and their race locations as the zones data has them: the player's lightweight district open
 			Assert.Single(Server.Sent("GetZonesData"));
-			string map = Screen("UI_ZoneMap");
+			string map = Game.Canvas("UI_ZoneMap");
 			Assert.Contains("\"Lightweight district\"\n  [ButtonRight] \">\"\n  \"0%\"\n  [MainLocation] \"Campaign\"\n  [GrindLocation] \"Grinder\"\n"
 				+ "  [MultiplayerLocation] \"Arena\"\n  [Garage] \"Garage\"\n  \"Middleweight district\"\n  [ButtonLeft] \"<\"\n  [ButtonRight] \">\"\n  \"0%\"\n  \"Locked\"\n", map);
 			Assert.Contains("[RaceButton] \"Race\" (not interactable)", map);
@@ -70,17 +49,17 @@ namespace Crashers.Tests
 			Assert.Equal("Light_Main1", account.SelectedRaceData.RaceId);
 			Assert.Contains("== UI_ZoneMap_ZoneSelect ==\n  \"Hawk\"\n  \"A local show-off in a borrowed Hawk.\"\n  \"Easy\"\n  \"IF:1200\"\n"
 				+ "  \"Reward\"\n  \"150\"\n  \"Health cost\"\n  \"10\"\n", Phone.Screen());
-			Assert.Contains("[RaceButton] \"Race\"\n", Screen("UI_ZoneMap"));
+			Assert.Contains("[RaceButton] \"Race\"\n", Game.Canvas("UI_ZoneMap"));
 
 			// the car: the popup's garage of the zone's weight class; the Eagle chosen on the server
 			Assert.True(Phone.Tap("ChooseCarButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[Slot0]"), 5f));
 			Assert.Contains("\"Lightweight\"\n  [Slot0] \"Eagle\"\n  [Slot1] \"Hawk\" \"Selected\"\n  [Slot2] \"Buy a car\"\n  [Slot3] (not interactable)\n",
-				Screen("UI_Popup_ZoneMapCarSelect"));
+				Game.Canvas("UI_Popup_ZoneMapCarSelect"));
 			Assert.True(Phone.Tap("Slot0"));
 			Assert.True(Player.RunUntil(() => account.CurrentCarId == "Eagle", 5f));
 			Assert.Equal("Eagle", Server.Sent("SelectCar").Single().GetString("CarId"));
-			Assert.Contains("[Slot0] \"Eagle\" \"Selected\"\n  [Slot1] \"Hawk\"\n", Screen("UI_Popup_ZoneMapCarSelect"));
+			Assert.Contains("[Slot0] \"Eagle\" \"Selected\"\n  [Slot1] \"Hawk\"\n", Game.Canvas("UI_Popup_ZoneMapCarSelect"));
 			ClosePopup("Outside");
 			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
 
@@ -90,7 +69,7 @@ namespace Crashers.Tests
 			Assert.Contains("== UI_StoryOverlay ==\n  \"Cleaver\"\n  \"That kid in the Hawk thinks he owns this block. Show him he doesn't.\"\n", Phone.Screen());
 			Assert.Empty(Server.Sent("SelectRace"));
 			Assert.True(Phone.Tap("StoryContinue"));
-			Assert.True(Player.RunUntil(() => Screen("UI_Versus").Contains("[ContinueButton] \"Continue\"\n"), 30f));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Versus").Contains("[ContinueButton] \"Continue\"\n"), 30f));
 			GameSparks.Core.GSData selectRace = Server.Sent("SelectRace").Single();
 			Assert.Equal(new[] { "Light_Main1", "MainLocation", "Light", "Eagle", "Light" },
 				new[] { "RaceId", "LocationId", "ZoneId", "CarId", "WeightClass" }.Select(selectRace.GetString));
@@ -128,7 +107,7 @@ namespace Crashers.Tests
 			ClosePopup("Button1");
 			Assert.Equal("Middle", account.CurrentZoneId);
 			Assert.Equal(WeightClass.Light, account.CurrentlySelectedWeightClass);
-			Assert.Contains("[RaceButton] \"Race\" (not interactable)", Screen("UI_ZoneMap"));
+			Assert.Contains("[RaceButton] \"Race\" (not interactable)", Game.Canvas("UI_ZoneMap"));
 			Assert.Empty(Server.Sent("SelectRace"));
 		}
 
@@ -136,8 +115,7 @@ namespace Crashers.Tests
 		public void TheServersRefusalsLeadBackToTheHideoutWithoutZonesAndStartNoRaceItDidNotSelect()
 		{
 			// the zones data refused (and refused again): back to the hideout
-			DiContainer container = PopupTests.BootToHideout(details => details.Replace("\"Unlocks\": [\"PlayerNameSet\"]",
-				"\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\"]"));
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details));
 			Server.SetAnswer("GetZonesData", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}");
 			Assert.True(Phone.Tap("RaceButton"));
 			IGameStateMachine<HideoutStateId> hideout = container.Resolve<IGameStateMachine<HideoutStateId>>();
@@ -146,11 +124,10 @@ namespace Crashers.Tests
 			Assert.Null(GameObject.Find("UI_ZoneMap"));
 
 			// the zones data given, the race refused: no race starts
-			Server.SetAnswer("GetZonesData", File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "GameSparks", "Events", "GetZonesData.json")));
+			Server.SetAnswer("GetZonesData", Game.Answer("Events", "GetZonesData"));
 			Server.SetAnswer("SelectRace", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}");
 			Assert.True(Player.RunUntil(() => GameObject.Find("RaceButton")?.GetComponent<UnityEngine.UI.Button>().IsInteractable() == true, 10f));
-			Assert.True(Phone.Tap("RaceButton"));
-			Assert.True(Player.RunUntil(() => Ready(container), 30f));
+			Game.OpenZoneMap(container);
 			Assert.True(Phone.Tap("Light/MainLocation"));
 			Player.Run(0.5f);
 			Assert.True(Phone.Tap("RaceButton"));
@@ -160,7 +137,7 @@ namespace Crashers.Tests
 			Player.Run(10f);
 			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
 			Assert.DoesNotContain("UI_Versus", Phone.Screen());
-			Assert.Contains("\"100/100\"", Screen("UI_Topbar"));
+			Assert.Contains("\"100/100\"", Game.Canvas("UI_Topbar"));
 		}
 	}
 }
