@@ -106,8 +106,6 @@ namespace GameSparks.Core
 
 		public GSRequestData AddString(string name, string value) { _data[name] = value; return this; }
 
-		public GSRequestData AddNumber(string name, long value) { _data[name] = value; return this; }
-
 		public GSRequestData AddObject(string name, object value) { _data[name] = value; return this; }
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity (UnityEngine): the engine side of the UI, nothing laid out or drawn. RectTransform keeps its
-// anchors, pivot and size (its rect is sizeDelta around the pivot; anchoredPosition is the local x, y); Canvas,
-// CanvasGroup and CanvasRenderer keep their values. The UI stand-in (UnityEngine.UI, EventSystems) builds on them.
+// anchors, pivot and size (its rect is sizeDelta around the pivot; anchoredPosition is the local x, y); Canvas
+// and CanvasGroup keep their values. The UI stand-in (UnityEngine.UI, EventSystems) builds on them.
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +8,6 @@ namespace UnityEngine
 {
 	public class RectTransform : Transform
 	{
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 		public Vector2 anchoredPosition
@@ -63,16 +61,5 @@ namespace UnityEngine
 		{
 			foreach (EventSystems.UIBehaviour b in GetComponentsInChildren<EventSystems.UIBehaviour>()) b.CanvasGroupChanged();
 		}
-	}
-
-	public sealed class CanvasRenderer : Component
-	{
-		public Color GetColor() { return color; }
-		public void SetColor(Color value) { color = value; }
-		public float GetAlpha() { return color.a; }
-		public void SetAlpha(float alpha) { Color c = color; c.a = alpha; color = c; }
-		public bool cull { get; set; }
-		public void Clear() { }
-		Color color = Color.white;
 	}
 }

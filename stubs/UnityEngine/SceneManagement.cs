@@ -30,11 +30,9 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
 
-		internal static void Reset() { sceneLoaded = null; sceneUnloaded = null; }
+		internal static void Reset() { sceneLoaded = null; }
 		internal static void RaiseLoaded(Scene s, LoadSceneMode mode) { Raise(sceneLoaded, h => ((UnityAction<Scene, LoadSceneMode>)h)(s, mode)); }
-		internal static void RaiseUnloaded(Scene s) { Raise(sceneUnloaded, h => ((UnityAction<Scene>)h)(s)); }
 
 		// Each handler on its own; an exception is logged, as Unity does.
 		static void Raise(Delegate handlers, Action<Delegate> call)
@@ -47,9 +45,6 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		public static int sceneCount { get { return SceneRegistry.scenes.Count(s => s.isLoaded); } }
-		public static Scene GetSceneAt(int index) { return new Scene(SceneRegistry.scenes.Where(s => s.isLoaded).ElementAt(index)); }
-		public static Scene GetActiveScene() { return new Scene(SceneRegistry.Active); }
 		public static Scene GetSceneByName(string name) { return new Scene(SceneRegistry.scenes.FirstOrDefault(s => s.isLoaded && s.name == name)); }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -65,13 +60,5 @@ namespace UnityEngine.SceneManagement
 
 		public static bool UnloadScene(string sceneName) { return SceneRegistry.Unload(GetSceneByName(sceneName).data); }
 		public static bool UnloadScene(Scene scene) { return SceneRegistry.Unload(scene.data); }
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-			if (!SceneRegistry.Unload(scene.data)) return null;
-			var op = new AsyncOperation();
-			op.Finish();
-			return op;
-		}
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float levelLoadTime;
 		internal static bool inFixedStep;
 		static float scaledDelta;
 
@@ -19,11 +18,10 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
 		internal static void Reset()
 		{
-			time = unscaledTime = unscaledDeltaTime = fixedTime = levelLoadTime = scaledDelta = 0f;
+			time = unscaledTime = unscaledDeltaTime = fixedTime = scaledDelta = 0f;
 			fixedDeltaTime = 0.02f;
 			timeScale = 1f;
 			frameCount = 0;
@@ -45,7 +43,6 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }

@@ -29,7 +29,6 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
-		public int GetSiblingIndex() { return parentTransform != null ? parentTransform.children.IndexOf(this) : SceneRegistry.RootIndex(gameObject); }
 		public void SetSiblingIndex(int index)
 		{
 			if (parentTransform == null) { SceneRegistry.SetRootIndex(gameObject, index); return; }

@@ -14,7 +14,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
-		public bool IsDestroyed() { return !this; }
 		protected virtual void OnCanvasGroupChanged() { }
 		internal void CanvasGroupChanged() { OnCanvasGroupChanged(); }
 	}
@@ -58,11 +57,6 @@ namespace UnityEngine.EventSystems
 		public bool used { get; private set; }
 		public void Use() { used = true; }
 		public void Reset() { used = false; }
-		public GameObject selectedObject
-		{
-			get { return eventSystem != null ? eventSystem.currentSelectedGameObject : null; }
-			set { if (eventSystem != null) eventSystem.SetSelectedGameObject(value, this); }
-		}
 	}
 
 	public class PointerEventData : BaseEventData

@@ -121,11 +121,6 @@ namespace UnityEngine.StandIn
 			calls.RemoveAll(c => c.target == (object)target && (method == null || c.method == method));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return calls.Any(c => c.target == (object)target && (method == null || c.method == method));
-		}
-
 		internal static void Run()
 		{
 			foreach (Call c in calls.OrderBy(c => c.time).ToList())

@@ -62,7 +62,6 @@ namespace UnityEngine.StandIn
 
 		internal static void RemoveRoot(GameObject go) { go.sceneData?.roots.Remove(go); }
 
-		internal static int RootIndex(GameObject go) { return go.sceneData != null ? go.sceneData.roots.IndexOf(go) : 0; }
 		internal static void SetRootIndex(GameObject go, int index)
 		{
 			if (go.sceneData == null) return;
@@ -133,7 +132,7 @@ namespace UnityEngine.StandIn
 			scenes.Add(scene);
 			List<GameObject> roots = ViewLoader.LoadScene(file);
 			foreach (GameObject root in roots) AddRoot(root, scene);
-			if (mode == LoadSceneMode.Single) { active = scene; Time.levelLoadTime = Time.time; }
+			if (mode == LoadSceneMode.Single) active = scene;
 			scene.isLoaded = true;
 			Lifecycle.Wake(roots, true);
 			SceneManager.RaiseLoaded(new Scene(scene), mode);
@@ -146,7 +145,6 @@ namespace UnityEngine.StandIn
 			s.isLoaded = false;
 			scenes.Remove(s);
 			if (active == s) active = null;
-			SceneManager.RaiseUnloaded(new Scene(s));
 			return true;
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine.UI): the graphics of the UI, Graphic, MaskableGraphic, Image, RawImage and Text.
+// Stand-in for Unity (UnityEngine.UI): the graphics of the UI, Graphic, Image, RawImage and Text.
 // Nothing is laid out, meshed or drawn: they keep their values (colour, sprite, fill, text, font...), which the
 // stand-in's screen print (StandIn/Phone.cs) reads.
 using System;
@@ -11,50 +11,26 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] protected Material m_Material;
 		[SerializeField] Color m_Color = Color.white;
-		[SerializeField] bool m_RaycastTarget = true;
 		static Texture2D whiteTexture;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
 		// As in Unity, a white texture when there is no art of its own.
 		public virtual Texture mainTexture { get { return whiteTexture ?? (whiteTexture = new Texture2D(1, 1) { name = "UnityWhite" }); } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
-
-		// Fades are not played: the renderer takes the end value at once.
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { canvasRenderer.SetColor(targetColor); }
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-		public virtual void SetAllDirty() { }
 		public virtual void SetVerticesDirty() { }
-		public virtual void SetMaterialDirty() { }
 	}
 
-	public abstract class MaskableGraphic : Graphic
+	public class Image : Graphic
 	{
-		[SerializeField] bool m_Maskable = true;
-		public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
-	}
-
-	public class Image : MaskableGraphic
-	{
-		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-		public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-
 		[SerializeField] Sprite m_Sprite;
 		[NonSerialized] Sprite m_OverrideSprite;
-		[SerializeField] Type m_Type = Type.Simple;
-		[SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
 		[SerializeField] float m_FillAmount = 1f;
-		[SerializeField] bool m_PreserveAspect;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Sprite overrideSprite { get { return m_OverrideSprite ?? m_Sprite; } set { m_OverrideSprite = value; } }
-		public Type type { get { return m_Type; } set { m_Type = value; } }
-		public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-		public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
 		public override Texture mainTexture
 		{
 			get
@@ -71,13 +47,11 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 		[SerializeField] Texture m_Texture;
-		[SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
 		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-		public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
 		public override Texture mainTexture { get { return m_Texture != null ? m_Texture : base.mainTexture; } }
 	}
 
@@ -95,7 +69,7 @@ namespace UnityEngine.UI
 		public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] FontData m_FontData = new FontData();
 		[TextArea(3, 10)] [SerializeField] protected string m_Text = "";
@@ -117,7 +91,6 @@ namespace UnityEngine.UI
 	{
 		public Vector3 position;
 		public Color32 color;
-		public Vector2 uv0;
 		public Vector2 uv1;
 	}
 

@@ -30,7 +30,6 @@ namespace UnityEngine.UI
 
 		protected InputField() { }
 
-		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
 		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
 		public TouchScreenKeyboardType keyboardType { get { return m_KeyboardType; } set { m_KeyboardType = value; } }
 		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }

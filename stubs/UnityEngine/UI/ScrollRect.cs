@@ -23,7 +23,6 @@ namespace UnityEngine.UI
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		Vector2 Range()

@@ -36,7 +36,6 @@ namespace UnityEngine.UI
 
 		public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
 		public AnimationTriggers animationTriggers { get { return m_AnimationTriggers; } set { m_AnimationTriggers = value; OnSetProperty(); } }
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; OnSetProperty(); } }
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 		public Animator animator { get { return GetComponent<Animator>(); } }
 

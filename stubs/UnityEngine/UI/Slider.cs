@@ -26,7 +26,6 @@ namespace UnityEngine.UI
 		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
 		public virtual float value
 		{
 			get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }

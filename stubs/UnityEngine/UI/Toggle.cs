@@ -89,13 +89,5 @@ namespace UnityEngine.UI
 		public void UnregisterToggle(Toggle toggle) { toggles.Remove(toggle); }
 		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
 		public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
-
-		public void SetAllTogglesOff()
-		{
-			bool old = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (Toggle t in toggles.ToArray()) t.isOn = false;
-			m_AllowSwitchOff = old;
-		}
 	}
 }
