@@ -2,10 +2,10 @@
 // login attempt ends as cancelled, unless a test's own call (FB.StandIn.LogIn) sets a logged-in user. Callbacks answer
 // on a later frame, as the SDK's do. Nothing leaves the device: no app events, no app link, no graph beyond "me".
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Facebook.Unity
 {
@@ -198,8 +198,8 @@ namespace Facebook.Unity
 		public IDictionary<string, object> Extras { get; } = new Dictionary<string, object>();
 	}
 
-	// The SDK's hidden object: it holds the SDK's state (so UnityEngine.StandIn.Player.Reset, which destroys every
-	// object, starts it afresh), a game restart leaves it alone (IFacebook), and it answers the callbacks on a later frame.
+	// The SDK's hidden object (SdkObject): it holds the SDK's state, a game restart leaves it alone (IFacebook), and it
+	// answers the callbacks on a later frame.
 	sealed class FacebookHost : MonoBehaviour, IFacebook
 	{
 		static FacebookHost instance;
@@ -210,28 +210,12 @@ namespace Facebook.Unity
 
 		internal static FacebookHost Instance
 		{
-			get
-			{
-				if (instance == null)
-				{
-					GameObject go = new GameObject("UnityFacebookSDKPlugin");
-					go.hideFlags = HideFlags.HideInHierarchy;
-					DontDestroyOnLoad(go);
-					instance = go.AddComponent<FacebookHost>();
-				}
-				return instance;
-			}
+			get { return SdkObject.Get(ref instance, "UnityFacebookSDKPlugin"); }
 		}
 
 		internal static void Later(Action action)
 		{
-			Instance.StartCoroutine(NextFrame(action));
-		}
-
-		static IEnumerator NextFrame(Action action)
-		{
-			yield return null;
-			action();
+			SdkObject.Later(Instance, host => action());
 		}
 	}
 }

@@ -2,8 +2,8 @@
 // "not available" and the game's "no video" path runs, unless a test's own call (Fyber.StandIn.OfferVideo) makes a
 // rewarded video available, which then plays to its end. Callbacks answer on a later frame, as the SDK's do.
 using System;
-using System.Collections;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace FyberPlugin
 {
@@ -86,34 +86,17 @@ namespace FyberPlugin
 
 		internal static FyberHost Host
 		{
-			get
-			{
-				if (host == null)
-				{
-					GameObject go = new GameObject("FyberCallbacks");
-					go.hideFlags = HideFlags.HideInHierarchy;
-					UnityEngine.Object.DontDestroyOnLoad(go);
-					host = go.AddComponent<FyberHost>();
-				}
-				return host;
-			}
+			get { return SdkObject.Get(ref host, "FyberCallbacks"); }
 		}
 
 		internal static void Later(Action<FyberHost> action)
 		{
-			FyberHost current = Host;
-			current.StartCoroutine(NextFrame(() => action(current)));
-		}
-
-		static IEnumerator NextFrame(Action action)
-		{
-			yield return null;
-			action();
+			SdkObject.Later(Host, action);
 		}
 	}
 
-	// The SDK's hidden object: it holds the listeners and the test hook's state, so UnityEngine.StandIn.Player.Reset,
-	// which destroys every object, starts it afresh; it runs the callbacks on a later frame.
+	// The SDK's hidden object (SdkObject): it holds the listeners and the test hook's state; it runs the callbacks on a
+	// later frame.
 	sealed class FyberHost : MonoBehaviour
 	{
 		internal Action<Ad> adAvailable;

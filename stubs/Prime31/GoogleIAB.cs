@@ -2,10 +2,10 @@
 // GoogleSkuInfo): a store on the device that lists the products asked for and answers every purchase unpaid
 // (cancelled), unless a test's own call (IAP.StandIn.PayFor) pays for it. The events answer on a later frame.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Prime31
 {
@@ -78,29 +78,12 @@ namespace Prime31
 
 		internal static GoogleIABManager Instance
 		{
-			get
-			{
-				if (instance == null)
-				{
-					GameObject go = new GameObject("GoogleIABManager");
-					go.hideFlags = HideFlags.HideInHierarchy;
-					DontDestroyOnLoad(go);
-					instance = go.AddComponent<GoogleIABManager>();
-				}
-				return instance;
-			}
+			get { return SdkObject.Get(ref instance, "GoogleIABManager"); }
 		}
 
 		internal static void Later(Action<GoogleIABManager> action)
 		{
-			GoogleIABManager store = Instance;
-			store.StartCoroutine(NextFrame(() => action(store)));
-		}
-
-		static IEnumerator NextFrame(Action action)
-		{
-			yield return null;
-			action();
+			SdkObject.Later(Instance, action);
 		}
 
 		internal static GoogleSkuInfo SkuInfo(string sku)

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace UTNotifications
 {
@@ -43,17 +44,7 @@ namespace UTNotifications
 
 		public static Manager Instance
 		{
-			get
-			{
-				if (instance == null)
-				{
-					GameObject go = new GameObject("UTNotificationsManager");
-					go.hideFlags = HideFlags.HideInHierarchy;
-					DontDestroyOnLoad(go);
-					instance = go.AddComponent<Manager>();
-				}
-				return instance;
-			}
+			get { return SdkObject.Get(ref instance, "UTNotificationsManager"); }
 		}
 
 		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
