@@ -32,7 +32,7 @@ namespace Crashers.Tests
 		static string Bought(UserAccount account, string carId, int cashLeft)
 		{
 			JObject owned = JObject.FromObject(account.OwnedCars);
-			owned[carId] = new JObject { { "CarId", carId }, { "InstalledUpgrades", new JObject() }, { "UnlockedItems", new JArray() }, { "IsNew", false } };
+			owned[carId] = HideoutTests.OwnedCar(carId);
 			return new JObject { { "scriptData", new JObject {
 				{ "Car", owned[carId] }, { "OwnedCars", owned }, { "SelectedCars", new JObject { { "Light", carId } } },
 				{ "Unlocks", JArray.FromObject(account.Unlocks.Select(unlock => unlock.ToString())) }, { "ZoneData", JObject.FromObject(account.Zones) },

@@ -25,9 +25,15 @@ namespace Crashers.Tests
 				account["Currency"]["SoftCurrency"] = cash;
 				account["Zones"]["Light"]["MainLocationProgress"] = 1;
 				foreach (string car in cars)
-					account["OwnedCars"][car] = new JObject { { "CarId", car }, { "InstalledUpgrades", new JObject() }, { "UnlockedItems", new JArray() }, { "IsNew", false } };
+					account["OwnedCars"][car] = OwnedCar(car);
 				return answer.ToString();
 			};
+		}
+
+		// An owned car of the account, not new, with these upgrades installed (none by default).
+		internal static JObject OwnedCar(string carId, JObject installedUpgrades = null)
+		{
+			return new JObject { { "CarId", carId }, { "InstalledUpgrades", installedUpgrades ?? new JObject() }, { "UnlockedItems", new JArray() }, { "IsNew", false } };
 		}
 
 		// Runs until the hideout is in the state and the root's change to it is done (the next change is taken).

@@ -26,7 +26,7 @@ namespace Crashers.Tests
 		static string Upgraded(string carId, string slot, int level, int cashLeft)
 		{
 			return new JObject { { "scriptData", new JObject {
-				{ "Car", new JObject { { "CarId", carId }, { "InstalledUpgrades", new JObject { { slot, level } } }, { "UnlockedItems", new JArray() }, { "IsNew", false } } },
+				{ "Car", HideoutTests.OwnedCar(carId, new JObject { { slot, level } }) },
 				{ "Materials", new JObject() }, { "Currency", new JObject { { "SoftCurrency", cashLeft }, { "HardCurrency", 20 } } } } } }.ToString();
 		}
 
