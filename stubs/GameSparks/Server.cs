@@ -70,7 +70,8 @@ namespace GameSparks.StandIn
 			}
 		}
 
-		static string NameOf(GSData request)
+		/// <summary>Test hook: the name a request is answered and found by (its event key, or its request type).</summary>
+		public static string NameOf(GSData request)
 		{
 			string type = request.GetString("@class").TrimStart('.');
 			return type == "LogEventRequest" ? request.GetString("eventKey") : type;

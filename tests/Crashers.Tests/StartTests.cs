@@ -11,12 +11,6 @@ namespace Crashers.Tests
 	// The start: the boot scene (Views/Boot.json) run on the stand-ins, played on the phone.
 	public class StartTests
 	{
-		static string NameOf(GameSparks.Core.GSData request)
-		{
-			string type = request.GetString("@class").TrimStart('.');
-			return type == "LogEventRequest" ? request.GetString("eventKey") : type;
-		}
-
 		static DiContainer BootToHideout()
 		{
 			DiContainer container = Game.BootToNamePrompt();
@@ -52,7 +46,7 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.TapToStart), 30f));
 
 			Assert.Equal(new[] { "DeviceAuthenticationRequest", "SendDeviceData", "GetBalanceData", "ListVirtualGoodsRequest", "AccountDetailsRequest" },
-				Server.Requests.Select(NameOf).Where(n => n != "PersistentUnlock" && n != "PushRegistrationRequest").Take(5));
+				Server.Requests.Select(Server.NameOf).Where(n => n != "PersistentUnlock" && n != "PushRegistrationRequest").Take(5));
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.Equal(1234, account.Currency.SoftCurrency);
 			Assert.Equal(56, account.Currency.HardCurrency);
