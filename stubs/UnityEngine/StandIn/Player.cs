@@ -32,7 +32,7 @@ namespace UnityEngine.StandIn
 		public static List<string> OpenedURLs { get; } = new List<string>();
 		public static bool QuitRequested { get; internal set; }
 
-		// The scenes of the build, in order: SceneManager.LoadScene(int) and Scene.buildIndex use it.
+		// The scenes of the build, in order: SceneManager.LoadScene(int) uses it.
 		public static List<string> BuildScenes { get; } = new List<string>();
 
 		// Destroys every object, unloads the scenes and puts every static of the stand-in back to its start

@@ -13,7 +13,6 @@ namespace UnityEngine.StandIn
 		static int nextHandle;
 		internal readonly int handle = ++nextHandle;
 		internal string name;
-		internal int buildIndex = -1;
 		internal bool isLoaded;
 		internal readonly List<GameObject> roots = new List<GameObject>();
 	}
@@ -128,7 +127,7 @@ namespace UnityEngine.StandIn
 		{
 			if (mode == LoadSceneMode.Single)
 				foreach (SceneData s in scenes.ToArray()) Unload(s);
-			var scene = new SceneData { name = name, buildIndex = Player.BuildScenes.IndexOf(name) };
+			var scene = new SceneData { name = name };
 			scenes.Add(scene);
 			List<GameObject> roots = ViewLoader.LoadScene(file);
 			foreach (GameObject root in roots) AddRoot(root, scene);
