@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 		[SerializeField] Direction m_Direction = Direction.LeftToRight;
 		[SerializeField] float m_MinValue;
 		[SerializeField] float m_MaxValue = 1f;
-		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -28,7 +27,7 @@ namespace UnityEngine.UI
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
 		public virtual float value
 		{
-			get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+			get { return m_Value; }
 			set { Set(value, true); }
 		}
 		public float normalizedValue
@@ -41,7 +40,6 @@ namespace UnityEngine.UI
 		protected virtual void Set(float input, bool sendCallback)
 		{
 			float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_WholeNumbers) v = Mathf.Round(v);
 			if (m_Value == v) return;
 			m_Value = v;
 			if (sendCallback) m_OnValueChanged.Invoke(v);
