@@ -139,7 +139,7 @@ namespace Crashers.Tests
 		// A view of the test's own, in the tests' own views folder (the engine's views folder from then on).
 		internal static void WriteView(string name, string view)
 		{
-			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views");
+			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views-" + System.Environment.ProcessId);
 			Directory.CreateDirectory(Player.ViewsFolder);
 			File.WriteAllText(Path.Combine(Player.ViewsFolder, name + ".json"), view);
 		}
