@@ -1,14 +1,17 @@
 using System.Linq;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
+using Happy.UI;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
 
 namespace Crashers.Tests
 {
-	// Power-ups: bought in the shop or on the dark web (BuyPowerUp), then equipped for the next race in the power-up bank
-	// (one a category; SetEquipPowerUp when the bank closes with changes).
+	// Power-ups: bought in the shop, on the dark web or on a lost race's result (BuyPowerUp), then equipped for the next race
+	// in the power-up bank (one a category; SetEquipPowerUp when the bank closes with changes), opened from the shop, the
+	// zone map's race info or the result.
 	public class PowerUpTests
 	{
 		static string Bank()
@@ -129,6 +132,63 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("Button0"));
 			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && !Game.Menu(container).IsInTransition, 10f));
 			Assert.Equal(ShopCategories.Gold, account.ShopCategoryToJumpTo);
+		}
+
+		// From the start: a returning player who owns a Turbo chooses a race on the zone map and equips it in the bank that
+		// the race info's PUPButton opens.
+		[Fact]
+		public void TheZoneMapsRaceInfoOpensThePowerUpBankWhereAnOwnedPowerUpIsEquippedForThatRace()
+		{
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details)
+				.Replace("\"PowerItems\": []", "\"PowerItems\": [{\"Id\": \"Turbo\", \"Charges\": 3, \"Type\": \"PowerUp\"}]"));
+			UserAccount account = container.Resolve<UserAccount>();
+			Game.OpenZoneMap(container);
+			Assert.True(Phone.Tap("Light/MainLocation"));
+			Player.Run(0.5f);
+
+			Assert.True(Phone.Tap("PUPButton"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Equippable1] \"Turbo\" \"3\"") && Game.Interactable("UI_Popup_PUPBank"), 5f));
+			Assert.True(Phone.Tap("Equippable1"));
+			Assert.True(Phone.Tap("Button1"));
+			Assert.True(Player.RunUntil(() => !Game.OnScreen("UI_Popup_PUPBank") && Game.Interactable("UI_ZoneMap_ZoneSelect"), 5f));
+			Assert.Equal("{\"C1\":\"Turbo\"}", Server.Sent("SetEquipPowerUp").Single().GetString("EquipConfig").Replace("\n", "").Replace(" ", ""));
+			Assert.Equal("Turbo", account.EquippedPowerups["C1"]);
+		}
+
+		// A lost race (missed gear shifts) that can be raced again: the result offers a lane and an impact power-up for gold;
+		// the first is bought once confirmed, the second is refused for the gold left. Its power-up categories open the bank.
+		[Fact]
+		public void ALostRacesResultSellsThePowerUpsThatWouldHaveHelpedAndOpensTheBank()
+		{
+			var run = new RaceRun();
+			Server.SetAnswer("Crash", Game.Answer("Events", "Crash").Replace("\"SoftCurrency\": 125", "\"SoftCurrency\": 0")
+				.Replace("\"SoftCurrency\": 675, \"HardCurrency\": 20", "\"SoftCurrency\": 550, \"HardCurrency\": 3")
+				.Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": {}, \"LossRecord\": {\"WasGearShiftMissed\": true}"));
+			Server.SetAnswer("BuyPowerUp", "{\"scriptData\": {\"PowerItems\": [{\"Id\": \"LaneLunger\", \"Charges\": 3, \"Type\": \"PowerUp\"}],"
+				+ " \"Currency\": {\"SoftCurrency\": 550, \"HardCurrency\": 1}}}");
+			run.Launch();
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result) && Game.Interactable("UI_Victory"), 60f));
+			Assert.False(run.Account.LastRaceResult.PlayerIsWinner);
+			Assert.Equal(new[] { "PowerUp_LaneLunger", "PowerUp_Turbo" },
+				new[] { "PowerUp1", "PowerUp2" }.Select(name => GameObject.Find(name).GetComponent<HappySpriteSelector>().IconId));
+
+			Assert.True(Phone.Tap("PowerUp1"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("  \"Lane Lunger\"\n  \"Change lanes in a flash.\"\n"), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"Buy Lane Lunger for 2 Gold?\""), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => run.Account.GetPowerupInfoById("LaneLunger") != null, 5f));
+			GameSparks.Core.GSData purchase = Server.Sent("BuyPowerUp").Single();
+			Assert.Equal(new[] { "LaneLunger", "HardCurrency" }, new[] { "PowerUpId", "CurrencyId" }.Select(purchase.GetString));
+			Assert.Equal(1, run.Account.Currency.HardCurrency);
+			Assert.Equal("LaneLunger", run.Account.EquippedPowerups["C3"]);
+
+			Assert.True(Player.RunUntil(() => Phone.Tap("PowerUp2"), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Button0] \"Gold\" \"2\" (not interactable)"), 5f));
+			Assert.True(Phone.Tap("Button2"));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_Victory") && Phone.Tap("PowerUpCategories"), 5f));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Equipped3] \"Lane Lunger\"\n"), 5f));
+			Assert.Single(Server.Sent("BuyPowerUp"));
 		}
 	}
 }

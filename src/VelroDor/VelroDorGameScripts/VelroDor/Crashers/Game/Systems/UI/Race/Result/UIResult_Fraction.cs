@@ -164,7 +164,7 @@ namespace Crashers {
 			PlayerCarImage.IconId = UI_Result.PlayerCarImage;
 			OpponentCarImage.IconId = UI_Result.OpponentCarImage;
 			if (CanReRace)
-				PowerUpRewardsGroup.SetActive (true);
+				SetupPowerUps ();
 			else
 				PowerUpRewardsGroup.SetActive (false);
 
