@@ -3,8 +3,10 @@
 // the state reported as played through: normalizedTime 1) and leaves it on the frame after (OnStateExit). Its
 // behaviours are declared in the view (Animator "behaviours": ["StateEnteredFinishableAction"]), one copy per Animator.
 // Of its controller the view may give the default state ("defaultState": "Init", the state before anything plays) and
-// the states that move on by themselves once played through ("exitTransitions": ["Out>Init"]), and the bool whose
-// clips show the object ("shownBy": "In": its CanvasGroup is shown and takes touches while the bool is on, hidden while off).
+// the states that move on by themselves once played through ("exitTransitions": ["Out>Init"]), the bool whose
+// clips show the object ("shownBy": "In": its CanvasGroup is shown and takes touches while the bool is on, hidden while off),
+// the states whose clips show or hide it once entered ("shownIn": ["In"], "hiddenIn": ["Out"]), and the length of a
+// state's clip in seconds of game time ("clipLengths": ["Intro:3"]: the state is left that long after it was entered).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,18 +41,20 @@ namespace UnityEngine
 		[SerializeField] string defaultState;
 		[SerializeField] List<string> exitTransitions = new List<string>();
 		[SerializeField] string shownBy;
+		[SerializeField] List<string> shownIn = new List<string>(), hiddenIn = new List<string>(), clipLengths = new List<string>();
 		[NonSerialized] List<StateMachineBehaviour> instances;
 		[NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		[NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
 		[NonSerialized] AnimatorStateInfo state;
 		[NonSerialized] string nextState;
 		[NonSerialized] bool changed, entered;
+		[NonSerialized] float enteredAt;
 
 		public float speed { get; set; } = 1f;
 
 		internal static void Reset() { all.Clear(); }
 
-		void OnEnable() { if (!all.Contains(this)) all.Add(this); Show(); }
+		void OnEnable() { if (!all.Contains(this)) all.Add(this); if (!string.IsNullOrEmpty(shownBy)) Show(GetBool(shownBy)); }
 		void OnDestroy() { all.Remove(this); }
 
 		public static int StringToHash(string name)
@@ -71,7 +75,7 @@ namespace UnityEngine
 			changed = true;
 		}
 
-		public void SetBool(string name, bool value) { Set(name, value); if (name == shownBy) Show(); }
+		public void SetBool(string name, bool value) { Set(name, value); if (name == shownBy) Show(value); }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public void SetFloat(string name, float value) { Set(name, value); }
 		public void SetInteger(string name, int value) { Set(name, value); }
@@ -84,12 +88,18 @@ namespace UnityEngine
 		public void Play(string stateName, int layer, float normalizedTime) { nextState = stateName; changed = true; }
 		public void StopPlayback() { }
 
-		void Show()
+		void Show(bool shown)
 		{
-			CanvasGroup group = string.IsNullOrEmpty(shownBy) ? null : GetComponent<CanvasGroup>();
+			CanvasGroup group = GetComponent<CanvasGroup>();
 			if (group == null) return;
-			group.alpha = GetBool(shownBy) ? 1f : 0f;
-			group.blocksRaycasts = GetBool(shownBy);
+			group.alpha = shown ? 1f : 0f;
+			group.blocksRaycasts = shown;
+		}
+
+		float ClipLength(string stateName)
+		{
+			string clip = clipLengths.FirstOrDefault(c => c.StartsWith(stateName + ":"));
+			return clip == null ? 0f : float.Parse(clip.Substring(clip.IndexOf(':') + 1), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -105,7 +115,7 @@ namespace UnityEngine
 		public T GetBehaviour<T>() where T : StateMachineBehaviour { return Behaviours().OfType<T>().FirstOrDefault(); }
 		public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return Behaviours().OfType<T>().ToArray(); }
 
-		// Once a frame, after Update: leave the state entered the frame before, enter the new one.
+		// Once a frame, after Update: leave the state entered the frame before (or its clip's length before), enter the new one.
 		internal static void TickAll()
 		{
 			foreach (Animator a in all.ToArray())
@@ -114,7 +124,7 @@ namespace UnityEngine
 
 		void Tick()
 		{
-			if (entered)
+			if (entered && (changed || Time.time >= enteredAt + ClipLength(state.stateName)))
 			{
 				entered = false;
 				foreach (StateMachineBehaviour b in Behaviours().ToArray()) Call(() => b.OnStateExit(this, state, 0));
@@ -128,6 +138,8 @@ namespace UnityEngine
 			state = new AnimatorStateInfo { stateName = nextState ?? state.stateName ?? defaultState, normalizedTime = 1f };
 			nextState = null;
 			entered = true;
+			enteredAt = Time.time;
+			if (shownIn.Contains(state.stateName) || hiddenIn.Contains(state.stateName)) Show(shownIn.Contains(state.stateName));
 			foreach (StateMachineBehaviour b in Behaviours().ToArray()) Call(() => b.OnStateEnter(this, state, 0));
 		}
 
