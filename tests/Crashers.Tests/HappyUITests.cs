@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using Crashers.GameStates;
+using GameSparks.StandIn;
 using Happy.Localization;
 using Happy.Messages;
 using Happy.UI;
@@ -22,16 +25,6 @@ namespace Crashers.Tests
 				{""name"": ""Message"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}},
 				{""name"": ""OK"", ""components"": {""UnityEngine.UI.Image"": {}, ""Happy.UI.HappyButton"": {}}, ""children"": [
 					{""name"": ""Label"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}}]}]}]";
-
-		// The boot screen's version error panel (tag FrontendVersionError): title, body and a continue button.
-		const string VersionErrorScene = "[" + Game.SceneContext + @",
-			{""name"": ""EventSystem"", ""components"": {""UnityEngine.EventSystems.EventSystem"": {}}},
-			{""name"": ""Frontend"", ""components"": {""Canvas"": {}}, ""children"": [
-				{""name"": ""VersionError"", ""tag"": ""FrontendVersionError"", ""components"": {""Animator"": {}}, ""children"": [
-					{""name"": ""Title"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}},
-					{""name"": ""Body"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}},
-					{""name"": ""Continue"", ""components"": {""UnityEngine.UI.Image"": {}, ""Happy.UI.HappyButton"": {}},
-					 ""children"": [{""name"": ""Label"", ""components"": {""Happy.UI.HappyText"": {}, ""Happy.Localization.LocalizedText"": {}}}]}]}]}]";
 
 		static DiContainer LoadScene(string name, string view)
 		{
@@ -81,25 +74,33 @@ namespace Crashers.Tests
 			Assert.Equal("Nitro Burgers is already your sponsor.", TextOf("Message"));
 		}
 
+		// The boot, told by the server that it is in maintenance, shows the server's title and body on the boot screen's
+		// version error overlay; its Continue asks again and the boot goes on once the answer is normal. Told that the
+		// version is outdated, it offers the update: OK opens the store page (unless the button is disabled).
 		[Fact]
-		public void ATapOnTheVersionErrorButtonRunsTheActionThePopupUtilsGaveItUnlessItIsDisabled()
+		public void TheVersionErrorOverlayShowsTheServersMaintenanceAndTheOutdatedVersion()
 		{
-			LoadScene("Frontend", VersionErrorScene);
-			Player.Frame();
-			int continued = 0;
-			var popupUtils = new PopupSystemUtils(null);
+			string normal = Game.Answer("Events", "SendDeviceData");
+			DiContainer container = Game.Boot(() => Server.SetAnswer("SendDeviceData", @"{""scriptData"": {""Maintenance"": true, ""MaintenanceMessage"":
+				{""messageTitle"": {""English"": ""Back soon""}, ""messageBody"": {""English"": ""New cars at noon.""}}}}"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("  \"Back soon\"\n  \"New cars at noon.\"\n  [VersionErrorButton] \"Continue\"\n"), 10f));
+			Player.Run(2f);
+			Assert.Single(Server.Sent("SendDeviceData"));
 
-			// the boot, told by the server that it is in maintenance
-			popupUtils.ShowGSVersionChangedError(true, () => continued++);
-			Assert.Equal("Maintenance", TextOf("Title"));
-			Assert.Equal("Continue", TextOf("Continue/Label"));
+			Server.SetAnswer("SendDeviceData", normal);
+			Assert.True(Phone.Tap("VersionErrorButton"));
+			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.TapToStart), 30f));
+			Assert.Equal(2, Server.Sent("SendDeviceData").Count);
+			Assert.DoesNotContain("Back soon", Phone.Screen());
 
-			Assert.True(Phone.Tap("Continue"));
-			Assert.Equal(1, continued);
+			Game.Boot(() => Server.SetAnswer("SendDeviceData", @"{""error"": {""exception"": ""FRONTENDVERSION_NOT_LATEST""}}"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("  \"Update available\"\n"), 10f));
+			Assert.True(Phone.Tap("VersionErrorButton"));
+			Assert.Equal("market://details?id=com.quavetix.crashers", Player.OpenedURLs.Single());
 
-			GameObject.Find("Continue").GetComponent<HappyButton>().DisableButton();
-			Assert.True(Phone.Tap("Continue/Label"));
-			Assert.Equal(1, continued);
+			GameObject.Find("VersionErrorButton").GetComponent<HappyButton>().DisableButton();
+			Assert.True(Phone.Tap("VersionErrorButton/Label"));
+			Assert.Single(Player.OpenedURLs);
 		}
 	}
 }

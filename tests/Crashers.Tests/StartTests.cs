@@ -57,7 +57,7 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
-		public void AnEmptyPlayerNameIsRefusedWithAnErrorAndNothingIsSent()
+		public void AnEmptyPlayerNameIsRefusedWithAnErrorThatClosesOnItsButtonAndNothingIsSent()
 		{
 			DiContainer container = Game.BootToNamePrompt();
 
@@ -69,6 +69,10 @@ namespace Crashers.Tests
 			Assert.Contains("PlayerNameInputField: input \"\"", Phone.Screen());
 			Assert.Contains("== UI_Popup_1ButtonText ==\n  \"Error\"\n  \"Please enter a name.\"", Phone.Screen());
 			Assert.False(container.Resolve<IUnlockSystem<UnlockId>>().IsUnlocked(UnlockId.PlayerNameSet));
+
+			Assert.True(Phone.Tap("Button0"));
+			Player.Run(1f);
+			Assert.DoesNotContain("Please enter a name.", Phone.Screen());
 		}
 	}
 }
