@@ -86,7 +86,7 @@ namespace Crashers.Tests
 		// as the needle sinks into the perfect range; until the cars drive.
 		public void Launch()
 		{
-			Assert.True(Player.RunUntil(() => At(RaceStateId.CountDown), 5f));
+			Assert.True(Player.RunUntil(() => At(RaceStateId.CountDown), 10f));
 			Assert.True(Phone.Press("BTN_GasPedal"));
 			Assert.True(Player.RunUntil(() => Lights.Count == 3, 10f));
 			Player.Run(0.45f);

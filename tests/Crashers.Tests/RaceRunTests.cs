@@ -10,8 +10,8 @@ namespace Crashers.Tests
 	// The race as the game runs it, played on the phone (RaceRun: a returning player enters a race from the zone map).
 	public class RaceRunTests
 	{
-		// Part 1: the intro plays (on the stand-in's animator it plays through at once), the count down runs while the gas
-		// pedal is held and let go, the launch is judged; in the drive a lane button moves the car out to its lane, and a
+		// Part 1: the intro plays as long as its animation, and a tap on the skip button cuts it short; the count down runs
+		// while the gas pedal is held and let go, the launch is judged; in the drive a lane button moves the car out to its lane, and a
 		// tap on the gear shift button in the marker's perfect range is judged Perfect and raises the impact force; the
 		// cars reach the crash.
 		[Fact]
@@ -23,6 +23,10 @@ namespace Crashers.Tests
 			var shifts = new List<GearShiftMessageChangedGear>();
 			run.Hub.Subscribe<GearShiftMessageChangedGear>(shifts.Add);
 			Assert.Contains("== UI_Ingame ==", Phone.Screen());
+			Player.Run(1f);
+			Assert.True(run.At(RaceStateId.CarPorn));
+			Assert.True(Phone.Tap("SkipButton"));
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.CountDown), 0.5f));
 
 			run.Launch();
 
