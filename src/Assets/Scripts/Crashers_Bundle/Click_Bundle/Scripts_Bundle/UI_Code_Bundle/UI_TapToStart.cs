@@ -234,6 +234,7 @@ namespace Crashers {
     }
 
     System.Collections.IEnumerator Co_Hide() {
+      MainAnimator.enabled = true;
       MainAnimator.SetTrigger("TapToStart");
 
       while (!MayContinue) {
