@@ -42,6 +42,7 @@ namespace Crashers
 
         public void Update (float deltaTime)
         {
+            bool isPlayerNextToCrash = PlayerCarModel.Position.z >= TrackModel.TriggerCrashStatePos.z - 95;
             if (!TriggeredNextState)
             {
 
@@ -53,8 +54,6 @@ namespace Crashers
                     MessageHub.Publish<GotoGSMState<RaceStateId>> (new GotoGSMState<RaceStateId>(this, RaceStateId.Crash));
                 }
             }
-
-            bool isPlayerNextToCrash = PlayerCarModel.Position.z >= TrackModel.TriggerCrashStatePos.z - 95;
 
             if ((!TriggeredPrepareNextState && isPlayerNextToCrash) || (TriggeredNextState && !TriggeredPrepareNextState))
             {
