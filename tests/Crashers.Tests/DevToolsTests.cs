@@ -64,6 +64,16 @@ namespace Crashers.Tests
 			Assert.Equal(5020, account.Currency.HardCurrency);
 			Assert.Contains("[CurrencyButton] \"500500\"", Phone.Screen());
 
+			// the shop tab lists the store's goods; a tap buys one, which the store answers unpaid
+			Assert.True(Phone.Tap("ShopTab"));
+			Assert.Contains("[PurchaseButton(Clone)] \"Stack of gold (100 gold)\"\n  [PurchaseButton(Clone)] \"Big crate (5000 cash, 50 gold)\"\n", Game.Canvas("UI_Dev"));
+			bool unpaid = false;
+			container.Resolve<Happy.Messages.IHappyMessengerHub>().Subscribe<PurchaseIAPItemMessage.Failure>(msg => unpaid = true);
+			Assert.True(Phone.Tap("PurchaseButton(Clone)#2"));
+			Assert.True(Player.RunUntil(() => unpaid, 10f));
+			Assert.Empty(Server.Sent("GooglePlayBuyGoodsRequest"));
+			Assert.Equal(5020, account.Currency.HardCurrency);
+
 			Assert.True(Phone.Tap("CloseButton"));
 			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.Menu), 10f));
 			Assert.DoesNotContain("== UI_Dev ==", Phone.Screen());
