@@ -62,10 +62,23 @@ namespace Crashers.Tests
 			select.WeightClass = Account.CurrentCar.WeightClass;
 			Hub.Publish(select);
 			Assert.True(Player.RunUntil(() => selected, 5f));
-			Hub.Subscribe<FinishCarPornMessage>(msg => IntroPlayed = true);
 			Hub.Publish(new EnterRaceMessage(this));
+			Continue();
+		}
 
-			// the versus screen offers to continue once the race has loaded
+		// A race the test has entered on the zone map itself (its race button, the race's story if any).
+		public RaceRun(DiContainer container)
+		{
+			Container = container;
+			Account = Container.Resolve<UserAccount>();
+			Hub = Container.Resolve<IHappyMessengerHub>();
+			Continue();
+		}
+
+		// the versus screen offers to continue once the race has loaded
+		void Continue()
+		{
+			Hub.Subscribe<FinishCarPornMessage>(msg => IntroPlayed = true);
 			Assert.True(Player.RunUntil(() => Phone.Tap("ContinueButton"), 30f));
 			Assert.True(Player.RunUntil(() => At(RaceStateId.CarPorn), 10f));
 			UI_Ingame.Instance.OnNextTrafficLightSwitchedOff += () => Lights.Add("light");

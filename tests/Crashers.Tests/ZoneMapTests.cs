@@ -13,11 +13,11 @@ namespace Crashers.Tests
 	// info, the car chosen for it, the race's story, and the race, selected on the server, that starts.
 	public class ZoneMapTests
 	{
-		// A returning player past the hideout's tutorials, with two lightweight cars (the Hawk selected, the Eagle),
-		// taps Race in the hideout and is on the zone map, ready to choose.
-		static DiContainer BootToZoneMap()
+		// A returning player past the hideout's tutorials (and with these unlocks more), with two lightweight cars (the Hawk
+		// selected, the Eagle), taps Race in the hideout and is on the zone map, ready to choose.
+		static DiContainer BootToZoneMap(string moreUnlocks = "")
 		{
-			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details)
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, moreUnlocks)
 				.Replace("\"OwnedCars\": {", "\"OwnedCars\": {\"Eagle\": {\"CarId\": \"Eagle\", \"InstalledUpgrades\": {}, \"UnlockedItems\": [], \"IsNew\": false}, "));
 			Game.OpenZoneMap(container);
 			return container;
@@ -40,7 +40,8 @@ namespace Crashers.Tests
 			Assert.Single(Server.Sent("GetZonesData"));
 			string map = Game.Canvas("UI_ZoneMap");
 			Assert.Contains("\"Lightweight district\"\n  [ButtonRight] \">\"\n  \"0%\"\n  [MainLocation] \"Campaign\"\n  [GrindLocation] \"Grinder\"\n"
-				+ "  [MultiplayerLocation] \"Arena\"\n  [Garage] \"Garage\"\n  \"Middleweight district\"\n  [ButtonLeft] \"<\"\n  [ButtonRight] \">\"\n  \"0%\"\n  \"Locked\"\n", map);
+				+ "  [MultiplayerLocation] \"Arena\"\n  [SpecificLocation1] \"Car challenge\"\n  [SpecificLocation2] \"Car challenge\"\n"
+				+ "  [SpecificLocation3] \"Car challenge\"\n  [SpecialLocation] \"Special event\"\n  [Garage] \"Garage\"\n  \"Middleweight district\"\n  [ButtonLeft] \"<\"\n  [ButtonRight] \">\"\n  \"0%\"\n  \"Locked\"\n", map);
 			Assert.Contains("[RaceButton] \"Race\" (not interactable)", map);
 
 			// a race location: its race, the campaign's first, with the opponent, the reward and the health it costs
@@ -138,6 +139,68 @@ namespace Crashers.Tests
 			Assert.Equal(GameStateId.Menu, container.Resolve<IGameStateMachine<GameStateId>>().CurrentStateId);
 			Assert.DoesNotContain("UI_Versus", Phone.Screen());
 			Assert.Contains("\"100/100\"", Game.Canvas("UI_Topbar"));
+		}
+
+		[Fact]
+		public void EachOfTheGrindersDifficultiesShowsTheServersGrinderDataWithItsOwnOpponentAndIsRaced()
+		{
+			DiContainer container = BootToZoneMap(", \"LightGrindUnlocked\"");
+			UserAccount account = container.Resolve<UserAccount>();
+
+			// the grinder asks the server for its data: each difficulty's impact force and reward
+			Assert.True(Phone.Tap("Light/GrindLocation"));
+			Player.Run(0.5f);
+			Assert.Equal(new[] { "GrindLocation", "Light_GrindEasy" }, new[] { "LocationId", "RaceId" }.Select(Server.Sent("SelectRace").Single().GetString));
+			Assert.Contains("\"Grinders looking for a fight.\"\n  \"Easy\"\n  \"IF:1100\"\n  \"Reward\"\n  \"90\"\n", Game.Canvas("UI_ZoneMap_ZoneSelect"));
+
+			// the other difficulties: an opponent of their own (a car of their level), from the same data
+			Assert.True(Phone.Tap("Grind/Middle"));
+			Player.Run(0.5f);
+			Assert.Contains("== UI_ZoneMap_ZoneSelect ==\n  \"Hawk\"\n  \"Grinders looking for a fight.\"\n  \"Easy\"\n  \"IF:1600\"\n  \"Reward\"\n  \"140\"\n", Phone.Screen());
+			Assert.True(Phone.Tap("Grind/Hard"));
+			Player.Run(0.5f);
+			Assert.Contains("== UI_ZoneMap_ZoneSelect ==\n  \"Eagle\"\n  \"Grinders looking for a fight.\"\n  \"Hard\"\n  \"IF:2200\"\n  \"Reward\"\n  \"200\"\n", Phone.Screen());
+			Assert.Single(Server.Sent("SelectRace"));
+			Assert.Equal(new[] { "Light_GrindHard", "Eagle_Level_4" }, new[] { account.SelectedRaceData.RaceId, account.SelectedRaceData.Opponent.AssetId });
+
+			// raced against that opponent's car
+			Assert.True(Phone.Tap("RaceButton"));
+			new RaceRun(container);
+			Assert.Equal("Light_GrindHard", Server.Sent("SelectRace").Last().GetString("RaceId"));
+			Assert.Equal("Eagle_Level_4", container.Resolve<CarProvider>().GetCarViewOfRole(CarProvider.CarRole.Enemy).AssetID);
+		}
+
+		[Fact]
+		public void TheSpecialEventIsRacedFromTheZoneMapAndItsWinIsOfferedToShare()
+		{
+			DiContainer container = BootToZoneMap(", \"ThirdCrash\"");
+			UserAccount account = container.Resolve<UserAccount>();
+			Assert.True(Phone.Tap("Light/SpecialLocation"));
+			Player.Run(0.5f);
+			Assert.Equal("Light_Special", account.SelectedRaceData.RaceId);
+			Assert.Contains("== UI_ZoneMap_ZoneSelect ==\n  \"Hawk\"\n  \"Mad Molly is back in town for one night only.\"\n  \"Easy\"\n  \"IF:1200\"\n  \"Reward\"\n  \"300\"\n",
+				Phone.Screen());
+
+			// the server's answers for this race: its result, and the district's ownership it gained
+			Server.SetAnswer("Crash", Game.Answer("Events", "Crash").Replace("\"RaceId\": \"Light_Main1\"", "\"RaceId\": \"Light_Special\""));
+			Server.SetAnswer("GetZonesData", Game.Answer("Events", "GetZonesData").Replace("\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 0",
+				"\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 5"));
+			Assert.True(Phone.Tap("RaceButton"));
+			var run = new RaceRun(container);
+			Assert.Equal("SpecialLocation", Server.Sent("SelectRace").Single().GetString("LocationId"));
+			run.Launch();
+			for (int i = 0; i < 5; i++)
+			{
+				run.ShiftAtTheNextMarker();
+			}
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result), 40f));
+			Assert.True(account.LastRaceResult.PlayerIsWinner);
+
+			// back on the zone map, the district's ownership counts up, then the win is offered to share
+			Assert.True(Player.RunUntil(() => Phone.Tap("Continue"), 30f));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_ShareSpecialRace =="), 30f));
+			Assert.Contains("\"5%\"", Game.Canvas("UI_ZoneMap"));
+			Assert.Contains("== UI_Popup_ShareSpecialRace ==\n  \"Special race won!\"\n  [ShareButton] \"Share\"\n", Phone.Screen());
 		}
 	}
 }
