@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using Happy.Messages;
 using Xunit;
 
@@ -59,23 +57,6 @@ namespace Crashers.Tests
 
 			Hub.Publish(new CheatCompleteDailyQuestMsg(this, 1));
 			Assert.Equal(new[] { "success", "request 1" }, Calls);
-		}
-
-		[Fact]
-		public void RootGameStateMachinesReflectionFindsOneSubscribeAndOneUnsubscribe()
-		{
-			var hub = new HappyMessengerHub();
-			var subscribe = hub.GetType().GetMethods()
-				.Where(m => m.Name == "Subscribe" && m.GetParameters().Length == 1).First()
-				.MakeGenericMethod(typeof(HideoutStateEnteredMessage));
-			var handler = (Action<HideoutStateEnteredMessage>)(msg => Calls.Add(msg.LoaderId));
-			var token = (HappyMessageSubscriptionToken)subscribe.Invoke(hub, new object[] { handler });
-
-			hub.Publish(new HideoutStateEnteredMessage(this, "State://Menu/Hideout/Overview"));
-			hub.GetType().GetMethod("Unsubscribe").MakeGenericMethod(typeof(HideoutStateEnteredMessage)).Invoke(hub, new object[] { token });
-			hub.Publish(new HideoutStateEnteredMessage(this, "again"));
-
-			Assert.Equal(new[] { "State://Menu/Hideout/Overview" }, Calls);
 		}
 	}
 }

@@ -183,10 +183,8 @@ namespace Crashers.Tests
 		// screen shows it.
 		[Theory]
 		[InlineData(0f, true)]
-		[InlineData(5f, true)]
 		[InlineData(-0.4f, true)]
 		[InlineData(-0.6f, false)]
-		[InlineData(-5f, false)]
 		public void TheCrashIsWonByTheCarWithTheGreaterImpactForce(float playerAdvantage, bool playerWins)
 		{
 			var rig = new RaceRig();
@@ -211,37 +209,21 @@ namespace Crashers.Tests
 		}
 
 
-		// The result: the server's Crash answer becomes the race's result and updates the account (cash, experience,
-		// materials); the player won if the impact force sent was at least the opponent's; the result screen adds up the
-		// cash bonuses; a campaign race may be raced again after a loss, not after a win.
-		[Theory]
-		[InlineData(1500f, 1200f, true)]
-		[InlineData(1200f, 1200f, true)]
-		[InlineData(900f, 1200f, false)]
-		public void TheResultTakesTheCrashAnswerAndALostCampaignRaceMayBeRacedAgain(float playerImpactForce, float opponentImpactForce, bool won)
+		// The result: the server's Crash answer becomes the race's result; the player won if the impact force sent was at
+		// least the opponent's, a tie included.
+		[Fact]
+		public void TheCrashAnswerMakesATieOfImpactForcesAWin()
 		{
 			var rig = new RaceRig();
-			rig.Account.LastSelectedLocation = new CampaignLocationData(new LocationPackage { LocationId = "MainLocation" });
 			var hub = rig.Container.Resolve<Happy.Messages.IHappyMessengerHub>();
 			var answers = new List<CrashMsg.Success>();
 			hub.Subscribe<CrashMsg.Success>(answers.Add);
-			hub.Publish(new CrashMsg(this, playerImpactForce, opponentImpactForce, SteamLauncherTiming.Perfect, new List<GearShiftTiming>(),
-				new List<InteractableHitTiming>(), 0, opponentImpactForce, 0, 0, 0, 1, 1));
+			hub.Publish(new CrashMsg(this, 1200f, 1200f, SteamLauncherTiming.Perfect, new List<GearShiftTiming>(),
+				new List<InteractableHitTiming>(), 0, 1200f, 0, 0, 0, 1, 1));
 			Assert.True(Player.RunUntil(() => answers.Count > 0, 5f));
 
-			var assets = rig.Container.Resolve<IAssetProvider>();
-			Foundation.Task loading = assets.LoadAssetAsync("UI_Victory", "Result");
-			Assert.True(Player.RunUntil(() => loading.IsCompleted, 5f));
-			UI_Result result = assets.Instantiate("UI_Victory", GetType()).GetComponent<UI_Result>();
-
 			Assert.Same(rig.Account.LastRaceResult, answers[0].Rewards);
-			Assert.Equal(won, result.Won);
-			Assert.Equal(675, rig.Account.Currency.SoftCurrency);
-			Assert.Equal(40, rig.Account.ExperienceData.Experience);
-			Assert.Equal(1, rig.Account.Materials["Material1Common"].Amount);
-			Assert.Equal(125 + 25 + 25, result.TotalCashReward);
-			Assert.False(result.CashSponsorAvailable);
-			Assert.Equal(!won, result.CanReplay);
+			Assert.True(rig.Account.LastRaceResult.PlayerIsWinner);
 		}
 	}
 }

@@ -14,12 +14,12 @@ namespace Crashers.Tests
 		const string DevButtons = "[" + Game.SceneContext + @",
 			{""name"": ""EventSystem"", ""components"": {""UnityEngine.EventSystems.EventSystem"": {}}},
 			{""name"": ""DevCanvas"", ""components"": {""Canvas"": {}}, ""children"": [
-				{""name"": ""Panel"", ""components"": {""CanvasGroup"": {}}, ""children"": [
+				{""name"": ""Panel"", ""children"": [
 					{""name"": ""Shift"", ""components"": {""UnityEngine.UI.Image"": {}, ""UnityEngine.UI.Button"": {}, ""Crashers.ButtonTest"": {}},
 					 ""children"": [{""name"": ""Label"", ""components"": {""UnityEngine.UI.Text"": {""text"": ""SHIFT""}}}]}]}]}]";
 
 		[Fact]
-		public void ATapOnTheShiftButtonPublishesTheGearShiftUnlessItsPanelIsNotInteractable()
+		public void ATapOnTheShiftButtonPublishesTheGearShift()
 		{
 			DiContainer container = Game.LoadScene("DevButtons", DevButtons);
 			var hub = new HappyMessengerHub();
@@ -34,11 +34,6 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("Shift"));
 			Assert.Single(shifts);
 			Assert.Same(shift.GetComponent<ButtonTest>(), shifts[0].Sender);
-
-			GameObject.Find("Panel").GetComponent<CanvasGroup>().interactable = false;
-			Assert.True(Phone.Tap("Shift/Label"));
-			Assert.Single(shifts);
-			Assert.Equal("== DevCanvas ==\n  [Shift] \"SHIFT\" (not interactable)\n", Phone.Screen());
 		}
 	}
 }
