@@ -15,11 +15,11 @@ namespace Crashers.Tests
 	// the automation bot; and the offline balance data (the boot scene's GlobalInstaller.UseOfflineConfigValues).
 	public class DevToolsTests
 	{
-		// A copy of the program's folder (Resources or Views) for this test run, with one file's text replaced.
+		// A copy of the program's folder (Resources or Views) in the test run's folder, with one file's text replaced.
 		static string CopyWith(string folder, string file, string oldText, string newText)
 		{
 			string source = Path.Combine(AppContext.BaseDirectory, folder);
-			string copy = Path.Combine(Path.GetTempPath(), "crashers-devtools-" + Environment.ProcessId, folder);
+			string copy = Path.Combine(Game.Folder, folder);
 			foreach (string path in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
 			{
 				string target = Path.Combine(copy, Path.GetRelativePath(source, path));

@@ -14,6 +14,14 @@ namespace Crashers.Tests
 	// states, and what the phone's screen shows.
 	static class Game
 	{
+		// The test run's own folder (the tests' views, copies of the program's folders), removed when the run ends.
+		internal static readonly string Folder = Directory.CreateTempSubdirectory("crashers-tests-").FullName;
+
+		static Game()
+		{
+			System.AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(Folder, true);
+		}
+
 		// A scene context that installs nothing: the start of a test's own scene.
 		internal const string SceneContext = @"{""name"": ""SceneContext"", ""components"": {
 			""Zenject.CompositionRoot"": {""Installers"": [""SceneContext:EmptyInstaller""]}, ""Crashers.Installers.EmptyInstaller"": {}}}";
@@ -136,11 +144,10 @@ namespace Crashers.Tests
 			return GlobalCompositionRoot.Instance.Container;
 		}
 
-		// A view of the test's own, in the tests' own views folder (the engine's views folder from then on).
+		// A view of the test's own, in the tests' own views folder, the run's folder (the engine's views folder from then on).
 		internal static void WriteView(string name, string view)
 		{
-			Player.ViewsFolder = Path.Combine(Path.GetTempPath(), "crashers-tests-views-" + System.Environment.ProcessId);
-			Directory.CreateDirectory(Player.ViewsFolder);
+			Player.ViewsFolder = Folder;
 			File.WriteAllText(Path.Combine(Player.ViewsFolder, name + ".json"), view);
 		}
 	}

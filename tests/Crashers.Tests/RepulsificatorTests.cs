@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -16,8 +15,7 @@ namespace Crashers.Tests
 		public void KeepsItsPedSlotWhileTheEffectLivesThenFreesItAndHides()
 		{
 			Player.Reset();
-			Player.ViewsFolder = Directory.CreateTempSubdirectory("crashers-views-").FullName;
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, "Repulsificator.json"), View);
+			Game.WriteView("Repulsificator", View);
 			SceneManager.LoadScene("Repulsificator");
 			Player.Frame();
 			var repulsificator = SceneManager.GetSceneByName("Repulsificator").GetRootGameObjects()[0].GetComponent<RepulsificatorBehaviour>();
@@ -31,7 +29,6 @@ namespace Crashers.Tests
 			Player.Run(0.5f);
 			Assert.Equal(-1, pedIds[1]);
 			Assert.False(repulsificator.gameObject.activeSelf);
-			Directory.Delete(Player.ViewsFolder, true);
 		}
 	}
 }
