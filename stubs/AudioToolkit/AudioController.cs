@@ -2,7 +2,7 @@
 // component in the scene (the game's "ClockStoneAudioController" prefab) with the static API the game calls. Nothing
 // is heard: Play puts an AudioObject on a new object under the parent given; music is one such object at a time;
 // volumes are kept. With no controller in the scene, calls log a warning and play nothing, as ClockStone's do. What
-// was played and stopped can be read through AudioController.StandIn.
+// was played can be read through AudioController.StandIn.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -16,7 +16,6 @@ namespace Happy.AudioToolkit
 		static AudioController instance;
 
 		internal readonly List<string> played = new List<string>();
-		internal readonly List<string> stopped = new List<string>();
 		readonly List<AudioObject> objects = new List<AudioObject>();
 		readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
 		float globalVolume = 1f;
@@ -136,11 +135,6 @@ namespace Happy.AudioToolkit
 		{
 			// Audio ids in the order they were played, music included.
 			public static IList<string> Played { get { return instance ? instance.played.AsReadOnly() : new List<string>().AsReadOnly(); } }
-			// Audio ids in the order they were stopped.
-			public static IList<string> Stopped { get { return instance ? instance.stopped.AsReadOnly() : new List<string>().AsReadOnly(); } }
-			// Audio ids playing now.
-			public static IList<string> Playing { get { return instance ? instance.Alive().Where(o => o.IsPlaying()).Select(o => o.audioID).ToList() : new List<string>(); } }
-			public static float GlobalVolume { get { return instance ? instance.globalVolume : 1f; } }
 			public static float CategoryVolume(string name)
 			{
 				float volume;

@@ -1,6 +1,6 @@
 // Stand-in for the ClockStone Audio Toolkit (renamed Happy.AudioToolkit by the studio): one playing audio item, on
 // its own object with an AudioSource. Nothing is heard: it is playing from Play until stopped (Stop, FinishSequence,
-// or the controller's Stop/StopAll/StopMusic) or paused, and each play and stop is kept by the controller
+// or the controller's Stop/StopAll/StopMusic) or paused, and each play is kept by the controller
 // (AudioController.StandIn). A stopped object is removed once its fade-out time has passed.
 using UnityEngine;
 
@@ -37,7 +37,6 @@ namespace Happy.AudioToolkit
 			if (stopped) return;
 			stopped = true;
 			primaryAudioSource.Stop();
-			if (controller) controller.stopped.Add(audioID);
 			Destroy(gameObject, fadeOut);
 		}
 

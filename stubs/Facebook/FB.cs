@@ -3,7 +3,6 @@
 // on a later frame, as the SDK's do. Nothing leaves the device: no app events, no app link, no graph beyond "me".
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -51,7 +50,6 @@ namespace Facebook.Unity
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
 			CheckInitialized();
-			List<string> granted = permissions == null ? new List<string>() : permissions.ToList();
 			FacebookHost.Later(() =>
 			{
 				FacebookUserData user = FacebookHost.Instance.user;
@@ -63,7 +61,7 @@ namespace Facebook.Unity
 				}
 				else
 				{
-					AccessToken.CurrentAccessToken = new AccessToken(user.Id, granted);
+					AccessToken.CurrentAccessToken = new AccessToken(user.Id);
 					result = new FacebookResult { AccessToken = AccessToken.CurrentAccessToken };
 					result.ResultDictionary["user_id"] = user.Id;
 					result.ResultDictionary["access_token"] = AccessToken.CurrentAccessToken.TokenString;
@@ -127,7 +125,7 @@ namespace Facebook.Unity
 			public static void LogIn(string userId, string firstName, string name)
 			{
 				FacebookHost.Instance.user = new FacebookUserData { Id = userId, FirstName = firstName, Name = name };
-				AccessToken.CurrentAccessToken = new AccessToken(userId, new List<string> { "public_profile" });
+				AccessToken.CurrentAccessToken = new AccessToken(userId);
 			}
 		}
 	}
@@ -147,18 +145,12 @@ namespace Facebook.Unity
 			internal set { FacebookHost.Instance.token = value; }
 		}
 
-		internal AccessToken(string userId, IEnumerable<string> permissions)
+		internal AccessToken(string userId)
 		{
-			UserId = userId;
-			Permissions = permissions;
 			TokenString = "stand-in-token-" + userId;
-			ExpirationTime = DateTime.UtcNow.AddDays(60);
 		}
 
 		public string TokenString { get; private set; }
-		public string UserId { get; private set; }
-		public DateTime ExpirationTime { get; private set; }
-		public IEnumerable<string> Permissions { get; private set; }
 	}
 
 	public interface IResult
@@ -180,12 +172,10 @@ namespace Facebook.Unity
 	public interface IAppLinkResult : IResult
 	{
 		string Url { get; }
-		IDictionary<string, object> Extras { get; }
 	}
 
 	public interface IShareResult : IResult
 	{
-		string PostId { get; }
 	}
 
 	sealed class FacebookResult : ILoginResult, IGraphResult, IAppLinkResult
@@ -195,7 +185,6 @@ namespace Facebook.Unity
 		public IDictionary<string, object> ResultDictionary { get; } = new Dictionary<string, object>();
 		public AccessToken AccessToken { get; set; }
 		public string Url { get { return string.Empty; } }
-		public IDictionary<string, object> Extras { get; } = new Dictionary<string, object>();
 	}
 
 	// The SDK's hidden object (SdkObject): it holds the SDK's state, a game restart leaves it alone (IFacebook), and it

@@ -10,7 +10,6 @@ namespace FyberPlugin
 	public class Fyber
 	{
 		string appId;
-		string securityToken;
 
 		public static Fyber With(string appId)
 		{
@@ -19,7 +18,6 @@ namespace FyberPlugin
 
 		public Fyber WithSecurityToken(string securityToken)
 		{
-			this.securityToken = securityToken;
 			return this;
 		}
 
