@@ -8,7 +8,7 @@ using Zenject;
 namespace Crashers.Tests
 {
 	// Car health and repair: the car health popup (from the zone map, its car select, the top bar's health "+"), its repairs and
-	// overcharge as the server answers them, health for a video (none available), and the health that comes back with
+	// overcharge as the server answers them, health for a video, and the health that comes back with
 	// time (the balance data's 36 seconds a point, on the game's clock).
 	public class CarHealthTests
 	{
@@ -74,14 +74,6 @@ namespace Crashers.Tests
 			Assert.Contains("\"7/100\"", Popup());
 			Assert.Contains("\"7/100\"", Game.Canvas("UI_Topbar"));
 
-			// no video to watch for health: the popup says so
-			Assert.True(Phone.Tap("VideoButton"));
-			Assert.True(Player.RunUntil(() => Popup().Contains("No video"), 5f));
-			Assert.Contains("  \"No video available right now. Try again later.\"\n  [NoVideoOkButton] \"OK\"\n", Popup());
-			Assert.True(Phone.Tap("NoVideoOkButton"));
-			Assert.DoesNotContain("No video", Popup());
-			Assert.Empty(Server.Sent("AdvertReward"));
-
 			// the standard repair for the first zone's 5 gold: the health and gold as answered, the bar counts up to them
 			BuyConfirmed("StandardRepairButton", "Repair your car for 5 gold?");
 			Assert.True(Player.RunUntil(() => account.Currency.HardCurrency == 15, 5f));
@@ -98,6 +90,27 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("RaceButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_StoryOverlay =="), 5f));
 			Assert.Equal(ZonemapStateId.Story, zoneMap.CurrentStateId);
+		}
+
+		[Fact]
+		public void WithoutAVideoThePopupSaysSoAndAVideoWatchedToItsEndGivesTheHealthAnswered()
+		{
+			DiContainer container = BootDamaged(50);
+			UserAccount account = container.Resolve<UserAccount>();
+			OpenFromTopBar();
+
+			Assert.True(Phone.Tap("VideoButton"));
+			Assert.True(Player.RunUntil(() => Popup().Contains("No video"), 5f));
+			Assert.Contains("  \"No video available right now. Try again later.\"\n  [NoVideoOkButton] \"OK\"\n", Popup());
+			Assert.True(Phone.Tap("NoVideoOkButton"));
+			Assert.DoesNotContain("No video", Popup());
+			Assert.Empty(Server.Sent("AdvertReward"));
+
+			FyberPlugin.Fyber.StandIn.OfferVideo();
+			Server.SetAnswer("AdvertReward", "{\"scriptData\": {\"PlayerHealthData\": {\"CurrentHealth\": 75, \"LastUpdateTime\": 0}}}");
+			Assert.True(Phone.Tap("VideoButton"));
+			Assert.True(Player.RunUntil(() => account.PlayerHealth.UpdatedCurrentHealth == 75, 5f));
+			Assert.Equal("stand-in-session", Server.Sent("AdvertReward").Single().GetString("SessionId"));
 		}
 
 		[Fact]

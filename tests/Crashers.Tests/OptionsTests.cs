@@ -146,7 +146,9 @@ namespace Crashers.Tests
 		{
 			DiContainer container = BootToHideout();
 			UserAccount account = container.Resolve<UserAccount>();
-			// the player has logged in to Facebook on this phone before (the SDK then logs in again without asking)
+			// the player has logged in to Facebook on this phone before (the SDK then logs in again without asking); the server
+			// links the Facebook account to this device's player
+			Server.SetAnswer("FacebookConnectRequest", "{\"userId\": \"5c1e2a7f0b3d4e0017a9c001\", \"newPlayer\": false}");
 			Facebook.Unity.FB.StandIn.LogIn("4711", "Maxine", "Maxine Crash");
 			Facebook.Unity.FB.LogOut();
 			OpenOptions();
