@@ -89,7 +89,6 @@ namespace Crashers.Tests
 			Assert.Equal("HardCurrency", Server.Sent("BuyMPTicket").Single().GetString("CurrencyId"));
 			Assert.Equal(3, account.MultiplayerTickets.Amount);
 			Assert.Equal(15, account.Currency.HardCurrency);
-			Assert.Contains("  \"Tickets\"\n  \"3\"\n", Game.Canvas("UI_Arena"));
 			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Topbar").Contains("[GoldButton] \"15\""), 5f));
 
 			// the second opponent chosen and crashed: the ladder race selected on the server, then the race

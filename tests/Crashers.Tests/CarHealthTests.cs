@@ -195,6 +195,7 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("InstantRepairButton"));
 			Player.Run(1f);
 			Assert.Empty(Server.Sent("InstantRepair"));
+			Assert.Equal(AudioItems.UI_Invalid.ToString(), Happy.AudioToolkit.AudioController.StandIn.Played.Last());
 
 			Assert.True(Phone.Tap("StandardRepairButton"));
 			Player.Frame();

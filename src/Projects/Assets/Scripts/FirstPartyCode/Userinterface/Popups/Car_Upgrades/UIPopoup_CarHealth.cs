@@ -182,7 +182,7 @@ namespace Crashers
         {
             get
             {
-                return UserAccount.Materials.ContainsKey(RepairMaterialId) && UserAccount.Materials[RepairMaterialId].Amount >= MaterialCosts;
+                return UserAccount.Materials[RepairMaterialId].Amount >= MaterialCosts;
             }
         }
 
@@ -607,7 +607,7 @@ namespace Crashers
                 return;
             }
 
-            if (!HasEnoughMaterials)
+            if (!UserAccount.Materials.ContainsKey(RepairMaterialId) || !HasEnoughMaterials)
             {
                 AudioController.Play(AudioItems.UI_Invalid);
                 return;

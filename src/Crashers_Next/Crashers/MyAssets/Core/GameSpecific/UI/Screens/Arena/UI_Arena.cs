@@ -285,7 +285,6 @@ namespace Crashers
 				},
 				delegate
 				{
-					_onUserAccountRefreshed();
 					if (WaitingToShowNotEnoughMoney)
 					{
 						WaitingToShowNotEnoughMoney = false;
