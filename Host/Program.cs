@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 
@@ -17,11 +16,6 @@ namespace Crashers.Host
 
 		public static int Main(string[] args)
 		{
-			if (!File.Exists(Path.Combine(Player.ViewsFolder, "Boot.json")))
-			{
-				Console.WriteLine("Crashers: there is no boot view (Views/Boot.json) yet, nothing to start.");
-				return 0;
-			}
 			SceneManager.LoadScene("Boot");
 			Player.Run(Pause);
 			string line;
