@@ -39,6 +39,8 @@ namespace UnityEngine
 		public byte[] bytes { get { return data; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
 		public AssetBundle assetBundle { get { return error == null ? new AssetBundle() : null; } }
+		// The image is not decoded (nothing is drawn): the texture keeps its pixels.
+		public void LoadImageIntoTexture(Texture2D texture) { }
 		public override bool keepWaiting { get { return false; } }
 		public void Dispose() { }
 	}

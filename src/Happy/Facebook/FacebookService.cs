@@ -185,9 +185,7 @@ namespace Happy.Facebook
 					Feedback.Warning(LOG_TAG, "Profile picture of " + user.Id + " not loaded: " + www.error);
 					yield break;
 				}
-				// Open: decoding the picture into the sprite's texture needs WWW.LoadImageIntoTexture in the engine
-				// stand-in. On this device the download never gets here: there is no network.
-				Feedback.Warning(LOG_TAG, "Profile picture of " + user.Id + " downloaded but not decoded");
+				www.LoadImageIntoTexture(target.texture);
 			}
 		}
 	}

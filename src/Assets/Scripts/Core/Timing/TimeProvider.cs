@@ -28,7 +28,7 @@ namespace Crashers
             set { UnityEngine.Time.timeScale = value; }
         }
 
-        // The start of the game on the device's clock; the time since is the engine's (simulated outside Unity).
+        // The game's clock: the device's time when the game started, then the engine's time since startup.
         static readonly DateTime StartUTC = DateTime.UtcNow.AddSeconds(-UnityEngine.Time.realtimeSinceStartup);
 
         public static long UnixTimeUTC
