@@ -14,7 +14,8 @@ namespace Zenject
 	{
 		[Inject] DiContainer _container;
 
-		protected DiContainer Container {
+		protected DiContainer Container
+		{
 			get { return _container; }
 		}
 
@@ -27,9 +28,12 @@ namespace Zenject
 		static GlobalCompositionRoot _instance;
 		readonly DiContainer _container = new DiContainer();
 
-		public static GlobalCompositionRoot Instance {
-			get {
-				if (_instance == null) {
+		public static GlobalCompositionRoot Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
 					var go = new GameObject("GlobalCompositionRoot");
 					DontDestroyOnLoad(go);
 					_instance = go.AddComponent<GlobalCompositionRoot>();
@@ -38,7 +42,8 @@ namespace Zenject
 			}
 		}
 
-		public DiContainer Container {
+		public DiContainer Container
+		{
 			get { return _container; }
 		}
 
@@ -72,7 +77,8 @@ namespace Zenject
 			_container = GlobalCompositionRoot.Instance.Container;
 			SceneManager.sceneLoaded += OnSceneLoaded;
 			if (_container.Kernel != null) _container.Recording = _sceneBindings = new List<KeyValuePair<Type, Binding>>();
-			foreach (var installer in Installers) {
+			foreach (var installer in Installers)
+			{
 				_container.Inject(installer);
 				installer.InstallBindings();
 			}
@@ -82,7 +88,8 @@ namespace Zenject
 
 		void Start()
 		{
-			if (_container.Kernel == null) {
+			if (_container.Kernel == null)
+			{
 				_container.Kernel = this;
 				_tickables = _container.Resolve<List<ITickable>>();
 				_fixedTickables = _container.Resolve<List<IFixedTickable>>();
@@ -113,10 +120,12 @@ namespace Zenject
 
 		void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
-			try {
+			try
+			{
 				InjectScene(scene);
 			}
-			catch (Exception e) {
+			catch (Exception e)
+			{
 				Debug.LogException(e, this);
 			}
 		}

@@ -122,10 +122,12 @@ namespace Zenject
 			if (_injected.TryGetValue(target, out _)) return;
 			_injected.Add(target, null);
 			_building.Add(target.GetType());
-			try {
+			try
+			{
 				InjectMembers(target, TypeAnalyzer.GetInfo(target.GetType()), null);
 			}
-			finally {
+			finally
+			{
 				_building.RemoveAt(_building.Count - 1);
 			}
 		}
@@ -143,16 +145,19 @@ namespace Zenject
 
 		object Resolve(Type contract, List<TypedArg> extras)
 		{
-			if (extras != null) {
+			if (extras != null)
+			{
 				var arg = extras.FirstOrDefault(a => contract.IsAssignableFrom(a.Type) || contract.IsInstanceOfType(a.Value));
-				if (arg != null) {
+				if (arg != null)
+				{
 					extras.Remove(arg);
 					return arg.Value;
 				}
 			}
 			if (contract == typeof(DiContainer)) return this;
 			var element = ListElement(contract);
-			if (element != null) {
+			if (element != null)
+			{
 				var list = (System.Collections.IList)Activator.CreateInstance(contract);
 				foreach (var b in Providers(element)) list.Add(Get(b, null));
 				return list;
@@ -183,14 +188,16 @@ namespace Zenject
 			if (_building.Contains(type))
 				throw new ZenjectResolveException("Circular dependency: " + string.Join(" -> ", _building.Select(t => t.Name).Concat(new[] { type.Name })));
 			_building.Add(type);
-			try {
+			try
+			{
 				var args = info.ConstructorParameters.Select(p => Resolve(p.ParameterType, extras)).ToArray();
 				var obj = Unwrapped(() => info.Constructor.Invoke(args));
 				if (single) _singletons[type] = obj; // known before its members are filled, so a member may point back at it
 				InjectMembers(obj, info, extras);
 				return obj;
 			}
-			finally {
+			finally
+			{
 				_building.RemoveAt(_building.Count - 1);
 			}
 		}
@@ -206,10 +213,12 @@ namespace Zenject
 		// The game's own exception, not reflection's wrapper around it.
 		static object Unwrapped(Func<object> call)
 		{
-			try {
+			try
+			{
 				return call();
 			}
-			catch (TargetInvocationException e) {
+			catch (TargetInvocationException e)
+			{
 				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 				throw;
 			}
@@ -221,7 +230,8 @@ namespace Zenject
 			path.Add(type);
 			var info = TypeAnalyzer.GetInfo(type);
 			var needs = info.ConstructorParameters.Select(p => p.ParameterType).Concat(info.InjectMembers.Select(ZenjectTypeInfo.MemberType));
-			foreach (var need in needs) {
+			foreach (var need in needs)
+			{
 				if (need == typeof(DiContainer) || extras.Any(need.IsAssignableFrom)) continue;
 				var providers = Providers(ListElement(need) ?? need);
 				if (providers.Count == 0 && ListElement(need) == null)

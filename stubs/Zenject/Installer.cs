@@ -8,7 +8,8 @@ namespace Zenject
 	{
 		[Inject] DiContainer _container;
 
-		protected DiContainer Container {
+		protected DiContainer Container
+		{
 			get { return _container; }
 		}
 

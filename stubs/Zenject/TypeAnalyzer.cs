@@ -21,7 +21,8 @@ namespace Zenject
 		{
 			Type = type;
 			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			if (!type.IsAbstract) {
+			if (!type.IsAbstract)
+			{
 				var ctors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				var marked = ctors.Where(c => c.IsDefined(typeof(InjectAttribute), false)).ToArray();
 				var pub = ctors.Where(c => c.IsPublic).ToArray();
@@ -31,7 +32,8 @@ namespace Zenject
 			var chain = new List<Type>();
 			for (var t = type; t != null && t != typeof(object); t = t.BaseType) chain.Insert(0, t);
 			var seenMethods = new HashSet<MethodInfo>();
-			foreach (var t in chain) {
+			foreach (var t in chain)
+			{
 				InjectMembers.AddRange(t.GetFields(all).Where(f => f.IsDefined(typeof(InjectAttribute), false)));
 				InjectMembers.AddRange(t.GetProperties(all).Where(p => p.IsDefined(typeof(InjectAttribute), false)));
 				foreach (var m in t.GetMethods(all).Where(m => m.IsDefined(typeof(PostInjectAttribute), false)))
@@ -39,7 +41,8 @@ namespace Zenject
 			}
 		}
 
-		internal ParameterInfo[] ConstructorParameters {
+		internal ParameterInfo[] ConstructorParameters
+		{
 			get { return Constructor == null ? new ParameterInfo[0] : Constructor.GetParameters(); }
 		}
 
@@ -65,7 +68,8 @@ namespace Zenject
 		public static ZenjectTypeInfo GetInfo(Type type)
 		{
 			ZenjectTypeInfo info;
-			if (!_infos.TryGetValue(type, out info)) {
+			if (!_infos.TryGetValue(type, out info))
+			{
 				info = new ZenjectTypeInfo(type);
 				_infos[type] = info;
 			}

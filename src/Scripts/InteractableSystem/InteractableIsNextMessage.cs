@@ -2,16 +2,16 @@ using Happy.Messages;
 
 namespace Crashers
 {
-	/// <summary>
-	/// An interactable is the next one ahead of the car.
-	/// </summary>
-	public class InteractableIsNextMessage : HappyMessageBase
-	{
-		public InteractableData Interactable;
+    /// <summary>
+    /// An interactable is the next one ahead of the car.
+    /// </summary>
+    public class InteractableIsNextMessage : HappyMessageBase
+    {
+        public InteractableData Interactable;
 
-		public InteractableIsNextMessage(object sender, InteractableData interactable) : base(sender)
-		{
-			Interactable = interactable;
-		}
-	}
+        public InteractableIsNextMessage(object sender, InteractableData interactable) : base(sender)
+        {
+            Interactable = interactable;
+        }
+    }
 }

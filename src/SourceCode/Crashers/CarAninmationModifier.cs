@@ -1,10 +1,10 @@
 namespace Crashers
 {
-	/// <summary>
-	/// Index of each modifier in CarAnimationSettings.Modifiers.
-	/// </summary>
-	public enum CarAninmationModifier
-	{
-		OutOfControl
-	}
+    /// <summary>
+    /// Index of each modifier in CarAnimationSettings.Modifiers.
+    /// </summary>
+    public enum CarAninmationModifier
+    {
+        OutOfControl
+    }
 }

@@ -2,16 +2,16 @@ using Happy.Messages;
 
 namespace Crashers
 {
-	/// <summary>
-	/// The race is paused (Pause) or goes on.
-	/// </summary>
-	public class PauseGameEndMessage : HappyMessageBase
-	{
-		public bool Pause;
+    /// <summary>
+    /// The race is paused (Pause) or goes on.
+    /// </summary>
+    public class PauseGameEndMessage : HappyMessageBase
+    {
+        public bool Pause;
 
-		public PauseGameEndMessage(object sender, bool pause) : base(sender)
-		{
-			Pause = pause;
-		}
-	}
+        public PauseGameEndMessage(object sender, bool pause) : base(sender)
+        {
+            Pause = pause;
+        }
+    }
 }

@@ -2,13 +2,13 @@ using Happy.Messages;
 
 namespace Crashers
 {
-	/// <summary>
-	/// The player starts a race from the zone map.
-	/// </summary>
-	public class EnterRaceMessage : HappyMessageBase
-	{
-		public EnterRaceMessage(object sender) : base(sender)
-		{
-		}
-	}
+    /// <summary>
+    /// The player starts a race from the zone map.
+    /// </summary>
+    public class EnterRaceMessage : HappyMessageBase
+    {
+        public EnterRaceMessage(object sender) : base(sender)
+        {
+        }
+    }
 }

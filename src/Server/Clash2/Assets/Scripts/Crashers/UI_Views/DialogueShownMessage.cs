@@ -2,16 +2,16 @@ using Happy.Messages;
 
 namespace Crashers
 {
-	/// <summary>
-	/// A story dialogue text was shown.
-	/// </summary>
-	public class DialogueShownMessage : HappyMessageBase
-	{
-		public string TextId;
+    /// <summary>
+    /// A story dialogue text was shown.
+    /// </summary>
+    public class DialogueShownMessage : HappyMessageBase
+    {
+        public string TextId;
 
-		public DialogueShownMessage(object sender, string textId) : base(sender)
-		{
-			TextId = textId;
-		}
-	}
+        public DialogueShownMessage(object sender, string textId) : base(sender)
+        {
+            TextId = textId;
+        }
+    }
 }
