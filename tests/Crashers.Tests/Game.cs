@@ -14,13 +14,8 @@ namespace Crashers.Tests
 	// states, and what the phone's screen shows.
 	static class Game
 	{
-		// The test run's own folder (the tests' views, copies of the program's folders), removed when the run ends.
+		// The test run's own folder (the tests' views, copies of the program's folders), removed when the run ends (TestRun).
 		internal static readonly string Folder = Directory.CreateTempSubdirectory("crashers-tests-").FullName;
-
-		static Game()
-		{
-			System.AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(Folder, true);
-		}
 
 		// A scene context that installs nothing: the start of a test's own scene.
 		internal const string SceneContext = @"{""name"": ""SceneContext"", ""components"": {
