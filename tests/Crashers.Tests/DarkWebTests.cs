@@ -74,7 +74,7 @@ namespace Crashers.Tests
 
 			// the power-ups: Turbo at the offer's half price
 			Tab("PowerupsTab");
-			Assert.Contains("  \"Turbo\"\n  \"Hit harder for a moment.\"\n  \"-50%\"\n  [BuyWithCash] \"Cash\" \"75\"\n  [BuyWithGold] \"Gold\" \"1\"\n", Game.Canvas("UI_DarkWeb"));
+			Assert.Contains("  \"Turbo\"\n  \"Hit harder for a moment.\"\n  \"Impact force\"\n  \"-50%\"\n  [BuyWithCash] \"Cash\" \"75\"\n  [BuyWithGold] \"Gold\" \"1\"\n", Game.Canvas("UI_DarkWeb"));
 
 			// the sponsors: the first one bought with gold, after the confirmation
 			Tab("SponsorsTab");

@@ -52,10 +52,11 @@ namespace Crashers.Tests
 				+ "  [Equippable1] \"Turbo\" \"3\"\n  [Equippable2] \"Armadildo\"\n  [Equippable3] \"Lane Lunger\"\n  [Equippable4] \"NOS\"\n  [Equippable5] \"Flasher\"\n"
 				+ "  [Button0] \"Buy more\"\n  [Button1] \"OK\"\n", Bank());
 
-			// equipped: its slot shows it, one charge is taken by the next race
+			// equipped: its slot shows it, the impact force with it (15% more base impact force), one charge is taken by the
+			// next race
 			Assert.True(Phone.Tap("Equippable1"));
 			Player.Frame();
-			Assert.Contains("  [Equipped1] \"Turbo\"\n", Bank());
+			Assert.Contains("  \"2052\"\n  [Equipped1] \"Turbo\"\n", Bank());
 			Assert.Contains("  [Equippable1] \"Turbo\" \"2\"\n", Bank());
 			Assert.Equal("Turbo", account.EquippedPowerups["C1"]);
 

@@ -97,13 +97,13 @@ namespace Crashers.Tests
 		// Pick-ups on the track: the spawner lays the race's interactables out (Resources InteractableSpawnerSettings/
 		// Default) with the given power-up (a Turbo); when the car reaches the pick-up, the interactable controller hits
 		// it if the car is in its lane, else misses it; the hit Turbo goes to the car, whose impact force rises at once
-		// by the Turbo's share (15% of its impact force, balance data).
+		// by the Turbo's share (here an additive 15% of its impact force: PickUpTurbo).
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]
 		public void APickUpIsHitInItsLaneAndItsHitAddsImpactForce(bool inThePickUpsLane)
 		{
-			var rig = new RaceRig();
+			var rig = PickUpTurbo(new RaceRig());
 			ICarModel_Writeable car = rig.Track.PlayerCar.Model;
 			var laneAnimation = new CarTimingData { CarMaxSpeed = Car.CAR_MAX_SPEED, MoveToLaneTime = 0.3f, OutOfControlTimeOnLaneTime = 0.2f, MoveToCenterTime = 0.3f };
 			List<InteractableData> layout = rig.Container.Resolve<IInteractableSpawner>().CreateSpawnList(
@@ -148,12 +148,20 @@ namespace Crashers.Tests
 		}
 	
 
+		// A Turbo whose effect is an additive stat mod of 15% (the balance data's lasts two seconds): on the car, it turns into
+		// that share of the impact force the car has (PowerUpStatusEffect.Apply).
+		static RaceRig PickUpTurbo(RaceRig rig)
+		{
+			rig.Balance.PowerUps["Turbo"].PowerUpEffects[0].StatMods[0] = new StatMod(StatId.ImpactForce, StatModType.Additive, 0.15f);
+			return rig;
+		}
+
 		// A power-up on the car: the Turbo picked up (CarModel.AddActivePowerUp, as the race does on a hit) raises the
-		// car's impact force by 15% for its two seconds (balance data), then its effect ends and it leaves the car.
+		// car's impact force by 15% for its two seconds (PickUpTurbo), then its effect ends and it leaves the car.
 		[Fact]
 		public void TheTurboRaisesTheImpactForceForItsDurationThenLeavesTheCar()
 		{
-			var rig = new RaceRig();
+			var rig = PickUpTurbo(new RaceRig());
 			ICarModel_Writeable car = rig.Track.PlayerCar.Model;
 			var activated = new List<string>();
 			var deactivated = new List<string>();

@@ -58,7 +58,7 @@ namespace Crashers
                         {
                             StatMod _statMod = _PowerUpBalanceData.PowerUpEffects[i].StatMods[j];
 
-                            if (_statMod.StatId == StatId.ImpactForce || _statMod.StatId == StatId.Armor
+                            if (_statMod.StatId == StatId.BaseIF || _statMod.StatId == StatId.Armor
                              || _statMod.StatId == StatId.Handling)
                             {
                                 float statValue = Stats.GetStatValue(_statMod.StatId);
