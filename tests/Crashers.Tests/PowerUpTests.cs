@@ -50,7 +50,10 @@ namespace Crashers.Tests
 			// the bank: Turbo owned with its three charges, nothing equipped yet
 			Assert.Equal("== UI_Popup_PUPBank ==\n  \"Power-up bank\"\n  \"Impact force\"\n  \"1784\"\n  [Equipped1]\n  [Equipped2]\n  [Equipped3]\n"
 				+ "  [Equippable1] \"Turbo\" \"3\"\n  [Equippable2] \"Armadildo\"\n  [Equippable3] \"Lane Lunger\"\n  [Equippable4] \"NOS\"\n  [Equippable5] \"Flasher\"\n"
-				+ "  [Button0] \"Buy more\"\n  [Button1] \"OK\"\n", Bank());
+				+ "  [Equippable6] \"Twitch Switcher\"\n  [Equippable7] \"Mega Turbo\"\n  [Equippable8] \"Gasso\"\n  [Equippable9] \"Teleport\"\n"
+				+ "  [Equippable10] \"Super Mega Turbo\"\n  [Equippable11] \"Napalm\"\n  [Equippable12] \"Eezee Shift\"\n  [Equippable13] \"Ring of Steel\"\n"
+				+ "  [Equippable14] \"Electro Bastard Ray\"\n  [Equippable15] \"Eezee Peezee Shift\"\n  [Equippable16] \"Slow-Mo\"\n  [Equippable17] \"Plasmaficator\"\n"
+				+ "  [Equippable18] \"Full Auto\"\n  [Button0] \"Buy more\"\n  [Button1] \"OK\"\n", Bank());
 
 			// equipped: its slot shows it, the impact force with it (15% more base impact force), one charge is taken by the
 			// next race
