@@ -46,15 +46,20 @@ namespace Crashers.Tests
 		// Driving: five gear shift markers lie ahead; a tap on the HUD shifts gear, timed by the car's (input lag
 		// compensated) distance to the next marker: just around it Perfect, a little before (or after) Good, further
 		// before Early; a shift adds impact force by its timing (Perfect twice Good, Early none). A car that passes the
-		// marker untapped shifts by itself, Late.
+		// marker untapped shifts by itself, Late. A gear shift power-up's transmission (the car's Tranny stat) widens the
+		// perfect range: at 1 (Eezee Peezee Shift) as wide as the good one; from 2 (Full Auto) the car shifts by itself,
+		// Perfect, at the marker.
 		[Theory]
-		[InlineData(3f, GearShiftTiming.Perfect)]
-		[InlineData(10f, GearShiftTiming.Good)]
-		[InlineData(25f, GearShiftTiming.Early)]
-		[InlineData(-1f, GearShiftTiming.Late)]
-		public void AGearShiftIsTimedByTheCarsDistanceToTheNextMarker(float tapBeforeMarker, GearShiftTiming expected)
+		[InlineData(3f, GearShiftTiming.Perfect, 0f)]
+		[InlineData(10f, GearShiftTiming.Good, 0f)]
+		[InlineData(25f, GearShiftTiming.Early, 0f)]
+		[InlineData(-1f, GearShiftTiming.Late, 0f)]
+		[InlineData(10f, GearShiftTiming.Perfect, 1f)]
+		[InlineData(-1f, GearShiftTiming.Perfect, 2f)]
+		public void AGearShiftIsTimedByTheCarsDistanceToTheNextMarker(float tapBeforeMarker, GearShiftTiming expected, float tranny)
 		{
 			var rig = new RaceRig();
+			rig.Track.PlayerCar.Model.Config.Stats.SetBaseValue(StatId.Tranny, tranny);
 			var gearShiftSettings = Resources.Load<GearShiftBalanceData>("InteractableSpawnerSettings/GearShiftSettings1");
 			rig.Track.ActionMomentHandlerModel.GearShiftConfig = gearShiftSettings;
 			rig.Container.Resolve<ActionMomentHandler.Factory>().Create(rig.Track, gearShiftSettings).Setup();

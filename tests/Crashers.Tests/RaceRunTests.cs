@@ -45,20 +45,30 @@ namespace Crashers.Tests
 		}
 
 		// Part 2: pedestrians stand in the lanes as the spawn data lays them out; the car swerving into the lane of the
-		// first pedestrian (a swipe, with the developer setting for swipes on) runs it over and its impact force rises. A power-up equipped on the account acts on the car:
-		// the Turbo's flames burn at both exhausts while the car races.
+		// first pedestrian (a swipe, with the developer setting for swipes on) runs it over, a Perfect hit: the HUD splashes
+		// blood and shows the cash reward over it, and the crash sends each pedestrian's hit to the server (its answer's
+		// PedBonus is the reward). The power-ups equipped on the account act on the car, one a category: the Turbo adds 15%
+		// to the car's base impact force and its flames burn at both exhausts; the Plasmaficator takes out the pedestrian
+		// standing aside, its beam aimed at it; the Twitch Switcher halves the lane change and flashes as the car swerves.
 		[Fact]
-		public void PedestriansStandInTheLanesAndOneRunOverRaisesTheImpactForceAndAnEquippedTurboActsOnTheCar()
+		public void APedestrianRunOverIsAHitSentWithTheCrashAndTheEquippedPowerUpsActOnTheCar()
 		{
-			var run = new RaceRun(account: RaceRun.ReturningPlayer(
-				powerItems: "[{\"Id\": \"Turbo\", \"Charges\": 3, \"Category\": 1, \"Type\": \"PowerUp\"}]", equipped: "{\"C1\": \"Turbo\"}"), swipeGestures: true);
+			var run = new RaceRun(account: RaceRun.ReturningPlayer(powerItems: "[{\"Id\": \"Turbo\", \"Charges\": 3, \"Type\": \"PowerUp\"}, "
+				+ "{\"Id\": \"Plasmaficator\", \"Charges\": 3, \"Type\": \"PowerUp\"}, {\"Id\": \"TwitchSwitcher\", \"Charges\": 3, \"Type\": \"PowerUp\"}]",
+				equipped: "{\"C1\": \"Turbo\", \"C2\": \"Plasmaficator\", \"C3\": \"TwitchSwitcher\"}"), swipeGestures: true);
 			InteractableData pedestrian = null;
 			run.Hub.Subscribe<InteractableIsNextMessage>(msg => pedestrian = pedestrian ?? (msg.Interactable.Type == InteractableType.Pedestrian ? msg.Interactable : null));
 			var hits = new List<InteractableHitMessage>();
 			run.Hub.Subscribe<InteractableHitMessage>(hits.Add);
+			int splashes = 0, rewards = 0;
+			UI_Ingame.Instance.OnPedestrianHit += () => splashes++;
+			UI_Ingame.Instance.OnPedestrianCashReward += position => rewards++;
 
 			run.Launch();
 			CarView car = GameObject.Find("Player").GetComponent<CarView>();
+			Car player = run.Container.Resolve<CarProvider>().GetCar(CarProvider.CarRole.Player);
+			Assert.Equal(1150f, player.Model.Config.Stats.BaseIF);
+			Assert.Equal(0.15f, player.Timing.MoveToLaneTime, 3);
 			foreach (EffectLocationRig.EffectLocation exhaust in new[] { EffectLocationRig.EffectLocation.Exhaust1, EffectLocationRig.EffectLocation.Exhaust2 })
 			{
 				Happy.EffectSystem.Effect flames = car.EffectLocationRig.GetEffectAtPos("CR_FX_Pfx_BoostLoop_Exhaust_Small", exhaust);
@@ -69,12 +79,20 @@ namespace Crashers.Tests
 			// swipe into the pedestrian's lane where its bracket starts
 			Assert.True(Player.RunUntil(() => pedestrian != null, 10f));
 			Assert.True(Player.RunUntil(() => run.PlayerCar.position.z + 600f >= pedestrian.BracketPositionOffsetAlongTrack, 10f));
-			float impactForce = UI_Ingame.Instance.PlayerImpactForce;
 			Assert.True(Phone.Swipe(pedestrian.PositionOffsetToSide > 0 ? "right" : "left"));
+			Player.Frame();
+			Assert.True(car.EffectLocationRig.GetEffectAtPos("CR_FX_Pfx_Ped_TwitchSwitcher", EffectLocationRig.EffectLocation.Engine).IsPlaying);
 			Assert.True(Player.RunUntil(() => hits.Any(hit => hit.Interactable == pedestrian), 5f));
 
 			Assert.Equal(InteractableHitTiming.Perfect, hits.Single(hit => hit.Interactable == pedestrian).HitTiming);
-			Assert.True(UI_Ingame.Instance.PlayerImpactForce > impactForce);
+			Assert.True(Player.RunUntil(() => Server.Sent("Crash").Any(), 30f));
+			GameSparks.Core.GSData crash = Server.Sent("Crash").Single();
+			int runOver = hits.Count(hit => hit.InteractableType == InteractableType.Pedestrian && hit.HitTiming == InteractableHitTiming.Perfect);
+			Assert.Equal(new[] { runOver, runOver, runOver }, new[] { splashes, rewards, crash.GetStringList("PedTimings").Count(timing => timing == "Perfect") });
+			InteractableData aside = hits.Single(hit => hit.InteractableType == InteractableType.EmptyPedestrian).Interactable;
+			Assert.Equal(InteractableHitTiming.Perfect, aside.HitTiming);
+			Assert.True(aside.ShotAt && aside.RepId != -1);
+			Assert.Equal(1, crash.GetInt("ExtraPeds"));
 		}
 
 		// Part 3: the cars crash, the winner is the car with the greater impact force, the crash screen gives way to

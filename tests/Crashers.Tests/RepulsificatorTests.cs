@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -8,19 +8,16 @@ namespace Crashers.Tests
 {
 	public class RepulsificatorTests
 	{
-		const string View = @"{""name"": ""Repulsificator"", ""active"": false,
-			""components"": {""RepulsificatorBehaviour"": {""Particles"": ""Repulsificator/Pfx""}},
-			""children"": [{""name"": ""Pfx"", ""components"": {""ParticleSystem"": {""loop"": false, ""duration"": 1, ""startLifetime"": 0.5}}}]}";
-
+		// A beam of the Plasmaficator's effect (Views/CR_FX_Pfx_Ped_Repulse.json) aimed at a pedestrian.
 		[Fact]
 		public void KeepsItsPedSlotWhileTheEffectLivesThenFreesItAndHides()
 		{
 			Player.Reset();
-			Player.ViewsFolder = Directory.CreateTempSubdirectory("crashers-views-").FullName;
-			File.WriteAllText(Path.Combine(Player.ViewsFolder, "Repulsificator.json"), View);
-			SceneManager.LoadScene("Repulsificator");
+			SceneManager.LoadScene("CR_FX_Pfx_Ped_Repulse");
 			Player.Frame();
-			var repulsificator = SceneManager.GetSceneByName("Repulsificator").GetRootGameObjects()[0].GetComponent<RepulsificatorBehaviour>();
+			GameObject effect = SceneManager.GetSceneByName("CR_FX_Pfx_Ped_Repulse").GetRootGameObjects()[0];
+			effect.SetActive(true);
+			var repulsificator = effect.transform.GetChild(1).GetComponent<RepulsificatorBehaviour>();
 			var pedIds = new List<int> { -1, -1 };
 
 			repulsificator.Enable(1, 42, pedIds);
@@ -31,7 +28,6 @@ namespace Crashers.Tests
 			Player.Run(0.5f);
 			Assert.Equal(-1, pedIds[1]);
 			Assert.False(repulsificator.gameObject.activeSelf);
-			Directory.Delete(Player.ViewsFolder, true);
 		}
 	}
 }
