@@ -180,7 +180,7 @@ namespace Crashers
 		public void LockLockableButtons(bool usable)
 		{
 			foreach (HappyButton button in LockableButtons)
-				button.interactable = usable;
+				button.interactable = usable && (button != HealthButton || UnlockSystem.IsUnlocked(UnlockId.CarHealthIntroDone));
 		}
 
 		// Tutorials take the top bar away from the player, and give it back.

@@ -151,6 +151,8 @@ namespace Crashers
                 Feedback.Log(LOG_TAG, "Tutorial '{0}' finished", RunningTutorial);
                 RunningTutorial = null;
                 RunningEntry = null;
+                // the player has the top bar back, whatever the tree left of it
+                ClearTopBarOverride();
             }
         }
 

@@ -41,13 +41,17 @@ namespace Crashers
         public static void ClearTopBarOverride()
         {
             SetTopBarButtons(new[] { true, true, true, true, true });
+            if (UI_Topbar.current != null)
+                UI_Topbar.current.LockLockableButtons(true);
         }
 
+        // The bar itself takes the touch again (DisableTopBar took it away); its buttons are as set.
         private static void SetTopBarButtons(bool[] interactable)
         {
             if (UI_Topbar.current == null)
                 return;
 
+            UI_Topbar.current.EnableTopBar();
             foreach (UIScreenBase.UIElementObject element in UI_Topbar.current.ScreenElements)
             {
                 int index = System.Array.IndexOf(TopBarButtonIds, element.Id);
