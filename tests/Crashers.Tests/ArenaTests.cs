@@ -32,7 +32,7 @@ namespace Crashers.Tests
 		// Race in the hideout and the arena's location on the zone map.
 		static DiContainer BootToArena(int gold = 20)
 		{
-			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"LightMultiplayerUnlocked\"")
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"LightMultiplayerUnlocked\", \"ArenaIntroDone\"")
 				.Replace("\"CurrentZoneId\": \"Light\",", "\"CurrentZoneId\": \"Light\", \"PlayerName\": \"Max\",")
 				.Replace("\"HardCurrency\": 20}", "\"HardCurrency\": " + gold + "}"));
 			Game.OpenZoneMap(container);
@@ -199,7 +199,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void LadderDataTheServerRefusesLeadsBackToTheZoneMap()
 		{
-			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"LightMultiplayerUnlocked\""));
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"LightMultiplayerUnlocked\", \"ArenaIntroDone\""));
 			Server.SetAnswer("GetMultiplayerLadderData", "{\"error\": {\"locaId\": \"SERVER_ERROR_MESSAGE\"}}");
 			Game.OpenZoneMap(container);
 			Assert.True(Phone.Tap("Light/MultiplayerLocation"));

@@ -312,7 +312,8 @@ namespace UnityEngine.StandIn
 		static void Print(GameObject g, StringBuilder sb)
 		{
 			if (Hidden(g)) return;
-			Selectable control = g.GetComponents<Selectable>().FirstOrDefault(x => x.enabled);
+			// a scrollbar has no label of its own: what lies under it is printed
+			Selectable control = g.GetComponents<Selectable>().FirstOrDefault(x => x.enabled && !(x is Scrollbar));
 			if (control != null)
 			{
 				sb.Append("  ").Append(Describe(control)).Append('\n');
