@@ -102,7 +102,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheOverviewsButtonsLeadToTheirStatesAndTheTopBarsBackButtonReturns()
 		{
-			DiContainer container = Game.BootToHideout(Account(5000));
+			DiContainer container = Game.BootToHideout(Account(5000, "Eagle"));
 
 			Assert.True(Phone.Tap("CarDealerButton"));
 			Assert.True(Reach(container, HideoutStateId.CarDealer));
@@ -117,6 +117,16 @@ namespace Crashers.Tests
 			Assert.Contains("== UI_Hideout_Upgrade ==", Phone.Screen());
 			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
 			Assert.True(Reach(container, HideoutStateId.Overview));
+
+			// the upgrade screen gone, the account's changes still reach the garage and the zone map
+			UserAccount account = container.Resolve<UserAccount>();
+			Assert.True(Phone.Tap("GarageSlot1"));
+			Player.Run(0.5f);
+			Assert.Equal("Eagle", container.Resolve<HideoutCar>().ActiveConfig.CarId);
+			Game.OpenZoneMap(container);
+			Assert.True(Phone.Tap("Light/MainLocation"));
+			Player.Run(0.5f);
+			Assert.Equal("Light_Main1", account.SelectedRaceData.RaceId);
 		}
 	}
 }

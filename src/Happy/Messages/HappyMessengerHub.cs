@@ -6,7 +6,8 @@ namespace Happy.Messages
 	/// <summary>
 	/// Delivers each published message to the handlers subscribed to its type, in the order they subscribed,
 	/// before Publish returns. A handler may subscribe, unsubscribe or publish while it is called: a handler
-	/// unsubscribed meanwhile is not called any more, one subscribed meanwhile gets the next message.
+	/// unsubscribed meanwhile is not called any more, one subscribed meanwhile gets the next message. A handler that
+	/// throws does not keep the message from the others, nor reaches the publisher (as TinyMessenger's hub).
 	/// </summary>
 	public class HappyMessengerHub : IHappyMessengerHub
 	{
@@ -56,7 +57,15 @@ namespace Happy.Messages
 			foreach (var subscription in Subscriptions.ToArray())
 			{
 				if (!subscription.Removed && subscription.MessageType.IsInstanceOfType(message))
-					subscription.Deliver(message);
+				{
+					try
+					{
+						subscription.Deliver(message);
+					}
+					catch (Exception)
+					{
+					}
+				}
 			}
 		}
 
