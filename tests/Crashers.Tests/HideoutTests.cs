@@ -89,14 +89,26 @@ namespace Crashers.Tests
 			Assert.True(Reach(container, HideoutStateId.CarDealer));
 			Player.Run(0.5f);
 
-			// the dealer opens on the current car's class; each class swiped to shows its cars
-			Assert.Contains("  \"Lightweight\"\n  \"Hawk\"\n", Phone.Screen());
+			// the dealer opens on the class chosen; each class swiped to shows its cars
+			Assert.Contains("  \"Middleweight\"\n", Game.Canvas("UI_CarDealer"));
+			Assert.Equal(WeightClass.Middle, container.Resolve<UserAccount>().SelectedCarDealerWeightclass);
 			Assert.True(Phone.Swipe("left"));
 			Player.Frame();
 			Assert.Contains("  \"Middleweight\"\n  \"Degoryan\"\n  [SoftCurrencyPurchaseButton] \"8000\" \"Locked\"\n", Phone.Screen());
 			Assert.True(Phone.Swipe("right"));
 			Player.Frame();
 			Assert.Contains("  \"Lightweight\"\n  \"Hawk\"\n", Phone.Screen());
+
+			// the zone map's way to the dealer for a district without a car for it: the dealer on that district's class
+			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
+			Assert.True(Reach(container, HideoutStateId.WeightclassSelection));
+			Assert.True(Phone.Tap("UI_WeightclassSelection/BackButton"));
+			Assert.True(Reach(container, HideoutStateId.Overview));
+			Game.OpenZoneMap(container);
+			Assert.True(Phone.Tap("Indicators/Middle"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[Button0] \"Car dealer\""), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_CarDealer").Contains("  \"Middleweight\"\n  \"Degoryan\"\n"), 5f));
 		}
 
 		[Fact]
