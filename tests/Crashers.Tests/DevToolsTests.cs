@@ -46,10 +46,8 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheDevMenuOpensOnFourFingersAndItsCurrencyCheatChangesTheAccountAsAnswered()
 		{
-			DiContainer container = Game.BootToNamePrompt(Build(devBuild: true));
-			Assert.True(Phone.Type("PlayerNameInputField", "Max"));
-			Assert.True(Phone.Tap("OkButton"));
-			Assert.True(Player.RunUntil(() => Game.At(container, HideoutStateId.Overview), 30f));
+			// a returning player past the first install (whose tutorials own the hideout while it lasts)
+			DiContainer container = Game.BootToHideout(HideoutTests.Account(500), Build(devBuild: true));
 
 			Assert.True(Phone.MultiTouch(4));
 			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.DevUIPopup) && GameObject.Find("UI_Dev") != null, 10f));
@@ -67,6 +65,8 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("CloseButton"));
 			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.Menu), 10f));
 			Assert.DoesNotContain("== UI_Dev ==", Phone.Screen());
+			// the hideout's buttons work again
+			Game.OpenZoneMap(container);
 		}
 
 		[Fact]
