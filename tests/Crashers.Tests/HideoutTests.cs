@@ -89,20 +89,32 @@ namespace Crashers.Tests
 			Assert.True(Reach(container, HideoutStateId.CarDealer));
 			Player.Run(0.5f);
 
-			// the dealer opens on the current car's class; each class swiped to shows its cars
-			Assert.Contains("  \"Lightweight\"\n  \"Hawk\"\n", Phone.Screen());
+			// the dealer opens on the class chosen; each class swiped to shows its cars
+			Assert.Contains("  \"Middleweight\"\n", Game.Canvas("UI_CarDealer"));
+			Assert.Equal(WeightClass.Middle, container.Resolve<UserAccount>().SelectedCarDealerWeightclass);
 			Assert.True(Phone.Swipe("left"));
 			Player.Frame();
 			Assert.Contains("  \"Middleweight\"\n  \"Degoryan\"\n  [SoftCurrencyPurchaseButton] \"8000\" \"Locked\"\n", Phone.Screen());
 			Assert.True(Phone.Swipe("right"));
 			Player.Frame();
 			Assert.Contains("  \"Lightweight\"\n  \"Hawk\"\n", Phone.Screen());
+
+			// the zone map's way to the dealer for a district without a car for it: the dealer on that district's class
+			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
+			Assert.True(Reach(container, HideoutStateId.WeightclassSelection));
+			Assert.True(Phone.Tap("UI_WeightclassSelection/BackButton"));
+			Assert.True(Reach(container, HideoutStateId.Overview));
+			Game.OpenZoneMap(container);
+			Assert.True(Phone.Tap("Indicators/Middle"));
+			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("[Button0] \"Car dealer\""), 5f));
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_CarDealer").Contains("  \"Middleweight\"\n  \"Degoryan\"\n"), 5f));
 		}
 
 		[Fact]
 		public void TheOverviewsButtonsLeadToTheirStatesAndTheTopBarsBackButtonReturns()
 		{
-			DiContainer container = Game.BootToHideout(Account(5000));
+			DiContainer container = Game.BootToHideout(Account(5000, "Eagle"));
 
 			Assert.True(Phone.Tap("CarDealerButton"));
 			Assert.True(Reach(container, HideoutStateId.CarDealer));
@@ -117,6 +129,16 @@ namespace Crashers.Tests
 			Assert.Contains("== UI_Hideout_Upgrade ==", Phone.Screen());
 			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
 			Assert.True(Reach(container, HideoutStateId.Overview));
+
+			// the upgrade screen gone, the account's changes still reach the garage and the zone map
+			UserAccount account = container.Resolve<UserAccount>();
+			Assert.True(Phone.Tap("GarageSlot1"));
+			Player.Run(0.5f);
+			Assert.Equal("Eagle", container.Resolve<HideoutCar>().ActiveConfig.CarId);
+			Game.OpenZoneMap(container);
+			Assert.True(Phone.Tap("Light/MainLocation"));
+			Player.Run(0.5f);
+			Assert.Equal("Light_Main1", account.SelectedRaceData.RaceId);
 		}
 	}
 }
