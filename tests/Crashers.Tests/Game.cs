@@ -67,7 +67,8 @@ namespace Crashers.Tests
 		internal static string PastTheTutorials(string details, string moreUnlocks = "")
 		{
 			return details.Replace("\"Unlocks\": [\"PlayerNameSet\"]",
-				"\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\"" + moreUnlocks + "]");
+				"\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\", \"DailyBonusIntroDone\""
+				+ moreUnlocks + "]");
 		}
 
 		// The hideout's Race button taps to the zone map, ready to choose.

@@ -21,7 +21,7 @@ namespace Crashers.Tests
 			{
 				JObject answer = JObject.Parse(json);
 				JObject account = (JObject)answer["scriptData"]["UserAccount"];
-				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked");
+				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked", "DarkwebIntroDone");
 				account["Currency"]["SoftCurrency"] = cash;
 				account["Zones"]["Light"]["MainLocationProgress"] = 1;
 				foreach (string car in cars)

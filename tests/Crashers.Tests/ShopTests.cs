@@ -2,6 +2,7 @@ using System.Linq;
 using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using Happy.Messages;
+using Newtonsoft.Json.Linq;
 using UnityEngine.StandIn;
 using Xunit;
 using Zenject;
@@ -21,8 +22,12 @@ namespace Crashers.Tests
 				details = details.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\"" + unlocks + "]")
 					.Replace("\"virtualGoods\": {}", "\"virtualGoods\": " + virtualGoods);
 				return account != null ? account(details) : details;
-			}, () => Server.SetAnswer("GetBalanceData", Game.Answer("Events", "GetBalanceData")
-				.Replace("[{\"TutorialName\": \"HideoutFirst\", \"Unlocks\": {\"ShowCarAllowed\": false}}]", "[]")));
+			}, () =>
+			{
+				JObject balance = JObject.Parse(Game.Answer("Events", "GetBalanceData"));
+				((JObject)balance["scriptData"]["TutorialEntryPoint"]).Remove("OnHideoutStateIsReady");
+				Server.SetAnswer("GetBalanceData", balance.ToString());
+			});
 		}
 
 		internal static DiContainer BootToShop(string unlocks = "")

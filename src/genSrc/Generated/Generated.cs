@@ -29,7 +29,7 @@ namespace Raltebex.Generated
         public void Crashers_TutorialEntry_OnDarkWebStateIsReady(string obj) {
             HideoutStateEntry.OnDarkWebStateIsReady -= new Action<System.String>(Crashers_TutorialEntry_OnDarkWebStateIsReady);
             HideoutStateEntry.UnHighlightScreenElement("Darkweb_BTN", HideoutOverview);
-            HideoutStateEntry.SetScreenElementAlpha("", HideoutOverview, 0f);
+            HideoutStateEntry.SetScreenElementAlpha("HighlightArrow_DARKWEB", HideoutOverview, 0f);
             HideoutStateEntry.EnableTopBar();
             HideoutStateEntry.TreeFinished();
         }

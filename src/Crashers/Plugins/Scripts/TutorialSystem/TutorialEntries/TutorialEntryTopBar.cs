@@ -10,6 +10,9 @@ namespace Crashers
         // The top bar's buttons that SetTopBarState sets, by their screen element ids, in the order of its arguments.
         private static readonly string[] TopBarButtonIds = { "Back_BTN", "CreditsShop_BTN", "GoldShop_BTN", "Health_BTN", "PUPShop_BTN" };
 
+        // This entry's tree took the top bar away (given back when the tutorial is unloaded).
+        protected bool TookTopBar;
+
         public UI_Topbar ActiveTopbarUI
         {
             get { return UI_Topbar.current; }
@@ -18,6 +21,7 @@ namespace Crashers
         [Fraction.FractionFunction]
         public void DisableTopBar()
         {
+            TookTopBar = true;
             if (UI_Topbar.current != null)
                 UI_Topbar.current.DisableTopBar();
         }

@@ -64,11 +64,17 @@ namespace Crashers
         public virtual void UnloadTutorialEntry()
         {
             UnsubscribeStateMessages();
+            // A tree leaves the top bar as it took it (for the next screen's tutorial); with no tutorial running, it comes back.
+            bool giveBack = !IsAnyTutorialRunning();
             if (StoryOverlay != null)
             {
+                if (giveBack)
+                    StoryOverlay.HideStoryOverlay();
                 m_assetProvider.Release(StoryOverlay.gameObject, GetType());
                 StoryOverlay = null;
             }
+            if (giveBack && TookTopBar)
+                EnableTopBar();
             m_assetProvider.Release(gameObject, typeof(TutorialEntry));
             m_assetProvider.UnloadByLoaderId(TutorialLoaderId);
         }
@@ -198,6 +204,9 @@ namespace Crashers
         [Fraction.FractionFunction]
         public void SetScreenElementAlpha(string elementId, UIScreenBase screen, float alpha)
         {
+            // (a tree may tidy up after its screen is gone, the state left for the next)
+            if (screen == null)
+                return;
             Graphic element = GetScreenElementById(elementId, screen);
             Color color = element.color;
             color.a = alpha;
@@ -261,6 +270,8 @@ namespace Crashers
         [Fraction.FractionFunction]
         public void UnHighlightScreenElement(string elementId, UIScreenBase screen)
         {
+            if (screen == null)
+                return;
             GetButtonById(elementId, screen).Unhighlight();
         }
 
