@@ -29,7 +29,7 @@ namespace Crashers.Tests
 		public static string ReturningPlayer(string powerItems = "[]", string equipped = "{}")
 		{
 			string account = Game.Answer("Requests", "AccountDetailsRequest");
-			const string unlocks = "\"PlayerNameSet\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"ThirdCrash\", \"PedestriansUnlocked\", \"PedestrianIntroDone\"";
+			const string unlocks = "\"PlayerNameSet\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"IntroTutorialReward\", \"UpgradeTutorialDone\", \"ThirdCrash\", \"PedestriansUnlocked\", \"PedestrianIntroDone\"";
 			return account.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"FirstInstall\", " + unlocks + "]")
 				.Replace("\"Currency\": {", "\"PlayerName\": \"Max\", \"Currency\": {")
 				.Replace("\"PowerItems\": []", "\"PowerItems\": " + powerItems).Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": " + equipped);

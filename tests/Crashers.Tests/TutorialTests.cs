@@ -1,6 +1,8 @@
 using System.Linq;
+using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
-using Happy.Messages;
+using Happy.UI;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -10,7 +12,7 @@ namespace Crashers.Tests
 {
 	// The tutorials: the boot scene's FractionEntryPoint tree loads, from the balance data's entry points, the tutorial
 	// for the state that is ready; the tutorial's tree runs on the player's taps on the story overlay.
-	public class TutorialTests
+	public class TutorialTests : System.IDisposable
 	{
 		static string Line(string side)
 		{
@@ -23,7 +25,7 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
-		public void ANewPlayersFirstHideoutTutorialStartsFromItsEntryPointRunsOnTheTapsAndEndsWithItsUnlockNotToRunAgain()
+		public void ANewPlayersFirstHideoutTutorialStartsFromItsEntryPointRunsOnTheTapsAndEndsWithItsUnlock()
 		{
 			DiContainer container = Game.BootToNamePrompt();
 			Assert.True(Phone.Type("PlayerNameInputField", "Max"));
@@ -53,12 +55,124 @@ namespace Crashers.Tests
 			Assert.Null(GameObject.Find("HideoutFirst"));
 			Assert.Equal("Middle_Tutorial", Server.Sent("SelectRace").Single().GetString("RaceId"));
 			Assert.True(container.Resolve<IUnlockSystem<UnlockId>>().IsUnlocked(UnlockId.ShowCarAllowed));
+		}
 
-			// the hideout ready again: the entry point does not start it again
-			container.Resolve<IHappyMessengerHub>().Publish(new HideoutStateEnteredMessage(this, "State://Menu/Hideout/Overview"));
+		// The hideout's and the daily bonus's tutorials: a returning player with these unlocks (and a daily bonus to claim)
+		// is in the hideout; the other screens' tutorials are left out of the entry points, so that these run alone.
+		static DiContainer BootToHideout(string unlocks, bool bonusDue = false)
+		{
+			return Game.BootToHideout(details => details.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\", " + unlocks + "]"), () =>
+			{
+				JObject balance = JObject.Parse(Game.Answer("Events", "GetBalanceData"));
+				foreach (JProperty entryPoint in ((JObject)balance["scriptData"]["TutorialEntryPoint"]).Properties().ToList())
+					if (entryPoint.Name != "OnHideoutStateIsReady" && entryPoint.Name != "OnDailyBonusIsReady")
+						entryPoint.Remove();
+				Server.SetAnswer("GetBalanceData", balance.ToString());
+				if (bonusDue)
+					Server.SetAnswer("DailyBonusUpdate", Game.Answer("Events", "DailyBonusUpdate").Replace("\"CanClaim\": false", "\"CanClaim\": true"));
+			});
+		}
+
+		// The hideout keeps the daily bonus across games (DailyTests' reset): each test starts, and leaves, a new one.
+		public TutorialTests()
+		{
+			new DailyTests().Dispose();
+		}
+
+		public void Dispose()
+		{
+			new DailyTests().Dispose();
+		}
+
+		static bool InTheDarkWeb(DiContainer container)
+		{
+			return MenuStateId.DarkWeb.Equals(Game.RootState(container)) && !Game.Menu(container).IsInTransition;
+		}
+
+		static float ArrowAlpha(string button)
+		{
+			return GameObject.Find("UI_Hideout_Overview/" + button + "/HighlightArrow").GetComponent<UnityEngine.UI.Graphic>().color.a;
+		}
+
+		[Fact]
+		public void TheDarkWebsIntroAndThenItsSponsorsLeadFromTheLockedHideoutToTheDarkWebAndEndWithTheScreensUsable()
+		{
+			DiContainer container = BootToHideout("\"ShowCarAllowed\", \"UpgradeTutorialDone\", \"DarkwebUnlocked\", \"SponsorShopIntroStarted\"");
+			IUnlockSystem<UnlockId> unlocks = container.Resolve<IUnlockSystem<UnlockId>>();
+
+			// the dark web unlocked: its intro talks over the locked hideout, then only the dark web's button is left,
+			// highlighted, its arrow shown, the top bar taken
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"There is a place where you get what no shop sells. Ever heard of the dark web?\""), 10f));
+			Assert.False(Game.Interactable("UI_Hideout_Overview"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.Contains("\"Tap the dark web!\"", Game.Canvas("UI_StoryOverlay"));
+			Assert.Contains("[RaceButton] \"Race\" (not interactable)\n  [UpgradeButton] \"Upgrade\" (not interactable)\n"
+				+ "  [CarDealerButton] \"Car dealer\" (not interactable)\n  [DarkwebButton] \"Dark web\"\n", Game.Canvas("UI_Hideout_Overview"));
+			Assert.True(GameObject.Find("DarkwebButton").GetComponent<HappyButton>().IsHighlighted);
+			Assert.Equal(1f, ArrowAlpha("DarkwebButton"));
+			Assert.False(Game.Interactable("UI_Topbar"));
+
+			// the dark web entered: the intro ends (its screen gone), the top bar is back
+			Assert.True(Phone.Tap("DarkwebButton"));
+			Assert.True(Player.RunUntil(() => InTheDarkWeb(container) && GameObject.Find("HideoutFourth") == null, 10f));
+			Assert.True(Game.Interactable("UI_Topbar"));
+			Assert.DoesNotContain("UI_StoryOverlay", Phone.Screen());
+
+			// the dark web's own intro done (its tutorial's unlock), back in the hideout: not again, the sponsors' intro
+			// instead, which takes the top bar and leads to the dark web too
+			unlocks.SetUnlockState(UnlockId.DarkwebIntroDone, UnlockState.UnlockedOld);
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"A sponsor pays a bonus on every crash. The dark web has a few who don't ask questions.\""), 10f));
+			Assert.True(TutorialEntry.IsTheTutorialRunning("CarDealerSponsorTutorial"));
+			Assert.Null(GameObject.Find("HideoutFourth"));
+			Assert.False(Game.Interactable("UI_Topbar"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.DoesNotContain("[StoryContinue]", Game.Canvas("UI_StoryOverlay"));
+			Assert.Equal(1f, ArrowAlpha("DarkwebButton"));
+			Assert.True(Phone.Tap("DarkwebButton"));
+			Assert.True(Player.RunUntil(() => InTheDarkWeb(container) && !TutorialEntry.IsAnyTutorialRunning(), 10f));
+			Assert.True(Game.Interactable("UI_Topbar"));
+			Assert.Contains("[CurrencyButton] \"500\"\n", Game.Canvas("UI_Topbar"));
+
+			// a sponsor bought (the sponsors' intro done): the hideout has no tutorial, and its screen is usable
+			unlocks.SetUnlockState(UnlockId.SponsorShopIntroDone, UnlockState.UnlockedOld);
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(Player.RunUntil(() => Game.At(container, HideoutStateId.Overview) && Game.Interactable("UI_Hideout_Overview"), 10f));
 			Player.Run(1f);
-			Assert.Null(GameObject.Find("HideoutFirst"));
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+			Assert.Null(GameObject.Find("CarDealerSponsorTutorial"));
+			Assert.Contains("[DarkwebButton] \"Dark web\"\n", Game.Canvas("UI_Hideout_Overview"));
+			Assert.Equal(0f, ArrowAlpha("DarkwebButton"));
+			Assert.True(Game.Interactable("UI_Topbar"));
+		}
+
+		// Which of the hideout's and the daily bonus's tutorials loads for the account's unlocks (its first words on the
+		// story overlay): each at its moment, one at a time (the daily bonus's waits while another runs or the dark web's
+		// intro, which does not take its turn, is due), none for a player past them.
+		[Theory]
+		[InlineData("\"FirstInstall\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\"", false, "HideoutSecond", "Good crash, kid. But that was my car, and I want it back.")]
+		[InlineData("\"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"IntroTutorialReward\"", false, "HideoutTutorialHighlight", "")]
+		[InlineData("\"ShowCarAllowed\", \"IntroTutorialReward\", \"SecondRaceWon\"", false, "HideoutThird", "You crushed him! Now put your winnings into your car.")]
+		[InlineData("\"ShowCarAllowed\", \"IntroTutorialReward\", \"SecondRaceLost\"", false, "HideoutThird", "He was too strong for you. Make your car stronger before the next crash.")]
+		[InlineData("\"ShowCarAllowed\", \"UpgradeTutorialDone\", \"DarkwebUnlocked\"", true, "HideoutFourth", "There is a place where you get what no shop sells. Ever heard of the dark web?")]
+		[InlineData("\"ShowCarAllowed\", \"UpgradeTutorialDone\", \"DarkwebUnlocked\", \"DarkwebIntroDone\", \"ShowMaterials\"", true, "HideoutFifth", "Tap Upgrade to put your materials to work!")]
+		[InlineData("\"ShowCarAllowed\", \"UpgradeTutorialDone\", \"DarkwebUnlocked\", \"DarkwebIntroDone\", \"SponsorShopIntroStarted\"", false, "CarDealerSponsorTutorial", "A sponsor pays a bonus on every crash. The dark web has a few who don't ask questions.")]
+		[InlineData("\"ShowCarAllowed\", \"UpgradeTutorialDone\"", true, "HideoutDailyBonus", "Come back every day: the more days in a row, the bigger the bonus.")]
+		[InlineData("\"ShowCarAllowed\", \"UpgradeTutorialDone\", \"DarkwebUnlocked\", \"DarkwebIntroDone\", \"DailyBonusIntroDone\"", true, "", "")]
+		public void TheUnlocksDecideWhichTutorialLoadsOverTheHideout(string unlocks, bool bonusDue, string tutorial, string firstWords)
+		{
+			BootToHideout(unlocks, bonusDue);
+			Assert.True(Player.RunUntil(() => (firstWords == "" || Game.OnScreen("\"" + firstWords + "\""))
+				&& (!bonusDue || Game.OnScreen("[ClaimButton]")), 10f));
+			Player.Run(1f);
+
+			foreach (string name in new[] { "HideoutFirst", "HideoutSecond", "HideoutTutorialHighlight", "HideoutThird", "HideoutFourth", "HideoutFifth",
+				"CarDealerSponsorTutorial", "HideoutUILocks", "HideoutDailyBonus" })
+				Assert.True((GameObject.Find(name) != null) == (name == tutorial), name);
+			Assert.Equal(tutorial == "HideoutTutorialHighlight", GameObject.Find("RaceButton").GetComponent<HappyButton>().IsHighlighted);
+			Assert.Equal(firstWords == "", Game.Canvas("UI_StoryOverlay") == "");
+			Assert.DoesNotContain(Server.Sent("PersistentUnlock"), request => request.GetString("UnlockID") == "DailyBonusIntroDone");
 		}
 	}
 }
