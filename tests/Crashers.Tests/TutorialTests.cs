@@ -181,12 +181,14 @@ namespace Crashers.Tests
 			// the server gives the intro's sponsor (locked for others) free
 			Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"DarkwebUnlocked\""), () => Server.SetAnswer("BuySponsor",
 				"{\"scriptData\": {\"PowerItems\": [{\"Id\": \"PipsqueakInvestmentsInc\", \"Charges\": 3, \"Type\": \"Sponsor\"}], \"Currency\": {\"SoftCurrency\": 500, \"HardCurrency\": 20}}}"));
+			// the hideout's lead to the dark web (HideoutFourth) first
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[StoryContinue]"), 10f));
+			Assert.True(Phone.Tap("StoryContinue"));
 			Assert.True(Phone.Tap("DarkwebButton"));
 
 			// the dark web is ready: DarkwebIntro (DarkwebIntroDone still locked) takes the screen and the top bar
-			Assert.True(Player.RunUntil(() => GameObject.Find("UI_StoryOverlay/Left/Line") != null, 30f));
-			Assert.True(TutorialEntry.IsTheTutorialRunning("DarkwebIntro"));
-			Assert.Equal("Welcome to the dark web, kid. Anything a driver needs, no questions asked.", Line("Left"));
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("DarkwebIntro")
+				&& Game.OnScreen("\"Welcome to the dark web, kid. Anything a driver needs, no questions asked.\""), 30f));
 			Assert.False(Game.Interactable("UI_DarkWeb"));
 			Assert.False(Game.Interactable("UI_Topbar"));
 			Assert.True(Phone.Tap("StoryContinue"));
