@@ -1,6 +1,8 @@
 using System.Linq;
+using Crashers.GameStates.Menu;
 using GameSparks.StandIn;
 using Happy.Messages;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -59,6 +61,68 @@ namespace Crashers.Tests
 			Player.Run(1f);
 			Assert.Null(GameObject.Find("HideoutFirst"));
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+		}
+
+		static bool Interactable(string name)
+		{
+			return GameObject.Find(name).GetComponent<UnityEngine.UI.Selectable>().IsInteractable();
+		}
+
+		[Fact]
+		public void TheDealersBuyCarReminderAndTheFirstUpgradeTutorialRunOnTheirScreensLockAndUnlockThemAndEndWithTheirUnlocks()
+		{
+			// a player sent to the dealer by the zone map's reminder, who has not upgraded yet
+			DiContainer container = Game.BootToHideout(json =>
+			{
+				JObject answer = JObject.Parse(HideoutTests.Account(3000)(json));
+				answer["scriptData"]["UserAccount"]["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "GarageUnlocked", "ZoneBuyCarReminderZoneDone");
+				return answer.ToString();
+			});
+			Assert.True(Phone.Tap("CarDealerButton"));
+			Assert.True(Player.RunUntil(() => GameObject.Find("UI_StoryOverlay/Left/Line") != null, 10f));
+			Assert.True(TutorialEntry.IsTheTutorialRunning("DealerBuyCarReminder"));
+			Assert.Equal("This is the dealer, kid. The lightweight cars are over here.", Line("Left"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.Equal("Buy a second car and you can pick the right one for each race.", Line("Left"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.5f);
+			Assert.True(SentUnlock("ZoneBuyCarReminderDone"));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+
+			// the upgrades: the screen locked but for the power slot, then the purchase button
+			Assert.True(Phone.Tap("UpgradeButton"));
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("CarUpgradeIntro") && GameObject.Find("UI_StoryOverlay/Left/Line") != null, 10f));
+			Assert.Equal("This is where your car gets stronger. Let's start with her engine.", Line("Left"));
+			Assert.False(Interactable("Power"));
+			Assert.False(Interactable("UI_Topbar/BackButton"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Interactable("Power"));
+			Assert.False(Interactable("Armor"));
+			Assert.Null(GameObject.Find("UI_Hideout_Upgrade/Info/Description"));
+			Assert.True(Phone.Tap("Power"));
+			Assert.True(Interactable("PurchaseButton"));
+			Assert.Equal(1f, GameObject.Find("PurchaseButton/HighlightArrow").GetComponent<UnityEngine.UI.Graphic>().color.a);
+			Assert.True(Phone.Tap("PurchaseButton"));
+			Assert.True(Player.RunUntil(() => Line("Left") == "Feel that? More power, harder crashes.", 5f));
+			Assert.True(SentUnlock("UpgradeTutorialDone"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.5f);
+
+			// ended: unloaded, the screen and its way back usable; neither runs again
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+			Assert.Null(GameObject.Find("CarUpgradeIntro"));
+			Assert.True(Interactable("Armor"));
+			Assert.True(Interactable("UI_Topbar/BackButton"));
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
+			Assert.True(Phone.Tap("CarDealerButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.CarDealer));
+			Player.Run(1f);
+			Assert.True(Phone.Tap("UpgradeButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Upgrade));
+			Player.Run(1f);
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+			Assert.Null(GameObject.Find("UI_StoryOverlay"));
 		}
 	}
 }
