@@ -1,6 +1,8 @@
 using System.Linq;
+using Crashers.GameStates;
 using GameSparks.StandIn;
 using Happy.Messages;
+using Happy.UI;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -59,6 +61,68 @@ namespace Crashers.Tests
 			Player.Run(1f);
 			Assert.Null(GameObject.Find("HideoutFirst"));
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+		}
+
+		// A returning player's first race with pedestrians (PedestriansUnlocked, the intro not done) and the dark web unlocked:
+		// RacePedestrianIntro stops the race before the first pedestrian, shows its lane, takes the gear shift away until the
+		// player has steered into it and run it over, sends PedestrianIntroDone at the crash; on the result screen
+		// DarkwebResultsIntro locks it but for Continue, which it points at; neither runs again.
+		[Fact]
+		public void ThePedestrianIntroStopsTheRaceForTheFirstPedestrianAndTheDarkWebsIntroLeadsOnFromItsResult()
+		{
+			string account = Game.Answer("Requests", "AccountDetailsRequest").Replace("\"Currency\": {", "\"PlayerName\": \"Max\", \"Currency\": {")
+				.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"SecondRaceWon\", \"ThirdCrash\", "
+				+ "\"PedestriansUnlocked\", \"DarkwebUnlocked\"]");
+			var run = new RaceRun(account: account);
+			var hits = new System.Collections.Generic.List<InteractableHitTiming>();
+			run.Hub.Subscribe<InteractableHitMessage>(msg => hits.Add(msg.HitTiming));
+			HappyButton gearShift = GameObject.Find("BTN_GearShift").GetComponent<HappyButton>();
+
+			Assert.True(Player.RunUntil(() => Game.OnScreen("See the folks on the street?"), 20f));
+			Assert.True(TutorialEntry.IsTheTutorialRunning("RacePedestrianIntro"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			run.Launch();
+			Assert.True(Player.RunUntil(() => Time.timeScale == 0f, 3f));
+			Assert.Equal("There's one coming up in the left lane.", Line("Left"));
+			Assert.False(gearShift.interactable);
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.1f);
+			Assert.True(Game.OnScreen("\"Steer left!\""));
+			Assert.Equal(0f, Time.timeScale);
+
+			// steered into its lane the race goes on, runs it over, and stops again for the mentor
+			Assert.True(Phone.Tap("BTN_SteerLeft"));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(Player.RunUntil(() => Time.timeScale == 0f, 3f));
+			Assert.Equal(InteractableHitTiming.Perfect, hits.First());
+			Assert.Equal("Splat! Every one you hit adds to your impact force.", Line("Left"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.1f);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(gearShift.interactable);
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Crash), 20f));
+			Assert.True(Player.RunUntil(() => SentUnlock("PedestrianIntroDone"), 5f));
+			Assert.Null(GameObject.Find("RacePedestrianIntro"));
+
+			// the result: its intro of the dark web
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result) && Game.OnScreen("want to do business with you"), 40f));
+			Assert.True(SentUnlock("DarkwebResultsIntroDone"));
+			Assert.Contains("[Continue] \"Continue\" (not interactable)", Game.Canvas("UI_Victory"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.Contains("[Continue] \"Continue\"\n", Game.Canvas("UI_Victory"));
+			Assert.Contains("[ToUpgrades] \"Upgrade\" (not interactable)", Game.Canvas("UI_Victory"));
+			Assert.True(GameObject.Find("UI_Victory/BottomBar/Continue").GetComponent<HappyButton>().IsHighlighted);
+			Assert.Equal(1f, GameObject.Find("UI_Victory/BottomBar/Continue/HighlightArrow").GetComponent<UnityEngine.UI.Graphic>().color.a);
+			Assert.True(Phone.Tap("Continue"));
+			Assert.True(Player.RunUntil(() => Game.RootState(run.Container).Equals(Crashers.GameStates.Menu.ZonemapStateId.ZoneSelect), 20f));
+			Assert.Null(GameObject.Find("DarkwebResultsIntro"));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+
+			// the next race: the pedestrian intro does not start again
+			run.Hub.Publish(new RaceStateEnteredMessage(this, "State://Race"));
+			Player.Run(1f);
+			Assert.Null(GameObject.Find("RacePedestrianIntro"));
 		}
 	}
 }

@@ -70,6 +70,8 @@ namespace Crashers
             GearShiftToken = MessageHub.Subscribe<GearShiftMessageChangedGear>(TriggerGearShiftEvent);
             EnterCrashStateToken = MessageHub.Subscribe<EnterCrashStateMessage>(TriggerEnterCrashState);
             CrashToken = MessageHub.Subscribe<CrashMsg>(TriggerCrashMessage);
+            // a race's tree still loaded when the race's result is shown (a won SecondRace, the race counter) ends with the race
+            OnResultStateIsReady += loaderId => TreeFinished();
         }
 
         public override void UnloadTutorialEntry()
