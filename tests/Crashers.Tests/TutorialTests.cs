@@ -105,8 +105,9 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => SentUnlock("PedestrianIntroDone"), 5f));
 			Assert.Null(GameObject.Find("RacePedestrianIntro"));
 
-			// the result: its intro of the dark web
+			// the result: the race's trees have ended with the race (the race counter too), the intro of the dark web runs
 			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result) && Game.OnScreen("want to do business with you"), 40f));
+			Assert.Null(GameObject.Find("RaceCounter"));
 			Assert.True(SentUnlock("DarkwebResultsIntroDone"));
 			Assert.Contains("[Continue] \"Continue\" (not interactable)", Game.Canvas("UI_Victory"));
 			Assert.True(Phone.Tap("StoryContinue"));
