@@ -62,12 +62,13 @@ namespace Crashers.Tests
 			return container;
 		}
 
-		// The account answer of a returning player (BootToHideout's) past the hideout's tutorials and the first race, with
-		// these unlocks more (", \"Name\"...").
+		// The account answer of a returning player (BootToHideout's) past the hideout's tutorials, the first race and the zone
+		// map's lessons on the grinder, the arena, the daily quests and the car's condition, with these unlocks more (", \"Name\"...").
 		internal static string PastTheTutorials(string details, string moreUnlocks = "")
 		{
 			return details.Replace("\"Unlocks\": [\"PlayerNameSet\"]",
-				"\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\"" + moreUnlocks + "]");
+				"\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"UpgradeTutorialDone\", \"FirstRaceTutorialFinished\", \"ZoneMapGrindTutorialDone\", "
+				+ "\"ZoneMultiplayerIntroDone\", \"DailyChallengeIntroDone\", \"ZoneConditionInfoDone\"" + moreUnlocks + "]");
 		}
 
 		// The hideout's Race button taps to the zone map, ready to choose.

@@ -31,6 +31,7 @@ namespace Raltebex.Generated
         {
             this.ZonemapEntry.OnZoneMapTutorialIsReady -= new System.Action<UI_ZoneMap>(this.Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
             this.ZoneMapUI = obj;
+            this.TopbarUI = this.ZonemapEntry.ActiveTopbarUI;
         }
 
         public void Crashers_StoryOverlay_OnContinuClicked()

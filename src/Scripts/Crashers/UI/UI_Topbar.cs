@@ -138,6 +138,18 @@ namespace Crashers
 		public void GoToShop()
 		{
 			UserAccount.ShopCategoryToJumpTo = ShopCategories.Gold;
+			ShowShop();
+		}
+
+		// The power-up shop's button: the shop's power-ups.
+		public void GoToPowerupShop()
+		{
+			UserAccount.ShopCategoryToJumpTo = ShopCategories.Powerups;
+			ShowShop();
+		}
+
+		private void ShowShop()
+		{
 			if (MenuGSM.CurrentStateId == MenuStateId.Shop)
 				MessageHub.Publish(new ShopTopCurrencyIconPressedMessage(this));
 			else

@@ -133,10 +133,7 @@ namespace Crashers
 	        {
 	            UI_RaceInfoPanel.OpenExpandedRaceInfo();
 	        }
-	        else
-	        {
-	            UI_RaceInfoPanel.Show();
-	        }
+	        UI_RaceInfoPanel.Show();
 	    }
 
 		public void DeactivateRaceInfo()

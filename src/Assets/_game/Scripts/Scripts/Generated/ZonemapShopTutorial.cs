@@ -19,6 +19,7 @@ namespace Raltebex.Generated
         {
             ZonemapEntry.OnZoneMapTutorialIsReady -= new System.Action<Crashers.UI_ZoneMap>(Crashers_ZoneMapOverviewStateEntry_OnZoneMapTutorialIsReady);
             ZoneMapUI = obj;
+            TopbarUI = ZonemapEntry.ActiveTopbarUI;
         }
         public void Crashers_StoryOverlay_OnContinuClicked()
         {

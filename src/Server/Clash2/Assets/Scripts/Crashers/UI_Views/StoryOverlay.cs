@@ -261,6 +261,8 @@ namespace Crashers
         [FractionFunction(Category = "Crashers/UI_API/StoryOverlay")]
         public void ShowFloatingContinueCTA(string textId, Vector2 pos, Vector2 size)
         {
+            if (current == null) { current = this; }
+            shown = true;
             FloatingContinueCTAText.TextID = textId;
 
             ShowStoryOverlay();
