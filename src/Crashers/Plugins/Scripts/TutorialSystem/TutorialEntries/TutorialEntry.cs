@@ -151,6 +151,8 @@ namespace Crashers
                 Feedback.Log(LOG_TAG, "Tutorial '{0}' finished", RunningTutorial);
                 RunningTutorial = null;
                 RunningEntry = null;
+                // The tutorial's end gives back the top bar it took (DisableTopBar, SetTopBarState).
+                ClearTopBarOverride();
             }
         }
 

@@ -48,6 +48,8 @@ namespace Crashers
             if (UI_Topbar.current == null)
                 return;
 
+            // The override takes precedence over a disabled bar: the bar takes touches, on these buttons only.
+            UI_Topbar.current.EnableTopBar();
             foreach (UIScreenBase.UIElementObject element in UI_Topbar.current.ScreenElements)
             {
                 int index = System.Array.IndexOf(TopBarButtonIds, element.Id);
