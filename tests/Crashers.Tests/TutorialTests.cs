@@ -60,5 +60,47 @@ namespace Crashers.Tests
 			Assert.Null(GameObject.Find("HideoutFirst"));
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
 		}
+
+		// A player past the hideout's first tutorial opens the zone map: ZonemapFirst talks over the locked map, highlights
+		// it, sends its unlock and gives the map back; the next visit brings the zone map's next tutorial instead.
+		[Fact]
+		public void TheZoneMapsFirstTutorialRunsOverTheLockedMapAndGivesItBackThenTheNextVisitBringsTheNextOne()
+		{
+			Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"LightMainUnlocked\""));
+			UnityEngine.UI.Text floating = null;
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => (floating = GameObject.Find("UI_StoryOverlay/FloatingContinueCallToAction/Text")?.GetComponent<UnityEngine.UI.Text>()) != null
+				&& floating.text.Length > 0, 30f));
+			Assert.True(TutorialEntry.IsTheTutorialRunning("ZonemapFirst"));
+			Assert.Equal("This is the city. Every district belongs to a gang of its own weight class.", floating.text);
+			Assert.Equal(1f, GameObject.Find("UI_ZoneMap/HighlightArrow_CONTROL").GetComponent<UnityEngine.UI.Graphic>().color.a);
+			Player.Run(1f);
+			Assert.False(Game.Interactable("UI_ZoneMap"));
+			Assert.False(Game.Interactable("UI_Topbar"));
+
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.Equal("Start in the lightweight district: win its campaign races, and its streets are yours.", floating.text);
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_ZoneMap") && Game.Interactable("UI_Topbar"), 5f));
+			Assert.True(SentUnlock("ZoneMapIntroDone"));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+			Assert.Null(GameObject.Find("ZonemapFirst"));
+			Assert.Equal(0f, GameObject.Find("UI_ZoneMap/HighlightArrow_CONTROL").GetComponent<UnityEngine.UI.Graphic>().color.a);
+
+			// back from the hideout: ZonemapFirst is done, ZonemapSecond talks instead
+			Assert.True(Phone.Tap("HideoutButton"));
+			Assert.True(Player.RunUntil(() => GameObject.Find("RaceButton") != null && Game.Interactable("UI_Hideout_Overview"), 30f));
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => GameObject.Find("UI_StoryOverlay/Left/Line") != null && Line("Left").Length > 0, 30f));
+			Assert.True(TutorialEntry.IsTheTutorialRunning("ZonemapSecond"));
+			Assert.Null(GameObject.Find("ZonemapFirst"));
+			Assert.Equal("Every race you win takes a piece of the district. Own it and its cash flows to you.", Line("Left"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Player.RunUntil(() => Game.Interactable("UI_ZoneMap"), 5f));
+			Assert.True(SentUnlock("ZoneMapTutorialDone"));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+		}
 	}
 }

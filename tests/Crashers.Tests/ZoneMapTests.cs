@@ -43,6 +43,7 @@ namespace Crashers.Tests
 				+ "  [MultiplayerLocation] \"Arena\"\n  [SpecificLocation1] \"Car challenge\"\n  [SpecificLocation2] \"Car challenge\"\n"
 				+ "  [SpecificLocation3] \"Car challenge\"\n  [SpecialLocation] \"Special event\"\n  [Garage] \"Garage\"\n  \"Middleweight district\"\n  [ButtonLeft] \"<\"\n  [ButtonRight] \">\"\n  \"0%\"\n  \"Locked\"\n", map);
 			Assert.Contains("[RaceButton] \"Race\" (not interactable)", map);
+			Assert.False(Phone.Tap("PUPButton"), "the race info, and its power-up bank, wait for a race location");
 
 			// a race location: its race, the campaign's first, with the opponent, the reward and the health it costs
 			Assert.True(Phone.Tap("Light/MainLocation"));
