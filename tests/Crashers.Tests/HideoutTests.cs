@@ -21,7 +21,8 @@ namespace Crashers.Tests
 			{
 				JObject answer = JObject.Parse(json);
 				JObject account = (JObject)answer["scriptData"]["UserAccount"];
-				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked", "DarkwebIntroDone");
+				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked", "DarkwebIntroDone",
+					"ZoneMapIntroDone", "ZoneMapTutorialDone", "ZoneMapGrindTutorialDone", "ZoneBuyCarReminderZoneDone", "ZoneBuyCarReminderDone", "ShopIntroDone");
 				account["Currency"]["SoftCurrency"] = cash;
 				account["Zones"]["Light"]["MainLocationProgress"] = 1;
 				foreach (string car in cars)
