@@ -4,7 +4,8 @@
 // JSON data file: GameSparks/Events/<eventKey>.json for a LogEventRequest, GameSparks/Requests/<RequestType>.json for
 // the others (beside the program, copied from stubs/GameSparks/). A file holds the response: its "scriptData" and
 // fields, or an "error". A string value "$Name" repeats the request's attribute Name; an object {"$Name": {value: answer}}
-// answers by the attribute's value (e.g. PersistentUnlock's Type). No game rule is computed here.
+// answers by the attribute's value (e.g. PersistentUnlock's Type; "*": any other value); "$Event.Name" is the attribute of
+// the last request of that name (e.g. a crash answered by the race SelectRace chose). No game rule is computed here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -101,7 +102,8 @@ namespace GameSparks.StandIn
 					IDictionary<string, object> table = pair.Value as IDictionary<string, object>;
 					object answer;
 					if (pair.Key.StartsWith("$") && table != null)
-						return table.TryGetValue(Convert.ToString(Attribute(request, pair.Key), CultureInfo.InvariantCulture) ?? "", out answer) ? Repeat(answer, request) : null;
+						return table.TryGetValue(Convert.ToString(Attribute(request, pair.Key), CultureInfo.InvariantCulture) ?? "", out answer)
+							|| table.TryGetValue("*", out answer) ? Repeat(answer, request) : null;
 				}
 			if (dictionary != null) foreach (string key in new List<string>(dictionary.Keys)) dictionary[key] = Repeat(dictionary[key], request);
 			List<object> list = value as List<object>;
@@ -112,7 +114,13 @@ namespace GameSparks.StandIn
 		static object Attribute(GSData request, string reference)
 		{
 			object value;
-			return request.BaseData.TryGetValue(reference.Substring(1), out value) ? value : null;
+			int dot = reference.IndexOf('.');
+			if (dot > 0)
+			{
+				List<GSRequestData> sent = Sent(reference.Substring(1, dot - 1));
+				request = sent.Count > 0 ? sent[sent.Count - 1] : null;
+			}
+			return request != null && request.BaseData.TryGetValue(reference.Substring(dot > 0 ? dot + 1 : 1), out value) ? value : null;
 		}
 	}
 }

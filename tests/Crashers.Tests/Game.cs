@@ -55,7 +55,7 @@ namespace Crashers.Tests
 			DiContainer container = Boot(() =>
 			{
 				setUp?.Invoke();
-				string details = Answer("Requests", "AccountDetailsRequest").Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"]");
+				string details = ReturningAccount().Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\"]");
 				Server.SetAnswer("AccountDetailsRequest", account != null ? account(details) : details);
 			});
 			Assert.True(Player.RunUntil(() => GameObject.Find("ContinueButton") != null, 30f));
@@ -63,6 +63,13 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => HideoutStateId.Overview.Equals(RootState(container))
 				&& !container.Resolve<IGameStateMachine<HideoutStateId>>().IsInTransition && !Menu(container).IsInTransition, 30f));
 			return container;
+		}
+
+		// The new player's account answer with the Hawk, bought at the car dealer after the first race, for the mentor's car:
+		// a returning player's car.
+		internal static string ReturningAccount()
+		{
+			return Answer("Requests", "AccountDetailsRequest").Replace("TutorialCar", "Hawk");
 		}
 
 		// The account answer of a returning player (BootToHideout's) past the hideout's tutorials, the first race and the zone

@@ -28,7 +28,7 @@ namespace Crashers.Tests
 		// The account answer with the player's name and unlocks, and (JSON) the power items owned and equipped.
 		public static string ReturningPlayer(string powerItems = "[]", string equipped = "{}")
 		{
-			string account = Game.Answer("Requests", "AccountDetailsRequest");
+			string account = Game.ReturningAccount();
 			const string unlocks = "\"PlayerNameSet\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"IntroTutorialReward\", \"UpgradeTutorialDone\", \"ThirdCrash\", \"PedestriansUnlocked\", \"PedestrianIntroDone\"";
 			return account.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"FirstInstall\", " + unlocks + "]")
 				.Replace("\"Currency\": {", "\"PlayerName\": \"Max\", \"Currency\": {")

@@ -50,10 +50,10 @@ namespace Crashers.Tests
 			UserAccount account = container.Resolve<UserAccount>();
 			Assert.Equal(1234, account.Currency.SoftCurrency);
 			Assert.Equal(56, account.Currency.HardCurrency);
-			Assert.Equal("Hawk", account.CurrentCarId);
+			Assert.Equal("TutorialCar", account.CurrentCarId);
 			Assert.Equal(100, account.PlayerHealthData.CurrentHealth);
 			Assert.Equal(5, account.MultiplayerTickets.Amount);
-			Assert.NotNull(container.Resolve<IBalanceDataProvider>().CarBaseValues["Hawk"]);
+			Assert.NotNull(container.Resolve<IBalanceDataProvider>().CarBaseValues["TutorialCar"]);
 		}
 
 		[Fact]

@@ -26,8 +26,10 @@ namespace Crashers.Tests
 			return Server.Sent("PersistentUnlock").Any(request => request.GetString("UnlockID") == unlockId);
 		}
 
+		// A new player, in the mentor's car: HideoutFirst, the first race and its lessons, then HideoutSecond to the car dealer,
+		// where CarDealerIntro has the first car bought and starts the first lightweight race.
 		[Fact]
-		public void ANewPlayersFirstHideoutTutorialStartsFromItsEntryPointRunsOnTheTapsAndEndsWithItsUnlock()
+		public void ANewPlayersFirstHideoutTutorialRaceAndCarDealerTutorialLeadToTheFirstLightweightRace()
 		{
 			DiContainer container = Game.BootToNamePrompt();
 			Assert.True(Phone.Type("PlayerNameInputField", "Max"));
@@ -56,7 +58,51 @@ namespace Crashers.Tests
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
 			Assert.Null(GameObject.Find("HideoutFirst"));
 			Assert.Equal("Middle_Tutorial", Server.Sent("SelectRace").Single().GetString("RaceId"));
-			Assert.True(container.Resolve<IUnlockSystem<UnlockId>>().IsUnlocked(UnlockId.ShowCarAllowed));
+			IUnlockSystem<UnlockId> unlocks = container.Resolve<IUnlockSystem<UnlockId>>();
+			Assert.True(unlocks.IsUnlocked(UnlockId.ShowCarAllowed));
+
+			// the race in the mentor's car, played well through RaceIntro's lessons; its result leads back to the hideout
+			var race = new RaceRun(container);
+			Assert.Equal("TutorialCar", race.Account.CurrentCarId);
+			Assert.True(Player.RunUntil(() => Phone.Tap("SkipButton"), 10f));
+			Assert.True(Player.RunUntil(() => Phone.Tap("StoryContinue"), 10f));
+			race.Launch();
+			for (int shift = 0; shift < 4; shift++)
+				race.ShiftAtTheNextMarker();
+			Assert.True(Player.RunUntil(() => Line("Left") == "Hold on. Let me show you what's up there on your screen.", 5f));
+			for (int tap = 0; tap < 10; tap++)
+			{
+				Assert.True(Phone.Tap("StoryContinue"));
+				Player.Run(0.5f);
+			}
+			race.ShiftAtTheNextMarker();
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"Not bad for a beginner. You won your first crash.\""), 10f));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Player.RunUntil(() => race.At(RaceStateId.Result) && Phone.Tap("Continue"), 30f));
+
+			// HideoutSecond: the mentor takes his car back and leads to the dealer, where CarDealerIntro waits for a car bought
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("HideoutSecond") && Game.OnScreen("[StoryContinue]"), 30f));
+			Assert.Equal("Good crash, kid. But that was my car, and I want it back.", Line("Left"));
+			Assert.True(unlocks.IsUnlocked(UnlockId.FirstRaceTutorialFinished));
+			Assert.Equal(new[] { "TutorialCar" }, race.Account.OwnedCars.Keys);
+			for (int tap = 0; tap < 4; tap++)
+				Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("CarDealerIntro") && Game.Interactable("UI_CarDealer"), 30f));
+			Assert.Contains("  \"Hawk\"\n  [SoftCurrencyPurchaseButton] \"0\"\n  [HardCurrencyPurchaseButton] \"0\" (not interactable)\n", Game.Canvas("UI_CarDealer"));
+
+			// the Hawk bought: the mentor's lines, then the first lightweight race in it
+			Assert.True(Phone.Tap("SoftCurrencyPurchaseButton"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"Another Hawk? Well, you know how she handles.\""), 5f));
+			Assert.Equal("Hawk", race.Account.CurrentCarId);
+			Assert.False(unlocks.IsUnlocked(UnlockId.FirstInstall));
+			Assert.True(SentUnlock("BuyCarTutorialFinished"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.Equal("Rusty rules the lightweight streets. Go and crash him off his throne.", Line("Left"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			new RaceRun(container);
+			Assert.Equal("Light_Main1", Server.Sent("SelectRace").Last().GetString("RaceId"));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
 		}
 
 		// The hideout's and the daily bonus's tutorials: a returning player with these unlocks (and a daily bonus to claim)
@@ -300,7 +346,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void ThePedestrianIntroStopsTheRaceForTheFirstPedestrianAndTheDarkWebsIntroLeadsOnFromItsResult()
 		{
-			string account = Game.Answer("Requests", "AccountDetailsRequest").Replace("\"Currency\": {", "\"PlayerName\": \"Max\", \"Currency\": {")
+			string account = Game.ReturningAccount().Replace("\"Currency\": {", "\"PlayerName\": \"Max\", \"Currency\": {")
 				.Replace("\"Unlocks\": [\"FirstInstall\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"FirstRaceTutorialFinished\", \"SecondRaceWon\", \"ThirdCrash\", "
 				+ "\"UpgradeTutorialDone\", \"ResultsUpgradeReminderDone\", \"PedestriansUnlocked\", \"DarkwebUnlocked\", \"DarkwebIntroDone\"]");
 			var run = new RaceRun(account: account);
