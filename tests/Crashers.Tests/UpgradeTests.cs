@@ -13,9 +13,9 @@ namespace Crashers.Tests
 	{
 		const string MissingCash = "== UI_Popup_2ButtonText ==\n  \"Not enough cash\"\n  \"You do not have enough cash for this.\"\n  [Button0] \"Shop\"\n  [Button1] \"Nah\"\n";
 
-		static DiContainer BootToUpgrades(int cash)
+		static DiContainer BootToUpgrades(int cash, string materials = "{}")
 		{
-			DiContainer container = Game.BootToHideout(HideoutTests.Account(cash));
+			DiContainer container = Game.BootToHideout(details => HideoutTests.Account(cash)(details).Replace("\"RawMaterialsData\": {}", "\"RawMaterialsData\": " + materials));
 			Assert.True(Phone.Tap("UpgradeButton"));
 			Assert.True(HideoutTests.Reach(container, HideoutStateId.Upgrade));
 			Player.Run(0.5f);
@@ -60,6 +60,14 @@ namespace Crashers.Tests
 			Assert.Contains("  \"Armor\"\n  \"Armor level 1\"\n  \"Armor level 2\"\n  \"More armor: your car takes less damage.\"\n  [PurchaseButton] \"Upgrade\" \"600\"\n", screen);
 			Assert.Contains("[CurrencyButton] \"4700\"", screen);
 			Assert.DoesNotContain("UI_Popup", screen);
+		}
+
+		// A material the upgrade takes lowers its price by its share of the balance data's greatest discount (half the price).
+		[Fact]
+		public void AnOwnedMaterialOfTheUpgradeLowersItsPrice()
+		{
+			BootToUpgrades(5000, "{\"1\": 1}");
+			Assert.Contains("  \"Power level 1\"\n  \"More power: your car hits harder.\"\n  [PurchaseButton] \"Upgrade\" \"250\"\n", Phone.Screen());
 		}
 
 		[Fact]
