@@ -165,6 +165,7 @@ namespace Crashers.Tests
 			UserAccount account = container.Resolve<UserAccount>();
 
 			// a locked sponsor's button asks the server, which names the race that unlocks it
+			Server.SetAnswer("BuySponsor", "{\"error\": {\"locaId\": \"SPONSOR_LOCKED\", \"driverId\": \"Eagle_Driver\", \"weightId\": \"Light\", \"sponsorId\": \"PipsqueakInvestmentsInc\"}}");
 			Tab("SponsorsTab");
 			Assert.True(Phone.Tap("NotPurchasable#1"));
 			Assert.True(Player.RunUntil(() => Game.OnScreen("== UI_Popup_1ButtonText =="), 5f));

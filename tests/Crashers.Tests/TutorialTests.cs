@@ -226,9 +226,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheDarkWebIntroLocksTheDarkWebLeadsThroughItsFreePowerUpAndSponsorAndGivesTheTopBarBackNotToRunAgain()
 		{
-			// the server gives the intro's sponsor (locked for others) free
-			Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"DarkwebUnlocked\""), () => Server.SetAnswer("BuySponsor",
-				"{\"scriptData\": {\"PowerItems\": [{\"Id\": \"PipsqueakInvestmentsInc\", \"Charges\": 3, \"Type\": \"Sponsor\"}], \"Currency\": {\"SoftCurrency\": 500, \"HardCurrency\": 20}}}"));
+			Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"DarkwebUnlocked\""));
 			// the hideout's lead to the dark web (HideoutFourth) first
 			Assert.True(Player.RunUntil(() => Game.OnScreen("[StoryContinue]"), 10f));
 			Assert.True(Phone.Tap("StoryContinue"));
