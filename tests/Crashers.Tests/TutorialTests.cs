@@ -226,7 +226,7 @@ namespace Crashers.Tests
 		[Fact]
 		public void TheDarkWebIntroLocksTheDarkWebLeadsThroughItsFreePowerUpAndSponsorAndGivesTheTopBarBackNotToRunAgain()
 		{
-			Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"DarkwebUnlocked\""));
+			UserAccount account = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"DarkwebUnlocked\"")).Resolve<UserAccount>();
 			// the hideout's lead to the dark web (HideoutFourth) first
 			Assert.True(Player.RunUntil(() => Game.OnScreen("[StoryContinue]"), 10f));
 			Assert.True(Phone.Tap("StoryContinue"));
@@ -245,6 +245,7 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("BuyWithGold"));
 			Assert.True(Player.RunUntil(() => Line("Left") == "That one's on the house. Equip it, and your rival won't know what hit him.", 5f));
 			Assert.Equal("Armadildo", Server.Sent("BuyPowerUp").Single().GetString("PowerUpId"));
+			Assert.Equal(20, account.Currency.HardCurrency);
 			Assert.True(Phone.Tap("StoryContinue"));
 			Assert.True(Phone.Tap("StoryContinue"));
 
