@@ -182,10 +182,6 @@ namespace Crashers.Tests
 			Assert.Contains("== UI_ZoneMap_ZoneSelect ==\n  \"Hawk\"\n  \"Mad Molly is back in town for one night only.\"\n  \"Easy\"\n  \"IF:1200\"\n  \"Reward\"\n  \"300\"\n",
 				Phone.Screen());
 
-			// the server's answers for this race: its result, and the district's ownership it gained
-			Server.SetAnswer("Crash", Game.Answer("Events", "Crash").Replace("\"RaceId\": \"Light_Main1\"", "\"RaceId\": \"Light_Special\""));
-			Server.SetAnswer("GetZonesData", Game.Answer("Events", "GetZonesData").Replace("\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 0",
-				"\"WeightClass\": \"Light\", \"MainLocationProgress\": 0, \"CurrentOwnership\": 5"));
 			Assert.True(Phone.Tap("RaceButton"));
 			var run = new RaceRun(container);
 			Assert.Equal("SpecialLocation", Server.Sent("SelectRace").Single().GetString("LocationId"));
