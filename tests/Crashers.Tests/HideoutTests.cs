@@ -90,15 +90,14 @@ namespace Crashers.Tests
 			Assert.True(Reach(container, HideoutStateId.CarDealer));
 			Player.Run(0.5f);
 
-			// the dealer opens on the class chosen; each class swiped to shows its cars
-			Assert.Contains("  \"Middleweight\"\n", Game.Canvas("UI_CarDealer"));
-			Assert.Equal(WeightClass.Middle, container.Resolve<UserAccount>().SelectedCarDealerWeightclass);
-			Assert.True(Phone.Swipe("left"));
-			Player.Frame();
-			Assert.Contains("  \"Middleweight\"\n  \"Degoryan\"\n  [SoftCurrencyPurchaseButton] \"8000\" \"Locked\"\n", Phone.Screen());
+			// the dealer opens on the class chosen, with its cars; each class swiped to shows its cars
+			Assert.Contains("  \"Middleweight\"\n  \"Degoryan\"\n  [SoftCurrencyPurchaseButton] \"8000\" \"Locked\"\n", Game.Canvas("UI_CarDealer"));
 			Assert.True(Phone.Swipe("right"));
 			Player.Frame();
 			Assert.Contains("  \"Lightweight\"\n  \"Hawk\"\n", Phone.Screen());
+			Assert.True(Phone.Swipe("left"));
+			Player.Frame();
+			Assert.Contains("  \"Middleweight\"\n  \"Degoryan\"\n", Phone.Screen());
 
 			// the zone map's way to the dealer for a district without a car for it: the dealer on that district's class
 			Assert.True(Phone.Tap("UI_Topbar/BackButton"));

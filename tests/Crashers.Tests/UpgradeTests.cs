@@ -71,7 +71,7 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
-		public void AnUpgradeThePlayerCannotAffordIsRefusedWithTheMissingCashPopupByTheScreenOrByTheServer()
+		public void AnUpgradeThePlayerCannotAffordIsRefusedWithTheMissingCashPopupByTheScreenOrByTheServerWhoseShopOpensTheShop()
 		{
 			// the screen refuses what the account's cash does not cover, without asking the server
 			DiContainer container = BootToUpgrades(200);
@@ -79,6 +79,12 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("PurchaseButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains(MissingCash), 3f));
 			Assert.Empty(Server.Sent("BuyUpgrade"));
+
+			// its Shop opens the shop (its state asked for as the popup closes), whose Back returns to the upgrades
+			Assert.True(Phone.Tap("Button0"));
+			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && Game.At(container, MenuStateId.Shop), 10f));
+			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Upgrade));
 
 			// the server refuses for want of cash: told the same way once its loading popup is gone
 			container = BootToUpgrades(5000);

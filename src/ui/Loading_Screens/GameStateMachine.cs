@@ -622,6 +622,10 @@ namespace Crashers
 
         private IEnumerator Co_HandleChangeSubStateRequest<TargetState>(Stack<GameStateHierarchy> path, GotoGSMState<TargetState> msg) where TargetState : IConvertible
         {
+            // a popup still closing (its state popping) is done before the request goes on
+            while (IsInTransition)
+                yield return null;
+
             if (typeof(StateId) != typeof(TargetState) && path.Count > 0)
             {
                 GameStateHierarchy nextNode = path.Pop();

@@ -19,7 +19,6 @@ namespace Crashers
         public HappyDragPanel DragPanel; //The drag panel of the content.
 
         private bool allowChangingPages = true;
-        private bool pagesPlaced;
         private int currentPage;
         private readonly List<UI_SinglePage> pages = new List<UI_SinglePage>();
 
@@ -69,21 +68,16 @@ namespace Crashers
         }
 
         /// <summary>
-        /// Snaps to the page (instantly or by the snap animation, which nothing here plays). The first instant jump only
-        /// places the pages as the screen opens: it is not reported, so what the screen shows stands (the car dealer's
-        /// chosen weight class); every other one is.
+        /// Snaps to the page (instantly or by the snap animation, which nothing here plays).
         /// </summary>
         public void SetCurrentPage(int page, bool instant)
         {
             if (PageCount > 0)
                 page = Mathf.Clamp(page, 0, PageCount - 1);
-            bool placing = instant && !pagesPlaced;
-            pagesPlaced = true;
             currentPage = page;
             for (int i = 0; i < pages.Count; i++)
                 pages[i].gameObject.SetActive(i == currentPage);
-            if (!placing)
-                OnSnapToPage(currentPage);
+            OnSnapToPage(currentPage);
         }
 
         public void SelectPage(int page, bool instant)

@@ -103,7 +103,7 @@ public class UICarDealer_Fraction : MonoBehaviour
         {
             if(UserAccount.CurrentCarId != "TutorialCar")
             {
-                WeightClassDragPanel.SetCurrentPage((int)UserAccount.CurrentlySelectedWeightClass, true);
+                WeightClassDragPanel.SetCurrentPage((int)UserAccount.SelectedCarDealerWeightclass, true);
             }
             else
             {

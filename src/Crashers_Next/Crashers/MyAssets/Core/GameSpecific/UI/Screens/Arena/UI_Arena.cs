@@ -332,17 +332,10 @@ namespace Crashers
 				if (_optionSelected == (int)PopupOptions.Option1)
 				{
 					UserAccount.ShopCategoryToJumpTo = ShopCategories.Gold;
-					StartCoroutine(Co_GotoShop());
+					MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true, false));
 				}
 			}
 			);
-		}
-
-		// The popup's state is still closing: the shop once it has.
-		IEnumerator Co_GotoShop()
-		{
-			yield return null;
-			MessageHub.Publish(new GotoGSMState<MenuStateId>(this, MenuStateId.Shop, true, false));
 		}
 
 		public void SetNotEnoughMoneyFlag()
