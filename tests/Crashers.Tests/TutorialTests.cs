@@ -442,5 +442,43 @@ namespace Crashers.Tests
 			Assert.True(SentUnlock("ZoneMapTutorialDone"));
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
 		}
+
+		// The zone map's lesson on the power-up shop (ZonePowerUpsDone) leads through the top bar's button to the shop, whose
+		// PowerupShopIntro has a Turbo bought with gold and ends on the way back; neither runs on the next visits.
+		[Fact]
+		public void TheZoneMapsPowerUpShopLessonLeadsToTheShopsIntroWhichRunsOnceToItsEnd()
+		{
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"ShopIntroDone\", \"ZonePowerUpsDone\""));
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"The next opponents won't go down easy. Time to get some power-ups.\""), 30f));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("PUPShopButton"));
+
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("PowerupShopIntro") && Game.OnScreen("[StoryContinue]"), 30f));
+			Assert.True(SentUnlock("PowerupShopIntroStarted"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("BuyPack1"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Button1] \"Continue\""), 5f));
+			Assert.Equal("Turbo", Server.Sent("BuyPowerUp").Single().GetString("PowerUpId"));
+			Assert.Equal(18, container.Resolve<UserAccount>().Currency.HardCurrency);
+			Assert.True(SentUnlock("PowerupShopIntroDone"));
+			Assert.True(Phone.Tap("Button1"));
+			Assert.True(Player.RunUntil(() => Line("Left") == "It's in your power-up bank now. Head back and use it in a race.", 5f));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.5f);
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+
+			Game.OpenZoneMap(container);
+			Player.Run(1f);
+			Assert.True(Phone.Tap("PUPShopButton"));
+			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && Game.Interactable("UI_Shop"), 10f));
+			Player.Run(1f);
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
+		}
 	}
 }

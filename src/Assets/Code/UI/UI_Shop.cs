@@ -167,7 +167,7 @@ public class UI_Shop : UIScreen
 		get { 
 			return !InShopTutorial 
 				&& !InSponsorTutorial 
-				&& (UnlockSystem.IsUnlocked(UnlockId.PowerupShopIntroStarted)
+				&& ((UnlockSystem.IsUnlocked(UnlockId.PowerupShopIntroStarted) || UnlockSystem.IsUnlocked(UnlockId.ZonePowerUpsDone))
 				&& !UnlockSystem.IsUnlocked(UnlockId.PowerupShopIntroDone)); 
 		}
 	}
