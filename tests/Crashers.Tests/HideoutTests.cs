@@ -21,7 +21,7 @@ namespace Crashers.Tests
 			{
 				JObject answer = JObject.Parse(json);
 				JObject account = (JObject)answer["scriptData"]["UserAccount"];
-				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "DarkwebUnlocked", "DarkwebIntroDone",
+				account["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "UpgradeTutorialDone", "GarageUnlocked", "GarageIntroDone", "DarkwebUnlocked", "DarkwebIntroDone",
 					"ZoneMapIntroDone", "ZoneMapTutorialDone", "ZoneMapGrindTutorialDone", "ZoneBuyCarReminderZoneDone", "ZoneBuyCarReminderDone", "ShopIntroDone");
 				account["Currency"]["SoftCurrency"] = cash;
 				account["Zones"]["Light"]["MainLocationProgress"] = 1;

@@ -288,7 +288,7 @@ namespace Crashers.Tests
 			DiContainer container = Game.BootToHideout(json =>
 			{
 				JObject answer = JObject.Parse(HideoutTests.Account(3000)(json));
-				answer["scriptData"]["UserAccount"]["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "GarageUnlocked", "ZoneBuyCarReminderZoneDone");
+				answer["scriptData"]["UserAccount"]["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "GarageUnlocked", "GarageIntroDone", "ZoneBuyCarReminderZoneDone");
 				return answer.ToString();
 			});
 			Assert.True(Phone.Tap("CarDealerButton"));
@@ -478,6 +478,28 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && Game.Interactable("UI_Shop"), 10f));
 			Player.Run(1f);
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
+		}
+
+		// The garage unlocked, the car dealer's garage lesson shows its line once and sends GarageIntroDone.
+		[Fact]
+		public void TheDealersGarageLessonRunsOnceAndSendsItsUnlock()
+		{
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"GarageUnlocked\""));
+			Assert.True(Phone.Tap("CarDealerButton"));
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("CarDealerGarageTutorial") && Game.OnScreen("[StoryContinue]"), 10f));
+			Assert.Equal("Every car you buy here waits in your garage, one slot for each weight class.", Line("Left"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.5f);
+			Assert.True(SentUnlock("GarageIntroDone"));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
+			Assert.True(Phone.Tap("CarDealerButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.CarDealer));
+			Player.Run(1f);
+			Assert.Null(GameObject.Find("CarDealerGarageTutorial"));
 			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
 		}
 	}
