@@ -502,5 +502,19 @@ namespace Crashers.Tests
 			Assert.Null(GameObject.Find("CarDealerGarageTutorial"));
 			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
 		}
+
+		// A lost race with a loss record: the race again while the mentor's loss story is over its result leaves no story.
+		[Fact]
+		public void TheLossStoryOverTheResultEndsWhenTheRaceIsRacedAgain()
+		{
+			var run = new RaceRun(account: RaceRun.ReturningPlayer().Replace("\"PedestrianIntroDone\"", "\"PedestrianIntroDone\", \"ResultsUpgradeReminderDone\""));
+			Server.SetAnswer("Crash", Game.Answer("Events", "Crash").Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": {}, \"LossRecord\": {\"WasGearShiftMissed\": true}"));
+			run.Launch();
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"You missed your gear shifts. Tap when the needle is in the green.\""), 60f));
+			Assert.True(Player.RunUntil(() => Phone.Tap("ReRace"), 10f));
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.CarPorn), 30f));
+			Assert.Null(GameObject.Find("ResultsLossMessaging"));
+			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
+		}
 	}
 }

@@ -24,6 +24,12 @@ namespace Crashers
         public void PostInject()
         {
             OnResultTutorialIsLoaded();
+            // a result's tree still loaded when the result is left (the race again, the menus after it) ends there
+            OnRaceStateIsReady += loaderId => TreeFinished();
+            OnZoneMapOverviewStateIsReady += loaderId => TreeFinished();
+            OnHideoutStateIsReady += loaderId => TreeFinished();
+            OnUpgradeStateIsReady += loaderId => TreeFinished();
+            OnArenaStateIsReady += loaderId => TreeFinished();
         }
 
         [FractionFunction]
