@@ -288,7 +288,7 @@ namespace Crashers.Tests
 			DiContainer container = Game.BootToHideout(json =>
 			{
 				JObject answer = JObject.Parse(HideoutTests.Account(3000)(json));
-				answer["scriptData"]["UserAccount"]["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "GarageUnlocked", "ZoneBuyCarReminderZoneDone");
+				answer["scriptData"]["UserAccount"]["Unlocks"] = new JArray("PlayerNameSet", "ShowCarAllowed", "GarageUnlocked", "GarageIntroDone", "ZoneBuyCarReminderZoneDone");
 				return answer.ToString();
 			});
 			Assert.True(Phone.Tap("CarDealerButton"));
@@ -441,6 +441,80 @@ namespace Crashers.Tests
 			Assert.True(Player.RunUntil(() => Game.Interactable("UI_ZoneMap"), 5f));
 			Assert.True(SentUnlock("ZoneMapTutorialDone"));
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+		}
+
+		// The zone map's lesson on the power-up shop (ZonePowerUpsDone) leads through the top bar's button to the shop, whose
+		// PowerupShopIntro has a Turbo bought with gold and ends on the way back; neither runs on the next visits.
+		[Fact]
+		public void TheZoneMapsPowerUpShopLessonLeadsToTheShopsIntroWhichRunsOnceToItsEnd()
+		{
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"ShopIntroDone\", \"ZonePowerUpsDone\""));
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"The next opponents won't go down easy. Time to get some power-ups.\""), 30f));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("PUPShopButton"));
+
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("PowerupShopIntro") && Game.OnScreen("[StoryContinue]"), 30f));
+			Assert.True(SentUnlock("PowerupShopIntroStarted"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Assert.True(Phone.Tap("BuyPack1"));
+			Assert.True(Player.RunUntil(() => Game.OnScreen("[Button1] \"Continue\""), 5f));
+			Assert.Equal("Turbo", Server.Sent("BuyPowerUp").Single().GetString("PowerUpId"));
+			Assert.Equal(18, container.Resolve<UserAccount>().Currency.HardCurrency);
+			Assert.True(SentUnlock("PowerupShopIntroDone"));
+			Assert.True(Phone.Tap("Button1"));
+			Assert.True(Player.RunUntil(() => Line("Left") == "It's in your power-up bank now. Head back and use it in a race.", 5f));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.5f);
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+
+			Game.OpenZoneMap(container);
+			Player.Run(1f);
+			Assert.True(Phone.Tap("PUPShopButton"));
+			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && Game.Interactable("UI_Shop"), 10f));
+			Player.Run(1f);
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
+		}
+
+		// The garage unlocked, the car dealer's garage lesson shows its line once and sends GarageIntroDone.
+		[Fact]
+		public void TheDealersGarageLessonRunsOnceAndSendsItsUnlock()
+		{
+			DiContainer container = Game.BootToHideout(details => Game.PastTheTutorials(details, ", \"GarageUnlocked\""));
+			Assert.True(Phone.Tap("CarDealerButton"));
+			Assert.True(Player.RunUntil(() => TutorialEntry.IsTheTutorialRunning("CarDealerGarageTutorial") && Game.OnScreen("[StoryContinue]"), 10f));
+			Assert.Equal("Every car you buy here waits in your garage, one slot for each weight class.", Line("Left"));
+			Assert.True(Phone.Tap("StoryContinue"));
+			Player.Run(0.5f);
+			Assert.True(SentUnlock("GarageIntroDone"));
+			Assert.False(TutorialEntry.IsAnyTutorialRunning());
+
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
+			Assert.True(Phone.Tap("CarDealerButton"));
+			Assert.True(HideoutTests.Reach(container, HideoutStateId.CarDealer));
+			Player.Run(1f);
+			Assert.Null(GameObject.Find("CarDealerGarageTutorial"));
+			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
+		}
+
+		// A lost race with a loss record: the race again while the mentor's loss story is over its result leaves no story.
+		[Fact]
+		public void TheLossStoryOverTheResultEndsWhenTheRaceIsRacedAgain()
+		{
+			var run = new RaceRun(account: RaceRun.ReturningPlayer().Replace("\"PedestrianIntroDone\"", "\"PedestrianIntroDone\", \"ResultsUpgradeReminderDone\""));
+			Server.SetAnswer("Crash", Game.Answer("Events", "Crash").Replace("\"EquippedPowerups\": {}", "\"EquippedPowerups\": {}, \"LossRecord\": {\"WasGearShiftMissed\": true}"));
+			run.Launch();
+			Assert.True(Player.RunUntil(() => Game.OnScreen("\"You missed your gear shifts. Tap when the needle is in the green.\""), 60f));
+			Assert.True(Player.RunUntil(() => Phone.Tap("ReRace"), 10f));
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.CarPorn), 30f));
+			Assert.Null(GameObject.Find("ResultsLossMessaging"));
+			Assert.Equal("", Game.Canvas("UI_StoryOverlay"));
 		}
 	}
 }
