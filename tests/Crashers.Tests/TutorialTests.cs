@@ -327,8 +327,6 @@ namespace Crashers.Tests
 			Assert.True(Interactable("Armor"));
 			Assert.True(Interactable("UI_Topbar/BackButton"));
 			Assert.True(Phone.Tap("BackButton"));
-			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
-			Assert.True(Phone.Tap("CarDealerButton"));
 			Assert.True(HideoutTests.Reach(container, HideoutStateId.CarDealer));
 			Player.Run(1f);
 			Assert.True(Phone.Tap("UpgradeButton"));

@@ -83,6 +83,24 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
+		public void BackFromTheArenaTheZoneMapTakesTheTouchesAndItsRaceIsRaced()
+		{
+			DiContainer container = BootToZoneMap(", \"LightMultiplayerUnlocked\", \"ArenaIntroDone\"");
+			Assert.True(Phone.Tap("Light/MultiplayerLocation"));
+			Assert.True(Player.RunUntil(() => Game.At(container, ArenaStateId.Overview) && Game.Interactable("UI_Arena"), 30f));
+
+			// the arena's way back: the zone map, usable; a race chosen there and raced
+			Assert.True(Phone.Tap("BackButton"));
+			Assert.True(Player.RunUntil(() => Game.At(container, ZonemapStateId.ZoneSelect) && Game.Interactable("UI_ZoneMap"), 30f));
+			Assert.True(Phone.Tap("Light/MainLocation"));
+			Player.Run(0.5f);
+			Assert.True(Phone.Tap("RaceButton"));
+			Assert.True(Player.RunUntil(() => Phone.Tap("StoryContinue"), 5f));
+			new RaceRun(container);
+			Assert.Equal("Light_Main1", Server.Sent("SelectRace").Single().GetString("RaceId"));
+		}
+
+		[Fact]
 		public void ALockedLocationOrZoneShowsTheGamesPopupWhyAndSelectsNoRace()
 		{
 			DiContainer container = BootToZoneMap();

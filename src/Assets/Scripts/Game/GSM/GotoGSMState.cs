@@ -34,12 +34,12 @@ namespace Crashers
 
 		public bool IsDone { get; private set; }
 
-		public GotoGSMState(object sender, TStateId targetState, bool isTracked = false, bool resetBackTracker = false)
+		public GotoGSMState(object sender, TStateId targetState, bool isTracked = true, bool resetBackTracker = false)
 			: this(sender, targetState, LoadingScreenId.None, isTracked, resetBackTracker)
 		{
 		}
 
-		public GotoGSMState(object sender, TStateId targetState, LoadingScreenId loadingScreenId, bool isTracked = false, bool resetBackTracker = false)
+		public GotoGSMState(object sender, TStateId targetState, LoadingScreenId loadingScreenId, bool isTracked = true, bool resetBackTracker = false)
 			: base(sender)
 		{
 			TargetState = targetState;
