@@ -79,7 +79,7 @@ namespace Crashers.Tests
 			Assert.False(Trophy(2));
 			Assert.True(Selected("Opponent2"));
 
-			// a ticket bought with gold: the server's tickets and currencies
+			// a ticket bought with gold: the server's tickets and currencies, the arena's count
 			Assert.True(Phone.Tap("TicketsButton"));
 			Assert.True(Player.RunUntil(() => Phone.Screen().Contains("== UI_Popup_Arena_BuyTickets =="), 5f));
 			Assert.Equal("== UI_Popup_Arena_BuyTickets ==\n  \"Arena tickets\"\n  \"Buy an arena ticket with gold?\"\n  [Button0] \"Buy\"\n  [Button1] \"Nah\"\n",
@@ -89,6 +89,7 @@ namespace Crashers.Tests
 			Assert.Equal("HardCurrency", Server.Sent("BuyMPTicket").Single().GetString("CurrencyId"));
 			Assert.Equal(3, account.MultiplayerTickets.Amount);
 			Assert.Equal(15, account.Currency.HardCurrency);
+			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Arena").Contains("  \"Tickets\"\n  \"3\"\n"), 5f));
 			Assert.True(Player.RunUntil(() => Game.Canvas("UI_Topbar").Contains("[GoldButton] \"15\""), 5f));
 
 			// the second opponent chosen and crashed: the ladder race selected on the server, then the race
@@ -136,7 +137,7 @@ namespace Crashers.Tests
 		{
 			DiContainer container = BootToArena();
 			Server.SetAnswer("GetMultiplayerLadderData", Game.Answer("Events", "GetMultiplayerLadderData")
-				.Replace("\"MultiplayerTickets\": {\"Amount\": 2", "\"MultiplayerTickets\": {\"Amount\": 0"));
+				.Replace("\"*\": {\"Amount\": 2", "\"*\": {\"Amount\": 0"));
 			Assert.True(Player.RunUntil(() => InArena(container), 30f));
 			Assert.Contains("  \"Tickets\"\n  \"0\"\n", Game.Canvas("UI_Arena"));
 
