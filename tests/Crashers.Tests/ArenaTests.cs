@@ -74,7 +74,7 @@ namespace Crashers.Tests
 				+ "  [Opponent0] \"Rusty\" \"Hawk\" \"IF:1400    Easy\" \"300\"\n"
 				+ "  [Opponent1] \"Dusty\" \"Eagle\" \"IF:1800    Normal\" \"300\"\n"
 				+ "  [Opponent2] \"Crusher\" \"Eagle\" \"IF:2100    Hard\" \"300\"\n"
-				+ "  \"Max\"\n  \"Hawk\"\n  \"IF:1784\"\n  [CrashButton] \"Crash!\"\n", Game.Canvas("UI_Arena"));
+				+ "  \"Max\"\n  \"Hawk\"\n  \"IF:1784\"\n  [PUPBank] \"Power-up bank\"\n  [CrashButton] \"Crash!\"\n", Game.Canvas("UI_Arena"));
 			Assert.True(Player.RunUntil(() => Trophy(1), 2f));
 			Assert.False(Trophy(2));
 			Assert.True(Selected("Opponent2"));
