@@ -467,10 +467,9 @@ namespace Crashers.Tests
 			Assert.True(Phone.Tap("StoryContinue"));
 			Player.Run(0.5f);
 			Assert.True(Phone.Tap("BackButton"));
-			Assert.True(HideoutTests.Reach(container, HideoutStateId.Overview));
+			Assert.True(Player.RunUntil(() => Game.At(container, ZonemapStateId.ZoneSelect) && Game.Interactable("UI_ZoneMap"), 30f));
 			Assert.False(TutorialEntry.IsAnyTutorialRunning());
 
-			Game.OpenZoneMap(container);
 			Player.Run(1f);
 			Assert.True(Phone.Tap("PUPShopButton"));
 			Assert.True(Player.RunUntil(() => MenuStateId.Shop.Equals(Game.RootState(container)) && Game.Interactable("UI_Shop"), 10f));
