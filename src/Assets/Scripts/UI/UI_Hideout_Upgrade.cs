@@ -168,18 +168,11 @@ namespace Crashers
             OnUpgradeSucceeded();
         }
 
-        // The server refused: the popup once the purchase's loading popup is gone (a frame later, when its state has
-        // left the stack; a popup asked for before would find it still there and not be shown).
+        // The server refused: the popup once the purchase's loading popup is gone.
         private void UpgradeFailed(BuyUpgradeMsg.Failure msg)
         {
             Feedback.Log(LOG_TAG, "Buying the upgrade of the {0} slot failed", SelectedSlot);
-            PopupUtils.SetLoadingPopupClosedAction(() => TaskManager.StartRoutine(Co_ShowMissingCreditsPopup(), string.Empty));
-        }
-
-        private IEnumerator Co_ShowMissingCreditsPopup()
-        {
-            yield return null;
-            ShowMissingCreditsPopup();
+            PopupUtils.SetLoadingPopupClosedAction(ShowMissingCreditsPopup);
         }
 
         private void ShowMissingCreditsPopup()

@@ -98,8 +98,8 @@ namespace Crashers
 			tokens.Add(MessageHub.Subscribe<ShopStateEnteredMessage>(msg => ShowBackButton = true));
 			// The hideout takes the top bar away while it leaves for the zone map; the zone map gives it back.
 			tokens.Add(MessageHub.Subscribe<ZoneMapOverviewEnteredMessage>(msg => { ShowBackButton = true; EnableTopBar(); }));
-			// The car health popup closed for the player to buy gold: the shop's gold, once the popup is gone.
-			tokens.Add(MessageHub.Subscribe<HealthPopupClosedMessage>(msg => StartCoroutine(Co_GoToShopAfterPopup())));
+			// The car health popup closed for the player to buy gold: the shop's gold.
+			tokens.Add(MessageHub.Subscribe<HealthPopupClosedMessage>(msg => GoToShop()));
 		}
 
 		void OnDestroy()
@@ -160,14 +160,6 @@ namespace Crashers
 		public void ShowCarHealthPopup()
 		{
 			PopupSystem.ShowPopup("CarHealthPopup", GameStateId.Menu);
-		}
-
-		private IEnumerator Co_GoToShopAfterPopup()
-		{
-			yield return null;
-			while (GSM.IsInTransition)
-				yield return null;
-			GoToShop();
 		}
 
 		public void ShowDevUI()

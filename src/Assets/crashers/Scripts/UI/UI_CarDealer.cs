@@ -91,17 +91,15 @@ namespace Crashers
             OnListReceived(offers);
         }
 
-        // The server refused the purchase: once the purchase's loading popup is gone (a frame later, when its state has
-        // left the stack), the player is told why (its error).
+        // The server refused the purchase: once the purchase's loading popup is gone, the player is told why (its error).
         private void BuyCarFailed(BuyCarMsg.Failure msg)
         {
             OnBuyCarFail(msg.Message);
-            PopupUtils.SetLoadingPopupClosedAction(() => TaskManager.StartRoutine(Co_ShowBuyCarFailedPopup(msg.Message), string.Empty));
+            PopupUtils.SetLoadingPopupClosedAction(() => ShowBuyCarFailedPopup(msg.Message));
         }
 
-        private IEnumerator Co_ShowBuyCarFailedPopup(string messageId)
+        private void ShowBuyCarFailedPopup(string messageId)
         {
-            yield return null;
             PopupInfo info = PopupSystem.GetPredefinedPopupInfo("GenericError");
             info.TitleId = "ERROR";
             info.MessageId = string.IsNullOrEmpty(messageId) ? "SERVER_ERROR_MESSAGE" : messageId;
