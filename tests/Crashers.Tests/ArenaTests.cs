@@ -109,6 +109,24 @@ namespace Crashers.Tests
 		}
 
 		[Fact]
+		public void AfterALadderRaceTheResultReturnsToTheArenaWhoseBackButtonLeavesForTheZoneMap()
+		{
+			DiContainer container = BootToArena();
+			Assert.True(Player.RunUntil(() => InArena(container), 30f));
+			Assert.True(Phone.Tap("CrashButton"));
+			var run = new RaceRun(container);
+			run.Launch();
+			Assert.True(Player.RunUntil(() => run.At(RaceStateId.Result), 60f));
+			Assert.True(Player.RunUntil(() => Phone.Tap("Continue"), 30f));
+
+			Assert.True(Player.RunUntil(() => InArena(container), 30f));
+			Assert.Contains("[BackButton] \"Back\"", Game.Canvas("UI_Topbar"));
+			Assert.True(Phone.Tap("UI_Topbar/BackButton"));
+			Assert.True(Player.RunUntil(() => Game.At(container, ZonemapStateId.ZoneSelect) && Game.Interactable("UI_ZoneMap"), 30f));
+			Assert.Null(GameObject.Find("UI_Arena"));
+		}
+
+		[Fact]
 		public void WithoutTheGoldForATicketTheServerRefusesItTheGameSaysSoAndItsShopButtonOpensTheShop()
 		{
 			DiContainer container = BootToArena(2);

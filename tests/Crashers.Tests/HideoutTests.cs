@@ -140,5 +140,24 @@ namespace Crashers.Tests
 			Player.Run(0.5f);
 			Assert.Equal("Light_Main1", account.SelectedRaceData.RaceId);
 		}
+
+		[Fact]
+		public void EachScreenOfTheHideoutReachedByTheZoneMapsHideoutButtonGoesBackToTheOverview()
+		{
+			DiContainer container = Game.BootToHideout(Account(5000));
+			var screens = new (string Button, object State)[] { ("CarDealerButton", HideoutStateId.CarDealer), ("UpgradeButton", HideoutStateId.Upgrade),
+				("DarkwebButton", MenuStateId.DarkWeb), ("GoldButton", MenuStateId.Shop) };
+			foreach (var screen in screens)
+			{
+				Game.OpenZoneMap(container);
+				Assert.True(Phone.Tap("HideoutButton"));
+				Assert.True(Reach(container, HideoutStateId.Overview));
+				Assert.True(Phone.Tap(screen.Button));
+				Assert.True(Player.RunUntil(() => screen.State.Equals(Game.RootState(container)) && !Game.Menu(container).IsInTransition, 10f));
+				Assert.True(Phone.Tap("UI_Topbar/BackButton"));
+				Assert.True(Reach(container, HideoutStateId.Overview), screen.Button);
+				Assert.Contains("[OptionsButton]", Game.Canvas("UI_Topbar"));
+			}
+		}
 	}
 }

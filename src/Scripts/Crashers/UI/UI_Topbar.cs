@@ -96,6 +96,7 @@ namespace Crashers
 			tokens.Add(MessageHub.Subscribe<UpgradeStateEnteredMessage>(msg => ShowBackButton = true));
 			tokens.Add(MessageHub.Subscribe<DarkWebStateEnteredMessage>(msg => ShowBackButton = true));
 			tokens.Add(MessageHub.Subscribe<ShopStateEnteredMessage>(msg => ShowBackButton = true));
+			tokens.Add(MessageHub.Subscribe<ArenaStateEnteredMessage>(msg => ShowBackButton = true));
 			// The hideout takes the top bar away while it leaves for the zone map; the zone map gives it back.
 			tokens.Add(MessageHub.Subscribe<ZoneMapOverviewEnteredMessage>(msg => { ShowBackButton = true; EnableTopBar(); }));
 			// The car health popup closed for the player to buy gold: the shop's gold.

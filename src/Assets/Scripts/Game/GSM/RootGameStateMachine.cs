@@ -105,6 +105,13 @@ namespace Crashers
 
 		private void HandleChangeStateRequest<TargetStateId>(GotoGSMState<TargetStateId> msg) where TargetStateId:IConvertible
 		{
+			// An untracked change to a state on the back stack goes back to it: the states above it leave the stack
+			if(!msg.IsTracked && msg.PopupRequest == null && TrackedStates.Contains(msg.TargetState))
+			{
+				while(!TrackedStates.Peek().Equals(msg.TargetState))
+					TrackedStates.Pop();
+			}
+
 			if(msg.IsTracked && !IsDuplicate(msg.TargetState))
 			{
 				TrackedStates.Push( msg.TargetState );
