@@ -48,7 +48,7 @@ namespace UnityEngine
 		[NonSerialized] AnimatorStateInfo state;
 		[NonSerialized] string nextState;
 		[NonSerialized] bool changed, entered;
-		[NonSerialized] float enteredAt;
+		[NonSerialized] float leaveAt;
 
 		public float speed { get; set; } = 1f;
 
@@ -124,7 +124,7 @@ namespace UnityEngine
 
 		void Tick()
 		{
-			if (entered && (changed || Time.time >= enteredAt + ClipLength(state.stateName)))
+			if (entered && (changed || Time.time >= leaveAt))
 			{
 				entered = false;
 				foreach (StateMachineBehaviour b in Behaviours().ToArray()) Call(() => b.OnStateExit(this, state, 0));
@@ -138,7 +138,7 @@ namespace UnityEngine
 			state = new AnimatorStateInfo { stateName = nextState ?? state.stateName ?? defaultState, normalizedTime = 1f };
 			nextState = null;
 			entered = true;
-			enteredAt = Time.time;
+			leaveAt = Time.time + ClipLength(state.stateName);
 			if (shownIn.Contains(state.stateName) || hiddenIn.Contains(state.stateName)) Show(shownIn.Contains(state.stateName));
 			foreach (StateMachineBehaviour b in Behaviours().ToArray()) Call(() => b.OnStateEnter(this, state, 0));
 		}
