@@ -48,6 +48,7 @@ public class GearShiftHandler
 		CarModel.EngineRPM = 0.0f;
 		CarModel.EngineGear = 0;
     CarModel.Config = UserAccount.CurrentCar;
+		ImpactForceCalculator = CarModel.Config.Stats.ImpactForceCalculator;
 		SubscriptionTokenUIButtonPressed = MessageHub.Subscribe<GearShiftMessageUIButtonPressed>(TriggerGearShift);
 	}
 
