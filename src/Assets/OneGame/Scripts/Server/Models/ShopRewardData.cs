@@ -76,7 +76,7 @@ namespace Crashers {
       // PUp types
       if (PUps != null) {
         foreach (var pup in PUps) {
-          ShopRewardData newData = new ShopRewardData( pup.Key, ShopRewardType.Single, string.Empty );
+          ShopRewardData newData = new ShopRewardData( new Dictionary<string, int> { { pup.Key, pup.Value } }, ShopRewardType.Single, string.Empty );
           splittedRewards.Add( newData );
         }
       }
