@@ -51,5 +51,18 @@ namespace Crashers
 
             this.View.KickController.Kick(crashValues.WinnerKickList, this.View, this.CarModel);
         }
+
+        public override void Leave()
+        {
+            if (this.CarModel.Role == CarProvider.CarRole.Enemy)
+            {
+                foreach (var value in this.CrashDataProvider.GetCrashValuesOfChosenCrash().WinnerKickList)
+                {
+                    value.GlobalKickX = -value.GlobalKickX;
+                    value.GlobalKickZ = -value.GlobalKickZ;
+                }
+            }
+            base.Leave();
+        }
     }
 }
