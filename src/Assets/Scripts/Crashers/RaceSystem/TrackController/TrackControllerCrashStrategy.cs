@@ -209,6 +209,7 @@ namespace Crashers
 
             if (!UseSlowMo)
             {
+                TimeUntilCrash = -(TrackModel.PlayerCar.View.CrashPoint.position.z / TrackModel.PlayerCar.Model.SpeedTotal);
                 return;
             }
 
@@ -296,7 +297,17 @@ namespace Crashers
         {
             if (!UseSlowMo)
             {
-                return;
+                if (TimeUntilCrash >= 0)
+                {
+                    TimeUntilCrash = -(TrackModel.PlayerCar.View.CrashPoint.position.z / TrackModel.PlayerCar.Model.SpeedTotal);
+                }
+
+                if (TimeUntilCrash >= 0)
+                {
+                    return;
+                }
+
+                SlowMoState = SlowMoSate.Finished;
             }
 
             switch (SlowMoState)
