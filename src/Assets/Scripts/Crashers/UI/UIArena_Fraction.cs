@@ -90,6 +90,10 @@ namespace Crashers {
             PlayerPanel.UpdateDifficulty(OpponentDifficulty.Normal, string.Empty, UI_Arena.CurrentCarConfig.CalculateTotalImpactForceFromCarConfig(PowerUpFactory));
         }
 
+		private void OnDisable() {
+			DisconnectEvents();
+		}
+
 		private void OnDestroy() {
 			DisconnectEvents();
 		}
@@ -101,8 +105,14 @@ namespace Crashers {
 
 			TrophyBar.OnBarFull -= PlayRewardCrateAnimation;
 
-            HappyMessengerHub.Unsubscribe<ArenaLoadingStateChangedMsg>(ArenaLoadingStateChangedToken);
-            HappyMessengerHub.Unsubscribe<SetEquipPowerMsg>(EquippedUpdateSubscription);
+            if (ArenaLoadingStateChangedToken != null) {
+                HappyMessengerHub.Unsubscribe<ArenaLoadingStateChangedMsg>(ArenaLoadingStateChangedToken);
+                ArenaLoadingStateChangedToken = null;
+            }
+            if (EquippedUpdateSubscription != null) {
+                HappyMessengerHub.Unsubscribe<SetEquipPowerMsg>(EquippedUpdateSubscription);
+                EquippedUpdateSubscription = null;
+            }
         }
 
         void HandleArenaLoadingStateChanged(ArenaLoadingStateChangedMsg msg) {
@@ -134,6 +144,7 @@ namespace Crashers {
 
             Opponents = new List<OpponentData>(msg.Opponents);
             CarConfig lCC = UI_Arena.CurrentCarConfig;
+            RaceIds.Clear();
             for (int i = 0; i < OpponentPanels.Length; i++) {
                 var difficulty = Opponents[i].GetDifficulty(lCC);
                 var difficultyFromImpactForce = Opponents[i].GetDifficulty(lCC.ImpactForceAfterUpgradesBeforePowerups);
