@@ -181,6 +181,11 @@ namespace Crashers
             {
                 return ActiveScreensByLoaderId[loaderId].gameObject;
             }
+
+            if (PreparedScreensByLoaderId.ContainsKey(loaderId))
+            {
+                return PreparedScreensByLoaderId[loaderId];
+            }
             
             if( LoadedScreensByLoaderId.ContainsKey(loaderId))
             {
