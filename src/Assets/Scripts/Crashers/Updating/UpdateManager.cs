@@ -25,7 +25,7 @@ namespace Crashers
             }
             GarbageUpdateList.Clear();
 
-            foreach (ITickable updateCandidate in UpdateList)
+            foreach (ITickable updateCandidate in UpdateList.ToArray())
             {
                 updateCandidate.Tick();
             }
@@ -39,7 +39,7 @@ namespace Crashers
             }
             GarbageFixedUpdateList.Clear();
 
-            foreach (IFixedTickable updateCandidate in FixedUpdateList)
+            foreach (IFixedTickable updateCandidate in FixedUpdateList.ToArray())
             {
                 updateCandidate.FixedTick();
             }
