@@ -137,9 +137,14 @@ namespace Raltebex.Graph
 				arguments.Add(context.GetSymbolForPin(TargetObjectPin));
 			}
 
-			foreach (FractionPin pin in dataInputs)
+			IEnumerator<FractionPin> inputIter = dataInputs.GetEnumerator();
+			IEnumerator<FractionPin> outputIter = this.GetPinsByIdentifier<FractionPin>("DataOutput").GetEnumerator();
+
+			foreach (ParameterInfo param in Method.GetParameters())
 			{
-				arguments.Add(context.GetSymbolForPin(pin));
+				IEnumerator<FractionPin> pins = param.IsOut ? outputIter : inputIter;
+				pins.MoveNext();
+				arguments.Add(context.GetSymbolForPin(pins.Current));
 			}
 
 			if (!IsCoroutine)
