@@ -24,6 +24,7 @@ namespace Crashers
 			StateEnteredFinishableAction seFinAct = GetFinishableActionForId(resultStateId);
 			if(seFinAct == null){
 				Feedback.Error(LOG_TAG, string.Format("StateEnteredFinishableAction-Script with id {0} is missing on CarTransitionAnimator of CarPresentationView",resultStateId));
+				return Task.EmptyTask;
 			}
 			seFinAct.FinishableAction = action;
 
