@@ -210,7 +210,7 @@ namespace Crashers
 
 		IEnumerator Co_ChangeStateWithLoadingScreen<TargetStateId>(Stack<GameStateHierarchy> stack, GotoGSMState<TargetStateId> msg) where TargetStateId:IConvertible
 		{
-			var loadingScreen = LoadingScreenFactory.Create(LoadingScreenId.Default);
+			var loadingScreen = LoadingScreenFactory.Create(msg.LoadingScreenId);
 			yield return loadingScreen.Load().WaitInCoroutine();
 			yield return loadingScreen.Show().WaitInCoroutine();
 
