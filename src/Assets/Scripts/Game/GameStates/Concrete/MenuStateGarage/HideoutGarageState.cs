@@ -10,7 +10,7 @@ namespace Crashers
 
     public class HideoutGarageState : IGameState<HideoutStateId>
     {
-        private const string LOADER_ID = "State://Menu/Hideout/WeightclassSelection";
+        private const string LOADER_ID = "State://Menu/Hideout/Garage";
 
         private IAssetProvider AssetProvider;
         private IHappyMessengerHub MessageHub;
