@@ -50,6 +50,12 @@ namespace Crashers.IntegrationTests
                 Fail(msg + string.Format(" (expected: {0}, actual: {1})", expected, actual));
         }
 
+        static TValue GetOrDefault<TKey, TValue>(System.Collections.Generic.IDictionary<TKey, TValue> dictionary, TKey key)
+        {
+            TValue value;
+            return dictionary.TryGetValue(key, out value) ? value : default(TValue);
+        }
+
         IEnumerator Co_Test()
         {
             yield return TaskManager.StartRoutine(this.GameSparksUtil.Co_LoginAndResetDummyUser());
@@ -95,9 +101,9 @@ namespace Crashers.IntegrationTests
                 var materialNames = response.Reward.RewardMaterials.Keys.Union(materialsBefore.Keys).Union(UserAccount.Materials.Keys);
                 foreach (var materialName in materialNames)
                 {
-                    var materialBefore = materialsBefore[materialName];
-                    var materialRewarded = response.Reward.RewardMaterials[materialName];
-                    var materialAfter = UserAccount.Materials[materialName];
+                    var materialBefore = GetOrDefault(materialsBefore, materialName);
+                    var materialRewarded = GetOrDefault(response.Reward.RewardMaterials, materialName);
+                    var materialAfter = GetOrDefault(UserAccount.Materials, materialName);
 
                     AssertEqual(materialRewarded, materialAfter - materialBefore, "Received wrong amount of " + materialName + " materials");
                 }
