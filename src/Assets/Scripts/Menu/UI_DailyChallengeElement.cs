@@ -77,8 +77,8 @@ namespace Crashers
             }
 
 
-            ProgressComplete.SetActive(true);
-            ProgressIncrement.SetActive(false);
+            ProgressComplete.SetActive(!SetProgress);
+            ProgressIncrement.SetActive(SetProgress);
 
             RewardText.text = dailyQuest.Reward.Currency.SoftCurrency.ToString();
 
