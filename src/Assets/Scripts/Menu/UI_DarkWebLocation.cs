@@ -111,6 +111,7 @@ namespace Crashers
                     }
                     else if (UnlockSystem.IsUnlocked(UnlockId.DarkwebUnlocked))
                     {
+                        ButtonStateAnimator.SetBool("Locked", false);
                         bool hasShownHighlight = false;
 
                         foreach(var material in UserAccount.Materials)
