@@ -185,7 +185,8 @@ namespace Crashers
             var effectMatches = Effects.FindAll(e => condition(e.Effect));
             foreach (var effectData in effectMatches)
             {
-                effectData.Effect.Remove(this);
+                if (effectData.IsEnabled)
+                    effectData.Effect.Remove(this);
                 Effects.Remove(effectData);
                 EnforceEffectStackLimit(effectData.Effect.Type, effectData.Effect.MaxStacks);
             }
