@@ -40,6 +40,7 @@ namespace Crashers.PowerUps
         public virtual void Dispose()
         {
             Cleanup();
+            GC.SuppressFinalize(this);
         }
 
         private void Cleanup()
