@@ -108,9 +108,14 @@ namespace Happy.UI {
             }
 
             if (Default != null) { Default.onClick.Invoke (); }
-            DragPanel.OnDragBegin += OnBeginDrag;
-            DragPanel.OnDragEnd += OnEndDrag;
-            DragPanel.OnDragDelta += OnDrag;
+            if (isActiveAndEnabled) {
+                DragPanel.OnDragBegin -= OnBeginDrag;
+                DragPanel.OnDragEnd -= OnEndDrag;
+                DragPanel.OnDragDelta -= OnDrag;
+                DragPanel.OnDragBegin += OnBeginDrag;
+                DragPanel.OnDragEnd += OnEndDrag;
+                DragPanel.OnDragDelta += OnDrag;
+            }
         }
 
         /// <summary>
@@ -322,8 +327,8 @@ namespace Happy.UI {
 					if (Lerping) {
 						LerpStart.x += lastDivider.sizeDelta.x;
 						LerpTarget.x += lastDivider.sizeDelta.x;
-						contentPosition.x += lastDivider.sizeDelta.x;
 					}
+					contentPosition.x += lastDivider.sizeDelta.x;
 				}
 
 				firstElement.SetAsLastSibling ();
@@ -535,7 +540,7 @@ namespace Happy.UI {
 				Content.localPosition = new Vector3 (0, Content.localPosition.y, Content.localPosition.z);
 				return;
 			}
-			Content.localPosition = new Vector3 (Mathf.Clamp (Content.localPosition.x + (eventData.delta.x * 1.5f), MinOffset, MaxOffset), Content.localPosition.y, Content.localPosition.z);
+			Content.localPosition = new Vector3 (Mathf.Clamp (Content.localPosition.x + (eventData.delta.x * 1.5f), -MaxOffset, -MinOffset), Content.localPosition.y, Content.localPosition.z);
 		
 		if (ActivateButtonWhileDragging) {
 			HappyScrollSnapButton closestButton = ClosestContent.GetComponent<HappyScrollSnapButton>();
