@@ -114,13 +114,13 @@ namespace Crashers
                     switch( m_itemInfo.UnlockInZone )
                     {
                         case "Light":
-                            isLocked = this.UnlockSystem.IsLocked( UnlockId.LightMainUnlocked );
+                            isLocked = !this.UnlockSystem.IsLocked( UnlockId.LightMainUnlocked );
                         break;
                         case "Middle":
-                            isLocked = this.UnlockSystem.IsLocked( UnlockId.MiddleMainUnlocked );
+                            isLocked = !this.UnlockSystem.IsLocked( UnlockId.MiddleMainUnlocked );
                         break;
                         case "Cruiser":
-                            isLocked = this.UnlockSystem.IsLocked( UnlockId.CruiserMainUnlocked );
+                            isLocked = !this.UnlockSystem.IsLocked( UnlockId.CruiserMainUnlocked );
                         break;
                         default:
                         break;
