@@ -70,7 +70,7 @@ namespace Crashers
                 categoryTitles[2].gameObject.SetActive(false);
                 foreach (var item in powerItems)
                 {
-                    if(item.Category>1)
+                    if(item.Category>1 && IdValues.ContainsKey(item.Id))
                     {
                         IdValues[item.Id] += 2;
                     }
@@ -79,7 +79,7 @@ namespace Crashers
 
             foreach (var powerItemInfo in powerItems)
 			{
-                if (categoryTitles != null && (IdValues[powerItemInfo.Id]<=categoryTitles.Length) && (IdValues[powerItemInfo.Id] != tempCategory))
+                if (categoryTitles != null && IdValues.ContainsKey(powerItemInfo.Id) && (IdValues[powerItemInfo.Id]<=categoryTitles.Length) && (IdValues[powerItemInfo.Id] != tempCategory))
                 {
                     tempCategory = IdValues[powerItemInfo.Id];
                     int index = tempCategory - 1;
