@@ -25,6 +25,9 @@ namespace Crashers.FractionReplacements
 		public HappySpriteSelector PreClaimSprite;
 		public Text Description;
 		
+		private Vector2? PreClaimBaseSize;
+		private Vector2? PostClaimBaseSize;
+		
 		public void SetDay(int day) 
 		{
 			Title.text = LocalizationService.GetLocalizedText("DailyPopup_Day") + " " + (day + 1);
@@ -73,8 +76,10 @@ namespace Crashers.FractionReplacements
 				if (BalanceData.PowerUps.ContainsKey(rewardName)) {
 					descriptionText = LocalizationService.GetLocalizedText(BalanceData.PowerUps[rewardName].LocalizedTitleId);
 					//resize images
-					((RectTransform)PreClaimSprite.transform).sizeDelta = ((RectTransform)PreClaimSprite.transform).sizeDelta * 0.72f;
-					((RectTransform)PostClaimSprite.transform).sizeDelta = ((RectTransform)PostClaimSprite.transform).sizeDelta * 0.72f;
+					if (!PreClaimBaseSize.HasValue) PreClaimBaseSize = ((RectTransform)PreClaimSprite.transform).sizeDelta;
+					if (!PostClaimBaseSize.HasValue) PostClaimBaseSize = ((RectTransform)PostClaimSprite.transform).sizeDelta;
+					((RectTransform)PreClaimSprite.transform).sizeDelta = PreClaimBaseSize.Value * 0.72f;
+					((RectTransform)PostClaimSprite.transform).sizeDelta = PostClaimBaseSize.Value * 0.72f;
 				} else {
 					descriptionText = LocalizationService.GetLocalizedText(rewardName);
 				}
