@@ -141,6 +141,19 @@ namespace Crashers.Tests
 			Assert.Equal("Light_Main1", account.SelectedRaceData.RaceId);
 		}
 
+		// After the car dealer's tutorial, before the upgrade tutorial and the second race won, the overview lets the player
+		// race, also once the account has changed.
+		[Fact]
+		public void BeforeTheUpgradeTutorialTheOverviewLetsThePlayerWhoBoughtACarRaceAlsoAfterTheAccountChanged()
+		{
+			DiContainer container = Game.BootToHideout(details => details.Replace("\"Unlocks\": [\"PlayerNameSet\"]", "\"Unlocks\": [\"PlayerNameSet\", \"ShowCarAllowed\", \"BuyCarTutorialFinished\"]"));
+			Assert.True(Game.Interactable("RaceButton"));
+
+			container.Resolve<UserAccount>().TriggerChangeMessage();
+			Player.Frame();
+			Assert.True(Game.Interactable("RaceButton"));
+		}
+
 		[Fact]
 		public void EachScreenOfTheHideoutReachedByTheZoneMapsHideoutButtonGoesBackToTheOverview()
 		{

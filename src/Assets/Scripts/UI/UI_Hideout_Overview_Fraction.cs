@@ -63,7 +63,8 @@ namespace Crashers
 			UpgradeButton.interactable = UnlockSystem.IsUnlocked(UnlockId.UpgradeTutorialDone);
 			DarkwebButton.interactable = UnlockSystem.IsUnlocked(UnlockId.UpgradeTutorialDone) && UnlockSystem.IsUnlocked(UnlockId.DarkwebUnlocked);
 			GarageButton.interactable = UnlockSystem.IsUnlocked(UnlockId.GarageUnlocked);
-			RaceButton.interactable = UnlockSystem.IsUnlocked(UnlockId.UpgradeTutorialDone);
+			bool isRaceTutDone = UnlockSystem.IsUnlocked(UnlockId.BuyCarTutorialFinished) && !UnlockSystem.IsUnlocked(UnlockId.SecondRaceWon);
+			RaceButton.interactable = UnlockSystem.IsUnlocked(UnlockId.UpgradeTutorialDone) ? true : isRaceTutDone;
 		}
 
 		private void ShowHighlightStar()
