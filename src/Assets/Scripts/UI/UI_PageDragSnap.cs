@@ -127,11 +127,16 @@ namespace Crashers
         public void RemovePage(int index)
         {
             UI_SinglePage page = pages[index];
+            bool affectsCurrent = index <= currentPage;
+            if (index < currentPage)
+                currentPage--;
             pages.RemoveAt(index);
             page.transform.SetParent(null, false);
             Destroy(page.gameObject);
             if (currentPage >= PageCount)
                 currentPage = Mathf.Max(PageCount - 1, 0);
+            if (affectsCurrent)
+                SetCurrentPage(currentPage, true);
         }
 
         private void HandleDragEnd(PointerEventData eventData)
