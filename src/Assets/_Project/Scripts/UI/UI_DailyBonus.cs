@@ -64,6 +64,11 @@ namespace Crashers
 				MainAnimator.SetBool("In_Gold", true);
 			}
 			
+			if (ClaimSuccessSubscription == null && ClaimFailureSubscription == null)
+			{
+				Init();
+			}
+			
 			base.Show();
 			AudioController.Play(AudioItems.UI_PopUp_Open);
 			OnDailyBonusChanged.Invoke();
