@@ -222,6 +222,7 @@ namespace Crashers
 			
 			if (element.IsLocked)
 			{
+				CanvasGroup.interactable = true;
 				return;
 			}
 
