@@ -67,6 +67,7 @@ public class UIRotateByValue_Fraction : MonoBehaviour {
 	float LastValue;
 	float LerpT;
 	Quaternion LerpStartValue;
+	float LerpStartFraction;
 	Vector3 Velocity;
 	float ValueVelocity;
 
@@ -103,6 +104,21 @@ public class UIRotateByValue_Fraction : MonoBehaviour {
 					LerpT += Time.deltaTime / LerpTime;
 
 					transform.rotation = Quaternion.Lerp( LerpStartValue, RotationForCurrentValue, LerpT );
+				}
+			}
+			//Handle Animation keeping inside the bounds
+			else {
+				if ( LastValue != Value ) {
+					LastValue = Value;
+					LerpStartFraction = CurrentValue;
+					LerpT = 0;
+				}
+
+				if ( LerpT < 1f ) {
+					LerpT += Time.deltaTime / LerpTime;
+					CurrentValue = Mathf.Lerp( LerpStartFraction, Value, LerpT );
+
+					transform.rotation = Quaternion.Euler( MinRotation + (MaxRotation - MinRotation) * CurrentValue );
 				}
 			}
 			break;
