@@ -117,6 +117,7 @@ namespace Crashers
             if (resultStateFinishableAction == null)
             {
                 Feedback.Warning(LOG_TAG, string.Format("StateEnteredFinishableAction-Script with id {0} is missing on CarTransitionAnimator of CarPresentationView", resultStateId));
+                return Task.EmptyTask;
             }
             
             resultStateFinishableAction.FinishableAction = finishableAction;
