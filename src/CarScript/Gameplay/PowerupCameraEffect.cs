@@ -37,7 +37,7 @@ namespace Crashers
             if (message.Amount > 0)
             {
                 StopAllCoroutines();
-                Foundation.TaskManager.StartRoutine(Co_PlayPowerupEffect());
+                StartCoroutine(Co_PlayPowerupEffect());
             }
         }
 
