@@ -35,7 +35,7 @@ namespace Raltebex.Generated
         private IEnumerator Crashers_ResultStateEntry_OnResultTutorialIsReady_Co(UI_Result obj)
         {
             YieldInstruction varr1;
-            ResultEntry.OnResultTutorialIsReady += new System.Action<UI_Result>(Crashers_ResultStateEntry_OnResultTutorialIsReady);
+            ResultEntry.OnResultTutorialIsReady -= new System.Action<UI_Result>(Crashers_ResultStateEntry_OnResultTutorialIsReady);
             ResultUI = obj;
             varr1 = TaskManager.StartRoutine(ResultEntry.Co_LoadStoryOverlay(), "Crashers.TutorialStateEntry.Co_LoadStoryOverlay");
             yield return varr1;
