@@ -43,7 +43,7 @@ namespace Raltebex.Generated
         private IEnumerator Crashers_ResultStateEntry_OnResultTutorialIsReady_Co(UI_Result obj)
         {
             YieldInstruction varr1;
-            ResultEntry.OnResultTutorialIsReady += new System.Action<UI_Result>(Crashers_ResultStateEntry_OnResultTutorialIsReady);
+            ResultEntry.OnResultTutorialIsReady -= new System.Action<UI_Result>(Crashers_ResultStateEntry_OnResultTutorialIsReady);
             ResultUI = obj;
             ResultEntry.SetPersistentUnlock(UnlockId.ResultsUpgradeReminderDone, UnlockState.Locked);
             varr1 = TaskManager.StartRoutine(ResultEntry.Co_LoadStoryOverlay(), "Crashers.TutorialStateEntry.Co_LoadStoryOverlay");
