@@ -119,7 +119,7 @@ namespace Crashers
                 float currentNodeX = NextInteractable.PositionOffsetToSide;
                 float currentCurveHighScore = Mathf.Abs(carXPosition - currentNodeX);
                 InteractableData currentNode = NextInteractable;
-                var isInside = currentNode.PositionOffsetToSide < 0.5f || currentNode.PositionOffsetToSide > 0.5f;
+                var isInside = currentNode.PositionOffsetToSide < -0.5f || currentNode.PositionOffsetToSide > 0.5f;
                 if ((isInside && carLaneState == CarLaneState.MovingIn) || (!isInside && carLaneState == CarLaneState.MovingOut))
                 {
                     carWidth *= 0.88f;
