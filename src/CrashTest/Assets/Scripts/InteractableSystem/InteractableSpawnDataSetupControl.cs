@@ -204,7 +204,7 @@ namespace Crashers
             if (IsActive)
             {
                 transform.Translate(new Vector3(0, 0, -CarTiming.CarMaxSpeed * Time.deltaTime));
-                ActionMomentHandler.TranslateDebugNodes(new Vector3(0, 0, -CarTiming.CarMaxSpeed * Time.deltaTime));
+                ActionMomentHandler?.TranslateDebugNodes(new Vector3(0, 0, -CarTiming.CarMaxSpeed * Time.deltaTime));
 
                 if (transform.localPosition.z <= -SpawnData.TrackLength)
                 {
