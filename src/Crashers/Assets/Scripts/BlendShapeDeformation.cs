@@ -66,6 +66,9 @@ namespace Crashers
 				
 				foreach ( HitBox.Side side in Enum.GetValues(typeof(HitBox.Side)) )			// load each precisionpoint of a side
 				{
+					if( !BlendShapeNameLookUpTable.ContainsKey(side) )
+						continue;
+
 					foreach( string precisionPoint in BlendShapeNameLookUpTable[side] )
 					{					
 						string blendShapeName						=	GetBlendShapeName( side, precisionPoint );
@@ -88,6 +91,9 @@ namespace Crashers
 				
 				foreach ( HitBox.Side side in Enum.GetValues(typeof(HitBox.Side)) )			// load each precisionpoint of a side
 				{
+					if( !BlendShapeNameLookUpTable.ContainsKey(side) )
+						continue;
+
 					foreach( string precisionPoint in BlendShapeNameLookUpTable[side] )
 					{					
 						string	blendShapeName						=	GetBlendShapeName( side, precisionPoint );
@@ -121,6 +127,9 @@ namespace Crashers
 				Debug.Log("Calculated Side: " + _lastCalculatedSide );
 				Debug.Log(" Calculated Force distribution: " + ArrayToString(_lastCalculatedForceDistribution) );
 			}
+
+			if( !BlendShapeNameLookUpTable.ContainsKey(impactedSide) )
+				return;
 
 			for (int i = 0; i < blendShapePriceList.Count; i++)			// iterate over the blendshapes
 			{
@@ -192,6 +201,9 @@ namespace Crashers
 				
 				foreach ( HitBox.Side side in Enum.GetValues(typeof(HitBox.Side)) )			// iterate over the blendshapes
 				{
+					if( !BlendShapeNameLookUpTable.ContainsKey(side) )
+						continue;
+
 					foreach( string precisionPoint in BlendShapeNameLookUpTable[side] )
 					{
 						string blendShapeName						=	GetBlendShapeName( side, precisionPoint );
