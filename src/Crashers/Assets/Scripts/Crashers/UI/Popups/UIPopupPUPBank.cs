@@ -177,6 +177,7 @@ namespace Crashers
                 {
                     var equippedElement = EquippedContent.GetChild(_element.Category - 1).GetComponent<UI_PUP_Bank_Element>();
                     equippedElement.Init(_element, element_state, true);
+                    equippedElement.OnTap -= ToggleElement;
                     equippedElement.OnTap += ToggleElement;
                 }
 
