@@ -50,7 +50,10 @@ namespace Happy.UI {
 				return;
 			}
 
-			SubscriptionToken = MessengerHub.Subscribe<UserAccountChangedMsg>(UserAccountChanged);
+			if (SubscriptionToken == null)
+			{
+				SubscriptionToken = MessengerHub.Subscribe<UserAccountChangedMsg>(UserAccountChanged);
+			}
 
 			UpdateCosts();
 		}
