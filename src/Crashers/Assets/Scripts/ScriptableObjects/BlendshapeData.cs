@@ -44,7 +44,8 @@ namespace Crashers
 
 		public void SetWeightOfBlendshape( int part, HitBox.Side side, int precisionPoint, float value )
 		{
-			string blendshapeName 								= 	side.ToString() + "_" + precisionPoint;
+			List<string> precisionPoints						=	(side == HitBox.Side.Front || side == HitBox.Side.Back) ? PrecisionPointsFrontBack : PrecisionPointsLeftRight;
+			string blendshapeName 								= 	side.ToString() + "_" + precisionPoints[precisionPoint];
 			BlendshapeWeights[part][blendshapeName] 			= 	value;
 		}
 	}
