@@ -30,6 +30,7 @@ namespace Crashers {
             Sprite currentSprite = Avatar.Image.sprite;
 
             opponentFacebookUser = facebookUser;
+            loadedFacebookProfile = false;
             if(gameObject.activeSelf) {
                 FacebookService.LoadProfilePicToSprite(facebookUser, currentSprite, this);
                 loadedFacebookProfile = true;
