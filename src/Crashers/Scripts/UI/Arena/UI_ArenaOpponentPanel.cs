@@ -57,6 +57,7 @@ public class UI_ArenaOpponentPanel : MonoBehaviour {
 
         if(reward >= 0) {
             CreditsRewardText.text = reward.ToString();
+            CreditRewardControls.SetActive(true);
             PUPBankButton.SetActive(false);
         } else {
             PUPBankButton.SetActive(true);
