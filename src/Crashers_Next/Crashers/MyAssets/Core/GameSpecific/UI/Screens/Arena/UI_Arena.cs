@@ -219,6 +219,15 @@ namespace Crashers
 		private void HandleFailure(SelectRaceMsg.Failure msg)
 		{
 			Happy.Feedback_.Feedback.Error(LOG_TAG, "Failed to select multiplayer race!");
+
+			foreach (var element in ScreenElements)
+			{
+				var btn = element.Element.gameObject.GetComponentInChildren<HappyButton>();
+				if (btn != null)
+				{
+					btn.enabled = true;
+				}
+			}
 		}
 
 		private void HandleSuccess(SelectRaceMsg.Success msg)
@@ -388,7 +397,7 @@ namespace Crashers
 				},
 				delegate
 				{
-					ShowCurrencyChange(rewardData.Currency, triggerChangeMsg: true);
+					ShowCurrencyChange(rewardData != null ? rewardData.Currency : null, triggerChangeMsg: true);
 				}
 			);
 		}
