@@ -25,6 +25,7 @@ namespace Crashers
 		CarUnlockSeenRigOMortis,
 		CarUnlockSeenSiameseDream,
 		CarUnlockSeenSquadCar,
+		CarUnlockSeenSupressor,
 		CarUnlockSeenTashita,
 		CarUnlockSeenTowMeister,
 		CarUnlockSeenTwister,

@@ -112,7 +112,7 @@ namespace Crashers
                     case "SiameseDream": targetState = UnlockId.CarUnlockSeenSiameseDream; break;
                     case "Blitzkrieger": targetState = UnlockId.CarUnlockSeenBlitzkrieger; break;
                     case "RigOMortis": targetState = UnlockId.CarUnlockSeenRigOMortis; break;
-                    case "Supressor": targetState = UnlockId.CarUnlockSeenEagle; break;
+                    case "Supressor": targetState = UnlockId.CarUnlockSeenSupressor; break;
                 }
 
                 if (UnlockSystem.IsUnlocked(targetState))
@@ -235,7 +235,7 @@ namespace Crashers
                     case "SiameseDream": targetState = UnlockId.CarUnlockSeenSiameseDream; break;
                     case "Blitzkrieger": targetState = UnlockId.CarUnlockSeenBlitzkrieger; break;
                     case "RigOMortis": targetState = UnlockId.CarUnlockSeenRigOMortis; break;
-                    case "Supressor": targetState = UnlockId.CarUnlockSeenEagle; break;
+                    case "Supressor": targetState = UnlockId.CarUnlockSeenSupressor; break;
                 }
 
                 if (carsUnlockStates.ContainsKey(cbv.Key) && carsUnlockStates[cbv.Key] == CarUnlockState.OWNED) continue;
