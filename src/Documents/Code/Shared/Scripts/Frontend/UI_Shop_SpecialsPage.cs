@@ -166,7 +166,7 @@ namespace Crashers
             {
                 TimeSpan deltaTime = OfferEndsAt - DateTime.UtcNow;
 
-                Timer.text = string.Format("{0:D2}:{1:D2}:{2:D2}", deltaTime.Hours, deltaTime.Minutes, deltaTime.Seconds);
+                Timer.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)deltaTime.TotalHours, deltaTime.Minutes, deltaTime.Seconds);
             }
         }
 
