@@ -315,7 +315,7 @@ namespace Crashers
 
             if (this == null || UI_ZoneIndicator == null || UI_RaceLocations == null || zone.LocationData == null || TxtLocked == null || UIZoneMap_Fraction == null || UIZoneMap_Fraction.UI_ZoneMap == null)
             {
-                Debug.LogError("CRAS-9977  " + (this == null) + " " + (UI_ZoneIndicator == null) + " " + (UI_RaceLocations == null) + " " + (zone.LocationData == null) + " " + (TxtLocked == null) + " " + (UIZoneMap_Fraction == null) + " " + (UIZoneMap_Fraction.UI_ZoneMap == null));
+                Debug.LogError("CRAS-9977  " + (this == null) + " " + (UI_ZoneIndicator == null) + " " + (UI_RaceLocations == null) + " " + (zone.LocationData == null) + " " + (TxtLocked == null) + " " + (UIZoneMap_Fraction == null) + " " + (UIZoneMap_Fraction == null || UIZoneMap_Fraction.UI_ZoneMap == null));
                 return;
             }
 
