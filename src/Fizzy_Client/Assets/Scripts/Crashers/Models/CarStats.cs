@@ -28,6 +28,7 @@ namespace Crashers
                 GearShiftCurve = new List<GearShiftCurvePoint>(other.GearShiftCurve);
             }
             LaunchBonus = other.LaunchBonus;
+            StartingIF = other.StartingIF;
             SpeedInfluence = other.SpeedInfluence;
             if (other.GearShiftCurve != null)
             {
