@@ -58,6 +58,7 @@ namespace Crashers
             this.PilotId = other.PilotId;
             this.BossId = other.BossId;
             this.FacebookUser = other.FacebookUser;
+            this.AdditionalCrashDamageMultiplier = other.AdditionalCrashDamageMultiplier;
 			this.BalanceDataProvider = other.BalanceDataProvider;
 			this.PowerUpFactory = other.PowerUpFactory;
             this.UnlockSystem = other.UnlockSystem;
