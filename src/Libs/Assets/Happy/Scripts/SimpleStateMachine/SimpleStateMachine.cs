@@ -11,6 +11,7 @@ namespace Happy.SimpleStateMachine {
             StateFactory = stateFactory;
             CurrentState = stateFactory.Create (initialState);
             Transitions = transitions;
+            CurrentState.Enter ();
         }
 
         private readonly string LOG_TAG = "SimpleStateMachine<"+typeof(TStateId).ToString()+">";
