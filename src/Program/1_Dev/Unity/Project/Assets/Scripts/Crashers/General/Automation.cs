@@ -625,6 +625,7 @@ public class Automation : MonoBehaviour
 	void _FindButtonFromScreen( UIScreenBase pScreen, string pButton_name, ref HappyButton rHappy_button, ref Button rGeneric_button, ref EventTrigger rEvent_trigger)
 	{
 		UnityEngine.UI.Graphic ui_element = pScreen.GetScreenElementById( pButton_name );
+		if( ui_element == null ) return;
 					rHappy_button = ui_element.GetComponent<HappyButton>();
 					rGeneric_button = ui_element.GetComponent<Button>();
 					rEvent_trigger = ui_element.GetComponent<EventTrigger>();		
@@ -1105,7 +1106,7 @@ public class Automation : MonoBehaviour
 						else
 						{
 							UnityEngine.UI.Graphic ui_element = screen.GetScreenElementById( condition.Value );
-							CanvasGroup canvasGroup = ui_element.GetComponent<CanvasGroup>();
+							CanvasGroup canvasGroup = ui_element == null ? null : ui_element.GetComponent<CanvasGroup>();
 							bool groupActive = ui_element != null && ui_element.IsActive() == true && canvasGroup != null && canvasGroup.alpha > 0.0f;
 							if( groupActive == condition.Expected )
 							{
@@ -1412,13 +1413,14 @@ public class Automation : MonoBehaviour
 			case AutomationAction.ActionType.LogProgress:
 			{
 				LogMessage( "Automation: Log progress for:  " + DebugCanvas.GameSparksUserName );
+				ActionCompleted();
 				break;
 			}
 			case AutomationAction.ActionType.StopScript:
 			{
 				LogMessage( "Automation: Stopping script" );
-				StopCurrentScript();
 				ActionCompleted();
+				StopCurrentScript();
 				break;
 			}
 			case AutomationAction.ActionType.SelectNextCar:
