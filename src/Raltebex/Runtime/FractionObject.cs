@@ -78,7 +78,7 @@ namespace Raltebex
             Type runtimeType = _compiledClass.RuntimeType;
             if (RuntimeInstance && RuntimeInstance.GetType() != runtimeType)
             {
-                Destroy(RuntimeInstance);
+                if (Application.isPlaying) Destroy(RuntimeInstance); else DestroyImmediate(RuntimeInstance);
                 RuntimeInstance = null;
             }
 
