@@ -61,10 +61,7 @@ namespace Crashers
             }
             else
             {
-                if (response.Errors.GetString("locaId") == "INSUFFICIENT_FUNDS")
-                {
-                    MessengerHub.Publish(new BuyUpgradeMsg.Failure(this));
-                }
+                MessengerHub.Publish(new BuyUpgradeMsg.Failure(this));
 
                 if (response.Errors.GetString("locaId") == "SESSION EXPIRED")
                 {
