@@ -196,7 +196,7 @@ namespace Crashers {
                 if(UserAccount.CurrentGrinderDifficulty != value) {
                     UserAccount.CurrentGrinderDifficulty = value;
                     OnSelectedDifficultyChanged(value);
-                    if(SelectedRaceLocation.Id == "GrindLocation") {
+                    if(SelectedRaceLocation != null && SelectedRaceLocation.Id == "GrindLocation") {
                         if(CurrentGrinderData != null && CurrentGrinderData.GetGSData(SelectedRaceId) != null) {
                             ReceiveGrinderData(CurrentGrinderData, SelectedRaceId);
                             UserAccount.SelectRaceSuccess(SelectedRaceId, SelectedRaceLocation.Id);
@@ -411,7 +411,7 @@ namespace Crashers {
         }
 
         public bool CarCanRace(string carId) {
-            float armorHealthInfluence = BalanceDataProvider.WeightclassBalanceData[UserAccount.CurrentCar.WeightClass.ToString()].ArmorHealthInfluence;
+            float armorHealthInfluence = BalanceDataProvider.WeightclassBalanceData[UserAccount.GetCarConfig(carId).WeightClass.ToString()].ArmorHealthInfluence;
             float baseCost = RaceCost;
             CarConfig carConfig = UserAccount.GetCarConfig(carId);
             return UserAccount.PlayerHealth.HasEnoughHealthToRace(carConfig.RaceCostAfterArmor(baseCost, armorHealthInfluence));
