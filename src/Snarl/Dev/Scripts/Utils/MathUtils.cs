@@ -22,10 +22,10 @@ namespace Happy.Utils
 		public static Quaternion ComputeTangent(Quaternion prev, Quaternion cur, Quaternion next)
 		{
 			return new Quaternion(
-				cur.x - prev.x + (next.x - cur.x) * 0.5f,
-				cur.y - prev.y + (next.y - cur.y) * 0.5f,
-				cur.z - prev.z + (next.z - cur.z) * 0.5f,
-				cur.w - prev.w + (next.w - cur.w) * 0.5f
+				(cur.x - prev.x + (next.x - cur.x)) * 0.5f,
+				(cur.y - prev.y + (next.y - cur.y)) * 0.5f,
+				(cur.z - prev.z + (next.z - cur.z)) * 0.5f,
+				(cur.w - prev.w + (next.w - cur.w)) * 0.5f
 			);
 		}
 
