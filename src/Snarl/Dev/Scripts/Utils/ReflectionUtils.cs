@@ -35,8 +35,12 @@ namespace Happy.Utils
 				return false;
 			}
 
-			if (IsValueType(a)) {
+			if (IsValueType(a) || a is string) {
 				return a.Equals(b);
+			}
+
+			if (a is Array) {
+				return ArraysMemberwiseEqual((Array)a, (Array)b);
 			}
 
 			foreach (FieldInfo field in GetAllNonStaticFields(a))
@@ -46,6 +50,23 @@ namespace Happy.Utils
 				}
 			}
 
+			return true;
+		}
+
+		private static bool ArraysMemberwiseEqual(Array a, Array b)
+		{
+			for (int d = 0; d < a.Rank; d++) {
+				if (a.GetLength(d) != b.GetLength(d)) {
+					return false;
+				}
+			}
+			var enumA = a.GetEnumerator();
+			var enumB = b.GetEnumerator();
+			while (enumA.MoveNext() && enumB.MoveNext()) {
+				if (!MemberwiseEquals(enumA.Current, enumB.Current)) {
+					return false;
+				}
+			}
 			return true;
 		}
 
@@ -101,12 +122,12 @@ namespace Happy.Utils
 			scriptAssemblyPath = Path.GetFullPath(scriptAssemblyPath);
 			var assemblies =
 				from assembly in System.AppDomain.CurrentDomain.GetAssemblies()
-				where !(assembly is AssemblyBuilder) && 
+				where !(assembly is AssemblyBuilder) && (
 					assembly.Location.StartsWith(scriptAssemblyPath) && 
 					(includeEditorAssemblies || !assembly.FullName.Contains("Editor")) || 
 					
 					assembly.Location.StartsWith(Application.dataPath) && 
-					(includeEditorAssemblies || !assembly.Location.Split(Path.DirectorySeparatorChar).Contains("Editor"))
+					(includeEditorAssemblies || !assembly.Location.Split(Path.DirectorySeparatorChar).Contains("Editor")))
 				select assembly;
 			return assemblies;
 		}
