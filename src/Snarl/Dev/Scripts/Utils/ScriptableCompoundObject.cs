@@ -28,6 +28,10 @@ namespace Happy.Utils
                     {
                         value.AddChild(this);
                     }
+                    else if (_parent)
+                    {
+                        _parent.RemoveChild(this);
+                    }
                     _parent = value;
                 }
             }
