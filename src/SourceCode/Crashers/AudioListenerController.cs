@@ -39,6 +39,7 @@ namespace Crashers
 
         private void DestroyListener(DestroyAudioListenerMsg obj)
         {
+            Destroy(GetComponent<AudioListener>());
             Destroy(this);
         }
 
