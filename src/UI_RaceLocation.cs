@@ -533,12 +533,14 @@ namespace Crashers
                     HighlightStar.Show();
                 }
 
+				if(LastIterationRestTime > 0)
+					HandleCountdownFinished();
+
 				LastIterationRestTime = LocationData.LockedUntil - TimeProvider.UnixTimeUTC;
 				return;
 			}
 
-			if(LastIterationRestTime > 0)
-				HandleCountdownFinished();
+			LastIterationRestTime = LocationData.LockedUntil - TimeProvider.UnixTimeUTC;
 
 			DateTime lockExpirationDate = TimeProvider.UnixToDateTime(LocationData.LockedUntil);
 			TimeSpan diffInSeconds		= lockExpirationDate.Subtract(System.DateTime.UtcNow);
