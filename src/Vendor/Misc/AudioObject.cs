@@ -39,6 +39,9 @@ namespace Crashers
 
     public void MakeSpatial(float minDistance = 1, float maxDistance = 50, AudioRolloffMode mode = AudioRolloffMode.Linear)
     {
+      if (ReferencedObject == null)
+        return;
+      
       var hostAudioSource = ReferencedObject.primaryAudioSource;
 
       hostAudioSource.rolloffMode  = mode;
