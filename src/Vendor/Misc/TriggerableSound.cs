@@ -61,7 +61,7 @@ namespace Crashers
 
     void OnDisable()
     {
-      if (SelectedTriggerType == TriggerType.OnEnable)
+      if (SelectedTriggerType == TriggerType.OnEnable && !DestroyAfterPlay)
         StopSound();
     }
 
