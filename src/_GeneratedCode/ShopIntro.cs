@@ -106,6 +106,7 @@ namespace Raltebex.Generated
             bool compareStringsFetch = StringFunctions.CompareStrings( obj, "GSLoading", StringCompareMode.Equal );;
             if (compareStringsFetch)
             {
+                ShopEntry.OnPopupClosed -= Crashers_TutorialEntry_OnPopupClosed_2;
                 ShopEntry.OnPopupClosed += Crashers_TutorialEntry_OnPopupClosed;
                 LogFunctions.FeedbackLog( "Attached to Crate reward popup", LogFunctions.LogType.Warning );
             }
