@@ -105,6 +105,8 @@ namespace Crashers
 			IGameState<StateId> poppedState = null;
 			while (poppedState != state)
 			{
+				while (IsInTransition)
+					yield return null;
 				poppedState = CurrentState;
 				yield return PopState().WaitInCoroutine();
 			}
