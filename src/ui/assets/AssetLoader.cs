@@ -28,6 +28,7 @@ namespace Crashers.AssetProviderSystem
 
         private Dictionary<string, GameObject> LoadedAssets;
         private Dictionary<string, List<string>> CreatedAssets;
+        private HashSet<string> LoadingAssets = new HashSet<string>();
 
         private string BundleUrlRoot;
         private string BundleUrl;
@@ -100,8 +101,16 @@ namespace Crashers.AssetProviderSystem
             {
                 Feedback.Log(LOG_TAG, "{0} is already loaded", assetId);
             }
+            else if (LoadingAssets.Contains(assetId))
+            {
+                while (LoadingAssets.Contains(assetId))
+                {
+                    yield return null;
+                }
+            }
             else
             {
+                LoadingAssets.Add(assetId);
                 opp = SceneManager.LoadSceneAsync(assetId, LoadSceneMode.Additive);
                 if (opp != null && MainThreadSleepTime > 0)
                 {
@@ -112,6 +121,7 @@ namespace Crashers.AssetProviderSystem
                     }
                 }
                 yield return opp;
+                LoadingAssets.Remove(assetId);
             }
 
             RegisterCreatedAsset(assetId, loaderId);
