@@ -105,14 +105,8 @@ namespace Crashers {
 
 			TrophyBar.OnBarFull -= PlayRewardCrateAnimation;
 
-            if (ArenaLoadingStateChangedToken != null) {
-                HappyMessengerHub.Unsubscribe<ArenaLoadingStateChangedMsg>(ArenaLoadingStateChangedToken);
-                ArenaLoadingStateChangedToken = null;
-            }
-            if (EquippedUpdateSubscription != null) {
-                HappyMessengerHub.Unsubscribe<SetEquipPowerMsg>(EquippedUpdateSubscription);
-                EquippedUpdateSubscription = null;
-            }
+            HappyMessengerHub.Unsubscribe<ArenaLoadingStateChangedMsg>(ArenaLoadingStateChangedToken);
+            HappyMessengerHub.Unsubscribe<SetEquipPowerMsg>(EquippedUpdateSubscription);
         }
 
         void HandleArenaLoadingStateChanged(ArenaLoadingStateChangedMsg msg) {

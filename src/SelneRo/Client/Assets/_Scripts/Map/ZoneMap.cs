@@ -411,9 +411,9 @@ namespace Crashers {
         }
 
         public bool CarCanRace(string carId) {
-            float armorHealthInfluence = BalanceDataProvider.WeightclassBalanceData[UserAccount.GetCarConfig(carId).WeightClass.ToString()].ArmorHealthInfluence;
-            float baseCost = RaceCost;
             CarConfig carConfig = UserAccount.GetCarConfig(carId);
+            float armorHealthInfluence = BalanceDataProvider.WeightclassBalanceData[carConfig.WeightClass.ToString()].ArmorHealthInfluence;
+            float baseCost = RaceCost;
             return UserAccount.PlayerHealth.HasEnoughHealthToRace(carConfig.RaceCostAfterArmor(baseCost, armorHealthInfluence));
         }
 
