@@ -24,6 +24,7 @@ namespace Raltebex.Graph
         {
             ScriptWriter writer = context.GetScriptWriterForSignalPin(DefaultSignalInput);
             writer.EmitYield(YieldInstructionPin);
+            writer.EmitUnconditionalJump(DefaultSignalOutput);
         }
     }
 }

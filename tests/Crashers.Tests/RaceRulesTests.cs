@@ -153,6 +153,27 @@ namespace Crashers.Tests
 		}
 	
 
+		// A pedestrian reached: the car runs it over Perfect with it near the car's middle (a car settled in its lane is
+		// dead on), Good with it further aside but within half the car's width (wider while the car moves out), else
+		// misses it.
+		[Theory]
+		[InlineData(CarLaneState.Out, 1.5f, InteractableHitTiming.Perfect)]
+		[InlineData(CarLaneState.MovingOut, 0.3f, InteractableHitTiming.Good)]
+		[InlineData(CarLaneState.In, -0.5f, InteractableHitTiming.Missed)]
+		public void APedestrianIsHitByHowTheCarReachesIt(CarLaneState laneState, float carX, InteractableHitTiming expected)
+		{
+			var rig = new RaceRig();
+			ICarModel_Writeable car = rig.Track.PlayerCar.Model;
+			IInteractableController interactables = rig.Container.Resolve<IInteractableControllerFactory>().Create(rig.Track.InteractableModel);
+			var pedestrian = new InteractableData { Type = InteractableType.Pedestrian, PositionOffsetAlongTrack = 100f, PositionOffsetToSide = 1.5f };
+			interactables.SpawnInteractables(new List<InteractableData> { pedestrian }, car.Config);
+
+			car.Position = rig.Track.PlayerStartPos + new Vector3(carX, 0f, 100f);
+			interactables.Update(rig.Track, carX, 2f, laneState, car.Config);
+
+			Assert.Equal(expected, pedestrian.HitTiming);
+		}
+
 		// A Turbo whose effect is an additive stat mod of 15% (the balance data's lasts two seconds): on the car, it turns into
 		// that share of the impact force the car has (PowerUpStatusEffect.Apply).
 		static RaceRig PickUpTurbo(RaceRig rig)

@@ -56,6 +56,32 @@ namespace Crashers.Tests
 			Assert.NotNull(container.Resolve<IBalanceDataProvider>().CarBaseValues["TutorialCar"]);
 		}
 
+		// Sending the device data: a version the server refuses holds the start at the loading screen; an ordinary
+		// failure (a timeout) lets it go on.
+		[Theory]
+		[InlineData("{\"error\": {\"exception\": \"FRONTENDVERSION_NOT_LATEST\"}}", false)]
+		[InlineData("{\"error\": {\"error\": \"timeout\"}}", true)]
+		public void AFailedDeviceDataSendHoldsTheStartOnlyForTheVersion(string answer, bool started)
+		{
+			DiContainer container = Game.Boot(() => Server.SetAnswer("SendDeviceData", answer));
+
+			Assert.Equal(started, Player.RunUntil(() => Game.At(container, GameStateId.TapToStart), 30f));
+			Assert.Single(Server.Sent("SendDeviceData"));
+		}
+
+		// A change of the player's details sends the new password that the message carries.
+		[Fact]
+		public void AChangeOfTheUserDetailsSendsTheMessagesPassword()
+		{
+			DiContainer container = Game.Boot();
+			Assert.True(Player.RunUntil(() => Game.At(container, GameStateId.TapToStart), 30f));
+
+			container.Resolve<Happy.Messages.IHappyMessengerHub>().Publish(new ChangeUserDetailsMsg(this) { NewPassword = "s3cret-of-max" });
+			Player.Run(1f);
+
+			Assert.Equal("s3cret-of-max", Server.Sent("ChangeUserDetailsRequest").Single().GetString("newPassword"));
+		}
+
 		[Fact]
 		public void AnEmptyPlayerNameIsRefusedWithAnErrorThatClosesOnItsButtonAndNothingIsSent()
 		{

@@ -367,10 +367,9 @@ namespace Crashers
             },
             msg =>
             {
-                m_isVersionUpToDate = false;
-
                 if (msg.ErrorType == SendDeviceErrorType.VersionOutdated || msg.ErrorType == SendDeviceErrorType.VersionTooHigh || msg.ErrorType == SendDeviceErrorType.SaveGameOutdated || msg.ErrorType == SendDeviceErrorType.SaveGameTooHigh)
                 {
+                    m_isVersionUpToDate = false;
                     ShowOutdatedVersionPopup();
                     HideConnectionErrorMessage();
                     HideLoadingIndicator();

@@ -149,7 +149,7 @@ namespace Crashers
         {
             if (interactable.CanHit)
             {
-                if (distanceFromCar < carWidth / 2 && ranOverCheck != false && !interactable.ShotAt)
+                if (distanceFromCar < carWidth / 4 && ranOverCheck != false && !interactable.ShotAt)
                 {
                     TrackInteractableModel.PerfectHit(interactable);
                 }

@@ -42,6 +42,8 @@ namespace Raltebex.Generated
             ZonemapEntry.SetScreenElementAlpha("HighlightArrow_GOLD", TopbarUI, 0f);
             Crashers.TutorialEntry.ClearTopBarOverride();
             StoryUI.HideStoryOverlay();
+            ZonemapEntry.ResetCanvasElement(CanvasGroup);
+            ZonemapEntry.ResetCanvasElement(ZoneSelectCanvas);
             ZonemapEntry.TreeFinished();
         }
         public void Crashers_TutorialStateEntry_OnStoryLoaded()

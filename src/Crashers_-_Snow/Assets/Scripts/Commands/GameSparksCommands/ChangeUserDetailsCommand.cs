@@ -31,7 +31,7 @@ namespace Crashers.Commands
         public void Execute(ChangeUserDetailsMsg message)
         {
 			ChangeUserDetailsRequest request = new ChangeUserDetailsRequest();
-			request.SetNewPassword("password");
+			request.SetNewPassword(message.NewPassword);
 			request.Send((response) => { 
 				HandleResponse(response); 
 			});

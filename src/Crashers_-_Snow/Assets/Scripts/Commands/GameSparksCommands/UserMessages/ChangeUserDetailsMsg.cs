@@ -7,6 +7,8 @@ namespace Crashers
     /// </summary>
     public class ChangeUserDetailsMsg : HappyMessageBase
     {
+        public string NewPassword;
+
         public ChangeUserDetailsMsg(object sender) : base(sender)
         {
         }

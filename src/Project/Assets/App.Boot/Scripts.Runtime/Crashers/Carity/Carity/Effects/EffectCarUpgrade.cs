@@ -78,10 +78,10 @@ namespace Crashers
             if (carBefore == null) { throw new ArgumentNullException("CarView carBefore"); }
             if (carAfter == null) { throw new ArgumentNullException("CarView carAfter"); }
 
-            carBefore.gameObject.SetActive(true);
-            carAfter.gameObject.SetActive(false);
             if (!IsPlaying)
             {
+                carBefore.gameObject.SetActive(true);
+                carAfter.gameObject.SetActive(false);
                 IsPlaying = true;
                 return Task.StartCoroutineAsTask(Play_Co(carBefore, carAfter, camera, shouldRestoreMaterials), string.Empty);
             }
